@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/**
+ * こぶしボス.
+ */
+[AddComponentMenu("Scripts/Objects/Chara/Boss/NormalBoss/appCharaBossFist")]
+public class appCharaBossFist : appCharaBossNormalBase
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/**
+ * 魔法ボス.
+ */
+[AddComponentMenu("Scripts/Objects/Chara/Boss/NormalBoss/appCharaBossMagic")]
+public class appCharaBossMagic : appCharaBossNormalBase
+{
+}

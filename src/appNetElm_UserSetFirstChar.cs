@@ -1,0 +1,111 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// ユーザ  初期キャラクター設定(リクエスト,サーバ通信)
+/// </summary>
+public class appNetElm_UserSetFirstChar : appNetworkElement
+{
+    /// <summary>
+    /// コンストラクタ
+    /// </summary>
+    public appNetElm_UserSetFirstChar(Request req) : base(ConnectType.POST)
+    {
+        SetParamDefault(req.ToJson());
+    }
+
+
+
+// API -----------------------------------------
+
+    /// <summary>
+    /// API名取得
+    /// </summary>
+    protected override string ApiName { get { return "/user/set_first_char"; } }
+
+    /// <summary>
+    /// 通信結果：レスポンス処理
+    /// </summary>
+    /// <returns>
+    /// false 必要なデータが存在しない
+    /// </returns>
+    public override bool OnParseResponse()
+    {
+        // Any failure in the shared status check stops here, before this element's own parsing.
+        if (!base.OnParseResponse())
+        {
+            return false;
+        }
+
+        Response wkResponse = ResponseParse<Response>(ResultSuccess);
+
+        // A null parse result is reported as UNKNOWN_RESPONSE, so callers can tell it apart from a
+        // server-side error.
+        if (wkResponse == null)
+        {
+            ResultError = UNKNOWN_RESPONSE;
+            return false;
+        }
+
+        // Callers read the parsed reply back from m_Responses, so it must be added before
+        // returning true.
+        m_Responses.Add(wkResponse);
+
+        return true;
+    }
+
+
+
+// 通信パラメータ --------------------------------
+
+    /// <summary>
+    /// リクエスト
+    /// </summary
+    public class Request
+    {
+        public long user_char_id;
+
+        /// <summary>
+        /// sysJson変換
+        /// </summary>
+        public sysJson ToJson()
+        {
+            sysJson json = new sysJson();
+            json.AddField("user_char_id", user_char_id);
+            return json;
+        }
+    }
+
+    /// <summary>
+    /// レスポンス
+    /// </summary
+    public class Response : appNetworkElement.IResponse
+    {
+        public appNetworkElement.DataUser user;
+
+        /// <summary>
+        /// リセット
+        /// </summary>
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// デコード
+        /// </summary>
+        public void Decode(System.Collections.IDictionary json)
+        {
+            // An empty body is treated as a hard decode error, not as "no change".
+            if (json == null)
+            {
+                throw new sysJsonException(this.GetType() + " Decode() >>  json is None");
+            }
+
+            // GetSafeDictionary is used so a missing "user" key goes to Parse instead of throwing
+            // on lookup.
+            user.Parse(MiniJSONUtil.GetSafeDictionary(json, "user"));
+        }
+    }
+
+// -----------------------------------------------
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// UI Viewer 用のシーン
+/// </summary>
+[AddComponentMenu("Scripts/Scene/appUIViewerScene")]
+public class appUIViewerScene : appScene
+{
+
+}

@@ -1,0 +1,26 @@
+//! 左端との距離がN未満なら
+public class appGambitCondition_EdgeLeftDistanceLesser : appGambitCondition_ObjectFloat
+{
+	//-----------------------------------------------------------
+	//! 有効性
+	public override bool enabled
+	{
+		get
+		{
+			// Strict: exactly m_fValue away fails, so this never overlaps EdgeLeftDistance for the
+			// same value.
+			if( GetEdgeLeftDinstance() < m_fValue )	return true;
+
+			return false;
+		}
+	}
+	//-----------------------------------------------------------
+	
+	//-----------------------------------------------------------
+	//! エディター用出力文字列取得
+	public override string ToString()
+	{
+		return "左端と距離の差が " + m_fValue + "m 未満";
+	}
+	//-----------------------------------------------------------
+}
