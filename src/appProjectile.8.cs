@@ -522,10 +522,6 @@ public partial class appProjectile : sysMonoBehaviour
     /// </summary>
     private delegate void UpdateResourceTransformDelegate(bool isForce);
     /// <summary>
-    /// アクションへのアクセスのカットに使用
-    /// </summary>
-    public delegate void PlayActionFunc(appProjectileParam.Data.ActionParam action);
-    /// <summary>
     /// データテーブル用 UI 種別
     /// </summary>
     public enum UITypes : int

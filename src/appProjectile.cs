@@ -220,7 +220,6 @@ public partial class appProjectile : sysMonoBehaviour
     [SerializeField] protected int                        m_NowAction;
     [SerializeField] protected float                      m_Gravity;
 
-    protected delegate void PlayActionFunc();
     protected PlayActionFunc     m_PlayAction               = null;
 
 	/// <summary>

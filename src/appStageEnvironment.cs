@@ -421,7 +421,7 @@ public class appStageEnvironment
     /// <summary>
     /// 点滅
     /// </summary>
-    private static float Blink(appStageSetting.AreaInfo.Param param, ref float time)
+    private static float Blink(appStageSetting_AreaInfo_Param param, ref float time)
     {
         float interval = param.BlinkInterval;
         // An interval of zero or less turns blinking off and holds the base values, which also
