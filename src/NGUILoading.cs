@@ -65,7 +65,7 @@ public class NGUILoading : NGUIWindowList
 		}
 	}
 
-	public	static NGUIWindowBase Create( string activateName , bool back )
+	public	static NGUIWindowBase Create( string activateName , bool back = true )
 	{
 		Create();
 		

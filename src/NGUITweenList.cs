@@ -17,7 +17,7 @@ public class NGUITweenList
 		public int			id;
 		public UITweener[]	tweens;
 		
-		public void Play(bool forward)
+		public void Play(bool forward = true)
 		{
 			Play(forward, false);
 		}

@@ -172,13 +172,13 @@ public class NGUIWindowBase : MonoBehaviour
 	/// <summary>
 	/// 子オブジェクトのアクティブ制御
 	/// </summary>
-	public void SetChildActive( string objectName , bool sw )
+	public void SetChildActive( string objectName , bool is_visible )
 	{
 		GameObject obj = GameObjectUtil.FindChildAll( gameObject , objectName );
 		
 		if ( obj != null )
 		{
-			obj.SetActive( sw );
+			obj.SetActive( is_visible );
 		}
 	}
 

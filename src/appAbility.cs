@@ -429,6 +429,10 @@ public class appAbility {
 		return names.ToArray();
 	}
 
+	public static string GetDesc(Type ability) {
+		return appMessageParam.GetString(appMessageParam.Category.ABILITY, ability.ToString(), "base", "desc");
+	}
+
 	public static string GetDesc(Type ability, float value) {
 		// スキルのポテンシャル 能力表示
 		// LUCK_RECOVER_ANGERのみ1/1000対応

@@ -151,7 +151,7 @@ public static class appAbilityParam
 	{
 		appAbility.Type type = appAbility.GetType( abirityId );
 
-		if( type != appAbility.Type.NULL ){
+		if( type != appAbility.Type.NONE ){
 			return GetData( type );
 		}
 

@@ -90,7 +90,7 @@ public class appBattleEventData_BossCondition : appBattleEventData.Request
 				}
 				// mode and buf travel as raw ints and are cast back to the condition enums, so the
 				// numbering of those enums must match on both ends.
-				appObject.condition.Add((uint)this.sender, (appCondition.AddMode)this.mode, (appCondition.Type)this.buf, this.time, this.interval, this.value, null, true);
+				appObject.condition.Add(this.sender, (appCondition.AddMode)this.mode, (appCondition.Type)this.buf, this.time, this.interval, this.value, null, true);
 			}
 		});
 	}

@@ -42,7 +42,7 @@ public class appBattleEventData_ObjectAction : appBattleEventData.Request
 
 	public override void OnEvent()
 	{
-		if (this.index == appObject.INDEX_INVALID)
+		if (this.index == global::appObject.INDEX_INVALID)
 		{
 			return;
 		}

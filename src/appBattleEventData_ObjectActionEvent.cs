@@ -51,7 +51,7 @@ public class appBattleEventData_ObjectActionEvent : appBattleEventData.Request
 
 	public override void OnEvent()
 	{
-		if (this.index == appObject.INDEX_INVALID)
+		if (this.index == global::appObject.INDEX_INVALID)
 		{
 			return;
 		}

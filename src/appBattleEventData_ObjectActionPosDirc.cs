@@ -75,7 +75,7 @@ public class appBattleEventData_ObjectActionPosDirc : appBattleEventData.Request
 
 	public override void OnEvent()
 	{
-		if (this.index == appObject.INDEX_INVALID)
+		if (this.index == global::appObject.INDEX_INVALID)
 		{
 			return;
 		}

@@ -61,7 +61,7 @@ public class appBattleEventData_ObjectCondition : appBattleEventData.Request
 
 	public override void OnEvent()
 	{
-		if (this.index == appObject.INDEX_INVALID)
+		if (this.index == global::appObject.INDEX_INVALID)
 		{
 			return;
 		}
@@ -74,7 +74,7 @@ public class appBattleEventData_ObjectCondition : appBattleEventData.Request
 		}
 		// mode and buf are raw ints cast to the condition enums, so their numbering must match on
 		// sender and receiver.
-		appObject.condition.Add((uint)this.sender, (appCondition.AddMode)this.mode, (appCondition.Type)this.buf, this.time, this.interval, this.value, null, true);
+		appObject.condition.Add(this.sender, (appCondition.AddMode)this.mode, (appCondition.Type)this.buf, this.time, this.interval, this.value, null, true);
 	}
 
 	public static new appBattleEventData.Request Create()

@@ -88,6 +88,9 @@ public class appBossAction : sysActionBase
         SERIAL_FOR_BERSERK,
         DAMAGE_REACTION,
         DAMAGE_BB,
+        BERSERK_END,
+        DIZZY_OFF,
+        BLACKOUT,
         NUM,
     }
 

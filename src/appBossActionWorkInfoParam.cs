@@ -1268,24 +1268,22 @@ public class appBossActionWorkInfoParam
         case appBossAction.Type.SERIAL:
         case appBossAction.Type.SERIAL_FOR_BERSERK:              return new SerialParam();
         }
-        // These ranges depend on the declared order of appBossAction.Type. The switch above runs
-        // first, so a type listed there never reaches a range test. ZAKO_SUMMON, for example,
-        // returns ZakoSummonParam even though it also lies inside the ZAKO_SUMMON..ELM_SUMMON
-        // range below. Reordering or inserting enum members shifts which parameter class a type
-        // gets.
-        if (appBossAction.Type.ATTACK_LINE <= actType && actType <= appBossAction.Type.ATTACK_COSMOS)
+        // These ranges depend on the declared order of appBossAction.Type: the numbered variants
+        // of each group (ATTACK01..ATTACK20, MOVE_ATTACK01..MOVE_ATTACK10, CHARGE_ATTACK01..
+        // CHARGE_ATTACK05, JUMP_ATTACK01..JUMP_ATTACK05) must stay contiguous.
+        if (appBossAction.Type.ATTACK01 <= actType && actType <= appBossAction.Type.ATTACK20)
         {
             return new AttackParam();
         }
-        if (appBossAction.Type.ATTACK_MOVE_LINE <= actType && actType <= appBossAction.Type.ATTACK_MOVE_COSMOS)
+        if (appBossAction.Type.MOVE_ATTACK01 <= actType && actType <= appBossAction.Type.MOVE_ATTACK10)
         {
             return new MoveAttackParam();
         }
-        if (appBossAction.Type.ZAKO_SUMMON <= actType && actType <= appBossAction.Type.ELM_SUMMON)
+        if (appBossAction.Type.CHARGE_ATTACK01 <= actType && actType <= appBossAction.Type.CHARGE_ATTACK05)
         {
             return new ChargeAttackParam();
         }
-        if (appBossAction.Type.JUMP_ATTACK_LINE <= actType && actType <= appBossAction.Type.JUMP_ATTACK_RISE)
+        if (appBossAction.Type.JUMP_ATTACK01 <= actType && actType <= appBossAction.Type.JUMP_ATTACK05)
         {
             return new JumpAttackParam();
         }
@@ -2400,7 +2398,7 @@ public class appBossActionWorkInfoParam
         /// With no MoveTimeMax key, this defaults to 0 on import.
         /// </summary>
         public float MoveTimeMax = 0.0f;
-        public appBossAction_MoveAirToTarget.MoveType MoveType = appBossAction_MoveAirToTarget.MoveType.STRAIGHT;
+        public appBossAction_MoveAirToTarget.MoveType MoveType = appBossAction_MoveAirToTarget.MoveType.CONSTANT_VELOCITY_STRAIGHT;
 
         public appBossAction_MoveAirToTarget.SpecialTargetType SpecialTarget = appBossAction_MoveAirToTarget.SpecialTargetType.NONE;
 

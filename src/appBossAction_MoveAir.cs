@@ -112,7 +112,7 @@ public class appBossAction_MoveAir : appBossAction
 			appBossActionWorkInfoParam.MoveAirParam moveParam = limitAction.actParam as appBossActionWorkInfoParam.MoveAirParam;
 			if (moveParam != null && moveParam.moveParam != null) {
                 Vector3 pos = m_Owner.GetPos();
-                m_MoveDstPos = moveParam.GetMoveDstPos(pos, bossActGrp.appearPos, out m_MoveVector);
+                m_MoveDstPos = moveParam.GetMoveDstPos(pos, bossActGrp.appearPos, ref m_MoveVector);
 				float speed = m_MoveVector.magnitude;
                 // Moving time is the distance times 1/30 divided by speed. For example, a distance
                 // of 6 at speed 2 gives 0.1. Zero speed gives zero time, so the move ends on the

@@ -33,6 +33,8 @@ public class appCharaAction : sysActionBase
 		JUMP_COMBO_ATTACK,
 		POSRESET,
 		MOVE_AIR,
+		DIZZY_ON,
+		DIZZY_OFF,
 
 		MAX
 	}

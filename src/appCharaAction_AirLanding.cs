@@ -291,7 +291,7 @@ public class appCharaAction_AirLanding : appCharaAction
 		// 前進
 		if(m_Owner.isAlly)
 		{
-			if(opType == appObject.OperationType.NONE || opType == appObject.OperationType.MOVE_RIGHT)
+			if(opType == appObject.OperationType.STOP || opType == appObject.OperationType.MOVE_RIGHT)
 			{
 				if(m_Owner.GetRangeType() == appCommonParam.RangeType.LONG)
 				{

@@ -276,7 +276,7 @@ public class appCharaAction_ChargeAttack : appCharaAction_Attack
         if( m_Owner.isAlly==true )
         {
             // まっすぐ移動
-            if( operationType==appObject.OperationType.MOVE || operationType == appObject.OperationType.MOVE_RIGHT )
+            if( operationType==appObject.OperationType.STOP || operationType == appObject.OperationType.MOVE_RIGHT )
             {
                 if( m_Owner.RequestAction( Type.RUN ) )
                 {

@@ -117,7 +117,7 @@ public class appCharaAction_Dash : appCharaAction_Run
             appObject.OperationType operationType = m_Owner.element.GetOperationType();
             
             // まっすぐ移動
-            if( operationType==appObject.OperationType.MOVE_RIGHT || operationType==appObject.OperationType.MOVE )
+            if( operationType==appObject.OperationType.MOVE_RIGHT || operationType==appObject.OperationType.STOP )
             {
                 if( m_Owner.RequestAction( Type.RUN ) )
                 {

@@ -991,7 +991,7 @@ public class appCharaBoss : appCharaEnemy
 		m_Action = new sysActionController();
 		// The controller is sized for the boss action set rather than actionNum, so every boss
 		// action type has a slot.
-		m_Action.Initialize((int)appBossAction.Type.MAX);
+		m_Action.Initialize((int)appBossAction.Type.NUM);
 		return true;
 	}
 
@@ -1036,7 +1036,7 @@ public class appCharaBoss : appCharaEnemy
 			return true;
 		}
 		//怒り
-		if ((int)actionType == (int)appBossAction.Type.ADD_MOVE_START)
+		if ((int)actionType == (int)appBossAction.Type.ANGER)
 		{
 			return true;
 		}
@@ -1158,7 +1158,7 @@ public class appCharaBoss : appCharaEnemy
 			int num = 0;
 			// Splits the boss index into layer, side, type and number. The same boss in each other
 			// team's layer is then found by swapping only the layer.
-			appObjectUtil.GetIndex(boss.bossElem.GetIndex(), ref layer, ref side, ref type, ref num);
+			appObjectUtil.GetIndex(boss.bossElem.GetIndex(), out layer, out side, out type, out num);
 
 			appTeamManager.instance.CallTeam(
 				delegate(appTeam o)
@@ -1228,7 +1228,7 @@ public class appCharaBoss : appCharaEnemy
 			appObject.Side side = appObject.Side.NONE;
 			appObject.Type type = appObject.Type.NONE;
 			int num = 0;
-			appObjectUtil.GetIndex(boss.bossElem.GetIndex(), ref layer, ref side, ref type, ref num);
+			appObjectUtil.GetIndex(boss.bossElem.GetIndex(), out layer, out side, out type, out num);
 
 			//正しい担当ボスのデータを紐付けするとこう
 			appTeamManager.instance.CallTeam(
@@ -1274,7 +1274,7 @@ public class appCharaBoss : appCharaEnemy
 		appObject.Type type = appObject.Type.NONE;
 		int num = 0;
 		//即ってのは、担当の鯖にのみメッセージを放つ描くので
-		appObjectUtil.GetIndex(boss.bossElem.GetIndex(), ref layer, ref side, ref type, ref num);
+		appObjectUtil.GetIndex(boss.bossElem.GetIndex(), out layer, out side, out type, out num);
 
 		appTeamManager.instance.CallTeam(
 			delegate (appTeam o)

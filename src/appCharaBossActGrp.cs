@@ -262,7 +262,7 @@ public class appCharaBossActGrp : appCharaBoss
 
 			// GashadokuroからClassを引っ張ってきた時
 			m_Action.Add((int)appBossAction.Type.BUFF, new appBossAction_Buff(this));
-			m_Action.Add((int)appBossAction.Type.BERSERK, new appBossAction_BerserkStart(this));
+			m_Action.Add((int)appBossAction.Type.BERSERK_START, new appBossAction_BerserkStart(this));
 			m_Action.Add((int)appBossAction.Type.SERIAL, new appBossAction_Serial(this));
 			m_Action.Add((int)appBossAction.Type.SERIAL_FOR_BERSERK, new appBossAction_SerialForBerserk(this));
 			m_Action.Add((int)appBossAction.Type.STATUS, new appBossAction_Status(this));
@@ -318,7 +318,7 @@ public class appCharaBossActGrp : appCharaBoss
 			return true;
 		if( (int)actionType == (int)appBossAction.Type.BLACKOUT )
 			return true;
-		if( (int)actionType == (int)appBossAction.Type.BERSERK )
+		if( (int)actionType == (int)appBossAction.Type.BERSERK_START )
 			return true;
 		if( m_ActGrpCtrl != null )
 			return m_ActGrpCtrl.IsSyncAction( (int)actionType );
@@ -705,7 +705,7 @@ public class appCharaBossActGrp : appCharaBoss
 				if (condition.HasType(appCondition.Type.PUNISHMENT)){
 					break;
 				}
-				if (this.GetActionType() == appBossAction.Type.NUT){
+				if (this.GetActionType() == (int)appBossAction.Type.NUT){
 					this.m_AngAtkPhase = AngerAtkPhase.ACT;
 				}
 				break;
@@ -760,7 +760,7 @@ public class appCharaBossActGrp : appCharaBoss
 		}
 
 		// アンガー中以外はOK
-		if( this.GetActionType() == appBossAction.Type.ANGER ){
+		if( this.GetActionType() == (int)appBossAction.Type.ANGER ){
 			return false;
 		}
 
@@ -777,7 +777,7 @@ public class appCharaBossActGrp : appCharaBoss
 	protected override void UpdateAiBerserk()
 	{
 		// 通常状態で状態攻撃が掛かっていない場合.
-		if( (GetActionType() == appBossAction.Type.NUT) && (m_Condition.GetParam( appCondition.Type.PUNISHMENT ) == null) ) {
+		if( (GetActionType() == (int)appBossAction.Type.NUT) && (m_Condition.GetParam( appCondition.Type.PUNISHMENT ) == null) ) {
 			// The berserk sync is forced only from NUT with no PUNISHMENT, so it never cuts into
 			// another action.
 			m_ActGrpCtrl.RequestForceSyncBerserk();
@@ -799,7 +799,7 @@ public class appCharaBossActGrp : appCharaBoss
 		}
 
 		// アンガー中以外はOK
-		if (this.GetActionType() == appBossAction.Type.ANGER){
+		if (this.GetActionType() == (int)appBossAction.Type.ANGER){
 			return false;
 		}
 

@@ -44,7 +44,7 @@ public class appCharaBossGolem : appCharaBossActGrp
 		if ( m_Action != null ) {
 			m_Action.Add( (int)appBossAction.Type.ATTACK01, new appBossAction_Attack_Harpy( this ) );
 			m_Action.Add( (int)appBossAction.Type.CHARGE_ATTACK01, new appBossAction_ChargeAttack( this ) );
-			m_Action.Add( (int)appBossAction.Type.ANGRY, new appBossAction_Anger( this ) );
+			m_Action.Add( (int)appBossAction.Type.ANGER, new appBossAction_Anger( this ) );
 			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
 			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 			m_Action.Add( (int)appBossAction.Type.CONDITION_DAMAGE, new appBossActionGolem_ConditionDamage( this ) );

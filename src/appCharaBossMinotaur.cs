@@ -35,7 +35,7 @@ public class appCharaBossMinotaur : appCharaBossActGrp
 			m_Action.Add( (int)appCharaBossMinotaur.Type.TACKLE, new appBossAction_MoveAttack ( this ) );
 			m_Action.Add( (int)appCharaBossMinotaur.Type.RECOVER, new appBossAction_Recover ( this ) );
 			m_Action.Add( (int)appCharaBossMinotaur.Type.SPECIAL, new appBossAction_ChargeAttack ( this ) );
-			m_Action.Add( (int)appBossAction.Type.ANGRY, new appBossAction_Anger ( this ) );
+			m_Action.Add( (int)appBossAction.Type.ANGER, new appBossAction_Anger ( this ) );
 			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status ( this ) );
 		}
 	}

@@ -19,7 +19,7 @@ public class appCharaBossNecromancer : appCharaBossActGrp
 			m_Action.Add( (int)appBossAction.Type.CHARGE_ATTACK01, new appBossAction_ChargeAttack( this ) );
 			m_Action.Add( (int)appCharaBossNecromancer.Type.CALL_UNDEAD, new appBossAction_CallUndead( this ) );
 			m_Action.Add( (int)appCharaBossNecromancer.Type.SUMMON, new appBossAction_Summon( this ) );
-			m_Action.Add( (int)appBossAction.Type.ANGRY, new appBossAction_Anger( this ) );
+			m_Action.Add( (int)appBossAction.Type.ANGER, new appBossAction_Anger( this ) );
 			m_Action.Add( (int)appBossAction.Type.MOVE_AIR, new appBossAction_MoveAir( this ) );
 			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 			m_Action.Add( (int)appBossAction.Type.DEAD, new appNecroBossAction_Dead ( this ) );

@@ -30,10 +30,10 @@ public class appCharaBossNineTails : appCharaBossActGrp
 			m_Action.Add( (int)appCharaAction.Type.ANGER, new appBossAction_Anger( this ) );
 			m_Action.Add( (int)appCharaAction.Type.RUN, new appBossAction_Run( this ) );
 			m_Action.Add( (int)appCharaAction.Type.BACKSTEP, new appBossAction_BackStep( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
-			m_Action.Add( (int)appCharaAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
-			m_Action.Add( (int)appCharaAction.Type.STATUS, new appBossAction_Status( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
+			m_Action.Add( (int)appBossAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
+			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 			m_Action.Add( (int)appCharaAction.Type.DEAD, new appBossAction_DeadForNineTails( this ) );
 			m_Action.Add( (int)appCharaAction.Type.CONDITION_DAMAGE, new appBossAction_ConditionDamageForNineTails(this) );
 		}

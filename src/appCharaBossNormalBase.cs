@@ -33,7 +33,7 @@ public class appCharaBossNormalBase : appCharaBossActGrp
 
 			m_Action.Add( appBossAction.Type.ANGER, new appBossAction_Anger( this ) );
 			
-			m_Action.Add( (int)appCharaAction.Type.STATUS, new appBossAction_Status( this ) );
+			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 		}
 	}
 }

@@ -36,14 +36,14 @@ public class appCharaBossQueenButterfly : appCharaBossActGrp
 			m_Action.Add( appBossAction.Type.MOVE_ATTACK01,  new appBossAction_MoveAttack( this ) );
 			m_Action.Add( (int)appCharaAction.Type.ANGER, new appBossAction_Anger( this ) );
 			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR, new appBossAction_MoveAir( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
-			m_Action.Add( (int)appCharaAction.Type.STATUS, new appBossAction_Status( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
+			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 			m_Action.Add( (int)appCharaAction.Type.DEAD, new appBossAction_DeadForQueenButterfly( this ) );
 			m_Action.Add( (int)appCharaAction.Type.CONDITION_DAMAGE, new appBossAction_ConditionDamageForAir( this ) );
 			m_Action.Add( (int)appCharaAction.Type.RUN, new appBossAction_Run( this ) );
 			m_Action.Add( (int)appCharaAction.Type.BACKSTEP, new appBossAction_BackStep( this ) );
-			m_Action.Add( (int)appCharaAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
+			m_Action.Add( (int)appBossAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
 		}
 
 		// 重力

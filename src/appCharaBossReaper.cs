@@ -37,13 +37,13 @@ public class appCharaBossReaper : appCharaBossActGrp
 
 			m_Action.Add( (int)appCharaAction.Type.ANGER, new appBossAction_Anger( this ) );
 			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR, new appBossAction_MoveAir( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
-			m_Action.Add( (int)appCharaAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
-			m_Action.Add( (int)appCharaAction.Type.STATUS, new appBossAction_Status( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_SPLINE, new appBossAction_MoveAirSpline( this ) );
+			m_Action.Add( (int)appBossAction.Type.MOVE_AIR_TO_TARGET, new appBossAction_MoveAirToTarget( this ) );
+			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 			m_Action.Add( (int)appCharaAction.Type.DEAD, new appNecroBossAction_Dead( this ) );
 			m_Action.Add( (int)appCharaAction.Type.RUN, new appBossAction_Run( this ) );
 			m_Action.Add( (int)appCharaAction.Type.BACKSTEP, new appBossAction_BackStep( this ) );
-			m_Action.Add( (int)appCharaAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
+			m_Action.Add( (int)appBossAction.Type.CHANGE_MODE, new appBossAction_ChangeMode(this) );
 		}
 
 		// 落下停止
@@ -55,7 +55,7 @@ public class appCharaBossReaper : appCharaBossActGrp
 	{
 		// threeBattleBeginの時、初めてここに来る際は行動タイプ指定が陽に指定されていないので
 		// 再開後に何のアクションもせず怠けてしまう対策
-		if( GetActionType() == appCharaAction.Type.NUT && m_Condition.GetParam( appCondition.Type.PUNISHMENT ) == null )
+		if( GetActionType() == (int)appCharaAction.Type.NUT && m_Condition.GetParam( appCondition.Type.PUNISHMENT ) == null )
 		{
 			ResetActionGroup();
 			m_ActionGroupControl.RequestForceSyncBerserk();

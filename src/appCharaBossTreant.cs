@@ -19,7 +19,7 @@ public class appCharaBossTreant : appCharaBossActGrp
 			m_Action.Add( appBossAction.Type.CHARGE_ATTACK01, new appBossAction_ChargeAttack( this ) );
 			
 			m_Action.Add( (int)appCharaAction.Type.ANGER, new appBossAction_Anger( this ) );
-			m_Action.Add( (int)appCharaAction.Type.STATUS, new appBossAction_Status( this ) );
+			m_Action.Add( (int)appBossAction.Type.STATUS, new appBossAction_Status( this ) );
 		}
 	}
 }

@@ -640,7 +640,7 @@ public class appCharaEnemy : appChara
 				m_Element.SetOperationType( OperationType.STOP );
 
 				// 現在待機中のみ
-				if( GetActionType() == appCharaAction.Type.NUT )
+				if( GetActionType() == (int)appCharaAction.Type.NUT )
 				{
 					// 一定時間たったら次の行動開始
 					m_AiTime += sysTimerManager.DeltaTime;
@@ -738,7 +738,7 @@ public class appCharaEnemy : appChara
 				m_Element.SetOperationType( OperationType.STOP );
 
 				// 現在待機中のみ
-				if( GetActionType() == appCharaAction.Type.NUT )
+				if( GetActionType() == (int)appCharaAction.Type.NUT )
 				{
 					// 一定時間たったら次の行動開始
 					m_AiTime += sysTimerManager.DeltaTime;

@@ -149,7 +149,7 @@ public class appCharaEnemyUndead : appCharaEnemy
 	{
 		// A wakeup is accepted only while the current action is DEAD; the return value tells the
 		// caller whether it was taken.
-		if( m_Action.current.type == appCharaAction.Type.DEAD )
+		if( m_Action.current.type == (int)appCharaAction.Type.DEAD )
 		{
 			m_IsRequestWakeup = true;
 			return true;

@@ -523,11 +523,11 @@ public class appCharaPlayer : appChara
     {
         base.OnDamageReactionPost(msgReg);
 
-        if (GetActionType() == (int)appCharaAction.Type.ROAR)
+        if (GetActionType() == (int)appCharaAction.Type.ANGER)
         {
             // スキル演出中ならヒットストップを大きく
             float stop = GetHitStop();
-            // Doubling hit stop during ROAR makes hits taken in the skill effect stand out.
+            // Doubling hit stop during ANGER makes hits taken in the skill effect stand out.
             SetHitStop(stop * 2);
         }
 
@@ -634,7 +634,7 @@ public class appCharaPlayer : appChara
                         }
 
                         // ジャンプ中のコンボ攻撃は終わらせる
-                        if (action.GetType() == (int)appCharaAction.Type.JUMPCOMBOATTACK &&
+                        if (action.GetType() == (int)appCharaAction.Type.JUMP_COMBO_ATTACK &&
                             trigger == true &&
                             operation == appObject.OperationType.ATTACK_1)
                         {
@@ -760,7 +760,7 @@ public class appCharaPlayer : appChara
                             {
                                 int action_type = (int)GetActionType();
                                 if (action_type == (int)appCharaAction.Type.JUMP ||
-                                    action_type == (int)appCharaAction.Type.JUMPCOMBOATTACK ||
+                                    action_type == (int)appCharaAction.Type.JUMP_COMBO_ATTACK ||
                                     action_type == (int)appCharaAction.Type.GUARD)
                                 {
                                     if (GetUpperSpeed() > 0.1f)

@@ -356,7 +356,7 @@ public class appCheckPoint
                 int objectValue = 0;
                 // Resolves the object index into its layer. Further down, the name is taken from
                 // the leader of the team that owns that layer.
-                appObjectUtil.GetIndex(param.index, ref objectLayer, ref objectSide, ref objectType, ref objectValue);
+                appObjectUtil.GetIndex(param.index, out objectLayer, out objectSide, out objectType, out objectValue);
 
                 // ここで対象のプレイヤー検索しとく
                 string userName = string.Empty;

@@ -970,6 +970,7 @@ public static class appCommonParam
         BOW,        // 弓
         CANNON,     // 銃砲
         MAX,
+        NUM = MAX,  // 種類の数
     }
 
     public enum RenderLevel
@@ -994,6 +995,7 @@ public static class appCommonParam
         LIGHT,      //!< 光
         DARK,       //!< 闇
         MAX,
+        NUM = MAX,  //!< 種類の数
     }
 
     public enum RangeType
@@ -1073,6 +1075,7 @@ public static class appCommonParam
         ESPER, // エスパー
 
         MAX,
+        NUM = MAX, // 種類の数
     }
 
     /// <summary>

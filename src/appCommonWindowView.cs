@@ -884,7 +884,7 @@ public class appCommonWindowView : appUIWindowViewBase
 	/// <summary>
 	/// Out-of-range indexes are ignored. The valid range is the button count for this window type.
 	/// </summary>
-	public void SetButtonLabel(string msg, int index)
+	public void SetButtonLabel(string msg, int index = 0)
 	{
 		if (this.m_ButtonLabelTbl == null)
 		{
@@ -1145,6 +1145,17 @@ public class appCommonWindowView : appUIWindowViewBase
 		CAUTION,
 		RARE_ITEM_GET,
 		MAX
+	}
+
+	/// <summary>
+	/// Index of a button label within its window type (SetButtonLabel): the single button or the
+	/// left one is 0, the right one of two is 1.
+	/// </summary>
+	public enum ButtonIndex
+	{
+		SINGLE = 0,
+		LEFT = 0,
+		RIGHT = 1,
 	}
 
 	private enum TouchEvent

@@ -24,8 +24,8 @@ static public class appCrownParam
 		GREAT_SUCCESS_BONUS,			// 大成功発生確率.
 		MULTI_GUEST_EXP,				// マルチであずける経験値量.
 		FREE_CONTINUE,					// 結晶削減.
-		MAX
-		
+		MAX,
+		SPECIAL_UNIT,					// 特別ユニット数（表示専用・MAX の外）.
 	};
 
 	// 条件タイプ.

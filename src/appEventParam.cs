@@ -705,7 +705,7 @@ public static class appEventParam
 		{
 			for( int i = 0;i < eventDatas.Length;++i )
 			{
-				appNetworkElement.DataStageEvent param = null;
+				appNetworkElement.DataStageEvent param;
 				param = eventDatas[i];
 				
 				int id = (int)param.stage_id;
@@ -1122,19 +1122,19 @@ public static class appEventParam
 				
 				public float singleTime
 				{
-					get { return times[(int)appNetworkElement.DataBestClearTime.QuestType.SINGLE]; }
+					get { return times[(int)appNetworkElement.DataBestClearTime.QuestType.Single]; }
 				}
 				public appCommonParam.SpeedClearRank singleRank
 				{
-					get { return ranks[(int)appNetworkElement.DataBestClearTime.QuestType.SINGLE]; }
+					get { return ranks[(int)appNetworkElement.DataBestClearTime.QuestType.Single]; }
 				}
 				public float multiTime
 				{
-					get { return times[(int)appNetworkElement.DataBestClearTime.QuestType.MULTI]; }
+					get { return times[(int)appNetworkElement.DataBestClearTime.QuestType.Multi]; }
 				}
 				public appCommonParam.SpeedClearRank multiRank
 				{
-					get { return ranks[(int)appNetworkElement.DataBestClearTime.QuestType.MULTI]; }
+					get { return ranks[(int)appNetworkElement.DataBestClearTime.QuestType.Multi]; }
 				}
 
 				public void UpdateTime(appNetworkElement.DataBestClearTime.QuestType questType, float newTime, appCommonParam.SpeedClearRank rank)

@@ -158,7 +158,7 @@ public partial class appGameMainView : sysViewBase
                     if(
                         (aActionGroup != null)
                         &&(!(aActionGroup.action.current is appBossAction_Nut))    // 怒り強制入力の反映中ならスルー.
-                        && ( aActionGroup.AngerStep > appCharaBoss.ANGER_STEP.NONE )
+                        && ( aActionGroup.AngerStep > appCharaBoss.ANGER_STEP.START )
                     ){
                         if(aActionGroup != null)
                         {
@@ -625,7 +625,7 @@ public partial class appGameMainView : sysViewBase
                     if(
                         (aActionGroup != null)
                         &&(!(aActionGroup.action.current is appBossAction_Nut))    // 怒り強制入力の反映中ならスルー.
-                        && ( aActionGroup.AngerStep > appCharaBoss.ANGER_STEP.NONE )
+                        && ( aActionGroup.AngerStep > appCharaBoss.ANGER_STEP.START )
                     ){
                         if(aActionGroup != null)
                         {

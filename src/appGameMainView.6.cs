@@ -621,13 +621,13 @@ public partial class appGameMainView : sysViewBase
 				// フリック.
 				if(m_ArmyController.isInputEnergyBomb)
 				{
-					touchEvent.Send(AppCore.UI.View.TouchEvent.FIRE_ENERGY_BOMB);
+					touchEvent.Send(TouchEvent.ENERGY_BOMB);
 					isFireEnergyBomb = true;
 				}
 				// タップ.
 				else if(m_ArmyController.getInputEBPhase == appUIFlickPanelIngame.BBInputPhase.Start)
 				{
-					touchEvent.Send(AppCore.UI.View.TouchEvent.TOUCH_ENERGY_BOMB);
+					touchEvent.Send(TouchEvent.ENERGY_BOMB_TOUCH);
 				}
 			}
 

@@ -164,7 +164,7 @@ public partial class appGameMainView : sysViewBase
 		m_State.AddState( "backhome", StateBackHome_Begin, StateBackHome_Main, StateBackHome_End );
 		m_State.AddState( "dead", StateDead_Begin, StateDead_Main, StateDead_End );
 
-		touchEvent.Initialize( (int)TouchEvent.CLEANUP );
+		touchEvent.Initialize( (int)TouchEvent.MAX );
 		touchEvent.SetProcess( (int)TouchEvent.EDIT, (Enum)TouchEvent.EDIT, OnTouchEdit );
 		touchEvent.SetProcess( (int)TouchEvent.SET_TARGET, (Enum)TouchEvent.SET_TARGET, OnTouchSetTarget );
 
@@ -360,13 +360,13 @@ public partial class appGameMainView : sysViewBase
 
 	private void PushSceneHome()
 	{
-		sysSceneManager.instance.current.PushScene( "home", true, PushSceneOption.CLEAR );
+		sysSceneManager.instance.current.PushScene( "home", true );
 		ResumeSoundVolume();
 	}
 
 	private void PushSceneTitle()
 	{
-		sysSceneManager.instance.current.PushScene( "title", true, PushSceneOption.CLEAR );
+		sysSceneManager.instance.current.PushScene( "title", true );
 
 		ResumeSoundVolume();
 	}

@@ -252,7 +252,7 @@ public class appGameMultiView : appGameMainView
 		if (!appCommon.instance.battleInfo.isHostPlayer) {
 			appTeamPlayer hostPlayer = appCommon.instance.battleInfo.hostPlayer;
 			if (hostPlayer == null ||
-				hostPlayer.GetState() < appTeamPlayer.State.PREPARE) {
+				hostPlayer.GetState() < appTeamPlayer.State.CALL_PREPARE_API) {
 				return;
 			}
 		}
@@ -272,7 +272,7 @@ public class appGameMultiView : appGameMainView
 			// A guest needs the host to be at QUEST_START and a valid quest id in the room. If no
 			// valid id arrives within 30 seconds it disconnects and moves on to the wait phase.
 			if (hostPlayer == null ||
-				hostPlayer.GetState() < appTeamPlayer.State.QUEST_START) {
+				hostPlayer.GetState() < appTeamPlayer.State.CALL_START_API) {
 				return;
 			}
 			/* ホストプレーヤー情報がくるまで、リクエストしない */
@@ -437,9 +437,9 @@ public class appGameMultiView : appGameMainView
 	{
 		if ( m_MultiWait != null ) {
 			m_MultiWait.Update( sysTimerManager.DeltaTime );
-			// The multi-wait overlay closes once the start sequence has reached START_WAIT1 or
+			// The multi-wait overlay closes once the start sequence has reached START_WAIT or
 			// later.
-			if ( m_MultiWait.isOpened && m_Phase >= Phase.START_WAIT1 ) {
+			if ( m_MultiWait.isOpened && m_Phase >= Phase.START_WAIT ) {
 				m_MultiWait.Close();
 			}
 		}

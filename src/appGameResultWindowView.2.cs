@@ -48,8 +48,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					}
 					else if(areas[j].GetBossElement() != null){
 						// Boss areas feed the boss contribution share rather than a wave rank.
-						wave_scores[i] += areaResults[j].score;
-						total_wave_score += areaResults[j].score;
+						wave_scores[i] += (long)areaResults[j].score;
+						total_wave_score += (long)areaResults[j].score;
 					}
 					else{
 						area_ranks[j] = areaResults[j].rank;

@@ -11,6 +11,9 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	//プレイヤーごとのスコア演出
 	private partial class UIMultiScoreWindow
 	{
+		/// <summary>Tween groups of the window itself, played when the state opens it (the first user group).</summary>
+		public enum UIID { WINDOW_IN = 10 }
+
 		const int TWEEN_SLIDE_IN = 11;
 		const int TWEEN_SLIDE_OUT = 12;
 		const int TWEEN_SCORE_TEXT_OPEN = 13;
@@ -951,7 +954,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	
 	private class UICrystal
 	{
-		public UICrystal(GameObject in_root, int in_rarity)
+		public UICrystal(GameObject in_root, int in_rarity = 0)
 		{
 			if( in_root == null ) {
 				return;

@@ -1313,6 +1313,9 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
     private partial class UIScoreWindow
     {
+        /// <summary>Tween groups of the window itself, played when the state opens it (the first user group).</summary>
+        public enum UIID { WINDOW_IN = 10 }
+
         private const int TWEEN_CHALLENGE_IN = 41;
         private const int TWEEN_CHALLENGE_START = 42;
         private const int TWEEN_CHALLENGE_RESULT = 43;

@@ -295,6 +295,9 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 	class UIRewardDetailWindow
 	{
+		/// <summary>Tween groups of the window itself, played when the state opens it (the first user group).</summary>
+		public enum UIID { WINDOW_IN = 10 }
+
 		private const int TWEEN_CRYSTAL_CHALLENGE = 50;
 		private const int TWEEN_NEW_RECORD = 30;
 

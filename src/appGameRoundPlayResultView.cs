@@ -529,7 +529,7 @@ public class appGameRoundPlayResultView : appUIWindowViewBase
         var roundPlay = appCommon.instance.roundPlay;
         // A result already set means the loop ended earlier; going straight to END keeps rewards
         // from being added or the clear count raised a second time when this view is loaded again.
-        if(roundPlay.GetResult() != appGameParam.RoundPlay.Result.NONE)
+        if(roundPlay.GetResult() != appGameParam.RoundPlay.Result.PLAYING)
         {
             SetWindow(WindowType.END);
         }

@@ -806,7 +806,7 @@ public class appHomeCompositeItemListView : sysViewBase
 	{
 		// Only build items with stock above 0, a buildup definition and a category matching the
 		// view mode are listed. Any other mode matches Category.NONE.
-		if (item.item_type != (int)appCommonParam.ItemKind.BUILD)
+		if (item.item_type != (int)appCommonParam.ItemType.BUILDUP)
 		{
 			return false;
 		}

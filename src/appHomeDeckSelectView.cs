@@ -1973,7 +1973,7 @@ public class appHomeDeckSelectView : sysViewBase {
   /// leaves it unseen, so it shows again.
   /// </summary>
   private void StateDeckTutorialClose_End(sysStateMachine state) {
-    appPlayerPrefs.SetTutorialFlag(TUTORIAL_KEY);
+    appPlayerPrefs.SetTutorialFlag(TUTORIAL_KEY, true);
     appPlayerPrefs.SaveTutorial();
 
     if (m_DeckTutorialObject != null) {
@@ -2237,13 +2237,13 @@ public class appHomeDeckSelectView : sysViewBase {
 
     appPlayerPrefs.sortieParty = m_DeckList[m_CurrentDeckIndex].deckParam;
 
-    // Multiplayer goes straight to the multi-room view, as host or as reconnecting host. Solo
-    // pushes the confirm view on top and waits for it in "confirm".
+    // Multiplayer goes straight to the multi-room view as host ("multi_rec" set or not: the view
+    // has no other host mode). Solo pushes the confirm view on top and waits for it in "confirm".
     bool isMulti = appCommon.instance.valueList.GetFieldBool("multi");
     if (isMulti) {
       bool isReconnect = appCommon.instance.valueList.GetFieldBool("multi_rec");
       appHomeQuestMultiView.ViewMode mode = (isReconnect)
-          ? appHomeQuestMultiView.ViewMode.HOST_RECONNECT : appHomeQuestMultiView.ViewMode.HOST;
+          ? appHomeQuestMultiView.ViewMode.HOST : appHomeQuestMultiView.ViewMode.HOST;
       viewController.ClosePush("multiQuest", new appHomeQuestMultiView("multiQuest", mode));
 
     } else {

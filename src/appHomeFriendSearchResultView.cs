@@ -120,7 +120,7 @@ public class appHomeFriendSearchResultView : sysViewBase
 
 	protected override void StateLoad_Begin(sysStateMachine state)
 	{
-		appUIAtlasContainer.instance.AtlasLoad("atlas_charactericondivision");
+		appUIAtlasContainer.instance.AtlasLoad("atlas_charactericondivision", true);
 	}
 
 	protected override void StateLoad_Main(sysStateMachine state)

@@ -1669,7 +1669,7 @@ public class appHomeGachaDirectionView : sysViewBase
 			return FixDirection.NONE;
 		}
 		
-		appNetworkElement.DataChara dataChara = null;
+		appNetworkElement.DataChara dataChara = new appNetworkElement.DataChara();
 		if ( appPlayerPrefs.TryGetCharaData( data.charDataId, out dataChara ) == false )
 		{
 			return FixDirection.NONE;
@@ -1767,7 +1767,7 @@ public class appHomeGachaDirectionView : sysViewBase
 		int rarity = 0;
 		if ( data.IsChar == true )
 		{
-			appNetworkElement.DataChara dataChara = null;
+			appNetworkElement.DataChara dataChara = new appNetworkElement.DataChara();
 			if ( appPlayerPrefs.TryGetCharaData( data.charDataId, out dataChara ) == false )
 			{
 				return Type.NORMAL;

@@ -3024,7 +3024,7 @@ public class appHomeMissionView : sysViewBase
         bool isRares = rares != null && rares.Length > 0;
 
         // ウィンドウ表示
-        appCommonWindowView.WindowType windowType = (isRares == true) ? appCommonWindowView.WindowType.ONE_BUTTON_TWO_MESSAGE_ITEM : appCommonWindowView.WindowType.ONE_BUTTON;
+        appCommonWindowView.WindowType windowType = (isRares == true) ? appCommonWindowView.WindowType.RARE_ITEM_GET : appCommonWindowView.WindowType.SINGLE;
         appCommonWindowView activeWindow = new appCommonWindowView("achievementReceived", windowType, false);
         if (activeWindow != null)
         {

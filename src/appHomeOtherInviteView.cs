@@ -587,7 +587,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 		appNetElm_FriendEstablish.Response response = elm.GetResponse<appNetElm_FriendEstablish.Response>();
 		if (response != null)
 		{
-			appPlayerPrefs.SetBuddyFriend(response.friend_list, isDirty: true);
+			appPlayerPrefs.SetBuddyFriend(response.friend_list, true);
 			appPlayerPrefs.receivedFriendDatas = response.received_friend_request_list;
 		}
 		SetPhase(Phase.SuccessBeFirstFriend);
@@ -661,7 +661,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 				appNetElm_FriendAccept.Response response = elm.GetResponse<appNetElm_FriendAccept.Response>();
 				if (response != null)
 				{
-					appPlayerPrefs.SetBuddyFriend(response.friend_list, isDirty: true);
+					appPlayerPrefs.SetBuddyFriend(response.friend_list, true);
 					appPlayerPrefs.receivedFriendDatas = response.received_friend_request_list;
 				}
 				SetPhase(Phase.SuccessBeFirstFriend);
@@ -780,7 +780,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 			// overlay from being stacked on one that is already showing.
 			if (!NGUILoading.HasInstance())
 			{
-				NGUILoading.Create("connecting", isLoading: true);
+				NGUILoading.Create("connecting", back: true);
 			}
 			OnInputDisable();
 		}
@@ -883,7 +883,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 	{
 		if (!NGUILoading.HasInstance())
 		{
-			NGUILoading.Create("connecting", isLoading: true);
+			NGUILoading.Create("connecting", back: true);
 		}
 	}
 
@@ -899,7 +899,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 	{
 		appUIAtlasContainer.instance.AtlasLoad("atlas_banner", true);
 		appUIAtlasContainer.instance.AtlasLoad("atlas_charactericondivision", true);
-		m_Requests.Add("otherInvite", appAsset.loader.LoadBuiltin(is_async: true, "Prefabs/UI/Other/Panel_OtherInviteWindow.prefab"));
+		m_Requests.Add("otherInvite", appAsset.loader.LoadBuiltin(cache: true, "Prefabs/UI/Other/Panel_OtherInviteWindow.prefab"));
 	}
 
 	protected override void StateLoad_Main(sysStateMachine state)
@@ -1072,7 +1072,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 	{
 		if (!NGUILoading.HasInstance())
 		{
-			NGUILoading.Create("loading", isLoading: false);
+			NGUILoading.Create("loading", back: false);
 		}
 		if (!m_IsResume)
 		{

@@ -150,7 +150,7 @@ public class appHomeParams : MonoBehaviour
 	private	bool						m_IsQuest			= false;
 	public	bool						IsQuest { get { return m_IsQuest; } set { m_IsQuest = value; } }
 
-	private appCommonParam.StageCategory m_StageCategory = appCommonParam.StageCategory.CHALLENGE;
+	private appCommonParam.StageCategory m_StageCategory = appCommonParam.StageCategory.NORMAL;
 	public appCommonParam.StageCategory StageCategory { get { return m_StageCategory; } }
 
 	private string m_QuestId = string.Empty;

@@ -817,7 +817,7 @@ public class appHomeQuestFriendSelectView : sysViewBase {
             appCharaParam.Data charaData = dataChara.param.root as appCharaParam.Data;
 
             if (m_DataIcon != null) {
-                m_DataIcon.SetCharaParamId(dataChara.char_id, (int)dataChara.level, asEnemy: true);
+                m_DataIcon.SetCharaParamId(dataChara.char_id, (int)dataChara.level, true);
                 m_DataIcon.ChangeDispType(appUICharaDataIcon.DispType.LEVEL);
                 m_DataIcon.CheckAndActivateLvMaxWithTas((int)dataChara.extend_hp, (int)dataChara.extend_attack, (int)dataChara.extend_speed);
             }

@@ -509,7 +509,7 @@ public class appHomeQuestLapSettingView : appUIWindowViewBase
 				}
 			}
 
-			m_LuckIcon = new appUILuckIcon( GameObjectUtil.FindChildAll( root, "TeamLuckObj", true ) , audio:false );
+			m_LuckIcon = new appUILuckIcon( GameObjectUtil.FindChildAll( root, "TeamLuckObj", true ) , false );
 			m_LuckIcon.SetLuckObjects( "LuckLabel", "LuckMax", string.Empty, "ExtLuck", "ExtLuckMax" );
 
 			for( int i = 0; i < BRAVE_BALL_MAX; ++i )
@@ -1253,7 +1253,7 @@ public class appHomeQuestLapSettingView : appUIWindowViewBase
 		if( desc == null || !desc.isValid ) return false;
 
 		long id = desc.isFriend ? desc.friend : desc.dataId;
-		appHomeUnitStatusView.ViewMode unitViewMode = (desc.isFriend)? appHomeUnitStatusView.ViewMode.VIEW_COOP_CHARA_LIST : appHomeUnitStatusView.ViewMode.VIEW_CHARALIST;
+		appHomeUnitStatusView.ViewMode unitViewMode = (desc.isFriend)? appHomeUnitStatusView.ViewMode.BUDDY : appHomeUnitStatusView.ViewMode.DATA;
 
 		viewController.Push( "unitStatus", new appHomeUnitStatusView( "unitStatus", id, unitViewMode ) );
 

@@ -843,7 +843,7 @@ public class appHomeQuestListView : sysViewBase
 					// its ticket data points at this stage.
 					System.Predicate<appNetworkElement.DataItem> match = o =>
 					{
-						if (o.item_type != (int) appItemParam.ItemType.TICKET) return false;
+						if (o.item_type != (int) appCommonParam.ItemType.QUEST_TICKET) return false;
 
 						// 所持数が無ければ弾く
 						if (o.cnt <= 0) return false;
@@ -1058,8 +1058,8 @@ public class appHomeQuestListView : sysViewBase
             window.SetTitle(title);
             window.SetMessage(message);
 
-            window.SetButtonLabel(left, (int)appCommonWindowView.UIButton.LEFT);
-            window.SetButtonLabel(right, (int)appCommonWindowView.UIButton.RIGHT);
+            window.SetButtonLabel(left, (int)appCommonWindowView.ButtonIndex.LEFT);
+            window.SetButtonLabel(right, (int)appCommonWindowView.ButtonIndex.RIGHT);
 
             window.SetOnDoubleLeft(OnToHardMode);
             window.SetOnDoubleRight(OnToNormalMode);
@@ -1355,8 +1355,8 @@ public class appHomeQuestListView : sysViewBase
                     var mset_comm = appLocalMessageParam.GetMessageSet(appLocalMessageParam.Category.COMMON, "System", "base");
                     if (mset_comm != null)
                     {
-                        win2.SetButtonLabel(mset_comm.GetString("yes"), (int)appCommonWindowView.UIButton.LEFT);
-                        win2.SetButtonLabel(mset_comm.GetString("no"), (int)appCommonWindowView.UIButton.RIGHT);
+                        win2.SetButtonLabel(mset_comm.GetString("yes"), (int)appCommonWindowView.ButtonIndex.LEFT);
+                        win2.SetButtonLabel(mset_comm.GetString("no"), (int)appCommonWindowView.ButtonIndex.RIGHT);
                     }
 
                     win2.SetOnDoubleLeft(OnRecover);

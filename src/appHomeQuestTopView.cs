@@ -256,7 +256,7 @@ public class appHomeQuestTopView : sysViewBase {
             if (appPlayerPrefs.IsPassNewDay()) {
                 // On a day change the title scene is pushed and proc 100 has no case, so loading
                 // stops here on purpose and the view never finishes opening.
-                bool bRet = sysSceneManager.instance.current.PushScene("title", true);
+                sysSceneManager.instance.current.PushScene("title", true);
 
                 // 完了まで待機
                 state.proc = 100;
@@ -746,7 +746,7 @@ public class appHomeQuestTopView : sysViewBase {
             // linked event inside its time window that is open.
             dataItems = Array.FindAll(dataItems, (o)=>{
                 if(!appNetworkUtil.IsValidServerId(o.item_id)){ return false; }
-                if(o.item_type != (int)appItemParam.Category.TICKET){ return false; }
+                if(o.item_type != (int)appCommonParam.ItemType.QUEST_TICKET){ return false; }
                 if(o.cnt <= 0){ return false; }
 
                 // チケット取得

@@ -324,7 +324,7 @@ public class appHomeUnitEvolveView : sysViewBase
 	{
 		int currentIndex = this.m_UI.GetCurrentIndex();
 		appHomeUnitEvolveView.EvolveType evolveType = this.m_UI.GetEvolveType(currentIndex);
-		appCommonWindowView.WindowType windowType = appCommonWindowView.WindowType.ICON;
+		appCommonWindowView.WindowType windowType = global::appCommonWindowView.WindowType.ICON;
 		appCommonWindowView appCommonWindowView = new appCommonWindowView("warning", windowType, false);
 		if (appCommonWindowView != null)
 		{
@@ -725,7 +725,7 @@ public class appHomeUnitEvolveView : sysViewBase
 			}
 			// Among luck abilities that drop something, only the first one for each pair of drop
 			// type and drop attribute is kept.
-			if (luckAbility.dropType != appAbility.DropType.NONE)
+			if (luckAbility.dropType != appAbility.DropType.ABILITY)
 			{
 				int num = list2.FindIndex((appAbility.LuckAbility o) => luckAbility.dropType == o.dropType && luckAbility.dropAttr == o.dropAttr);
 				if (num >= 0)
@@ -740,7 +740,7 @@ public class appHomeUnitEvolveView : sysViewBase
 			// Otherwise it is shown in grey.
 			item2.color = ((luckAbility.luck <= luck) ? appHomeUnitEvolveView.ENABLE_ABILITY_TEXT_COLOR : appHomeUnitEvolveView.DISABLE_ABILITY_TEXT_COLOR);
 			list.Add(item2);
-			if (luckAbility.dropType != appAbility.DropType.NONE)
+			if (luckAbility.dropType != appAbility.DropType.ABILITY)
 			{
 				list2.Add(luckAbility);
 			}

@@ -1633,7 +1633,7 @@ public class appHomeUnitStatusView : sysViewBase
             {
                 return GetNextLuckAbilityReleaseString(nextLuckAbility);
             }
-            else if (dropType == appAbility.DropType.Attr )
+            else if (dropType != appAbility.DropType.ABILITY )    // 属性つきドロップ (DROP_CHARA / DROP_EVO)
             {
                 return GetGearLuckString();
             }

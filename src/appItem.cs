@@ -356,7 +356,7 @@ public class appItem : sysMonoBehaviour
     protected float m_ChangeTime = 0.0f;
     protected bool isStateMain { get { return m_MainStateId == this.m_State.GetCurrentState(); } }
     protected bool isStateDelete { get { return m_DeleteStateId == this.m_State.GetCurrentState(); } }
-    protected m.QuestMoveType m_MoveType = m.QuestMoveType.None;
+    protected m.QuestMoveType m_MoveType = m.QuestMoveType.Stay;
     private float m_MoveElapse = 0.0f;
 
     protected ObjectContainer m_ObjectContainer = null;

@@ -4448,7 +4448,7 @@ public class appObject : sysMonoBehaviour
             if( IsDispDircLeft() ) { offset.x *= -1f; }
             pos += offset;
             
-            if( dmgProj.targetType == appAttackParam.DamageProjectile.TargetType.DIRC_LOCAL )
+            if( dmgProj.targetType == appAttackParam.DamageProjectile.TargetType.DIRC )
             {
                 target = pos;
                 // A zero offset gives no direction, so a tiny x offset is used instead.
@@ -4619,7 +4619,7 @@ public class appObject : sysMonoBehaviour
     /// </summary>
     protected virtual void AttackProjectile( AttackInfo attakInfo, appSpecialParam.Attack special, AttackParam atkParam, GameObject attach, Vector3 pos, Vector3 target, sysHitController.Result hitResult )
     {
-        if( special == null || special.genFireType == appSpecialParam.GeneratorFireType.NORMAL )
+        if( special == null || special.genFireType == appProjectileParam.Data.GeneratorParam.FireType.NONE )
         {
             m_Projectile = CreateProjectile( special, atkParam, attach, pos, target, hitResult );
             if( m_Projectile != null )

@@ -334,9 +334,9 @@ public class appObjectData : appParamData
 					for (int ability = 0; ability < acquisitionAbilityList.Count; ability++)
 					{
 						var target = acquisitionAbilityList[ability];
-						// Abilities whose dropType is NONE are never treated as duplicates, so
+						// Abilities whose dropType is ABILITY are never treated as duplicates, so
 						// every one of them that qualifies is kept.
-						if (target.dropType != appAbility.DropType.NONE &&
+						if (target.dropType != appAbility.DropType.ABILITY &&
 							target.dropType == m_LuckAbilities[i].dropType &&
 							target.dropAttr == m_LuckAbilities[i].dropAttr)
 						{

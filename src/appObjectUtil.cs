@@ -42,7 +42,7 @@ public static partial class appObjectUtil
 		return bitIndex;
 	}
 
-	public static void GetIndex(int index, ref appObjectLayer layer, ref appObject.Side side, ref appObject.Type type, ref int num)
+	public static void GetIndex(int index, out appObjectLayer layer, out appObject.Side side, out appObject.Type type, out int num)
 	{
 		layer = appObjectLayer.GetLayer((index >> LAYER_SHIFT) & LAYER_BIT);
 		side  = (appObject.Side)((index >> SIDE_SHIFT) & SIDE_BIT);
@@ -252,7 +252,7 @@ public static partial class appObjectUtil
 		return null;
 	}
 	
-	public static void Call(List<appObject> list, System.Action<appObject> action, Func<appObject, bool> comparison)
+	public static void Call(List<appObject> list, System.Action<appObject> action, Func<appObject, bool> comparison = null)
 	{
 		int num = list.Count;
 		for (int i = 0; i < num; i++)

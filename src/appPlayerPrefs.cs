@@ -29,7 +29,7 @@ public static class appPlayerPrefs
 	public static bool multiRoomPassEnable = false;
 	public static int multiRoomPasscode = -1;
 
-	public static appNetworkElement.DataUser playerData = null;
+	public static appNetworkElement.DataUser playerData;
 	public static appNetworkElement.DataChara[] charaDatas = null;
 	public static Dictionary<long, appNetworkElement.DataCharaCollection> collectionDataDict = null;
 
@@ -42,7 +42,7 @@ public static class appPlayerPrefs
 	private static int m_MoneyRemainAmount = 0;	// 残課金可能額
 
 	// ゲーム状態依存
-	public static appNetworkElement.DataResume resumeData = null;	// 戦闘終了直後に戻ってきたガチャ結果用
+	public static appNetworkElement.DataResume resumeData;	// 戦闘終了直後に戻ってきたガチャ結果用
 	public static appNetworkElement.DataGotBonus gotBonus;
 	public static GachaResult gachaGets = null;
 
@@ -54,12 +54,12 @@ public static class appPlayerPrefs
 	public static Dictionary<long, int> preBuddyPoint = null;
 	public static appNetworkElement.DataKizunaPoint[] buddyPoints = null;	// 絆レベルアップ情報
 
-	public static appNetworkElement.DataShineResultObject shineResult = null;	// 星章ポイント増減結果用
+	public static appNetworkElement.DataShineResultObject shineResult;	// 星章ポイント増減結果用
 
 	public static float bestClearTime = 0f;			// クエストクリアの最速タイム
 	public static float bestClearTimePrev = 0f;		// 前回のクエストクリアの最速タイム
 	public static float clearTime = 0f;				// ゲームクリアで得たタイム
-	public static appCommonParam.SpeedClearRank clearRank = appCommonParam.SpeedClearRank.D;
+	public static appCommonParam.SpeedClearRank clearRank = appCommonParam.SpeedClearRank.NONE;
 
 	public static appNetworkElement.DataFriend[] receivedFriendDatas = null;	// 申請受信リストにあるフレンド情報
 	public static BuddyInfo[] buddyFriend = null;	// マイフレンドのバディ情報
@@ -81,7 +81,7 @@ public static class appPlayerPrefs
 	public static appNetworkElement.DataCheer[] cheerRequestDatas = null;	// 声援リクエスト情報
 	public static appNetworkElement.DataCheerFeed[] cheerFeedDatas = null;	// 声援フィード情報
 
-	public static appNetworkElement.DataAchievementProgress progressCollect = null;	// 図鑑コンプ関連従事者進捗情報
+	public static appNetworkElement.DataAchievementProgress progressCollect;	// 図鑑コンプ関連従事者進捗情報
 
 	public static appNetworkElement.DataAchievement[]		achievement = null;		// ミッション全データ
 
@@ -350,7 +350,7 @@ public static class appPlayerPrefs
 	/// </summary>
 	/// <param name="userData">ユーザーデータ.</param>
 	/// <param name="uuid">UUID.</param>
-	public static void SetSignupData(ref appNetworkElement.DataUser userData, string uuid, bool sendMAT)
+	public static void SetSignupData(ref appNetworkElement.DataUser userData, string uuid, bool sendMAT = true)
 	{
 		// プレイヤーデータ
 		playerData = userData;
@@ -385,7 +385,7 @@ public static class appPlayerPrefs
 	/// </summary>
 	/// <param name="res">レスポンス.</param>
 	/// <param name="sendMAT">MAT計測の送信を指示するか</param>
-	public static void SetupAtLogin(ref appNetElm_UserLogin.Response res, bool sendMAT)
+	public static void SetupAtLogin(ref appNetElm_UserLogin.Response res, bool sendMAT = true)
 	{
 		// ユーザーIDの保存
 		long id = GetLocalUserId();
@@ -1856,7 +1856,7 @@ public static class appPlayerPrefs
 
 		int retNostd = 0;
 		for ( int i = 0; i < mailDatas.Length; ++i ) {
-			if ( mailDatas[i].status == appNetworkElement.DataMail.Status.NOSTDED ) {
+			if ( mailDatas[i].status == appNetworkElement.DataMail.Status.SENT ) {
 				++retNostd;
 			}
 		}
@@ -4134,6 +4134,9 @@ public static class appPlayerPrefs
 				return true;
 			}
 		}
+
+		/// <summary>Slot index: LEADER is the first; MAX (= MEMBER_MAX - 1) is the last slot, the one a buddy takes.</summary>
+		public enum Index { LEADER = 0, MEMBER_1, MEMBER_2, MAX }
 
 		public const int MEMBER_MAX = 4;
 		public MemberParam[] list = new MemberParam[MEMBER_MAX];

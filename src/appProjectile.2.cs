@@ -837,7 +837,7 @@ public partial class appProjectile : sysMonoBehaviour
 		InitializeTween(action.data.tween);
 
 		//吹き出し
-		if(action.data.basicParam.uiType != appProjectileParam.Data.BasicParam.ProjectileUIType.NONE)
+		if(action.data.basicParam.uiType != appProjectile.UITypes.NONE)
 		{
 			// A new popup is created each action that has a UI type; an action without one
 			// releases any popup left from an earlier action.

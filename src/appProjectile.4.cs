@@ -748,9 +748,9 @@ public partial class appProjectile : sysMonoBehaviour
 		else {
 			// 指定以外のダメージパラメータ.
 			setDamage = new appAttackParam.Damage();
-			// A None attribute falls back to the projectile's main attribute; a NULL kind does the
+			// A NONE attribute falls back to the projectile's main attribute; a DEFAULT kind does the
 			// same below.
-			setDamage.attr = (int)attack.attackAttribute == (int)appCommonParam.AttrType.None ? m_MainAttrType : attack.attackAttribute;
+			setDamage.attr = (int)attack.attackAttribute == (int)appCommonParam.AttrType.NONE ? m_MainAttrType : attack.attackAttribute;
 			setDamage.dmgSe = attack.hitSe;
 			setDamage.hitEffect = attack.damageEffect;
 			setDamage.reaction = attack.damageReaction;
@@ -759,7 +759,7 @@ public partial class appProjectile : sysMonoBehaviour
 			setDamage.num = hit.multiHitCount;
 			setDamage.hitStop = attack.hitStopAlly;
 			setDamage.hitStopEn = attack.hitStopEnemy;
-			setDamage.kind = (int)attack.damageKindId == (int)appAttackParam.DamageKind.NULL ? m_MainDmgKind : attack.damageKindId;
+			setDamage.kind = (int)attack.damageKindId == (int)appAttackParam.DamageKind.DEFAULT ? m_MainDmgKind : attack.damageKindId;
 		}
 
 		//	属性.

@@ -682,7 +682,7 @@ public partial class appProjectile : sysMonoBehaviour
 
 		foreach(var param in tweenParam)
 		{
-			if(param.m_Type == appProjectileParam.Data.ActionParamData.TweenType.None) continue;
+			if(param.m_Type == appProjectileParam.Data.ActionParamData.TweenDataType.None) continue;
 
 			TweenFloat tween = new TweenFloat();
 			if(tween != null)

@@ -965,7 +965,7 @@ public partial class appProjectile : sysMonoBehaviour
 			}
 	        switch(m_OrgParam.action[m_NowAction].type)
 	        {
-			case appProjectileParam.Data.ActionType.TouchRange:
+			case appProjectileParam.Data.ActionType.TouchTracking:
 				ownTrans.rotation = Quaternion.Euler( 0.0f+m_TweenRotation.x, 0.0f+m_TweenRotation.y, Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg +m_TweenRotation.z );
 				break;
 	        default:

@@ -704,7 +704,7 @@ public static class appProjectileParam {
         }
       }
 
-      mainAttr = (appCommonParam.AttrType)json.GetFieldInt("mainAttr", (int)appCommonParam.AttrType.HP);
+      mainAttr = (appCommonParam.AttrType)json.GetFieldInt("mainAttr", (int)appCommonParam.AttrType.NONE);
       mainDmgKind = json.GetFieldString("mainDmgKind", appAttackParam.DamageKind.DEFAULT.ToString())
       ;
       // Resolved after the string is read. A name GetDamageKind does not know resolves to whatever
@@ -1474,10 +1474,10 @@ public static class appProjectileParam {
           sysJson attrs = json.GetField("attrEffect");
           if ( attrs != null && attrs.count > 0 ) {
             sysJson[] props = attrs.ToArray();
-            // Sized to one less than AttrType.Num, so slot i belongs to attribute i + 1, the same
+            // Sized to one less than AttrType.MAX, so slot i belongs to attribute i + 1, the same
             // mapping GetSoundId uses for sounds. Extra JSON entries are dropped and missing ones
             // become empty.
-            attrEffect = new string[(int)appCommonParam.AttrType.Num - 1];
+            attrEffect = new string[(int)appCommonParam.AttrType.MAX - 1];
             for ( int i = 0; i < attrEffect.Length; i++ ) {
               sysJson prop = i < props.Length ? props[i] : null;
               attrEffect[i] = string.Empty;
@@ -1624,9 +1624,9 @@ public static class appProjectileParam {
           sysJson attrs = json.GetField("attrModel");
           if ( attrs != null && attrs.count > 0 ) {
             sysJson[] props = attrs.ToArray();
-            // Same attribute-slot layout as Effect.attrEffect: one less than AttrType.Num, slot i
+            // Same attribute-slot layout as Effect.attrEffect: one less than AttrType.MAX, slot i
             // for attribute i + 1.
-            attrModel = new string[(int)appCommonParam.AttrType.Num - 1];
+            attrModel = new string[(int)appCommonParam.AttrType.MAX - 1];
             for ( int i = 0; i < attrModel.Length; i++ ) {
               sysJson prop = i < props.Length ? props[i] : null;
               attrModel[i] = string.Empty;
@@ -3380,7 +3380,7 @@ public static class appProjectileParam {
         if ( json == null ) {
           return false;
         }
-        hitTargetSide = (appProjectile.HitTargetSide)json.GetFieldInt( "side", (int)appProjectile.HitTargetSide.SELF );
+        hitTargetSide = (appProjectile.HitTargetSide)json.GetFieldInt( "side", (int)appProjectile.HitTargetSide.Default );
         return true;
       }
 
@@ -3427,7 +3427,7 @@ public static class appProjectileParam {
         string id = sound;
         // Attributes 1..Num-1 map to attrSound[attr - 1]. Attribute 0, out-of-range values and
         // empty entries keep the base id.
-        if ( attrSound != null && attrSound.Length > 0 && 0 < (int)attr && (int)attr < (int)appCommonParam.AttrType.Num ) {
+        if ( attrSound != null && attrSound.Length > 0 && 0 < (int)attr && (int)attr < (int)appCommonParam.AttrType.MAX ) {
           string attrId = attrSound[ (int)attr-1 ];
           if ( !string.IsNullOrEmpty( attrId ) ) {
             id = attrId;
@@ -3495,8 +3495,8 @@ public static class appProjectileParam {
           if ( attrs != null && attrs.count > 0 ) {
             sysJson[] props = attrs.ToArray();
             // Same attribute-slot layout as the effect and model lists: one less than
-            // AttrType.Num.
-            attrSound = new string[(int)appCommonParam.AttrType.Num - 1];
+            // AttrType.MAX.
+            attrSound = new string[(int)appCommonParam.AttrType.MAX - 1];
             for ( int i = 0; i < attrSound.Length; i++ ) {
               sysJson prop = i < props.Length ? props[i] : null;
               attrSound[i] = string.Empty;

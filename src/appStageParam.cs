@@ -820,13 +820,13 @@ public static class appStageParam
 		}
 		public bool IsSingle()
 		{
-			// NONE counts as both single and multi, so a quest with no condition shows in both
+			// SINGLE_MULTI counts as both single and multi, so a quest with no condition shows in both
 			// modes.
-			return this.m_DispCond == appCommonParam.QuestDispCond.NONE || this.m_DispCond == appCommonParam.QuestDispCond.SINGLE;
+			return this.m_DispCond == appCommonParam.QuestDispCond.SINGLE_MULTI || this.m_DispCond == appCommonParam.QuestDispCond.SINGLE;
 		}
 		public bool IsMulti()
 		{
-			return this.m_DispCond == appCommonParam.QuestDispCond.NONE || this.m_DispCond == appCommonParam.QuestDispCond.MULTI;
+			return this.m_DispCond == appCommonParam.QuestDispCond.SINGLE_MULTI || this.m_DispCond == appCommonParam.QuestDispCond.MULTI;
 		}
 		public bool IsBonus()
 		{
@@ -1158,8 +1158,8 @@ public static class appStageParam
 			this.m_RoadAddLv = MiniJSONUtil.GetSafeInt(json, "road_lv");
 			this.m_BossAddLv = MiniJSONUtil.GetSafeInt(json, "boss_lv");
 
-			// A missing "collabo_type" falls back to NON_COLLABO instead of 0.
-			this.m_CollaboType = (appCommonParam.CollaboType)MiniJSONUtil.GetSafeInt(json, "collabo_type", (int)appCommonParam.CollaboType.NON_COLLABO);
+			// A missing "collabo_type" falls back to NONE.
+			this.m_CollaboType = (appCommonParam.CollaboType)MiniJSONUtil.GetSafeInt(json, "collabo_type", (int)appCommonParam.CollaboType.NONE);
 
 			IList list = MiniJSONUtil.GetSafeList(json, "weather_weights");
 			if (list != null && list.Count > 0)

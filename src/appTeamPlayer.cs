@@ -1995,7 +1995,7 @@ public class appTeamPlayer
 
             if (areaInfos[i].GetBossElement() != null)
             {
-                bossScore += areaResults[i].score;
+                bossScore += (long)areaResults[i].score;
                 continue;
             }
 
@@ -2030,7 +2030,7 @@ public class appTeamPlayer
             areaResults = allPlayerResult.areas;
             for(int j = 0; areaResults != null && j < areaResults.Length; j++)
             {
-                allScore += areaResults[j].score;
+                allScore += (long)areaResults[j].score;
             }
         }
 

@@ -901,7 +901,7 @@ public class appTitleMigrateView : sysViewBase
                     SetPhase(Phase.CriticalMigrate);
                     m_ConnectInterval = resp.interval;
                 }
-                else if (resp.status == appNetElm_MigrationCheck.Response.Status.Execute)
+                else if (resp.status == appNetElm_MigrationCheck.Response.Status.Processing)
                 {
                     // 移行中であるため待機
                     m_ConnectStartTime = Time.realtimeSinceStartup;

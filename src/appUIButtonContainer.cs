@@ -254,7 +254,7 @@ public class appUIButtonContainer {
 	/// ボタンにイベントメッセージを付与
 	/// GUIの親オブジェクトと同じViewである場合向き
 	/// </summary>
-	public UIButtonViewMessage BindButtonToEvent(string buttonName, System.Object eventId, string seKey, float volume)
+	public UIButtonViewMessage BindButtonToEvent(string buttonName, System.Object eventId, string seKey, float volume = 1.0f)
 	{
 		return BindButtonToEvent(buttonName, eventId, seKey, volume, UIButtonViewMessage.Trigger.OnClick, true);
 	}
@@ -356,7 +356,7 @@ public class appUIButtonContainer {
 	/// ボタンにイベントメッセージを付与
 	/// GUIの親オブジェクトと同じViewである場合向き
 	/// </summary>
-	public UIButtonViewMessage BindButtonToEvent(UIButton button, System.Object eventId, string seKey, float volume)
+	public UIButtonViewMessage BindButtonToEvent(UIButton button, System.Object eventId, string seKey, float volume = 1.0f)
 	{
 		return BindButtonToEvent(button, eventId, seKey, volume, UIButtonViewMessage.Trigger.OnClick);
 	}
@@ -642,7 +642,7 @@ public class appUIButtonContainer {
 	/// <summary>
 	/// collider2Dイベントを追加
 	/// </summary>
-	public UIButtonViewMessage BindCollider2DToEvent(string name, System.Object eventId, string seKey, float volume, UIButtonViewMessage.Trigger trigger)
+	public UIButtonViewMessage BindCollider2DToEvent(string name, System.Object eventId, string seKey = "", float volume = 1.0f, UIButtonViewMessage.Trigger trigger = UIButtonViewMessage.Trigger.OnClick)
 	{
 		// Only a BoxCollider2D on the found object is used; a child without one returns null.
 		GameObject obj = GameObjectUtil.FindChildAll(RootObject, name);
@@ -656,7 +656,7 @@ public class appUIButtonContainer {
 	/// <summary>
 	/// collider2Dイベントを追加
 	/// </summary>
-	public UIButtonViewMessage BindCollider2DToEvent(BoxCollider2D col2d, System.Object eventId, string seKey, float volume, UIButtonViewMessage.Trigger trigger)
+	public UIButtonViewMessage BindCollider2DToEvent(BoxCollider2D col2d, System.Object eventId, string seKey, float volume, UIButtonViewMessage.Trigger trigger = UIButtonViewMessage.Trigger.OnClick)
 	{
 		if(col2d == null)
 		{

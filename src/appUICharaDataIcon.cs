@@ -16,6 +16,7 @@ public class appUICharaDataIcon
         ATTACK,
         SPEED,
         NUMBER,
+        RARITY,     // 図鑑: 数値ラベルは出さない（レアリティはアイコン側で見える）
 
         MAX
     }

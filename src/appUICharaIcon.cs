@@ -826,6 +826,15 @@ public abstract class appUICharaIcon
 	}
 
 	/// <summary>
+	/// オブジェクト設定（空表示オブジェクトなし）.
+	/// </summary>
+	public void SetIconObjects(string iconName,string bgName,string attributeName,string weaponName,
+	                  string lightBgName,string frameName,string rainbowBgName)
+	{
+		SetIconObjects(iconName, bgName, attributeName, weaponName, lightBgName, frameName, rainbowBgName, null);
+	}
+
+	/// <summary>
 	/// オブジェクト設定.
 	/// </summary>
 	public void SetIconObjects(string mainSpr,string backSpr,string attrSpr,string weaponSpr,

@@ -301,6 +301,11 @@ public class appUIItemIcon
 		SetNum(value, true);
 	}
 
+	public void SetNum(long value)
+	{
+		SetNumString(value.ToString(), true);
+	}
+
 	/// <summary>
 	/// The prefix is read at display time, so SetNumPrefix must come before SetNum for it to show.
 	/// </summary>

@@ -1862,7 +1862,7 @@ public static class appUIUtil
 	}
 
 	// カウントからgridにおける場所を取る
-	public static Vector3 GetPosInGrid(int index, UIGrid grid, int offset)
+	public static Vector3 GetPosInGrid(int index, UIGrid grid, int offset = 0)
 	{
 		if (null == grid)
 		{

@@ -12,6 +12,12 @@ public class appUiOpenCloseController
 	public static readonly int OPEN_TWEEN_GROUP_ID = 0;	// UIを開くタイミング
 	public static readonly int OPENED_TWEEN_GROUP_ID = 2;	// UI開き終わったタイミング
 
+	// 開閉以外のトゥイーングループ
+	public enum OpenCloseType
+	{
+		CONTENTS = 3,	// 開きと同時に中身を出す（views play it right after Open）
+	}
+
 	//--------- メンバー変数
 
 	enum STATE

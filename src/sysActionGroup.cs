@@ -237,9 +237,9 @@ public class sysActionGroup
                 if (isSerial)
                 {
                     lerpAnmName = MiniJSONUtil.GetSafeString(json, "anmName");
-                    // When a serial entry lacks "dstPhase" it loads as WaitEnd, while the
+                    // When a serial entry lacks "dstPhase" it loads as End, while the
                     // constructor default is Fire.
-                    dstPhase = (appBossAction_Attack.Phase)MiniJSONUtil.GetSafeInt(json, "dstPhase", (int)appBossAction_Attack.Phase.WaitEnd);
+                    dstPhase = (appBossAction_Attack.Phase)MiniJSONUtil.GetSafeInt(json, "dstPhase", (int)appBossAction_Attack.Phase.End);
                 }
                 minDelayTime = MiniJSONUtil.GetSafeFloat(json, "minDelayTime");
                 maxDelayTime = MiniJSONUtil.GetSafeFloat(json, "maxDelayTime");
@@ -256,7 +256,7 @@ public class sysActionGroup
                 if (isSerial)
                 {
                     lerpAnmName = json.GetFieldString("anmName");
-                    dstPhase = (appBossAction_Attack.Phase)json.GetFieldInt("dstPhase", (int)appBossAction_Attack.Phase.WaitEnd);
+                    dstPhase = (appBossAction_Attack.Phase)json.GetFieldInt("dstPhase", (int)appBossAction_Attack.Phase.End);
                 }
                 minDelayTime = json.GetFieldFloat("minDelayTime");
                 maxDelayTime = json.GetFieldFloat("maxDelayTime");

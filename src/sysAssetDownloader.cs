@@ -830,7 +830,7 @@ public class sysAssetDownloader {
 		return req;
 	}
 
-	public RequestInfo DownloadNessesary(string name, sysAsset.Callback callback) {
+	public RequestInfo DownloadNessesary(string name, sysAsset.Callback callback = null) {
 		DownloadFile dlfile = this.GetDownloadFile(name);
 		if (dlfile != null && dlfile.redownload) {
 			return this.DownLoad(dlfile, callback);
@@ -1040,7 +1040,7 @@ public class sysAssetDownloader {
 		if (cacheClear && Caching.ready) Caching.CleanCache();
 		this.SaveDownloadCache(true);
 	}
-	public void RemoveDownloadCache(string name, bool cacheClear) {
+	public void RemoveDownloadCache(string name, bool cacheClear = false) {
 		if (this.m_DownloadCache == null) return;
 
 		if (this.m_DownloadCache.ContainsKey(name)) this.m_DownloadCache.Remove(name);

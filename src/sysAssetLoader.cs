@@ -183,7 +183,7 @@ public class sysAssetLoader
 			return m_Loader.LoadObjects<T>(info);
 		}
 
-		public override void Unload( bool unloadAllLoadedsObjects )
+		public override void Unload( bool unloadAllLoadedsObjects = true )
 		{
 			base.Unload(unloadAllLoadedsObjects);
 
@@ -1276,55 +1276,55 @@ public class sysAssetLoader
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo Load( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo Load( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, cache, LoadSrc.STORAGE, name.ToLower(), callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo Load( string name, sysAsset.Callback callback )
+	public RequestInfo Load( string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadAssetBundle( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo LoadAssetBundle( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, cache, LoadSrc.STORAGE, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadAssetBundle( string name, sysAsset.Callback callback )
+	public RequestInfo LoadAssetBundle( string name, sysAsset.Callback callback = null )
 	{
 		return LoadAssetBundle(false, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadStreamingAsset( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo LoadStreamingAsset( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, cache, LoadSrc.STREAMING_ASSET, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadStreamingAsset( string name, sysAsset.Callback callback )
+	public RequestInfo LoadStreamingAsset( string name, sysAsset.Callback callback = null )
 	{
 		return LoadStreamingAsset(false, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadBuiltin( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo LoadBuiltin( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, cache, LoadSrc.BUILTIN, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadBuiltin( string name, sysAsset.Callback callback )
+	public RequestInfo LoadBuiltin( string name, sysAsset.Callback callback = null )
 	{
 		return LoadBuiltin(false, name, callback);
 	}
 
 	/// <summary>読込開始:読込リクエスト</summary>
-	public RequestInfo BlockLoadBuiltin( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo BlockLoadBuiltin( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		RequestInfo req = new RequestInfo(this);
 
@@ -1355,19 +1355,19 @@ public class sysAssetLoader
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo BlockLoadBuiltin( string name, sysAsset.Callback callback )
+	public RequestInfo BlockLoadBuiltin( string name, sysAsset.Callback callback = null )
 	{
 		return BlockLoadBuiltin(false, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadBuiltinFile( bool cache, string name, sysAsset.Callback callback )
+	public RequestInfo LoadBuiltinFile( bool cache, string name, sysAsset.Callback callback = null )
 	{
 		return Load(false, cache, LoadSrc.BUILTIN_FILE, name, callback);
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadBuiltinFile( string name, sysAsset.Callback callback )
+	public RequestInfo LoadBuiltinFile( string name, sysAsset.Callback callback = null )
 	{
 		return LoadBuiltinFile(false, name, callback);
 	}
@@ -1413,7 +1413,7 @@ public class sysAssetLoader
 	}
 
 	/// <summary>読込開始</summary>
-	public RequestInfo LoadPack( string name, string packName, sysAsset.Callback callback )
+	public RequestInfo LoadPack( string name, string packName, sysAsset.Callback callback = null )
 	{
 		return LoadPack(false, false, name, new string[]{packName}, callback);
 	}

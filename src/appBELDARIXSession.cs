@@ -1,0 +1,24 @@
+// Stand-in for the BELDARIX partner-app session: not rebuilt; there is never a session.
+using System.Collections;
+
+/// <summary>
+/// 連携アプリのセッション (セッションは無い)
+/// </summary>
+public static class appBELDARIXSession
+{
+	/// <summary>
+	/// 連携アプリから渡されたセッションがあるか
+	/// </summary>
+	public static bool HaveBELDARIXAppSession()
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// アプリ復帰時のセッション確認 (割り込み処理; 何もしない)
+	/// </summary>
+	public static IEnumerator Coroutine_Interrupt(object work)
+	{
+		yield break;
+	}
+}

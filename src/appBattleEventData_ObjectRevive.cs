@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Revives an object on the receivers. The payload is 4 bytes: index.
+/// </summary>
+public class appBattleEventData_ObjectRevive : appBattleEventData.Request
+{
+	public int index;
+
+	public override appBattleEventData.Type type
+	{
+		get
+		{
+			return appBattleEventData.Type.OBJECT_REVIVE;
+		}
+	}
+
+	public override int code
+	{
+		get
+		{
+			return 104;
+		}
+	}
+
+	public override int count
+	{
+		get
+		{
+			return 4;
+		}
+	}
+
+	public override string ToString()
+	{
+		return "ObjectRevive:" + " index=" + this.index;
+	}
+
+	public override void OnEvent()
+	{
+		if (this.index == appObject.INDEX_INVALID)
+		{
+			return;
+		}
+		appObject obj = appObjectUtil.FindMulti(this.index);
+		if (obj == null)
+		{
+			return;
+		}
+		obj.OnRevive();
+	}
+
+	public static new appBattleEventData.Request Create()
+	{
+		return new appBattleEventData_ObjectRevive();
+	}
+
+	public override appBattleEventData.Request Clone(int playerId)
+	{
+		return new appBattleEventData_ObjectRevive
+		{
+			index = this.GetCloneIndex(playerId, this.index)
+		};
+	}
+
+	public override void Serialize(MemoryStream ms)
+	{
+		ms.Write(BitConverter.GetBytes(this.index), 0, 4);
+	}
+
+	public override int Deserialize(byte[] bytes, int n)
+	{
+		this.index = BitConverter.ToInt32(bytes, n + 0);
+		return this.count;
+	}
+}

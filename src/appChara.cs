@@ -1,0 +1,251 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+/// <summary>
+/// キャラクタ共通処理
+///   プレイヤー、敵、ボス、召喚キャラの基底。appObject の上に
+///   操作入力の経過時間、ジャンプ、ダッシュ攻撃などの状態を持ちます
+/// </summary>
+[AddComponentMenu("Scripts/Objects/Chara/appChara")]
+public class appChara : appObject
+{
+	/// <summary>
+	/// キャラクタ種別
+	/// </summary>
+	public enum CharaType
+	{
+		HERO = 0,
+		KOBUN = 1,
+		BOSS = 2,
+		SUMMON = 3,
+	}
+
+	/// <summary>
+	/// キャラクタ行動の種別名（appChara.Action.Type.NEUTRAL は待機 = appCharaAction.Type.NUT）
+	/// </summary>
+	public static class Action
+	{
+		public enum Type
+		{
+			NEUTRAL = (int)appCharaAction.Type.NUT,
+		}
+	}
+
+	/// <summary>
+	/// ジャンプコンボの上限
+	/// </summary>
+	public static int JUMP_COMBO_MAX = 3;
+
+	/// <summary>
+	/// ジャンプ回数の上限（二段ジャンプ）
+	/// </summary>
+	public static int JUMP_COUNT_MAX = 2;
+
+	protected appCharaElement m_Element = null;
+
+	protected float m_OperationTime = 0.0f;      ///<最後の操作からの経過時間
+	protected float m_OperationHoldTime = 0.0f;  ///<ホールド継続時間
+	protected bool  m_OperationHold = false;
+	protected bool  m_OperationUpdate = false;   ///<操作更新フラグ
+
+	protected int   m_JumpCount = 0;
+	protected int   m_JumpComboCount = 0;
+	protected float m_ForwardJumpPow = 0.0f;
+	protected bool  m_DashAttack = false;
+
+	public appCharaElement element { get { return m_Element; } }
+
+	public bool isHero { get { return m_Element != null && m_Element.isHero; } }
+	public bool isKobun { get { return m_Element != null && m_Element.isKobun; } }
+	public bool isBoss { get { return m_Element != null && m_Element.isBoss; } }
+	public bool isSummon { get { return m_Element != null && m_Element.isSummon; } }
+
+	/// <summary>
+	/// 行動グループ制御（行動グループ型ボスのみ）
+	/// </summary>
+	protected sysActionGroupController m_ActionGroupControl
+	{
+		get
+		{
+			appCharaBossActGrp grp = this as appCharaBossActGrp;
+			return grp != null ? grp.actionGroupControl : null;
+		}
+	}
+
+	/// <summary>
+	/// 初期化
+	/// </summary>
+	public override bool Initialize( appObjectElement element )
+	{
+		m_Element = element as appCharaElement;
+		return base.Initialize( element );
+	}
+
+	/// <summary>
+	/// 更新：着地したらジャンプ回数を戻す
+	/// </summary>
+	protected override void Update()
+	{
+		base.Update();
+		if( !isInitialized || !isValid ) { return; }
+		if( m_JumpCount > 0 && IsFloorHitResult() && GetUpperSpeed() <= 0.0f )
+		{
+			m_JumpCount = 0;
+		}
+	}
+
+	#region 操作
+	/// <summary>
+	/// 操作経過時間を進める（チームプレイヤーから毎フレーム）
+	/// </summary>
+	public void UpdateOperationTime( float deltaTime )
+	{
+		m_OperationTime += deltaTime;
+		if( m_OperationHold )
+		{
+			m_OperationHoldTime += deltaTime;
+		}
+	}
+	public void ResetOperationTime()
+	{
+		m_OperationTime = 0.0f;
+	}
+	public void ResetOperationHoldTime()
+	{
+		m_OperationHold = false;
+		m_OperationHoldTime = 0.0f;
+	}
+	public void OnOperationHold()
+	{
+		if( !m_OperationHold )
+		{
+			m_OperationHold = true;
+			m_OperationHoldTime = 0.0f;
+		}
+	}
+	public void OnOperationUpdate()
+	{
+		m_OperationUpdate = true;
+		m_OperationTime = 0.0f;
+	}
+	public void ResetOperationUpdate()
+	{
+		m_OperationUpdate = false;
+	}
+	/// <summary>
+	/// 操作が更新されたか（プレイヤーは操作の更新フラグ、それ以外は自分のフラグ）
+	/// </summary>
+	public virtual bool IsOperationUpdate()
+	{
+		appTeamPlayer.Operation operation = GetPlayerOperation();
+		if( operation != null )
+		{
+			return operation.IsOperationUpdate();
+		}
+		return m_OperationUpdate;
+	}
+	public float GetOperationTime()
+	{
+		return m_OperationTime;
+	}
+	/// <summary>
+	/// 溜め時間（ホールドしている間の経過時間）
+	/// </summary>
+	public float GetChargeTime()
+	{
+		return m_OperationHold ? m_OperationHoldTime : 0.0f;
+	}
+	public void SetOperationType( appObject.OperationType type )
+	{
+		if( m_ElementBase != null )
+		{
+			m_ElementBase.SetOperationType( type );
+		}
+	}
+	#endregion
+
+	#region ジャンプ
+	public void SetDoubleJumpOn()
+	{
+		m_JumpCount++;
+	}
+	public int GetJumpCount()
+	{
+		return m_JumpCount;
+	}
+	public bool IsEnableJump()
+	{
+		if( IsFloorHitResult() ) { return true; }
+		return m_JumpCount < JUMP_COUNT_MAX;
+	}
+	/// <summary>
+	/// 慣性付きジャンプか
+	/// </summary>
+	public bool IsForwardJump()
+	{
+		return m_ForwardJumpPow != 0.0f;
+	}
+	public float GetForwardJumpPow()
+	{
+		return m_ForwardJumpPow;
+	}
+	public void SetForwardJumpPow( float pow )
+	{
+		m_ForwardJumpPow = pow;
+	}
+	public void AddJumpComboCount()
+	{
+		m_JumpComboCount++;
+	}
+	public void ResetJumpComboCount()
+	{
+		m_JumpComboCount = 0;
+	}
+	/// <summary>
+	/// ジャンプコンボを続けられるか（上限未満）
+	/// </summary>
+	public bool IsJumpComboLimit()
+	{
+		return m_JumpComboCount < JUMP_COMBO_MAX;
+	}
+	#endregion
+
+	#region 能力アクション
+	public bool HasDashAttack()
+	{
+		if( HasAbility( appAbility.Type.LEADERACTION_DASHATTACK ) || HasAbility( appAbility.Type.LUCK_DASHATTACK ) ) { return true; }
+		appTeam team = GetTeam();
+		return isAlly && team != null && team.HasDashAttack();
+	}
+	public bool HasJumpCombo()
+	{
+		if( HasAbility( appAbility.Type.LEADERACTION_JUMPATTACK ) || HasAbility( appAbility.Type.LUCK_JUMPATTACK ) ) { return true; }
+		appTeam team = GetTeam();
+		return isAlly && team != null && team.HasJumpCombo();
+	}
+	public bool HasGuardBuff()
+	{
+		if( HasAbility( appAbility.Type.LEADERACTION_GUARDBUFF ) || HasAbility( appAbility.Type.LUCK_GUARDBUFF ) ) { return true; }
+		appTeam team = GetTeam();
+		return isAlly && team != null && team.HasGuardBuff();
+	}
+	public void SetDashAttack( bool sw )
+	{
+		m_DashAttack = sw;
+	}
+	public bool IsDashAttack()
+	{
+		return m_DashAttack;
+	}
+	#endregion
+
+	/// <summary>
+	/// 復活状態にする（ライフ・フラグを戻す）
+	/// </summary>
+	public void SetRevive()
+	{
+		OnRevive();
+	}
+}

@@ -1,0 +1,109 @@
+using UnityEngine;
+
+/// <summary>
+/// 購入前の年齢確認 (課金上限年齢を選んでからストアの商品を出す)
+/// AGE_* events store the age; BUY buys the product of the message value "index" through
+/// appPurchaseController, whose purchase never completes (it answers unpaid).
+/// </summary>
+public class appShopAgeVeificationView : sysViewBase
+{
+	public enum TouchEvent
+	{
+		AGE_LESS_16,		// 15歳以下
+		AGE_16_19,			// 16歳から19歳
+		AGE_OVER_20,		// 20歳以上
+		BUY,				// 購入
+		CLOSE,				// 閉じる
+		MAX
+	}
+
+	private bool m_ReturnShop;	// 閉じたらショップに戻る
+	private appPurchaseController.PurchaseResult m_Result = appPurchaseController.PurchaseResult.NONE;
+
+	public appShopAgeVeificationView(string id, bool returnShop) : base(id)
+	{
+		m_ReturnShop = returnShop;
+	}
+
+	/// <summary>
+	/// 年齢が選ばれているか
+	/// </summary>
+	public bool isAgeSelected
+	{
+		get { return appPlayerPrefs.GetMoneyLimitAge() != appPlayerPrefs.MoneyLimitAge.NO_SELECT; }
+	}
+
+	/// <summary>
+	/// 最後の購入結果
+	/// </summary>
+	public appPurchaseController.PurchaseResult lastResult { get { return m_Result; } }
+
+	public override void Initialize(sysViewController controller)
+	{
+		base.Initialize(controller);
+		touchEvent.Initialize((int)TouchEvent.MAX);
+		touchEvent.SetProcess(0, TouchEvent.AGE_LESS_16, OnAgeLess16);
+		touchEvent.SetProcess(0, TouchEvent.AGE_16_19, OnAge16To19);
+		touchEvent.SetProcess(0, TouchEvent.AGE_OVER_20, OnAgeOver20);
+		touchEvent.SetProcess(0, TouchEvent.BUY, OnBuy);
+		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	protected override void StateMain_Begin(sysStateMachine state)
+	{
+		base.StateMain_Begin(state);
+		if (isAgeSelected) OpenStore();
+	}
+
+	private void OpenStore()
+	{
+		appPurchaseController.Instance.Initialize();
+		appPurchaseController.Instance.RequestProductData();
+		appDebugMenu.Log("store > " + appPurchaseController.Instance.products.Count + " products");
+	}
+
+	private bool SelectAge(appPlayerPrefs.MoneyLimitAge age)
+	{
+		appPlayerPrefs.SetMoneyLimitAge(age);
+		appSoundManager.instance.PlaySE("btnNext");
+		OpenStore();
+		return false;
+	}
+
+	private bool OnAgeLess16(sysEventController.Message msg)
+	{
+		return SelectAge(appPlayerPrefs.MoneyLimitAge.LESS_16);
+	}
+
+	private bool OnAge16To19(sysEventController.Message msg)
+	{
+		return SelectAge(appPlayerPrefs.MoneyLimitAge.OVER_16_LESS_20);
+	}
+
+	private bool OnAgeOver20(sysEventController.Message msg)
+	{
+		return SelectAge(appPlayerPrefs.MoneyLimitAge.OVER_20);
+	}
+
+	private bool OnBuy(sysEventController.Message msg)
+	{
+		if (!isAgeSelected) return false;
+		int index = msg.GetValueInt("index");
+		var products = appPurchaseController.Instance.products;
+		if (index < 0 || index >= products.Count) return false;
+		m_Result = appPurchaseController.Instance.Purchase(products[index].ProductId);
+		appSoundManager.instance.PlaySE("btnNext");
+		return false;
+	}
+
+	private bool OnClose(sysEventController.Message msg)
+	{
+		viewController.Pop();
+		appSoundManager.instance.PlaySE("btnBack");
+		if (!m_ReturnShop && appHomeCharaManager.HasInstance)
+		{
+			appHomeCharaManager.instance.SetDisp(true);
+		}
+		return false;
+	}
+}

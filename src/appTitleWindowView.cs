@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// タイトルの確認ウィンドウ (中断したクエストの再開)
+/// YES resumes: valueList "resume" = true and "quest" = the stored quest id, then the game scene.
+/// NO drops the stored quest and closes.
+/// </summary>
+public class appTitleWindowView : sysViewBase
+{
+	public enum WINDOW_TYPE
+	{
+		RESUME = 0,		// クエスト再開
+	}
+
+	public enum TouchEvent
+	{
+		YES,	// 再開する
+		NO,		// 再開しない
+		MAX
+	}
+
+	private WINDOW_TYPE m_Type;
+
+	public appTitleWindowView(string id, WINDOW_TYPE type) : base(id)
+	{
+		m_Type = type;
+	}
+
+	public WINDOW_TYPE windowType { get { return m_Type; } }
+
+	public override void Initialize(sysViewController controller)
+	{
+		base.Initialize(controller);
+		touchEvent.Initialize((int)TouchEvent.MAX);
+		touchEvent.SetProcess(0, TouchEvent.YES, OnYes);
+		touchEvent.SetProcess(0, TouchEvent.NO, OnNo);
+	}
+
+	private bool OnYes(sysEventController.Message msg)
+	{
+		IDictionary quest = appPlayerPrefs.GetQuest();
+		if (quest == null)
+		{
+			viewController.Pop();
+			return false;
+		}
+		appCommon.instance.valueList.SetField("resume", true);
+		appCommon.instance.valueList.SetField("quest", MiniJSONUtil.GetSafeLong(quest, "quest_id").ToString());
+		appSoundManager.instance.PlaySE("btnNext");
+		sysSceneManager.instance.current.PushScene("game");
+		return false;
+	}
+
+	private bool OnNo(sysEventController.Message msg)
+	{
+		appPlayerPrefs.ClearQuest();
+		appSoundManager.instance.PlaySE("btnBack");
+		viewController.Pop();
+		return false;
+	}
+
+	protected override bool OnTouchReturn(sysEventController.Message msg)
+	{
+		return OnNo(msg);
+	}
+}

@@ -1,0 +1,96 @@
+// Stands in for the game's server: achievements (missions) and crowns.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+static partial class Api
+{
+	static void RegisterMission(Server s)
+	{
+		s.Route("/achievement/list", c => new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = new JsonArray() });
+		s.Route("/achievement/achieve", AchievementAchieve);
+		s.Route("/achievement/receive", AchievementReceive);
+		s.Route("/crown/progress", c => new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) });
+		s.Route("/crown/status", CrownStatus);
+		s.Route("/crown/receive", CrownReceive);
+	}
+
+	/// <summary>Records the achievement (state 0 achieved) once.</summary>
+	static JsonObject AchievementAchieve(Ctx c)
+	{
+		long aid = c.L("achievement_id");
+		if( J.Find(c.Data.Table("achievements"), "id", aid) == null ) return c.Fail(Server.INVALID_PARAMETER);
+		JsonObject a = J.Find(c.User.Achievements, "achievement_id", aid);
+		if( a == null )
+		{
+			a = new JsonObject { ["id"] = c.Store.NextId("achievement", 1), ["achievement_id"] = aid, ["state"] = 0 };
+			c.User.Achievements.Add(a);
+		}
+		return new JsonObject { ["user_achievement"] = J.Copy(a) };
+	}
+
+	/// <summary>State 1 (received) and the master's rewards given.</summary>
+	static JsonObject AchievementReceive(Ctx c)
+	{
+		JsonObject a = J.Find(c.User.Achievements, "id", c.L("user_achievement_id"));
+		if( a == null ) return c.Fail(Server.INVALID_PARAMETER, WithUser(c));
+		if( J.I(a, "state") == 0 )
+		{
+			a["state"] = 1;
+			foreach( JsonNode it in J.A(J.Find(c.Data.Table("achievements"), "id", J.L(a, "achievement_id")), "rewards") )
+				GiveItem(c, c.User, J.L(it, "item_type"), J.L(it, "item_id"), J.L(it, "cnt"));
+		}
+		JsonObject r = WithUser(c);
+		r["user_achievements"] = J.Copy(c.User.Achievements);
+		return r;
+	}
+
+	static JsonArray CrownList(Ctx c, string list) { return c.Data.Tables.TryGetValue("crowns", out JsonNode n) ? J.A(n, list) : new JsonArray(); }
+
+	/// <summary>Abilities from the user's crown count: for each crown ability the best level whose crown_cnt is reached.</summary>
+	static void UpdateCrownAbilities(Ctx c)
+	{
+		long crowns = c.User.Get("crown_cnt");
+		c.User.CrownAbilities.Clear();
+		foreach( JsonNode ab in CrownList(c, "crown_abilities") )
+		{
+			JsonNode level = J.A(ab, "level_values").Where(l => J.L(l, "crown_cnt") <= crowns).OrderBy(l => J.L(l, "crown_cnt")).LastOrDefault();
+			if( level != null ) c.User.CrownAbilities.Add(new JsonObject { ["ability_type"] = J.L(ab, "ability_type"), ["ability_value"] = J.L(level, "value") });
+		}
+	}
+
+	static JsonObject CrownStatus(Ctx c)
+	{
+		UpdateCrownAbilities(c);
+		return new JsonObject
+		{
+			["user_crown_abilities"] = J.Copy(c.User.CrownAbilities),
+			["user_crown_achievements"] = J.Copy(c.User.CrownAchievements),
+			["user_crown_rewards"] = J.Copy(c.User.CrownRewards),
+		};
+	}
+
+	/// <summary>Every crown reward whose require_crown_cnt is reached and not yet received is received; its items are given.</summary>
+	static JsonObject CrownReceive(Ctx c)
+	{
+		JsonArray got = new JsonArray();
+		foreach( JsonNode rw in CrownList(c, "crown_rewards") )
+		{
+			long id = J.L(rw, "id");
+			if( J.L(rw, "require_crown_cnt") > c.User.Get("crown_cnt") || J.Find(c.User.CrownRewards, "crown_reward_id", id) != null ) continue;
+			c.User.CrownRewards.Add(new JsonObject { ["crown_reward_id"] = id });
+			foreach( JsonNode it in J.A(rw, "items") )
+			{
+				GiveItem(c, c.User, J.L(it, "item_type"), J.L(it, "item_id"), J.L(it, "cnt"));
+				got.Add(J.Copy(it));
+			}
+		}
+		UpdateCrownAbilities(c);
+		JsonObject r = WithChars(c);
+		r["got_items"] = got;
+		r["user_crown_rewards"] = J.Copy(c.User.CrownRewards);
+		r["user_crown_achievements"] = J.Copy(c.User.CrownAchievements);
+		r["user_crown_abilities"] = J.Copy(c.User.CrownAbilities);
+		return r;
+	}
+}

@@ -1,0 +1,48 @@
+// Stands in for the NGUI UI kit: TweenAlpha, tweening the alpha of the object's widget or panel.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	[System.NonSerialized] UIRect mRect;
+
+	// The widget or panel whose alpha is tweened (on the object, else in its children).
+	public UIRect cachedRect
+	{
+		get
+		{
+			if (mRect == null)
+			{
+				mRect = GetComponent<UIRect>();
+				if (mRect == null) mRect = GetComponentInChildren<UIRect>();
+			}
+			return mRect;
+		}
+	}
+
+	public float value
+	{
+		get { return cachedRect != null ? cachedRect.alpha : 1f; }
+		set { if (cachedRect != null) cachedRect.alpha = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
+
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration);
+		comp.from = comp.value;
+		comp.to = alpha;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+
+	public override void SetStartToCurrentValue() { from = value; }
+	public override void SetEndToCurrentValue() { to = value; }
+}

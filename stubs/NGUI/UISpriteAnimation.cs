@@ -1,0 +1,98 @@
+// Stands in for the NGUI UI kit: UISpriteAnimation, cycling the object's sprite through the atlas sprites whose
+// names start with a prefix.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UISpriteAnimation : MonoBehaviour
+{
+	[SerializeField] protected int mFPS = 30;
+	[SerializeField] protected string mPrefix = "";
+	[SerializeField] protected bool mLoop = true;
+	[SerializeField] protected bool mSnap = true;
+
+	[System.NonSerialized] protected UISprite mSprite;
+	[System.NonSerialized] protected float mDelta = 0f;
+	[System.NonSerialized] protected int mIndex = 0;
+	[System.NonSerialized] protected bool mActive = true;
+	[System.NonSerialized] protected List<string> mSpriteNames = new List<string>();
+
+	public int frames { get { return mSpriteNames.Count; } }
+
+	public int framesPerSecond
+	{
+		get { return mFPS; }
+		set { mFPS = value; }
+	}
+
+	public string namePrefix
+	{
+		get { return mPrefix; }
+		set
+		{
+			if (mPrefix != value)
+			{
+				mPrefix = value;
+				RebuildSpriteList();
+			}
+		}
+	}
+
+	public bool loop
+	{
+		get { return mLoop; }
+		set { mLoop = value; }
+	}
+
+	public bool isPlaying { get { return mActive; } }
+
+	protected virtual void Start() { RebuildSpriteList(); }
+
+	protected virtual void Update()
+	{
+		if (!mActive || mSpriteNames.Count <= 1 || mFPS <= 0) return;
+		mDelta += Time.deltaTime;
+		float rate = 1f / mFPS;
+		while (mDelta >= rate)
+		{
+			mDelta -= rate;
+			if (++mIndex >= mSpriteNames.Count)
+			{
+				mIndex = 0;
+				mActive = mLoop;
+			}
+			if (!mActive) break;
+			mSprite.spriteName = mSpriteNames[mIndex];
+			if (mSnap) mSprite.MakePixelPerfect();
+		}
+	}
+
+	// The frames: the atlas sprites whose names start with the prefix, by name.
+	public void RebuildSpriteList()
+	{
+		if (mSprite == null) mSprite = GetComponent<UISprite>();
+		mSpriteNames.Clear();
+		if (mSprite == null || mSprite.atlas == null || mSprite.atlas.spriteList == null) return;
+		List<UISpriteData> sprites = mSprite.atlas.spriteList;
+		for (int i = 0; i < sprites.Count; ++i)
+		{
+			UISpriteData s = sprites[i];
+			if (s == null) continue;
+			if (string.IsNullOrEmpty(mPrefix) || s.name.StartsWith(mPrefix)) mSpriteNames.Add(s.name);
+		}
+		mSpriteNames.Sort(string.CompareOrdinal);
+	}
+
+	public void Play() { mActive = true; }
+	public void Pause() { mActive = false; }
+
+	public void ResetToBeginning()
+	{
+		mActive = true;
+		mIndex = 0;
+		if (mSprite != null && mSpriteNames.Count > 0)
+		{
+			mSprite.spriteName = mSpriteNames[mIndex];
+			if (mSnap) mSprite.MakePixelPerfect();
+		}
+	}
+}

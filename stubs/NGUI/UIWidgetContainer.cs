@@ -1,0 +1,6 @@
+// Stands in for the NGUI UI kit: UIWidgetContainer, the base of buttons, grids and toggles.
+using UnityEngine;
+
+public abstract class UIWidgetContainer : MonoBehaviour
+{
+}

@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine.Debug: log lines go to the console (errors and exceptions to standard error).
+using System;
+
+namespace UnityEngine
+{
+	public sealed class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+		public static bool developerConsoleVisible { get; set; }
+
+		static void Write(string kind, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			if( kind == "Error" || kind == "Exception" ) Console.Error.WriteLine("[" + kind + "] " + text);
+			else Console.WriteLine("[" + kind + "] " + text);
+		}
+
+		public static void Log(object message) { Write("Log", message); }
+		public static void Log(object message, Object context) { Write("Log", message); }
+		public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
+		public static void LogFormat(Object context, string format, params object[] args) { Write("Log", string.Format(format, args)); }
+		public static void LogWarning(object message) { Write("Warning", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning", message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args)); }
+		public static void LogWarningFormat(Object context, string format, params object[] args) { Write("Warning", string.Format(format, args)); }
+		public static void LogError(object message) { Write("Error", message); }
+		public static void LogError(object message, Object context) { Write("Error", message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args)); }
+		public static void LogErrorFormat(Object context, string format, params object[] args) { Write("Error", string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write("Exception", exception); }
+		public static void LogException(Exception exception, Object context) { Write("Exception", exception); }
+
+		public static void Assert(bool condition) { if( !condition ) Write("Error", "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if( !condition ) Write("Error", "Assertion failed: " + message); }
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+	}
+}
