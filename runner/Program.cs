@@ -59,6 +59,8 @@ static class Program
 		if( prefix ) LogPrefix.Install();
 
 		s_Game = Assembly.Load("Game");
+		// Unity has every script assembly loaded; prefabs name components of the outside products too.
+		foreach( AssemblyName a in s_Game.GetReferencedAssemblies() ) Assembly.Load(a);
 		foreach( Type t in SafeTypes(s_Game) )
 		{
 			if( !s_Types.ContainsKey(t.Name) ) s_Types[t.Name] = t;
@@ -91,13 +93,15 @@ static class Program
 			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 			EngineHost.Step(dt);
 			Watch.Frame();
-			// The engine's time is simulated: while the game waits on the network or a file, frames are
-			// paced to real time so that its timeouts count real seconds.
-			if( realtime || Watch.Busy() )
+			// The engine's time is simulated: while the game waits on the network, frames are paced to real
+			// time so that its timeouts count real seconds; while it reads a file, they slow down a little.
+			int busy = realtime ? 2 : Watch.Busy();
+			if( busy == 2 )
 			{
 				int left = (int)(dt * 1000f - watch.ElapsedMilliseconds);
 				if( left > 0 ) Thread.Sleep(left);
 			}
+			else if( busy == 1 ) Thread.Sleep(1);
 		}
 		Console.WriteLine("runner: end at frame " + EngineHost.frameCount + ", " + Time.realtimeSinceStartup.ToString("0.00", CultureInfo.InvariantCulture) + " s, scene " + Application.loadedLevelName);
 		Console.Out.Flush();

@@ -242,7 +242,7 @@ static class Watch
 	public static void Frame()
 	{
 		object scene = Scene();
-		string s = scene != null ? scene.GetType().Name + " " + (Get(scene, "currentState") as string ?? "") : string.Empty;
+		string s = scene != null ? (scene.GetType().Name + " " + (Get(scene, "currentState") as string ?? "")).Trim() : string.Empty;
 		if( s != s_Scene )
 		{
 			if( s.Length > 0 ) Console.WriteLine("[Scene] " + s);
@@ -287,19 +287,17 @@ static class Watch
 		return false;
 	}
 
-	/// <summary>The game waits on the network (appNetwork) or on a download or file load (appAsset).</summary>
-	public static bool Busy()
+	/// <summary>What the game waits on: 2 the network (appNetwork, the downloader), 1 a file load (the loader), 0 nothing.</summary>
+	public static int Busy()
 	{
 		Type net = Program.GameType("appNetwork");
-		if( net != null && Get(Get(net, "s_Instance"), "IsConnecting") is bool c && c ) return true;
+		if( net != null && Get(Get(net, "s_Instance"), "IsConnecting") is bool c && c ) return 2;
 		Type asset = Program.GameType("appAsset");
 		object inst = asset != null ? Get(asset, "m_Instance") : null;
-		if( inst == null ) return false;
-		foreach( string m in new[] { "GetDownloader", "GetLoader" } )
-		{
-			if( Call(Call(inst, m), "IsBusy") is bool b && b ) return true;
-		}
-		return false;
+		if( inst == null ) return 0;
+		if( Call(Call(inst, "GetDownloader"), "IsBusy") is bool d && d ) return 2;
+		if( Call(Call(inst, "GetLoader"), "IsBusy") is bool l && l ) return 1;
+		return 0;
 	}
 
 	public static string PathOf(GameObject go)

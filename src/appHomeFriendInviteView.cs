@@ -17,6 +17,9 @@ public class appHomeFriendInviteView : sysViewBase
 	private string m_Url = string.Empty;		// 招待URL
 	private string m_Message = string.Empty;	// 招待文
 
+	private static readonly string RESOURCE_PATH = "Prefabs/UI/Friend/Panel_FriendInvite.prefab";
+	private appUIButtonContainer m_BtnContainer = null;
+
 	public appHomeFriendInviteView(string id) : base(id)
 	{
 	}
@@ -31,6 +34,30 @@ public class appHomeFriendInviteView : sysViewBase
 		touchEvent.SetProcess(0, TouchEvent.LINE, OnLine);
 		touchEvent.SetProcess(0, TouchEvent.MAIL, OnMail);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	public override void Release()
+	{
+		if (m_BtnContainer != null)
+		{
+			m_BtnContainer.Release();
+			m_BtnContainer = null;
+		}
+		base.Release();
+	}
+
+	protected override void StateLoad_Begin(sysStateMachine state)
+	{
+		m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(true, RESOURCE_PATH));
+	}
+
+	protected override void StateLoad_End(sysStateMachine state)
+	{
+		m_BtnContainer = appUIUtil.SetupButtonContainer(m_Requests.Get(GetId()), GetId());
+		if (m_BtnContainer == null) return;
+		m_BtnContainer.BindButtonToEvent("Btn_Line", TouchEvent.LINE);
+		m_BtnContainer.BindButtonToEvent("Btn_Mail", TouchEvent.MAIL);
+		m_BtnContainer.BindButtonToEvent("Close", TouchEvent.CLOSE);
 	}
 
 	private void Generate(appNetElm_InvitationGenerate.Request.SenderType type)

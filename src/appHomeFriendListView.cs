@@ -30,6 +30,9 @@ public class appHomeFriendListView : sysViewBase
 	private List<appNetworkElement.DataFriend> m_Friends = new List<appNetworkElement.DataFriend>();
 	private appNetworkElement m_Request = null;		// 通信中の要求
 
+	private static readonly string RESOURCE_PATH = "Prefabs/UI/Friend/Panel_FriendList.prefab";
+	private appUIButtonContainer m_BtnContainer = null;
+
 	public appHomeFriendListView(string id, ViewMode mode) : base(id)
 	{
 		m_Mode = mode;
@@ -47,6 +50,31 @@ public class appHomeFriendListView : sysViewBase
 		touchEvent.SetProcess(0, TouchEvent.REFUSE, OnRefuse);
 		touchEvent.SetProcess(0, TouchEvent.UNFRIEND, OnUnfriend);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	public override void Release()
+	{
+		if (m_BtnContainer != null)
+		{
+			m_BtnContainer.Release();
+			m_BtnContainer = null;
+		}
+		base.Release();
+	}
+
+	protected override void StateLoad_Begin(sysStateMachine state)
+	{
+		m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(true, RESOURCE_PATH));
+	}
+
+	protected override void StateLoad_End(sysStateMachine state)
+	{
+		m_BtnContainer = appUIUtil.SetupButtonContainer(m_Requests.Get(GetId()), GetId());
+		if (m_BtnContainer == null) return;
+		m_BtnContainer.BindButtonToEvent("Btn_Accept", TouchEvent.ACCEPT);
+		m_BtnContainer.BindButtonToEvent("Btn_Refuse", TouchEvent.REFUSE);
+		m_BtnContainer.BindButtonToEvent("Btn_Unfriend", TouchEvent.UNFRIEND);
+		m_BtnContainer.BindButtonToEvent("Close", TouchEvent.CLOSE);
 	}
 
 	protected override void StateMain_Begin(sysStateMachine state)

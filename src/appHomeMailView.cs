@@ -21,6 +21,9 @@ public class appHomeMailView : sysViewBase
 	private int m_Offset = 0;			// 読み込み位置
 	private bool m_Busy = false;		// 通信中
 
+	private static readonly string RESOURCE_PATH = "Prefabs/UI/Home/Panel_Mail.prefab";
+	private appUIButtonContainer m_BtnContainer = null;
+
 	public appHomeMailView(string id) : base(id)
 	{
 	}
@@ -43,6 +46,31 @@ public class appHomeMailView : sysViewBase
 		touchEvent.SetProcess(0, TouchEvent.DELETE, OnDelete);
 		touchEvent.SetProcess(0, TouchEvent.NEXT, OnNext);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	public override void Release()
+	{
+		if (m_BtnContainer != null)
+		{
+			m_BtnContainer.Release();
+			m_BtnContainer = null;
+		}
+		base.Release();
+	}
+
+	protected override void StateLoad_Begin(sysStateMachine state)
+	{
+		m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(true, RESOURCE_PATH));
+	}
+
+	protected override void StateLoad_End(sysStateMachine state)
+	{
+		m_BtnContainer = appUIUtil.SetupButtonContainer(m_Requests.Get(GetId()), GetId());
+		if (m_BtnContainer == null) return;
+		m_BtnContainer.BindButtonToEvent("Btn_Receive", TouchEvent.RECEIVE);
+		m_BtnContainer.BindButtonToEvent("Btn_Delete", TouchEvent.DELETE);
+		m_BtnContainer.BindButtonToEvent("Btn_Next", TouchEvent.NEXT);
+		m_BtnContainer.BindButtonToEvent("Close", TouchEvent.CLOSE);
 	}
 
 	protected override void StateMain_Begin(sysStateMachine state)

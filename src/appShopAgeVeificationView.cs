@@ -17,6 +17,10 @@ public class appShopAgeVeificationView : sysViewBase
 		MAX
 	}
 
+	private static readonly string RESOURCE_PATH = "Prefabs/UI/Shop/Panel_ShopAgeVerification.prefab";
+	private const int PRODUCT_BUTTON_MAX = 3;	// 商品ボタンの数
+
+	private appUIButtonContainer m_BtnContainer = null;
 	private bool m_ReturnShop;	// 閉じたらショップに戻る
 	private appPurchaseController.PurchaseResult m_Result = appPurchaseController.PurchaseResult.NONE;
 
@@ -47,6 +51,37 @@ public class appShopAgeVeificationView : sysViewBase
 		touchEvent.SetProcess(0, TouchEvent.AGE_OVER_20, OnAgeOver20);
 		touchEvent.SetProcess(0, TouchEvent.BUY, OnBuy);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	public override void Release()
+	{
+		if (m_BtnContainer != null)
+		{
+			m_BtnContainer.Release();
+			m_BtnContainer = null;
+		}
+		base.Release();
+	}
+
+	protected override void StateLoad_Begin(sysStateMachine state)
+	{
+		m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(true, RESOURCE_PATH));
+	}
+
+	protected override void StateLoad_End(sysStateMachine state)
+	{
+		m_BtnContainer = appUIUtil.SetupButtonContainer(m_Requests.Get(GetId()), GetId());
+		if (m_BtnContainer == null) return;
+		m_BtnContainer.BindButtonToEvent("Btn_AgeLess16", TouchEvent.AGE_LESS_16);
+		m_BtnContainer.BindButtonToEvent("Btn_Age16To19", TouchEvent.AGE_16_19);
+		m_BtnContainer.BindButtonToEvent("Btn_AgeOver20", TouchEvent.AGE_OVER_20);
+		m_BtnContainer.BindButtonToEvent("Close", TouchEvent.CLOSE);
+		// 商品ボタン Btn_ProductNN は "index" に商品の番号を持つ
+		for (int i = 0; i < PRODUCT_BUTTON_MAX; i++)
+		{
+			UIButtonViewMessage ret = m_BtnContainer.BindButtonToEvent("Btn_Product" + (i + 1).ToString("00"), TouchEvent.BUY);
+			if (ret != null) ret.values.SetField("index", i);
+		}
 	}
 
 	protected override void StateMain_Begin(sysStateMachine state)

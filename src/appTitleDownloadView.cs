@@ -138,6 +138,7 @@ public class appTitleDownloadView : sysViewBase {
 
     //! [コールバック]OKボタン
     protected bool OnTouchReturn( sysEventController.Message msg ) {
+        viewController.Pop();
         return false;
     }
 }

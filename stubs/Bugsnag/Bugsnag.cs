@@ -13,6 +13,7 @@ public class Bugsnag : MonoBehaviour
 
 	void Awake()
 	{
+		DontDestroyOnLoad(gameObject);
 		isValid = true;
 	}
 

@@ -10,7 +10,7 @@ namespace MiniJSON
 {
 	public static class Json
 	{
-		// Returns null when the text is not JSON.
+		// Returns null when the text is not JSON. A trailing comma is let pass (the game's own writers leave one).
 		public static object Deserialize(string json)
 		{
 			if (json == null)
@@ -19,7 +19,7 @@ namespace MiniJSON
 			}
 			try
 			{
-				using (JsonDocument doc = JsonDocument.Parse(json))
+				using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true }))
 				{
 					return ToObject(doc.RootElement);
 				}

@@ -1,0 +1,108 @@
+// Starts the game server stand-in and the runner as the program joins them: each its own process,
+// on a free loopback port, with folders of their own under the test's temp folder.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace Game.Tests
+{
+	public sealed class ServerProcess : IDisposable
+	{
+		readonly Process m_Process;
+		readonly StringBuilder m_Log = new StringBuilder();
+
+		public int Port { get; }
+		public string Folder { get; }
+		public string Url { get { return "http://127.0.0.1:" + Port; } }
+		public string StateFile { get { return Path.Combine(Folder, "state.json"); } }
+		public string Log { get { lock( m_Log ) return m_Log.ToString(); } }
+
+		public ServerProcess(params string[] args)
+		{
+			Port = FreePort();
+			Folder = Directory.CreateTempSubdirectory("game-test-").FullName;
+			m_Process = Start("GameServer.dll", "--port " + Port + " --state \"" + StateFile + "\" " + string.Join(" ", args), null, m_Log);
+			using( HttpClient http = new HttpClient() )
+			{
+				for( int i = 0; i < 300; i++ )
+				{
+					try
+					{
+						if( http.GetAsync(Url + "/version").Result.StatusCode == HttpStatusCode.OK ) return;
+					}
+					catch( AggregateException ) { }
+					Thread.Sleep(100);
+				}
+			}
+			throw new InvalidOperationException("the game server did not start:\n" + Log);
+		}
+
+		/// <summary>Posts to one of the server's control switches.</summary>
+		public string Control(string name, string json)
+		{
+			using( HttpClient http = new HttpClient() )
+			{
+				return http.PostAsync(Url + "/_control/" + name, new StringContent(json)).Result.Content.ReadAsStringAsync().Result;
+			}
+		}
+
+		/// <summary>Runs the runner with a script (lines) against this server; returns its whole output.</summary>
+		public string RunGame(string persistFolder, string[] script, params string[] args)
+		{
+			string scriptFile = Path.Combine(Folder, "script-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllLines(scriptFile, script);
+			StringBuilder log = new StringBuilder();
+			using( Process p = Start("Runner.dll", "--server " + Url + " --script \"" + scriptFile + "\" " + string.Join(" ", args), persistFolder ?? Path.Combine(Folder, "persist"), log) )
+			{
+				if( !p.WaitForExit(180000) )
+				{
+					p.Kill(true);
+					log.AppendLine("(runner killed after 180 s)");
+				}
+				p.WaitForExit();
+				lock( log ) return log.ToString() + "\nexit " + (p.HasExited ? p.ExitCode : -1);
+			}
+		}
+
+		static Process Start(string dll, string args, string persist, StringBuilder log)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, dll) + "\" " + args)
+			{
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+				WorkingDirectory = AppContext.BaseDirectory,
+			};
+			if( persist != null ) info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persist;
+			Process p = new Process { StartInfo = info };
+			DataReceivedEventHandler add = (s, e) => { if( e.Data != null ) lock( log ) log.AppendLine(e.Data); };
+			p.OutputDataReceived += add;
+			p.ErrorDataReceived += add;
+			p.Start();
+			p.BeginOutputReadLine();
+			p.BeginErrorReadLine();
+			return p;
+		}
+
+		static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		public void Dispose()
+		{
+			try { if( !m_Process.HasExited ) m_Process.Kill(true); } catch( InvalidOperationException ) { }
+			m_Process.Dispose();
+			try { Directory.Delete(Folder, true); } catch( IOException ) { } catch( UnauthorizedAccessException ) { }
+		}
+	}
+}
