@@ -188,6 +188,7 @@ public class appObjectLayer
 		appStage stage = appStageManager.instance.Create(playerId, id, offset);
 		if (stage != null)
 		{
+			stage.SetObjectLayer(this);
 			m_Stages.Add(stage);
 		}
 		return stage;

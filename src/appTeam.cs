@@ -283,7 +283,11 @@ public class appTeam
 	public void SetResource(object res) { stageSetting.SetResource(res); }
 	public void LoadMap(string mapName) { stageSetting.LoadMap(mapName); }
 	public void LoadAreaMap() { stageSetting.LoadAreaMap(); }
-	public void SetupAreaMap() { }
+	public void SetupAreaMap()
+	{
+		// 各エリアの構造とオブジェクト要素を作る
+		for (int i = 0; i < stageSetting.GetAreaNum(); i++) { stageSetting.CreateElement(i); }
+	}
 	public void LoadAreaObject(int areaIndex) { stageSetting.LoadAreaObject(areaIndex); }
 	public void Resume(appStageSetting.ResumeInfo info) { }
 

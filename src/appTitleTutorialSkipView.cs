@@ -28,6 +28,22 @@ public class appTitleTutorialSkipView : sysViewBase
 		touchEvent.SetProcess(0, TouchEvent.PLAY, OnPlay);
 	}
 
+	// 確認ウィンドウ (はい: SKIP, いいえ: PLAY)
+	protected override void StateMain_Begin(sysStateMachine state)
+	{
+		base.StateMain_Begin(state);
+		NGUIWindowBase window = appSystemWindow.Create(appSystemWindow.TYPE.HAVE_YESNO);
+		if (window == null) return;
+		appSystemWindow.SetTitleText(string.Empty);
+		appSystemWindow.SetMessageText("チュートリアルをスキップしますか？");
+		window.valueList.SetField("yes", appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "yes"));
+		window.valueList.SetField("no", appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "no"));
+		window.SetChildActive("Close", false);
+		window.AddEvent(NGUIWindowBase.EVENT_YES, (NGUIWindowBase.EventDesc desc) => { touchEvent.Send(TouchEvent.SKIP); appSystemWindow.instance.Disactivate(); });
+		window.AddEvent(NGUIWindowBase.EVENT_NO, (NGUIWindowBase.EventDesc desc) => { touchEvent.Send(TouchEvent.PLAY); appSystemWindow.instance.Disactivate(); });
+		window.AddEvent(NGUIWindowBase.EVENT_CLOSED, (NGUIWindowBase.EventDesc desc) => { appSystemWindow.Destroy(); });
+	}
+
 	private bool OnSkip(sysEventController.Message msg)
 	{
 		if (m_Request != null) return false;

@@ -271,6 +271,12 @@ public class sysJson {
 	/// </summary>
 	public Dictionary<string, sysJson> dict {
 		get {
+			if ( m_Type == Type.ARRAY ) {
+				// 配列は添字("0","1",...)をキーにして並び順のまま (配列を dict で回す呼び出し元がある)
+				Dictionary<string, sysJson> a = new Dictionary<string, sysJson>();
+				for ( int k = 0; k < m_List.Count; ++k ) { a.Add( k.ToString(), m_List[k] ); }
+				return a;
+			}
 			if ( m_Type != Type.OBJECT ) {
 				return new Dictionary<string, sysJson>();
 			}

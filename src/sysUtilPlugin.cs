@@ -1,6 +1,7 @@
-// Stand-in for the game's native device plugin (sysUtilPlugin): version, UUID, clock, device names; URLs are only logged.
+// Stand-in for the game's native device plugin (sysUtilPlugin): version, UUID, clock, device names; URLs are only logged; the old app is the file old_app.bks under persistentDataPath (its text: the old app's migration answer, token=..&username=..&migRes=..&fid=..).
 using System;
 using System.Diagnostics;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -38,10 +39,15 @@ public class sysUtilPlugin
 		return false;
 	}
 
-	/// <summary>旧形式のキーストアファイルがあるか(無し)</summary>
+	// 旧アプリのキーストアファイル(この端末に旧アプリがあるときだけ存在する)
+	private static string OldBKSPath { get { return Path.Combine( Application.persistentDataPath, "old_app.bks" ); } }
+
+	/// <summary>旧形式のキーストアファイルがあるか</summary>
 	public static bool IsExistOldBKS()
 	{
-		return false;
+		bool exist = File.Exists( OldBKSPath );
+		appDebugMenu.Log( "sysUtilPlugin > IsExistOldBKS " + exist );
+		return exist;
 	}
 
 	//------------------------------------------------------------------------------------------------------------
@@ -62,10 +68,22 @@ public class sysUtilPlugin
 	}
 
 	//------------------------------------------------------------------------------------------------------------
-	/// <summary>URLを開く(ここでは記録のみ)</summary>
+	/// <summary>
+	/// URLを開く(記録のみ)。移行のURLで旧アプリがあれば、旧アプリからの戻りとして
+	/// その答えを PlayerPrefs (migrateProc, token, username, migRes, fid) に書く
+	/// </summary>
 	public static void OpenURL( string url )
 	{
 		appDebugMenu.Log( "sysUtilPlugin > OpenURL " + url );
+		if( !url.Contains( "://migrate/" ) || !File.Exists( OldBKSPath ) ) return;
+
+		foreach( string pair in File.ReadAllText( OldBKSPath ).Trim().Split( '&' ) )
+		{
+			int eq = pair.IndexOf( '=' );
+			if( eq > 0 ) PlayerPrefs.SetString( pair.Substring( 0, eq ), pair.Substring( eq + 1 ) );
+		}
+		PlayerPrefs.SetInt( "migrateProc", 1 );
+		appDebugMenu.Log( "sysUtilPlugin > old app returned to migrate" );
 	}
 
 	/// <summary>端末のモデル名</summary>

@@ -51,6 +51,12 @@ namespace UnityEngine
 					string path = Uri.UnescapeDataString(m_Url.Substring(7));
 					if( File.Exists(path) ) m_Bytes = File.ReadAllBytes(path);
 					else m_Error = "Couldn't open file " + path;
+					// LoadFromCacheOrDownload keeps a local file in the cache too.
+					if( m_Bytes != null && cacheFile != null )
+					{
+						Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
+						File.WriteAllBytes(cacheFile, m_Bytes);
+					}
 					return;
 				}
 				HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, m_Url);

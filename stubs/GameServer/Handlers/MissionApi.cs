@@ -47,15 +47,16 @@ static partial class Api
 
 	static JsonArray CrownList(Ctx c, string list) { return c.Data.Tables.TryGetValue("crowns", out JsonNode n) ? J.A(n, list) : new JsonArray(); }
 
-	/// <summary>Abilities from the user's crown count: for each crown ability the best level whose crown_cnt is reached.</summary>
+	/// <summary>Abilities from the received crown rewards: each received reward listing an ability raises its level by one; the value is level_values[level].</summary>
 	static void UpdateCrownAbilities(Ctx c)
 	{
-		long crowns = c.User.Get("crown_cnt");
 		c.User.CrownAbilities.Clear();
 		foreach( JsonNode ab in CrownList(c, "crown_abilities") )
 		{
-			JsonNode level = J.A(ab, "level_values").Where(l => J.L(l, "crown_cnt") <= crowns).OrderBy(l => J.L(l, "crown_cnt")).LastOrDefault();
-			if( level != null ) c.User.CrownAbilities.Add(new JsonObject { ["ability_type"] = J.L(ab, "ability_type"), ["ability_value"] = J.L(level, "value") });
+			long type = J.L(ab, "ability_type");
+			int level = CrownList(c, "crown_rewards").Count(rw => J.Find(c.User.CrownRewards, "crown_reward_id", J.L(rw, "id")) != null && J.A(rw, "ability_types").Any(t => J.ToL(t) == type));
+			JsonArray values = J.A(ab, "level_values");
+			if( level > 0 && values.Count > 0 ) c.User.CrownAbilities.Add(new JsonObject { ["ability_type"] = type, ["ability_value"] = J.ToL(values[Math.Min(level, values.Count - 1)]) });
 		}
 	}
 
