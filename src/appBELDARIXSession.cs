@@ -11,6 +11,7 @@ public static class appBELDARIXSession
 	/// </summary>
 	public static bool HaveBELDARIXAppSession()
 	{
+		appDebugMenu.Log("beldarix > no partner-app session");
 		return false;
 	}
 

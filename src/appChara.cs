@@ -80,7 +80,62 @@ public class appChara : appObject
 	public override bool Initialize( appObjectElement element )
 	{
 		m_Element = element as appCharaElement;
-		return base.Initialize( element );
+		bool ret = base.Initialize( element );
+		// キャラは地形判定あり（死亡で切り、復活で戻す）
+		SetHitCheckGeo( true );
+		InitializeAction( (int)appCharaAction.Type.MAX );
+		return ret;
+	}
+
+	/// <summary>
+	/// 共通の行動を登録して待機から始める（派生クラスが固有の行動を足す）
+	/// </summary>
+	protected override void SetupAction()
+	{
+		base.SetupAction();
+		if( m_Action == null ) { return; }
+		m_Action.Add( new appCharaAction_Nut( this ) );
+		m_Action.Add( new appCharaAction_Run( this ) );
+		m_Action.Add( new appCharaAction_Attack( this ) );
+		m_Action.Add( new appCharaAction_Critical( this ) );
+		m_Action.Add( new appCharaAction_Damage( this ) );
+		m_Action.Add( new appCharaAction_Nockback( this ) );
+		m_Action.Add( new appCharaAction_Blow( this ) );
+		m_Action.Add( new appCharaAction_ConditionDamage( this ) );
+		m_Action.Add( new appCharaAction_Dead( this ) );
+		m_Action.Add( new appCharaAction_Fall( this ) );
+		m_Action.Add( new appCharaAction_Revive( this ) );
+		m_Action.Add( new appCharaAction_Win( this ) );
+		m_Action.Add( new appCharaAction_AirSwap( this ) );
+		m_Action.Add( new appCharaAction_AirLanding( this ) );
+		m_Action.Request( (int)appCharaAction.Type.NUT );
+	}
+
+	/// <summary>
+	/// セットアップ終了：被ダメージ判定と標準の攻撃判定を有効にする（ボス・召喚は派生側で切り替える）
+	/// </summary>
+	protected override void StateSetup_End( sysStateMachine state )
+	{
+		base.StateSetup_End( state );
+		SetDamageHitEnable( true );
+		SetDefaultAttackActivate();
+	}
+
+	/// <summary>
+	/// 攻撃行動の要求：空中ならジャンプ攻撃、溜め操作なら溜め攻撃、それ以外は通常攻撃
+	/// </summary>
+	public override bool RequestAttackAction( object work )
+	{
+		if( isAirMode )
+		{
+			if( HasJumpCombo() && RequestAction( appCharaAction.Type.JUMP_COMBO_ATTACK, work ) ) { return true; }
+			return RequestAction( appCharaAction.Type.JUMP_ATTACK, work );
+		}
+		if( m_ElementBase != null && m_ElementBase.GetOperationType() == appObject.OperationType.CHARGE )
+		{
+			if( RequestAction( appCharaAction.Type.CHARGEATTACK, work ) ) { return true; }
+		}
+		return RequestAction( appCharaAction.Type.ATTACK, work );
 	}
 
 	/// <summary>

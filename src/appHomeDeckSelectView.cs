@@ -2237,13 +2237,14 @@ public class appHomeDeckSelectView : sysViewBase {
 
     appPlayerPrefs.sortieParty = m_DeckList[m_CurrentDeckIndex].deckParam;
 
-    // Multiplayer goes straight to the multi-room view as host ("multi_rec" set or not: the view
-    // has no other host mode). Solo pushes the confirm view on top and waits for it in "confirm".
+    // Multiplayer goes straight to the multi-room view: as guest from the home MULTI button's deck
+    // select, otherwise as host ("multi_rec" set or not: the view has no other host mode). Solo
+    // pushes the confirm view on top and waits for it in "confirm".
     bool isMulti = appCommon.instance.valueList.GetFieldBool("multi");
     if (isMulti) {
       bool isReconnect = appCommon.instance.valueList.GetFieldBool("multi_rec");
-      appHomeQuestMultiView.ViewMode mode = (isReconnect)
-          ? appHomeQuestMultiView.ViewMode.HOST : appHomeQuestMultiView.ViewMode.HOST;
+      appHomeQuestMultiView.ViewMode mode = (m_Type == ViewType.QUEST_MULTI_GUEST)
+          ? appHomeQuestMultiView.ViewMode.GUEST : appHomeQuestMultiView.ViewMode.HOST;
       viewController.ClosePush("multiQuest", new appHomeQuestMultiView("multiQuest", mode));
 
     } else {

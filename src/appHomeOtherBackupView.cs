@@ -13,6 +13,8 @@ public class appHomeOtherBackupView : sysViewBase
 		MAX
 	}
 
+	private static readonly string RESOURCE_PATH = "Prefabs/UI/Other/Panel_OtherBackup.prefab";
+	private appUIButtonContainer m_BtnContainer = null;
 	private appNetElm_UserBackup m_Request = null;
 	private bool m_Done = false;	// バックアップ済み
 
@@ -28,6 +30,29 @@ public class appHomeOtherBackupView : sysViewBase
 		touchEvent.Initialize((int)TouchEvent.MAX);
 		touchEvent.SetProcess(0, TouchEvent.BACKUP, OnBackup);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnClose);
+	}
+
+	public override void Release()
+	{
+		if (m_BtnContainer != null)
+		{
+			m_BtnContainer.Release();
+			m_BtnContainer = null;
+		}
+		base.Release();
+	}
+
+	protected override void StateLoad_Begin(sysStateMachine state)
+	{
+		m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(true, RESOURCE_PATH));
+	}
+
+	protected override void StateLoad_End(sysStateMachine state)
+	{
+		m_BtnContainer = appUIUtil.SetupButtonContainer(m_Requests.Get(GetId()), GetId());
+		if (m_BtnContainer == null) return;
+		m_BtnContainer.BindButtonToEvent("Btn_Backup", TouchEvent.BACKUP);
+		m_BtnContainer.BindButtonToEvent("Close", TouchEvent.CLOSE);
 	}
 
 	private bool OnBackup(sysEventController.Message msg)

@@ -95,7 +95,7 @@ public class appObjectElement
 	protected float               m_DepthOffset = 0.0f;
 	protected float               m_AirHeight = 0.0f;
 	protected float               m_AirRange = 0.0f;
-	protected string              m_AttackId = string.Empty;
+	protected string              m_AttackId = appObject.ATTACKID;
 
 	protected Vector3             m_Pos = Vector3.zero;
 	protected Vector3             m_Offset = Vector3.zero;
@@ -649,7 +649,7 @@ public class appObjectElement
 		m_OverwriteLife = MiniJSONUtil.GetSafeFloat(json, "life", 0.0f);
 		m_DepthOffset = MiniJSONUtil.GetSafeFloat(json, "depth", 0.0f);
 		m_MoveType = (MoveType)MiniJSONUtil.GetSafeInt(json, "move", 0);
-		m_AttackId = MiniJSONUtil.GetSafeString(json, "atk", string.Empty);
+		m_AttackId = MiniJSONUtil.GetSafeString(json, "atk", appObject.ATTACKID);
 		m_AirHeight = MiniJSONUtil.GetSafeFloat(json, "airH", 0.0f);
 		m_AirRange = MiniJSONUtil.GetSafeFloat(json, "airR", 0.0f);
 		if (MiniJSONUtil.GetSafeInt(json, "left", 0) != 0) { SetDispDircLeft(); }

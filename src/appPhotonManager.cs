@@ -31,6 +31,7 @@ public class appPhotonManager : MonoBehaviour
 	public const byte EVENT_TEAM_REMOVE = 12;		// チームから外す
 
 	private const string APP_ID = "app";		// Photon のアプリID
+	private const string ROOM_VERSION = "1.0.0.0";	// ルームのバージョン (appHomeQuestMultiView.IsValidRoom が確かめる値)
 
 	private static appPhotonManager m_Instance = null;
 	private static string m_MasterServerAddress = string.Empty;
@@ -235,6 +236,7 @@ public class appPhotonManager : MonoBehaviour
 		m_Client.AppId = APP_ID;
 		m_Client.AppVersion = appGameManager.VERSION;
 		m_Client.MasterServerAddress = masterServer;
+		m_Client.LocalPlayer.NickName = m_PlayerName;
 		m_Client.onCustomEvent = OnCustomEvent;
 		m_Error = false;
 		m_Disconnecting = false;
@@ -273,11 +275,12 @@ public class appPhotonManager : MonoBehaviour
 		if (m_Client == null) return;
 
 		ExitGames.Client.Photon.Hashtable props = new ExitGames.Client.Photon.Hashtable();
-		props["ver"] = appGameManager.VERSION;
+		props["ver"] = ROOM_VERSION;
 		if (pass >= 0) props["pass"] = pass;
 		props["owner"] = appPlayerPrefs.GetUuid();
 		props["name"] = m_PlayerName;
-		props["user_id"] = appPlayerPrefs.GetUserId();
+		props["userId"] = appPlayerPrefs.GetUserId();
+		props["quest_id"] = 0L;		// appPhotonUtil.SetQuestId writes only an existing key
 		props["seed"] = UnityEngine.Random.Range(-65535, 65535);
 		string quest = appCommon.instance.valueList.GetFieldString("quest");
 		props["quest"] = quest ?? string.Empty;
@@ -288,7 +291,7 @@ public class appPhotonManager : MonoBehaviour
 		options.IsVisible = true;
 		options.IsOpen = true;
 		options.CustomRoomProperties = props;
-		options.CustomRoomPropertiesForLobby = new string[] { "ver", "pass", "owner", "name", "user_id", "quest", "map" };
+		options.CustomRoomPropertiesForLobby = new string[] { "ver", "pass", "owner", "name", "userId", "quest", "map" };
 
 		m_Client.isOperationFailed = false;
 		string roomName = appPlayerPrefs.GetUuid() + "_" + DateTime.UtcNow.Ticks.ToString();

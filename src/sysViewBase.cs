@@ -104,17 +104,19 @@ public class sysViewBase {
 	private bool m_Closing = false;
 	// 上にビューが積まれたためにクローズした(戻った時に開き直す)
 	private bool m_ClosedByCover = false;
+	// 読み込みか開く途中で main に着いていない(その途中で idle に来たら開く)
+	private bool m_OpenPending = false;
 
 	//============================================================================================================
 	public sysViewBase( string id ) {
 		m_Id = id;
 
 		// 基本ステート(番号は State の値)
-		m_State.AddState( STATE_IDLE,	StateIdle_Begin,	StateIdle_Main,		StateIdle_End );
+		m_State.AddState( STATE_IDLE,	_StateIdle_Begin,	StateIdle_Main,		StateIdle_End );
 		m_State.AddState( STATE_INIT,	StateInit_Begin,	StateInit_Main,		StateInit_End );
 		m_State.AddState( STATE_LOAD,	_StateLoad_Begin,	StateLoad_Main,		StateLoad_End );
 		m_State.AddState( STATE_OPEN,	_StateOpen_Begin,	StateOpen_Main,		StateOpen_End );
-		m_State.AddState( STATE_MAIN,	StateMain_Begin,	StateMain_Main,		StateMain_End );
+		m_State.AddState( STATE_MAIN,	_StateMain_Begin,	StateMain_Main,		StateMain_End );
 		m_State.AddState( STATE_CLOSE,	_StateClose_Begin,	StateClose_Main,	StateClose_End );
 		m_State.SetChangeCallback( StateChange );
 	}
@@ -318,6 +320,7 @@ public class sysViewBase {
 	// コントローラーからクローズを要求する
 	internal void RequestClose( bool byCover ) {
 		m_ClosedByCover = byCover;
+		m_OpenPending = false;
 		int cur = m_State.GetCurrentState();
 		if ( cur == State.INIT || cur == State.LOAD || cur < 0 ) {
 			// まだ開いていないので閉じる処理はしない
@@ -378,7 +381,13 @@ public class sysViewBase {
 	protected virtual void StateChange( sysStateMachine state ) {
 	}
 
-	// 状態：アイドル
+	// 状態：アイドル(読み込みか開く途中から来たら開く)
+	private void _StateIdle_Begin( sysStateMachine state ) {
+		StateIdle_Begin( state );
+		if ( m_OpenPending && !m_Closing ) {
+			state.RequestState( STATE_OPEN );
+		}
+	}
 	protected virtual void StateIdle_Begin( sysStateMachine state ) {
 	}
 	protected virtual void StateIdle_Main( sysStateMachine state ) {
@@ -397,6 +406,7 @@ public class sysViewBase {
 
 	// 状態：読み込み(要求が全て終わったらオープンへ)
 	private void _StateLoad_Begin( sysStateMachine state ) {
+		m_OpenPending = true;
 		m_OpenEnd = false;
 		m_CloseEnd = false;
 		StateLoad_Begin( state );
@@ -413,6 +423,7 @@ public class sysViewBase {
 
 	// 状態：オープン
 	private void _StateOpen_Begin( sysStateMachine state ) {
+		m_OpenPending = true;
 		m_OpenEnd = false;
 		m_CloseEnd = false;
 		StateOpen_Begin( state );
@@ -426,7 +437,11 @@ public class sysViewBase {
 		m_OpenEnd = true;
 	}
 
-	// 状態：メイン
+	// 状態：メイン(開き終わった)
+	private void _StateMain_Begin( sysStateMachine state ) {
+		m_OpenPending = false;
+		StateMain_Begin( state );
+	}
 	protected virtual void StateMain_Begin( sysStateMachine state ) {
 	}
 	protected virtual void StateMain_Main( sysStateMachine state ) {

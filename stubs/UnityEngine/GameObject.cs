@@ -98,7 +98,10 @@ namespace UnityEngine
 					if( rt != null && rt != componentType && GetComponent(rt) == null ) AddComponent(rt);
 				}
 			}
-			Component c = (Component)Activator.CreateInstance(componentType, true);
+			// as Unity: the component is bound to its object before its constructor runs
+			Component c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(componentType);
+			c.m_GameObject = this;
+			componentType.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null);
 			AttachComponent(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if( mb != null ) EngineHost.Refresh(mb);

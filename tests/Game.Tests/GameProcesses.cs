@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
@@ -26,7 +27,7 @@ namespace Game.Tests
 		{
 			Port = FreePort();
 			Folder = Directory.CreateTempSubdirectory("game-test-").FullName;
-			m_Process = Start("GameServer.dll", "--port " + Port + " --state \"" + StateFile + "\" " + string.Join(" ", args), null, m_Log);
+			m_Process = Start("GameServer.dll", "--port " + Port + " --data \"" + DataFolder() + "\" --state \"" + StateFile + "\" " + string.Join(" ", args), null, m_Log);
 			using( HttpClient http = new HttpClient() )
 			{
 				for( int i = 0; i < 300; i++ )
@@ -79,6 +80,8 @@ namespace Game.Tests
 				WorkingDirectory = AppContext.BaseDirectory,
 			};
 			if( persist != null ) info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persist;
+			// Unity's download cache (WWW.LoadFromCacheOrDownload, Caching) goes with the run's data, not beside the build.
+			if( persist != null ) info.Environment["UNITY_TEMPORARY_CACHE_PATH"] = Path.Combine(persist, "TemporaryCache");
 			Process p = new Process { StartInfo = info };
 			DataReceivedEventHandler add = (s, e) => { if( e.Data != null ) lock( log ) log.AppendLine(e.Data); };
 			p.OutputDataReceived += add;
@@ -87,6 +90,12 @@ namespace Game.Tests
 			p.BeginOutputReadLine();
 			p.BeginErrorReadLine();
 			return p;
+		}
+
+		/// <summary>The repository's data/ folder, two levels above this source file.</summary>
+		static string DataFolder([CallerFilePath] string here = "")
+		{
+			return Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "data"));
 		}
 
 		static int FreePort()
