@@ -144,33 +144,34 @@ class Script
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	/// <summary>An object by its path under a root (whole path or its end), active ones first.</summary>
+	/// <summary>An object by its path under a root (whole path or its end), active ones first; of several
+	/// active ones under a root, the last (the panel created last, drawn on top: a view left open under a
+	/// newer one keeps its buttons active).</summary>
 	public static GameObject Find(string path)
 	{
 		path = path.Trim('/');
 		GameObject inactive = null;
 		foreach( GameObject root in EngineHost.GetRootObjects() )
 		{
-			GameObject found = Find(root.transform, root.name, path, ref inactive);
+			GameObject found = null;
+			Find(root.transform, root.name, path, ref found, ref inactive);
 			if( found != null ) return found;
 		}
 		return inactive;
 	}
 
-	static GameObject Find(Transform t, string full, string path, ref GameObject inactive)
+	static void Find(Transform t, string full, string path, ref GameObject found, ref GameObject inactive)
 	{
 		if( full == path || full.EndsWith("/" + path, StringComparison.Ordinal) )
 		{
-			if( t.gameObject.activeInHierarchy ) return t.gameObject;
-			if( inactive == null ) inactive = t.gameObject;
+			if( t.gameObject.activeInHierarchy ) found = t.gameObject;
+			else if( inactive == null ) inactive = t.gameObject;
 		}
 		for( int i = 0; i < t.childCount; i++ )
 		{
 			Transform c = t.GetChild(i);
-			GameObject found = Find(c, full + "/" + c.name, path, ref inactive);
-			if( found != null ) return found;
+			Find(c, full + "/" + c.name, path, ref found, ref inactive);
 		}
-		return null;
 	}
 }
 

@@ -7,4 +7,5 @@ namespace XeSys.Gfx {}
 namespace appInput {}
 namespace GameEnum {}
 namespace ObjExtends {}
+namespace Unit.CharacterData.SkillData {}
 namespace UnityEditor {}

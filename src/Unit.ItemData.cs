@@ -19,8 +19,3 @@ namespace Unit
 		}
 	}
 }
-
-// The result view also names this namespace in a using directive; nothing in it is used.
-namespace Unit.CharacterData.SkillData
-{
-}

@@ -112,6 +112,40 @@ public class appChara : appObject
 	}
 
 	/// <summary>
+	/// ロード開始：モデルのバンドル（prefabs/chara/ファイル名）を読む（ボス・召喚は派生側で読む）
+	/// </summary>
+	protected override void StateLoad_Begin( sysStateMachine state )
+	{
+		base.StateLoad_Begin( state );
+		appObjectData.AssetBase asset = ( m_ElementBase != null && m_ElementBase.dataBase != null ) ? m_ElementBase.dataBase.GetAsset() : null;
+		if( asset != null && !string.IsNullOrEmpty( asset.GetFileName() ) )
+		{
+			m_LoadRequest = appAsset.loader.Load( true, "prefabs/chara/" + asset.GetFileName() );
+		}
+	}
+
+	/// <summary>
+	/// セットアップ開始：読んだバンドルからモデルを生成して子にする
+	/// </summary>
+	protected override void StateSetup_Begin( sysStateMachine state )
+	{
+		base.StateSetup_Begin( state );
+		if( m_LoadRequest == null || m_Model != null ) { return; }
+		appObjectData.AssetBase asset = m_ElementBase.dataBase.GetAsset();
+		string name = ( asset != null && !string.IsNullOrEmpty( asset.GetObjectName() ) ) ? asset.GetObjectName() : asset.GetFileName();
+		GameObject prefab = m_LoadRequest.LoadObject<GameObject>( name + ".prefab" );
+		if( prefab == null )
+		{
+			appDebugMenu.LogError( "モデルが存在しません > " + GetId() + ": " + name );
+			return;
+		}
+		m_Model = Instantiate( prefab ) as GameObject;
+		m_Model.transform.parent = transform;
+		m_Model.transform.localPosition = Vector3.zero;
+		SetupModel();
+	}
+
+	/// <summary>
 	/// セットアップ終了：被ダメージ判定と標準の攻撃判定を有効にする（ボス・召喚は派生側で切り替える）
 	/// </summary>
 	protected override void StateSetup_End( sysStateMachine state )
@@ -119,6 +153,18 @@ public class appChara : appObject
 		base.StateSetup_End( state );
 		SetDamageHitEnable( true );
 		SetDefaultAttackActivate();
+	}
+
+	/// <summary>
+	/// 死亡：死亡行動へ移る（ボスは派生側で自前の死亡行動を要求する）
+	/// </summary>
+	protected override void OnDead()
+	{
+		base.OnDead();
+		if( !RequestAction( appCharaAction.Type.DEAD ) )
+		{
+			RequestActionForce( appCharaAction.Type.DEAD );
+		}
 	}
 
 	/// <summary>

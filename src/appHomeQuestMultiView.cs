@@ -2078,8 +2078,10 @@ public class appHomeQuestMultiView : sysViewBase
 					m_OpenCloseRoom.Initialize(m_BtnContainerRoom.RootObject);
 				}
 
-				ObjectsInitialize();
+				// The slot buttons are bound while the lobby and room are still shown: ObjectsInitialize
+				// hides them, and a hidden slot is neither found nor gets its hold component woken.
 				BindEvent();
+				ObjectsInitialize();
 
 				SetPhase(Phase.LOAD_UIWAIT);
 				break;

@@ -194,10 +194,15 @@ public class appObjectElement
 
 	public virtual void Release()
 	{
+		if (m_Gambit != null)
+		{
+			m_Gambit.Release();
+			m_Gambit = null;
+		}
 	}
 
 	/// <summary>
-	/// 破棄：オーナーを消し、ステージから外す
+	/// 破棄：オーナー（オブジェクト）を消す。要素はステージに残る（外すのは appStageSetting.DestroyElement）
 	/// </summary>
 	public virtual void Destroy()
 	{
@@ -206,15 +211,6 @@ public class appObjectElement
 			m_ObjectLayer.Destroy(m_Owner);
 		}
 		m_Owner = null;
-		if (m_StageSetting != null)
-		{
-			m_StageSetting.RemoveElement(this);
-		}
-		if (m_Gambit != null)
-		{
-			m_Gambit.Release();
-			m_Gambit = null;
-		}
 	}
 
 	/// <summary>

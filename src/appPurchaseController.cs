@@ -1,8 +1,8 @@
-// Stand-in for the store (in-app billing): not rebuilt. It lists the products of appProductParam; a purchase never completes and answers unpaid.
+// Stand-in for the store (in-app billing): not rebuilt. It lists the products of appProductParam; a purchase never completes and answers unpaid, unless a test's own call sets otherwise.
 using System.Collections.Generic;
 
 /// <summary>
-/// 課金管理 (ストアの代わり: 商品一覧は appProductParam, 購入は常に未払いで終わる)
+/// 課金管理 (ストアの代わり: 商品一覧は appProductParam, 購入はテストが設定しない限り未払いで終わる)
 /// </summary>
 public class appPurchaseController
 {

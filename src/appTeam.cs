@@ -144,7 +144,6 @@ public class appTeam
 	private int m_DeadCount = 0;
 	private Dictionary<int, float> m_AreaTimes = new Dictionary<int, float>();
 	private Dictionary<int, int> m_AreaRanks = new Dictionary<int, int>();
-	private bool m_BossAppearAlert = false;
 	private int m_EnergyBombChargeCount = 0;
 	private int m_EnergyBombPoint = 0;
 	private Dictionary<int, appConditionProcessor.ParamInfo> m_Buffers = new Dictionary<int, appConditionProcessor.ParamInfo>();
@@ -154,6 +153,9 @@ public class appTeam
 	private bool m_GuardBuff = false;
 
 	public appStageSetting stageSetting;
+	// 戦闘中のドロップ（ヘイト・興奮）判定：ローカルチームだけが持ち、マップを読み終えたら始める
+	public appFlexibleDroper flexibleDroper;
+	private bool m_DroperStarted = false;
 	public appEnergyBombController energyBombCtrl;
 	public WeatherController weatherCtrl;
 	public bool isDisp = true;
@@ -171,11 +173,13 @@ public class appTeam
 		m_ObjectLayer = layer;
 		m_Clone = clone;
 		stageSetting = new appStageSetting();
+		m_CheckPoint = new appCheckPoint(this);
 	}
 
 	public void Initialize()
 	{
 		stageSetting.Initialize(this);
+		m_CheckPoint.Initialize();
 		for (int i = 0; i < m_Players.Count; i++)
 		{
 			m_Players[i].Initialize();
@@ -184,6 +188,12 @@ public class appTeam
 
 	public void Release()
 	{
+		if (flexibleDroper != null)
+		{
+			flexibleDroper.Release();
+			flexibleDroper = null;
+		}
+		m_DroperStarted = false;
 		for (int i = 0; i < m_Players.Count; i++)
 		{
 			m_Players[i].Release();
@@ -194,6 +204,20 @@ public class appTeam
 	public void Update()
 	{
 		if (stageSetting != null) { stageSetting.Update(); }
+		m_CheckPoint.Update();
+		if (!m_Clone && stageSetting != null && stageSetting.GetAreaInfos() != null && stageSetting.GetAreaInfos().Length > 0)
+		{
+			if (flexibleDroper == null)
+			{
+				flexibleDroper = new appFlexibleDroper(this);
+			}
+			if (!m_DroperStarted)
+			{
+				flexibleDroper.Initialize();
+				m_DroperStarted = true;
+			}
+			flexibleDroper.Update();
+		}
 		for (int i = 0; i < m_Players.Count; i++)
 		{
 			m_Players[i].Update();
@@ -351,19 +375,23 @@ public class appTeam
 	#endregion
 
 	#region チェックポイント
-	public void AddCheckPointBossAppear(int areaIndex, float time) { }
-	public void AddCheckPointBossAppearAlert() { m_BossAppearAlert = true; }
-	public bool IsBossApperAlert() { return m_BossAppearAlert; }
-	public void AddCheckPointBossDizzy(int areaIndex) { }
-	public void AddCheckPointBossEscapeMulti_NotLocal(int areaIndex, float time) { }
-	public void AddCheckPointClearTime(int areaIndex, float time) { m_AreaTimes[areaIndex] = time; }
-	public void AddCheckPointRanking(int areaIndex) { }
-	public void AddCheckPointTresure(int areaIndex, float time) { }
-	public void AddCheckPointWaveMoving(int areaIndex) { }
-	public void AddCheckPointWaveStart(int areaIndex, int num) { }
-	public void EnableCheckPointBossEscapeMultiLocal(int areaIndex, float time) { }
-	public void EnableCheckPointBossEscapeSolo() { }
-	public void RemoveCheckPointWindow(appCheckPoint.WindowMode mode, appCheckPoint.Type type) { }
+	// チェックポイント（旗・ボス出現・警告・ウェーブ表示など）の記録と表示の順番待ち
+	private appCheckPoint m_CheckPoint;
+	public appCheckPoint checkPoint { get { return m_CheckPoint; } }
+	public void AddCheckPointBossAppear(int areaIndex, float time) { m_CheckPoint.AddBossAppear(areaIndex, time); }
+	public void AddCheckPointBossAppearAlert() { m_CheckPoint.AddEnableAlert(); }
+	// 警告表示が順番待ちか表示中の間は true
+	public bool IsBossApperAlert() { return m_CheckPoint.IsContainsLog(appCheckPoint.WindowMode.ALERT); }
+	public void AddCheckPointBossDizzy(int areaIndex) { m_CheckPoint.AddBossDizzy(areaIndex); }
+	public void AddCheckPointBossEscapeMulti_NotLocal(int areaIndex, float time) { m_CheckPoint.AddBossEscape_MultiNotLocal(areaIndex, time); }
+	public void AddCheckPointClearTime(int areaIndex, float time) { m_AreaTimes[areaIndex] = time; m_CheckPoint.AddEnableClearTime(areaIndex, time); }
+	public void AddCheckPointRanking(int areaIndex) { m_CheckPoint.AddEnableRanking(areaIndex); }
+	public void AddCheckPointTresure(int areaIndex, float time) { m_CheckPoint.AddTresure(areaIndex, time); }
+	public void AddCheckPointWaveMoving(int areaIndex) { m_CheckPoint.AddWaveMoving(areaIndex); }
+	public void AddCheckPointWaveStart(int areaIndex, int num) { m_CheckPoint.AddWaveStart(areaIndex, num); }
+	public void EnableCheckPointBossEscapeMultiLocal(int areaIndex, float time) { m_CheckPoint.AddEnableBossEscape_MultiLocal(areaIndex, time); }
+	public void EnableCheckPointBossEscapeSolo() { m_CheckPoint.AddEnableBossEscapeSolo(); }
+	public void RemoveCheckPointWindow(appCheckPoint.WindowMode mode, appCheckPoint.Type type) { m_CheckPoint.Remove(mode, type); }
 	#endregion
 
 	#region 能力アクション

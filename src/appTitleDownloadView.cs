@@ -128,8 +128,7 @@ public class appTitleDownloadView : sysViewBase {
 
     //! [ステート]待機-ダウンロード
     protected virtual void StateMain_Download() {
-        // Polled every frame until downloading stops; the OKボタン event is then sent each frame, and
-        // its handler does nothing.
+        // Polled every frame until downloading stops; the OKボタン event then pops the view.
         if( appAsset.instance.IsDownloading() ){
             return;
         }

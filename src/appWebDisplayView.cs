@@ -1,3 +1,4 @@
+// Stand-in for the in-app web view (appWebDisplayView): no page is shown; the URL is logged and Close returns.
 using UnityEngine;
 
 /// <summary>

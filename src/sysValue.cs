@@ -236,12 +236,15 @@ public class sysValue {
 	/// 値を初期値に戻す(キー・型・グループと UI の結び付きは残す)
 	/// </summary>
 	public void Reset() {
-		m_Bool		= false;
-		m_Int		= 0;
-		m_Float		= 0.0f;
-		m_Vector2	= Vector2.zero;
-		m_Vector3	= Vector3.zero;
-		m_Vector4	= Vector4.zero;
+		// The owners call this from Awake (NGUIButtonHoldExtention, UIButtonViewMessage, NGUIWindowBase),
+		// which runs only when an object bound while inactive is first activated: the values set at
+		// binding (e.g. a list icon's "iconId") must survive it, so only the unused slots are cleared.
+		if ( type != Type.Bool ) m_Bool = false;
+		if ( type != Type.Int ) m_Int = 0;
+		if ( type != Type.Float ) m_Float = 0.0f;
+		if ( type != Type.Vector2 ) m_Vector2 = Vector2.zero;
+		if ( type != Type.Vector3 ) m_Vector3 = Vector3.zero;
+		if ( type != Type.Vector4 ) m_Vector4 = Vector4.zero;
 		if ( type != Type.String ) {
 			m_String = string.Empty;
 		}

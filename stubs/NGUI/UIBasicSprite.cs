@@ -42,12 +42,6 @@ public abstract class UIBasicSprite : UIWidget
 	[SerializeField] protected bool mInvert = false;
 	[SerializeField] protected Flip mFlip = Flip.Nothing;
 
-	public AdvancedType centerType = AdvancedType.Sliced;
-	public AdvancedType leftType = AdvancedType.Sliced;
-	public AdvancedType rightType = AdvancedType.Sliced;
-	public AdvancedType bottomType = AdvancedType.Sliced;
-	public AdvancedType topType = AdvancedType.Sliced;
-
 	public virtual Type type
 	{
 		get { return mType; }

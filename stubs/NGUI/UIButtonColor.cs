@@ -53,13 +53,6 @@ public class UIButtonColor : UIWidgetContainer
 		set { enabled = value; }
 	}
 
-	public void ResetDefaultColor() { defaultColor = mStartingColor; }
-
-	public void CacheDefaultColor()
-	{
-		if (!mInitDone) OnInit();
-	}
-
 	protected virtual void Start()
 	{
 		if (!mInitDone) OnInit();

@@ -46,7 +46,6 @@ public class UICamera : MonoBehaviour
 		public bool dragStarted = false;
 
 		public float deltaTime { get { return touchBegan ? 0f : Time.realtimeSinceStartup - pressTime; } }
-		public bool isOverUI { get { return current != null; } }
 	}
 
 	// Every enabled event camera.
@@ -62,7 +61,6 @@ public class UICamera : MonoBehaviour
 	public static bool inputHasFocus = false;
 	public static bool isDragging = false;
 	public static GameObject genericEventHandler;
-	public static GameObject fallThrough;
 
 	static GameObject mHover;
 	static GameObject mSelected;
@@ -70,18 +68,10 @@ public class UICamera : MonoBehaviour
 
 	public EventType eventType = EventType.UI_2D;
 	public bool allowMultiTouch = true;
-	public bool useMouse = true;
-	public bool useTouch = true;
-	public bool useKeyboard = true;
-	public bool useController = true;
-	public float mouseDragThreshold = 4f;
 	public float mouseClickThreshold = 10f;
-	public float touchDragThreshold = 40f;
 	public float touchClickThreshold = 40f;
 
 	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
-
-	public static bool isOverUI { get { return mHover != null; } }
 
 	// The object the pointer is over.
 	public static GameObject hoveredObject
@@ -337,20 +327,5 @@ public class UICamera : MonoBehaviour
 	public static void Select(GameObject go)
 	{
 		selectedObject = go;
-	}
-
-	// Forgets any press, drag, hover and focus (e.g. between scenes).
-	public static void ResetInput()
-	{
-		mTouch.pressed = null;
-		mTouch.dragged = null;
-		mTouch.current = null;
-		mTouch.last = null;
-		mTouch.dragStarted = false;
-		mTouch.pressStarted = false;
-		mHover = null;
-		mSelected = null;
-		inputHasFocus = false;
-		isDragging = false;
 	}
 }

@@ -12,10 +12,7 @@ public class UIDragObject : MonoBehaviour
 	}
 
 	public Transform target;
-	public UIPanel panelRegion;
-	public Vector3 scrollMomentum = Vector3.zero;
 	public bool restrictWithinPanel = false;
-	public UIRect contentRect = null;
 	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 	public float momentumAmount = 35f;
 
@@ -116,11 +113,5 @@ public class UIDragObject : MonoBehaviour
 		{
 			mMomentum = Vector3.zero;
 		}
-	}
-
-	public void CancelMovement()
-	{
-		mMomentum = Vector3.zero;
-		mPressed = false;
 	}
 }

@@ -103,17 +103,6 @@ public class UIGrid : UIWidgetContainer
 		ResetPosition(GetChildList());
 	}
 
-	public bool RemoveChild(Transform t)
-	{
-		List<Transform> list = GetChildList();
-		if (list.Remove(t))
-		{
-			ResetPosition(list);
-			return true;
-		}
-		return false;
-	}
-
 	public static int SortByName(Transform a, Transform b) { return string.Compare(a.name, b.name); }
 	public static int SortHorizontal(Transform a, Transform b) { return a.localPosition.x.CompareTo(b.localPosition.x); }
 	public static int SortVertical(Transform a, Transform b) { return b.localPosition.y.CompareTo(a.localPosition.y); }

@@ -53,13 +53,11 @@ public class UIInput : MonoBehaviour
 
 	public UILabel label;
 	public InputType inputType = InputType.Standard;
-	public OnReturnKey onReturnKey = OnReturnKey.Default;
 	public KeyboardType keyboardType = KeyboardType.Default;
 	public bool hideInput = false;
 	public Validation validation = Validation.None;
 	public int characterLimit = 0;
 	public string savedAs;
-	public GameObject selectOnTab;
 	public Color activeTextColor = Color.white;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -151,8 +149,6 @@ public class UIInput : MonoBehaviour
 	{
 		if (selection == this) isSelected = false;
 	}
-
-	public void RemoveFocus() { isSelected = false; }
 
 	// Types text at the end, as a keyboard would: each character is validated and the limit kept.
 	public void Insert(string text)

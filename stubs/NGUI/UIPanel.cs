@@ -26,7 +26,6 @@ public class UIPanel : UIRect
 	[SerializeField] int mSortingOrder = 0;
 
 	public RenderQueue renderQueue = RenderQueue.Automatic;
-	public int startingRenderQueue = 3000;
 
 	// Widgets registered with this panel.
 	[NonSerialized] public List<UIWidget> widgets = new List<UIWidget>();
@@ -105,8 +104,6 @@ public class UIPanel : UIRect
 			}
 		}
 	}
-
-	public bool hasClipping { get { return mClipping == UIDrawCall.Clipping.SoftClip || mClipping == UIDrawCall.Clipping.ConstrainButDontClip; } }
 
 	public Vector2 clipOffset
 	{
@@ -248,8 +245,6 @@ public class UIPanel : UIRect
 
 	// Nothing is drawn: these only mark the panel as changed.
 	public void Refresh() { mChanged = true; }
-	public void SetDirty() { mChanged = true; }
-	public void RebuildAllDrawCalls() { mChanged = true; }
 
 	protected override void OnEnable()
 	{

@@ -15,14 +15,9 @@ public class UIRoot : MonoBehaviour
 	public static List<UIRoot> list = new List<UIRoot>();
 
 	public Scaling scalingStyle = Scaling.Constrained;
-	public int manualWidth = 1280;
 	public int manualHeight = 720;
 	public int minimumHeight = 320;
 	public int maximumHeight = 1536;
-	public bool fitWidth = false;
-	public bool fitHeight = true;
-	public bool adjustByDPI = false;
-	public bool shrinkPortraitUI = false;
 
 	// Height of the UI in virtual pixels.
 	public int activeHeight

@@ -41,7 +41,6 @@ public class UIScrollView : MonoBehaviour
 	public float momentumAmount = 35f;
 	public UIProgressBar horizontalScrollBar;
 	public UIProgressBar verticalScrollBar;
-	public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
 	public Vector2 customMovement = new Vector2(1f, 0f);
 	public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
 
@@ -365,22 +364,6 @@ public class UIScrollView : MonoBehaviour
 		SetDragAmount(pv.x, 1f - pv.y, true);
 	}
 
-	// Moves the content to match the scroll bars.
-	public void UpdatePosition()
-	{
-		if (!mIgnoreCallbacks && (horizontalScrollBar != null || verticalScrollBar != null))
-		{
-			mIgnoreCallbacks = true;
-			mCalculatedBounds = false;
-			Vector2 pv = NGUIMath.GetPivotOffset(contentPivot);
-			float x = horizontalScrollBar != null ? horizontalScrollBar.value : pv.x;
-			float y = verticalScrollBar != null ? verticalScrollBar.value : 1f - pv.y;
-			SetDragAmount(x, y, false);
-			UpdateScrollbars(true);
-			mIgnoreCallbacks = false;
-		}
-	}
-
 	public void OnScrollBar()
 	{
 		if (mIgnoreCallbacks) return;
@@ -401,15 +384,6 @@ public class UIScrollView : MonoBehaviour
 		co.y -= relative.y;
 		mPanel.clipOffset = co;
 		UpdateScrollbars(false);
-	}
-
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		if (mTrans == null) mTrans = transform;
-		Transform p = mTrans.parent;
-		Vector3 a = p != null ? p.InverseTransformPoint(absolute) : absolute;
-		Vector3 b = p != null ? p.InverseTransformPoint(Vector3.zero) : Vector3.zero;
-		MoveRelative(a - b);
 	}
 
 	// Pointer pressed (true) or released (false) on the content.

@@ -21,31 +21,6 @@ public class UISpriteData
 	public int paddingBottom = 0;
 
 	public bool hasBorder { get { return (borderLeft | borderRight | borderTop | borderBottom) != 0; } }
-	public bool hasPadding { get { return (paddingLeft | paddingRight | paddingTop | paddingBottom) != 0; } }
-
-	public void SetRect(int x, int y, int width, int height)
-	{
-		this.x = x;
-		this.y = y;
-		this.width = width;
-		this.height = height;
-	}
-
-	public void SetPadding(int left, int bottom, int right, int top)
-	{
-		paddingLeft = left;
-		paddingBottom = bottom;
-		paddingRight = right;
-		paddingTop = top;
-	}
-
-	public void SetBorder(int left, int bottom, int right, int top)
-	{
-		borderLeft = left;
-		borderBottom = bottom;
-		borderRight = right;
-		borderTop = top;
-	}
 
 	public void CopyFrom(UISpriteData sd)
 	{

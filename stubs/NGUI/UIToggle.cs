@@ -43,17 +43,6 @@ public class UIToggle : UIWidgetContainer
 		}
 	}
 
-	// The active toggle of a group.
-	public static UIToggle GetActiveToggle(int group)
-	{
-		for (int i = 0; i < list.size; ++i)
-		{
-			UIToggle t = list[i];
-			if (t != null && t.group == group && t.mIsActive) return t;
-		}
-		return null;
-	}
-
 	protected virtual void OnEnable() { if (!list.Contains(this)) list.Add(this); }
 	protected virtual void OnDisable() { list.Remove(this); }
 

@@ -65,8 +65,6 @@ public abstract class UITweener : MonoBehaviour
 		set { mFactor = Mathf.Clamp01(value); }
 	}
 
-	public bool isPlayingForward { get { return amountPerDelta >= 0f; } }
-
 	protected virtual void Reset()
 	{
 		if (!mStarted)
@@ -161,12 +159,6 @@ public abstract class UITweener : MonoBehaviour
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
-	public void RemoveOnFinished(EventDelegate del)
-	{
-		if (onFinished != null) onFinished.Remove(del);
-		if (mTemp != null) mTemp.Remove(del);
-	}
-
 	protected virtual void OnDisable() { mStarted = false; }
 
 	// Applies the tween at this factor, shaped by the method and the curve.
@@ -225,7 +217,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void Play() { Play(true); }
 	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
 
 	public void Play(bool forward)
 	{

@@ -255,12 +255,6 @@ public class UIWidget : UIRect
 		return panel;
 	}
 
-	public void ParentHasChanged()
-	{
-		CreatePanel();
-		mChanged = true;
-	}
-
 	protected virtual void Awake() { }
 
 	protected override void OnEnable()

@@ -54,7 +54,6 @@ namespace UnityEngine
 
 		public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; } }
 		public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
-		public bool animatePhysics { get { return m_AnimatePhysics; } set { m_AnimatePhysics = value; } }
 
 		// Setting it also sets every state's wrap mode.
 		public WrapMode wrapMode
@@ -94,14 +93,6 @@ namespace UnityEngine
 			return s != null && s.enabled;
 		}
 
-		public int GetClipCount() { return States.Count; }
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s != null ? s.m_Clip : null;
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null) return;
@@ -116,20 +107,6 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame) { AddClip(clip, newName); }
 		public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame) { AddClip(clip, newName); }
-
-		public void RemoveClip(string clipName)
-		{
-			AnimationState s = this[clipName];
-			if (s != null) States.Remove(s);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			States.RemoveAll(s => s.m_Clip == clip);
-			List<AnimationClip> clips = new List<AnimationClip>(m_Animations ?? new AnimationClip[0]);
-			clips.Remove(clip);
-			m_Animations = clips.ToArray();
-		}
 
 		// Plays the state; the others (of its layer, or all) stop. A state already playing keeps its time.
 		private bool PlayState(AnimationState target, PlayMode mode)
@@ -180,17 +157,6 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			if (s != null) s.StopAndRewind();
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in States) s.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null) s.time = 0f;
 		}
 
 		// Nothing to pose.

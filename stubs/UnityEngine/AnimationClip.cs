@@ -15,6 +15,5 @@ namespace UnityEngine
 		public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
 		public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 		public bool legacy { get { return m_Legacy; } set { m_Legacy = value; } }
-		public bool isLooping { get { return m_WrapMode == WrapMode.Loop || m_WrapMode == WrapMode.PingPong; } }
 	}
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
 		public int length { get { return m_Keys.Count; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
-		public WrapMode preWrapMode { get { return m_PreWrapMode; } set { m_PreWrapMode = value; } }
 		public WrapMode postWrapMode { get { return m_PostWrapMode; } set { m_PostWrapMode = value; } }
 
 		// Inserts the key in time order; -1 when a key already sits at that time.
@@ -61,15 +60,6 @@ namespace UnityEngine
 		}
 
 		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int i = AddKey(key);
-			return i;
-		}
-
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
 		public float Evaluate(float time)
 		{

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal float m_Weight = 1f;
 		internal int m_Layer;
 		internal WrapMode m_WrapMode = WrapMode.Default;
-		internal AnimationBlendMode m_BlendMode = AnimationBlendMode.Blend;
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
@@ -131,6 +130,5 @@ namespace UnityEngine
 
 		public float weight { get { return m_Weight; } set { m_Weight = value; } }
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
-		public AnimationBlendMode blendMode { get { return m_BlendMode; } set { m_BlendMode = value; } }
 	}
 }

@@ -67,24 +67,14 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string version = "1.0.0";
 		public static string bundleIdentifier = "jp.standin.game";
 		public static string identifier { get { return bundleIdentifier; } }
-		public static string productName = "Game";
-		public static string companyName = "StandIn";
-		public static string unityVersion { get { return "5.6.0f1"; } }
-		public static SystemLanguage systemLanguage = SystemLanguage.Japanese;
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isFocused { get { return true; } }
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; }
 
 		/// <summary>Nothing is opened: the address is logged.</summary>
@@ -107,9 +97,5 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) { EngineHost.RequestScene(name, false); }
 		public static void LoadLevel(int index) { EngineHost.RequestScene(EngineHost.SceneName(index), false); }
-		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.RequestScene(levelName, false); }
-		public static AsyncOperation LoadLevelAsync(int index) { return EngineHost.RequestScene(EngineHost.SceneName(index), false); }
-		public static void LoadLevelAdditive(string name) { EngineHost.RequestScene(name, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineHost.RequestScene(levelName, true); }
 	}
 }

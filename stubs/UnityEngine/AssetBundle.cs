@@ -65,16 +65,6 @@ namespace UnityEngine
 
 		public static AssetBundle LoadFromFile(string path) { return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null; }
 
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-		{
-			AssetBundleCreateRequest r = new AssetBundleCreateRequest();
-			r.m_AssetBundle = LoadFromFile(path);
-			r.SetDone();
-			return r;
-		}
-
-		public Object mainAsset { get { return m_Names.Count > 0 ? LoadEntry(m_Names[0]) : null; } }
-
 		public string[] GetAllAssetNames() { return m_Names.ToArray(); }
 
 		public bool Contains(string name) { return Find(name, null) != null; }

@@ -26,11 +26,8 @@ namespace UnityEngine
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public float pitch { get { return m_Pitch; } set { Refresh(); m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { Refresh(); m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public int priority { get { return m_Priority; } set { m_Priority = value; } }
-		public float spatialBlend { get { return m_SpatialBlend; } set { m_SpatialBlend = value; } }
-		public bool ignoreListenerPause { get { return m_IgnoreListenerPause; } set { m_IgnoreListenerPause = value; } }
 
 		private float ClipLength { get { return m_Clip != null ? m_Clip.length : 0f; } }
 
@@ -81,12 +78,6 @@ namespace UnityEngine
 
 		public void Play(ulong delay) { Play(); }
 
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			m_PlayTime = -delay * Mathf.Abs(m_Pitch);
-		}
-
 		public void Stop()
 		{
 			m_Playing = false;
@@ -101,13 +92,6 @@ namespace UnityEngine
 			m_Paused = true;
 		}
 
-		public void UnPause()
-		{
-			if (!m_Paused) return;
-			m_Paused = false;
-			m_PlayStamp = Time.time;
-		}
-
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -117,8 +101,5 @@ namespace UnityEngine
 			float end = Time.time + (p > 0f ? clip.length / p : 0f);
 			if (end > m_OneShotEnd) m_OneShotEnd = end;
 		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 }

@@ -9,9 +9,7 @@ namespace UnityEngine
 
 		public static bool ready { get { return true; } }
 		public static bool enabled { get; set; }
-		public static bool compressionEnabled { get; set; }
 		public static long maximumAvailableDiskSpace { get; set; } = 4L * 1024 * 1024 * 1024;
-		public static int expirationDelay { get; set; } = 150 * 24 * 3600;
 
 		public static long spaceOccupied
 		{
@@ -31,7 +29,5 @@ namespace UnityEngine
 			if( Directory.Exists(CacheFolder) ) Directory.Delete(CacheFolder, true);
 			return true;
 		}
-
-		public static bool IsVersionCached(string url, int version) { return File.Exists(WWW.CacheFile(url, version)); }
 	}
 }

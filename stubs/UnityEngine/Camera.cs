@@ -50,17 +50,12 @@ namespace UnityEngine
 			}
 		}
 
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
 		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-		public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-		public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
 		public float depth { get { return m_Depth; } set { m_Depth = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
 		public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-		public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
 
 		// Normalised viewport rectangle on the screen.
 		public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
@@ -70,9 +65,6 @@ namespace UnityEngine
 			get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); }
 			set { m_Rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
-
-		public int pixelWidth { get { return (int)(m_Rect.width * Screen.width); } }
-		public int pixelHeight { get { return (int)(m_Rect.height * Screen.height); } }
 
 		public float aspect
 		{
@@ -84,8 +76,6 @@ namespace UnityEngine
 			}
 			set { m_Aspect = value; }
 		}
-
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		// World to camera space (camera space looks along +z here; scale is ignored).
 		private Vector3 ToLocal(Vector3 world)
@@ -173,8 +163,6 @@ namespace UnityEngine
 				return flip * m;
 			}
 		}
-
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		public Matrix4x4 projectionMatrix
 		{

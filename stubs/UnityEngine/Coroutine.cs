@@ -94,7 +94,6 @@ namespace UnityEngine
 	{
 		internal Object[] m_Assets;
 		public Object asset { get { return m_Assets != null && m_Assets.Length > 0 ? m_Assets[0] : null; } }
-		public Object[] allAssets { get { return m_Assets; } }
 	}
 
 	public class AssetBundleCreateRequest : AsyncOperation

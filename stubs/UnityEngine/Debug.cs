@@ -5,9 +5,6 @@ namespace UnityEngine
 {
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-		public static bool developerConsoleVisible { get; set; }
-
 		static void Write(string kind, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -17,16 +14,10 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write("Log", message); }
 		public static void Log(object message, Object context) { Write("Log", message); }
-		public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write("Log", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning", message); }
 		public static void LogWarning(object message, Object context) { Write("Warning", message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning", string.Format(format, args)); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write("Warning", string.Format(format, args)); }
 		public static void LogError(object message) { Write("Error", message); }
 		public static void LogError(object message, Object context) { Write("Error", message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error", string.Format(format, args)); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write("Error", string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write("Exception", exception); }
 		public static void LogException(Exception exception, Object context) { Write("Exception", exception); }
 
@@ -39,6 +30,5 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		private static Color s_Color = Color.white;
 		private static Color s_BackgroundColor = Color.white;
-		private static Color s_ContentColor = Color.white;
 		private static bool s_Enabled = true;
 		private static int s_Depth = 0;
 		private static GUISkin s_Skin;
@@ -14,7 +13,6 @@ namespace UnityEngine
 
 		public static Color color { get { return s_Color; } set { s_Color = value; } }
 		public static Color backgroundColor { get { return s_BackgroundColor; } set { s_BackgroundColor = value; } }
-		public static Color contentColor { get { return s_ContentColor; } set { s_ContentColor = value; } }
 		public static bool enabled { get { return s_Enabled; } set { s_Enabled = value; } }
 		public static int depth { get { return s_Depth; } set { s_Depth = value; } }
 		public static Matrix4x4 matrix { get { return s_Matrix; } set { s_Matrix = value; } }
@@ -35,7 +33,6 @@ namespace UnityEngine
 		public static void Label(Rect position, Texture image) { }
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, string text, GUIStyle style) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static bool Button(Rect position, string text) { return false; }
 		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 		public static bool Button(Rect position, Texture image) { return false; }
@@ -47,16 +44,9 @@ namespace UnityEngine
 		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return selected; }
 		public static string TextField(Rect position, string text) { return text; }
 		public static string TextField(Rect position, string text, int maxLength) { return text; }
-		public static string TextArea(Rect position, string text) { return text; }
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
-		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
 		public static void EndScrollView() { }
-		public static void BeginGroup(Rect position) { }
-		public static void EndGroup() { }
-		public static void FocusControl(string name) { }
-		public static void SetNextControlName(string name) { }
-		public static string GetNameOfFocusedControl() { return ""; }
 	}
 
 	public class GUIStyleState
@@ -119,11 +109,6 @@ namespace UnityEngine
 		public GUIStyleState active { get { return m_Active; } set { m_Active = value; } }
 		public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
-		public bool wordWrap { get { return m_WordWrap; } set { m_WordWrap = value; } }
-		public bool richText { get { return m_RichText; } set { m_RichText = value; } }
-		public float fixedWidth { get { return m_FixedWidth; } set { m_FixedWidth = value; } }
-		public float fixedHeight { get { return m_FixedHeight; } set { m_FixedHeight = value; } }
 
 		// Height of one line of text: the font size, or Unity's default font's 13 pixels.
 		public float lineHeight { get { return m_FontSize > 0 ? m_FontSize : 13f; } }
@@ -151,10 +136,7 @@ namespace UnityEngine
 		public GUIStyle button { get { return m_Button; } set { m_Button = value; } }
 		public GUIStyle box { get { return m_Box; } set { m_Box = value; } }
 		public GUIStyle toggle { get { return m_Toggle; } set { m_Toggle = value; } }
-		public GUIStyle textField { get { return m_TextField; } set { m_TextField = value; } }
-		public GUIStyle textArea { get { return m_TextArea; } set { m_TextArea = value; } }
 		public GUIStyle window { get { return m_Window; } set { m_Window = value; } }
-		public GUIStyle[] customStyles { get { return m_CustomStyles; } set { m_CustomStyles = value ?? new GUIStyle[0]; } }
 
 		// The style of that name (case ignored); Unity's error style, a plain one, when there is none.
 		public GUIStyle GetStyle(string styleName)

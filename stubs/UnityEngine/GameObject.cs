@@ -345,15 +345,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach( GameObject go in EngineHost.SceneGameObjects() )
-			{
-				if( go.m_Tag == tag && go.activeInHierarchy ) list.Add(go);
-			}
-			return list.ToArray();
-		}
 	}
 }

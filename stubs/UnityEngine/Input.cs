@@ -99,16 +99,10 @@ namespace UnityEngine
 		// ---- read by the game ----
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-		public static bool mousePresent { get { return true; } }
-		public static bool touchSupported { get { return true; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool simulateMouseWithTouches { get; set; }
 		public static int touchCount { get { return s_Touches.Length; } }
 		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static string inputString { get { return string.Empty; } }
 
 		public static bool GetMouseButton(int button) { return s_MouseFrame[button]; }
 		public static bool GetMouseButtonDown(int button) { return s_MouseFrame[button] && !s_MouseFramePrev[button]; }
@@ -120,12 +114,7 @@ namespace UnityEngine
 		public static bool GetKey(string name) { KeyCode k; return System.Enum.TryParse(name, true, out k) && GetKey(k); }
 		public static bool GetKeyDown(string name) { KeyCode k; return System.Enum.TryParse(name, true, out k) && GetKeyDown(k); }
 		public static bool GetKeyUp(string name) { KeyCode k; return System.Enum.TryParse(name, true, out k) && GetKeyUp(k); }
-		public static bool anyKey { get { return s_KeysFrame.Count > 0 || s_MouseFrame[0]; } }
-		public static bool anyKeyDown { get { return GetMouseButtonDown(0) || GetKeyDown(KeyCode.Escape) || GetKeyDown(KeyCode.Return); } }
 		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
 		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
 	}
 }

@@ -19,29 +19,12 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32) return "";
-			return s_Names[layer] ?? "";
-		}
-
 		// -1 when no layer has that name.
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < 32; i++)
 				if (s_Names[i] != null && s_Names[i] == layerName) return i;
 			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l != -1) mask |= 1 << l;
-			}
-			return mask;
 		}
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
 		public float range { get { return m_Range; } set { m_Range = value; } }
-		public float spotAngle { get { return m_SpotAngle; } set { m_SpotAngle = value; } }
 		public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
 	}
 }

@@ -45,13 +45,6 @@ namespace UnityEngine
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
-		public bool HasProperty(string name)
-		{
-			return m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name) || m_Textures.ContainsKey(name);
-		}
 
 		public void SetColor(string name, Color value) { m_Colors[name] = value; }
 		public Color GetColor(string name)
@@ -73,16 +66,6 @@ namespace UnityEngine
 		public void SetInt(string name, int value) { m_Floats[name] = value; }
 		public int GetInt(string name) { return (int)GetFloat(name); }
 
-		public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
-		public Vector4 GetVector(string name)
-		{
-			Vector4 v;
-			if (m_Vectors.TryGetValue(name, out v)) return v;
-			Color c;
-			if (m_Colors.TryGetValue(name, out c)) return c;
-			return Vector4.zero;
-		}
-
 		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 		public Texture GetTexture(string name)
 		{
@@ -102,16 +85,6 @@ namespace UnityEngine
 		{
 			Vector2 v;
 			return m_TextureScales.TryGetValue(name, out v) ? v : Vector2.one;
-		}
-
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			m_Colors = new Dictionary<string, Color>(mat.m_Colors);
-			m_Floats = new Dictionary<string, float>(mat.m_Floats);
-			m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
-			m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
-			m_TextureOffsets = new Dictionary<string, Vector2>(mat.m_TextureOffsets);
-			m_TextureScales = new Dictionary<string, Vector2>(mat.m_TextureScales);
 		}
 	}
 }

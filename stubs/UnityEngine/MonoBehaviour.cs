@@ -46,17 +46,9 @@ namespace UnityEngine
 			return EngineHost.StartCoroutine(this, e, methodName);
 		}
 
-		[Obsolete] public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
-		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, routine, null, null); }
-		public void StopCoroutine(Coroutine routine) { if( routine != null ) EngineHost.StopCoroutines(this, null, routine, null); }
-		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, null, null, methodName); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null, null, null); }
-
 		// ---- invoke ----
 
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
 		public bool IsInvoking() { return EngineHost.IsInvoking(this, null); }

@@ -26,8 +26,6 @@ namespace UnityEngine
 		internal string m_Name = string.Empty;
 		readonly int m_InstanceID;
 
-		public HideFlags hideFlags;
-
 		public Object()
 		{
 			m_InstanceID = s_NextInstanceID++;
@@ -97,9 +95,6 @@ namespace UnityEngine
 			EngineHost.DestroyNow(obj);
 		}
 
-		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
 		/// <summary>The root of the target's hierarchy survives scene loads.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -130,11 +125,6 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			foreach( Object o in EngineHost.EnumerateSceneObjects(typeof(T), false) ) list.Add((T)o);
 			return list.ToArray();
-		}
-
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			return new List<Object>(EngineHost.EnumerateSceneObjects(type, true)).ToArray();
 		}
 	}
 }

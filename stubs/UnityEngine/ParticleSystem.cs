@@ -25,20 +25,10 @@ namespace UnityEngine
 		public float m_Stamp = 0f;
 
 		public ParticleSystemSimulationSpace simulationSpace { get { return m_SimulationSpace; } set { m_SimulationSpace = value; } }
-		public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-		public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
-		public float startSpeed { get { return m_StartSpeed; } set { m_StartSpeed = value; } }
-		public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
 		public float startDelay { get { return m_StartDelay; } set { m_StartDelay = value; } }
-		public float startRotation { get { return m_StartRotation; } set { m_StartRotation = value; } }
 		public float duration { get { return m_Duration; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-		public float emissionRate { get { return m_EmissionRate; } set { m_EmissionRate = value; } }
-		public float playbackSpeed { get { return m_PlaybackSpeed; } set { Refresh(); m_PlaybackSpeed = value; } }
-		public float gravityModifier { get { return m_GravityModifier; } set { m_GravityModifier = value; } }
-		public int maxParticles { get { return m_MaxParticles; } set { m_MaxParticles = value; } }
-		public int particleCount { get { return 0; } }
 
 		private void Refresh()
 		{
@@ -61,7 +51,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { Refresh(); return m_Playing && !m_Paused; } }
 		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { Refresh(); return !m_Playing; } }
 		public bool IsAlive() { return isPlaying; }
 		public bool IsAlive(bool withChildren) { return isPlaying; }
 
@@ -108,7 +97,6 @@ namespace UnityEngine
 
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
 		public void Simulate(float t) { Simulate(t, true, true); }
 		public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 		public void Simulate(float t, bool withChildren, bool restart)

@@ -25,12 +25,8 @@ namespace UnityEngine
 	public class Physics2D
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		private static bool s_QueriesHitTriggers = true;
-
-		public static bool queriesHitTriggers { get { return s_QueriesHitTriggers; } set { s_QueriesHitTriggers = value; } }
-		public static bool raycastsHitTriggers { get { return s_QueriesHitTriggers; } set { s_QueriesHitTriggers = value; } }
 
 		// The enabled colliders of active objects in the layers of the mask, by increasing z.
 		private static List<Collider2D> Candidates(int layerMask)

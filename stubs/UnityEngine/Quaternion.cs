@@ -79,16 +79,6 @@ namespace UnityEngine
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
 		}
 
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			if (s < 1E-04f) axis = new Vector3(1f, 0f, 0f);
-			else axis = new Vector3(q.x / s, q.y / s, q.z / s);
-		}
-
 		// Rotation by z degrees about z, then x about x, then y about y.
 		public static Quaternion Euler(float x, float y, float z)
 		{
@@ -105,8 +95,6 @@ namespace UnityEngine
 		}
 
 		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
-
-		public void SetEulerAngles(float x, float y, float z) { this = Euler(x, y, z); }
 
 		private static float WrapDegrees(float a)
 		{
@@ -191,9 +179,6 @@ namespace UnityEngine
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
-		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 a = Vector3.Normalize(fromDirection), b = Vector3.Normalize(toDirection);
@@ -208,8 +193,6 @@ namespace UnityEngine
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
 		}
-
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
 
 		public static float Angle(Quaternion a, Quaternion b)
 		{
@@ -250,13 +233,6 @@ namespace UnityEngine
 		}
 
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f) return to;
-			return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
 
 		public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
 		{

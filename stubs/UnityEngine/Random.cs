@@ -26,8 +26,6 @@ namespace UnityEngine
 			set { s_State = value.s; }
 		}
 
-		public static void InitState(int seed) { s_State = seed; }
-
 		// Steps the state (LCG) and returns a mixed 32-bit value.
 		private static uint Next()
 		{

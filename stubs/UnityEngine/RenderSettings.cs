@@ -10,7 +10,6 @@ namespace UnityEngine
 		private static float s_FogStartDistance = 0f;
 		private static float s_FogEndDistance = 300f;
 		private static Color s_AmbientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-		private static float s_AmbientIntensity = 1f;
 
 		public static bool fog { get { return s_Fog; } set { s_Fog = value; } }
 		public static FogMode fogMode { get { return s_FogMode; } set { s_FogMode = value; } }
@@ -19,6 +18,5 @@ namespace UnityEngine
 		public static float fogStartDistance { get { return s_FogStartDistance; } set { s_FogStartDistance = value; } }
 		public static float fogEndDistance { get { return s_FogEndDistance; } set { s_FogEndDistance = value; } }
 		public static Color ambientLight { get { return s_AmbientLight; } set { s_AmbientLight = value; } }
-		public static float ambientIntensity { get { return s_AmbientIntensity; } set { s_AmbientIntensity = value; } }
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-		public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
 
 		// No mesh: an empty box at the object's position.
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }

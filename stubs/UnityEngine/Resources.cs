@@ -242,13 +242,5 @@ namespace UnityEngine
 			op.SetDone();
 			return op;
 		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-			foreach( var kv in new List<KeyValuePair<string, Object>>(s_Cache) )
-			{
-				if( ReferenceEquals(kv.Value, assetToUnload) ) s_Cache.Remove(kv.Key);
-			}
-		}
 	}
 }

@@ -15,14 +15,7 @@ namespace UnityEngine
 		}
 
 		public static string deviceModel { get { return "StandIn Device"; } }
-		public static string deviceName { get { return "standin"; } }
 		public static string operatingSystem { get { return "Android OS 7.0 / API-24"; } }
 		public static int systemMemorySize { get { return 4096; } }
-		public static int graphicsMemorySize { get { return 1024; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static string processorType { get { return "StandIn CPU"; } }
-		public static string graphicsDeviceName { get { return "StandIn GPU"; } }
-		public static bool supportsGyroscope { get { return false; } }
-		public static bool supportsVibration { get { return false; } }
 	}
 }

@@ -14,10 +14,7 @@ namespace UnityEngine
 
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
 		public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-		public int anisoLevel { get { return m_AnisoLevel; } set { m_AnisoLevel = value; } }
-		public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
 	}
 
 	public sealed class Texture2D : Texture
@@ -45,7 +42,6 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get { return m_Format; } }
-		public int mipmapCount { get { return m_MipMap ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(m_Width, m_Height)), 2)) : 1; } }
 
 		public static Texture2D whiteTexture
 		{
@@ -96,49 +92,6 @@ namespace UnityEngine
 			return p[y * m_Width + x];
 		}
 
-		public Color GetPixelBilinear(float u, float v)
-		{
-			return GetPixel((int)(u * m_Width), (int)(v * m_Height));
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Color[] p = Pixels();
-			Array.Copy(colors, p, Math.Min(colors.Length, p.Length));
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-
-		public Color[] GetPixels() { return (Color[])Pixels().Clone(); }
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] r = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					r[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return r;
-		}
-
-		public void SetPixels32(Color32[] colors)
-		{
-			Color[] p = Pixels();
-			for (int i = 0; i < p.Length && i < colors.Length; i++) p[i] = colors[i];
-		}
-
-		public Color32[] GetPixels32()
-		{
-			Color[] p = Pixels();
-			Color32[] r = new Color32[p.Length];
-			for (int i = 0; i < p.Length; i++) r[i] = p[i];
-			return r;
-		}
-
 		// Uploading does nothing here; the pixels stay as set.
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
@@ -163,8 +116,6 @@ namespace UnityEngine
 			m_MipMap = hasMipMap;
 			return Resize(width, height);
 		}
-
-		public byte[] EncodeToPNG() { return m_ImageData; }
 
 		// Takes the image's size from its PNG or JPEG header; anything else leaves an 8x8 texture and false.
 		public bool LoadImage(byte[] data)

@@ -26,14 +26,9 @@ namespace UnityEngine
 
 		public static float time { get { return s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
-		public static float smoothDeltaTime { get { return s_DeltaTime; } }
-		public static float unscaledTime { get { return s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_Realtime; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
-		public static float fixedTime { get { return s_Time; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static int renderedFrameCount { get { return s_FrameCount; } }
 
 		public static float timeScale
 		{
@@ -52,7 +47,5 @@ namespace UnityEngine
 			get { return s_MaximumDeltaTime; }
 			set { s_MaximumDeltaTime = value; }
 		}
-
-		public static int captureFramerate { get; set; }
 	}
 }

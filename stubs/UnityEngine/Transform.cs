@@ -77,19 +77,6 @@ namespace UnityEngine
 			m_Parent = null;
 		}
 
-		public void DetachChildren()
-		{
-			foreach( Transform c in m_Children.ToArray() ) c.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for( Transform t = this; t != null; t = t.m_Parent ) if( t == parent ) return true;
-			return false;
-		}
-
-		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : EngineHost.RootIndex(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if( m_Parent == null ) return;
@@ -99,9 +86,6 @@ namespace UnityEngine
 			if( index > list.Count ) index = list.Count;
 			list.Insert(index, this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		/// <summary>A descendant by name or by path "a/b/c" ("..": the parent).</summary>
 		public Transform Find(string name)
@@ -196,12 +180,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.LookRotation(value); }
 		}
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		// ---- conversions ----
@@ -227,14 +205,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-		public Vector3 TransformVector(Vector3 vector) { return rotation * Vector3.Scale(lossyScale, vector); }
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 p = Quaternion.Inverse(rotation) * vector;
-			Vector3 s = lossyScale;
-			return new Vector3(Div(p.x, s.x), Div(p.y, s.y), Div(p.z, s.z));
-		}
 
 		// ---- movement ----
 
@@ -266,13 +236,6 @@ namespace UnityEngine
 		{
 			if( relativeTo == Space.Self ) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target) { if( target != null ) LookAt(target.position, Vector3.up); }

@@ -125,11 +125,8 @@ namespace UnityEngine
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : m_Progress; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return m_Done && m_Bytes != null ? m_Bytes.Length : 0; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
-		public Dictionary<string, string> responseHeaders { get { return m_ResponseHeaders; } }
 
 		public string text
 		{
@@ -163,10 +160,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Texture2D textureNonReadable { get { return texture; } }
-
-		public void LoadImageIntoTexture(Texture2D tex) { if( tex != null ) tex.LoadImage(bytes); }
-
 		public void Dispose()
 		{
 			if( !m_Done ) m_Cancel.Cancel();
@@ -186,8 +179,6 @@ namespace UnityEngine
 
 		// ---- escaping ----
 
-		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-		public static string EscapeURL(string s, Encoding e) { return WebUtility.UrlEncode(s); }
 		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 		public static string UnEscapeURL(string s, Encoding e) { return WebUtility.UrlDecode(s); }
 	}

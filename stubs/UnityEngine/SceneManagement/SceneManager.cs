@@ -10,25 +10,13 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		internal string m_Name;
-		internal int m_Index;
 		public string name { get { return m_Name; } }
-		public int buildIndex { get { return m_Index; } }
 		public bool isLoaded { get { return m_Name != null; } }
 		public bool IsValid() { return m_Name != null; }
 	}
 
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene()
-		{
-			Scene s = new Scene();
-			s.m_Name = Application.loadedLevelName;
-			s.m_Index = Application.loadedLevel;
-			return s;
-		}
-
-		public static int sceneCountInBuildSettings { get { return Application.levelCount; } }
-
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineHost.RequestScene(sceneName, mode == LoadSceneMode.Additive); }
 		public static void LoadScene(int sceneBuildIndex) { EngineHost.RequestScene(EngineHost.SceneName(sceneBuildIndex), false); }

@@ -1,0 +1,298 @@
+// Home jobs J13-J19 (issue 13): each runs from the program's start through the title to home, then
+// through its screens with the runner's script against the server stand-in, and checks what the game
+// logged and what the server received.
+using System;
+using System.Linq;
+using System.Net.Http;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class H2Tests
+	{
+		// From the first start to the home screen: terms, title, name entry, tutorial skipped, news,
+		// the invitation prompt declined, the start present.
+		static readonly string[] ToHome =
+		{
+			"waitview constract",
+			"click Panel_Constract(Clone)/Agree",
+			"waitview titleMain",
+			"click TapLabel",
+			"waitview playerMake",
+			"type Input Tester",
+			"click btn_Decide",
+			"waitview tutorialskip",
+			"wait 1",
+			"click YesNo/Btn_Yes",
+			"waitview info",
+			"click btn_ok1",
+			"waitscene home",
+			"waitview invite",
+			"click MakeFriend/btn_MakeNo",
+			"wait 1",
+			"click EnableLater/btn_LaterOk",
+			"waitview startPresent",
+			"wait 1",
+			"click Banner/BnSingleButton",
+			"waitview homeMain",
+		};
+
+		static string Run(ServerProcess server, params string[] job)
+		{
+			string log = server.RunGame(null, ToHome.Concat(job).ToArray(), "--timeout", "30");
+			Assert.True(log.Contains("\nexit 0"), log);
+			return log;
+		}
+
+		// The server answered the API with success (10000).
+		static void Answered(ServerProcess server, params string[] apis)
+		{
+			string[] lines = server.Log.Split('\n');
+			foreach( string api in apis )
+				Assert.True(lines.Any(l => l.StartsWith("POST " + api + " ") && l.Contains("-> 10000")), "no answered " + api + "\n" + server.Log);
+		}
+
+		static void Seen(string log, params string[] parts)
+		{
+			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
+		}
+
+		[Fact]
+		public void J13_Gacha()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click Toggles/btn_gacha",
+					"waitview gachaTop",
+					"click GachaMain/Btn_Detail",
+					"waitview gachaDetail",
+					"click Panel_GachaDetail(Clone)/Btn_OK",
+					"wait 1",
+					"click Gacha_MONEY/Buttons/Btn01",
+					"waitview gachaConfirm",
+					"click SingleButton/SingleButton",
+					"waitview gachaDirection",
+					"drag Curtain/CurtainLeft -400 0",
+					"waitview gachaResult",
+					"wait 1",
+					"click Panel_GachaResult(Clone)/Btn_Return",
+					"wait 3");
+				Seen(log, "/gacha/play", "gachaDirection (appHomeGachaDirectionView) dropCrystals", "gachaResult (appHomeGachaResultView) wait");
+				Assert.Contains("gachaTop (appGachaTopView) main", log.Substring(log.LastIndexOf("Btn_Return")));
+				Answered(server, "/gacha/play");
+			}
+		}
+
+		[Fact]
+		public void J14_Shop()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click Toggles/btn_shop",
+					"waitview shopTop",
+					"click btn_recoverStm",
+					"waitview recoverConfirm",
+					"click DoubleButtons/DoubleButtonLeft",
+					"waitview staminaMax",
+					"click SingleButton/SingleButton",
+					"wait 1",
+					"click btn_extendBox",
+					"waitview extendConfirm",
+					"click DoubleButtons/DoubleButtonLeft",
+					"waitview extendSuccess",
+					"click SingleButton/SingleButton",
+					"wait 1",
+					"click btn_buyTicket",
+					"waitview buyTicket",
+					"click Panel_ShopTicketSelect(Clone)/Btn_Return",
+					"waitview shopTop",
+					"click btn_buyOrb",
+					"waitview ageVeification",
+					"click Btn_AgeOver20",
+					"wait 1",
+					"click Btn_Product01",
+					"wait 1");
+				Seen(log, "/money/use", "extendSuccess (appCommonWindowView) main", "buyTicket (appHomeShopTicketSelectView) main", "purchase > orb_5 : UNPAID");
+				Answered(server, "/money/use");
+			}
+		}
+
+		[Fact]
+		public void J15_Friends()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// Another player to find: the first user of this server, friend code 300100001.
+				using( HttpClient http = new HttpClient() )
+				{
+					http.PostAsync(server.Url + "/user/signup?uuid=h2-other-player&name=Other", new StringContent("")).Result.EnsureSuccessStatusCode();
+				}
+				string log = Run(server,
+					"click Toggles/btn_friend",
+					"waitview friendTop",
+					"click btn_search",
+					"waitview friendSearch",
+					"type Panel_FriendSearch(Clone)/Input 300100001",
+					"click Btn_Search",
+					"waitview searchResult",
+					"click Btn_Prefer",
+					"waitview friendRequest",
+					"click SingleButton/SingleButton",
+					"wait 1",
+					"click Panel_FriendSearch(Clone)/Btn_Return",
+					"waitview friendTop",
+					"click btn_list",
+					"waitview friendList",
+					"wait 1",
+					"click Panel_FriendList(Clone)/Close",
+					"waitview friendTop",
+					"click btn_request",
+					"waitview friendRequest",
+					"wait 1",
+					"click Panel_FriendList(Clone)/Close",
+					"waitview friendTop",
+					"click btn_invite",
+					"waitview friendInvite",
+					"click Btn_Line",
+					"wait 1");
+				Seen(log, "/friend/find", "/friend/apply", "friend LIST > 0", "friend REQUEST > 0", "/invitation/generate", "invitation > ");
+				Answered(server, "/friend/find", "/friend/apply", "/friend/list", "/invitation/generate");
+			}
+		}
+
+		[Fact]
+		public void J16_Mail()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click btn_mail",
+					"waitview mail",
+					"wait 1",
+					"click Panel_Mail(Clone)/Btn_Receive",
+					"wait 1",
+					"click Panel_Mail(Clone)/Close",
+					"wait 1");
+				Seen(log, "/mail/list", "mail > 1 mails", "/mail/set_statuses");
+				Assert.Contains("homeMain (appHomeMainView) main", log.Substring(log.LastIndexOf("Panel_Mail(Clone)/Close")));
+				Answered(server, "/mail/list", "/mail/set_statuses");
+			}
+		}
+
+		[Fact]
+		public void J17_MissionsAndCrowns()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click btn_mission",
+					"waitview mission",
+					"wait 1",
+					"click Panel_MissionHome(Clone)/Close",
+					"waitview homeMain",
+					"click btn_crown",
+					"waitview crownTutorial",
+					"click SingleButton/SingleButton",
+					"waitview crown",
+					"wait 1",
+					"click Panel_Crown(Clone)/Close",
+					"wait 1");
+				Seen(log, "mission (appHomeMissionView) main", "crown (appHomeCrownView) main");
+				Assert.Contains("homeMain (appHomeMainView) main", log.Substring(log.LastIndexOf("Panel_Crown(Clone)/Close")));
+			}
+		}
+
+		[Fact]
+		public void J18_News()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click btn_info",
+					"waitview info",
+					"click InfoItem01/Btn",
+					"waitview infoMsg",
+					"wait 1",
+					"click behindBack",
+					"wait 1",
+					"click Panel_Information(Clone)/btn_ok1",
+					"wait 1",
+					"click btn_mail",
+					"waitview mail");
+				Seen(log, "/information/list", "info (appInfomationView) detail", "infoMsg (appInfomationMsgView) main");
+				// Back on the list after the message, and home takes input again after OK.
+				Assert.Contains("info (appInfomationView) main", log.Substring(log.LastIndexOf("behindBack")));
+			}
+		}
+
+		[Fact]
+		public void J19_OtherMenu()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click Toggles/btn_other",
+					"waitview otherTop",
+					"click btn_option",
+					"waitview option",
+					"click Btn_NickName",
+					"waitview nickName",
+					"type NickNameWindow/Input Renamed",
+					"click NickNameWindow/Btn_Decision",
+					"waitview option",
+					"click Btn_Sound",
+					"waitview sound",
+					"click SoundWindow/Btn_Decision",
+					"waitview option",
+					"click Btn_AutoLock",
+					"waitview autoLock",
+					"click AutoLockWindow/CheckBox",
+					"click AutoLockWindow/Btn_Decision",
+					"waitview option",
+					"click Btn_SafeMode",
+					"waitview safeMode",
+					"click SafeModeWindow/CheckBox",
+					"click SafeModeWindow/Btn_Decision",
+					"waitview option",
+					"click Panel_OtherOption(Clone)/Btn_Return",
+					"waitview otherTop",
+					"click btn_gameInfo",
+					"waitview homeTips",
+					"wait 1",
+					"click Panel_TipsBack(Clone)/Btn_Return",
+					"wait 1",
+					"click btn_official",
+					"waitview official",
+					"click btn_officialSite",
+					"click Panel_OtherOfficial(Clone)/Btn_Return",
+					"waitview otherTop",
+					"click btn_support",
+					"waitview otherSuport",
+					"click Btn_Inquiry",
+					"click Panel_OtherSuport(Clone)/Btn_Return",
+					"waitview otherTop",
+					"click Panel_OtherTop(Clone)/btn_other",
+					"waitview otherInOther",
+					"click Btn_WartimeCareer",
+					"waitview wartimeCareer",
+					"click Btn_Title",
+					"waitview playerTitle",
+					"click Panel_PlayerTitle(Clone)/Btn_Return",
+					"waitview wartimeCareer",
+					"click Panel_WartimeCareer(Clone)/Btn_Return",
+					"waitview otherInOther",
+					"click Panel_OtherInOther(Clone)/Close",
+					"waitview otherTop",
+					"click btn_toTitle",
+					"waitscene title",
+					"waitview titleMain");
+				Seen(log, "/user/update", "Application.OpenURL: http://127.0.0.1/", "Application.OpenURL: http://127.0.0.1/inquiry?friend_code=",
+					"homeTips (appHomeOtherTipsView) main", "playerTitle (appHomePlayerTitleView) main");
+				Answered(server, "/user/update");
+				Seen(server.Log, "\"name\":\"Renamed\"");
+			}
+		}
+	}
+}
