@@ -12,6 +12,7 @@ using UnityEngine;
 /// Script lines, one command each ('#' comments):
 ///   click PATH | press PATH down|up | type PATH TEXT | submit PATH | drag PATH DX DY
 ///   touch X Y | flick X1 Y1 X2 Y2 | wait SECONDS | waitview VIEW_ID_OR_CLASS | waitscene NAME | log TEXT
+///   pause | resume (the app leaves for another app and comes back: OnApplicationPause)
 /// PATH is an object path under a root (the UI root, the scene or a singleton): the full path or its end
 /// ("Panel_Title(Clone)/TapLabel", "TapLabel"). Commands on objects wait (up to the timeout) for the
 /// object to be there and take input.
@@ -118,6 +119,11 @@ class Script
 			Console.WriteLine("[Script] submit " + Watch.PathOf(go));
 			return true;
 		}
+		case "pause":
+		case "resume":
+			EngineHost.SendApplicationPause(cmd == "pause");
+			Console.WriteLine("[Script] " + cmd);
+			return true;
 		case "touch":
 		{
 			float x = F(w[1]), y = F(w[2]);

@@ -1,7 +1,8 @@
 /// <summary>
-/// ボスの行動の基底（appCharaBossAction.Type で行動種別を参照する）
+/// キャラ型ボスの行動の基底：行動種別はキャラの行動種別（appCharaAction.Type）を使う
+/// （appCharaBoss は死亡行動などを appCharaAction.Type の番号で登録する）
 /// </summary>
-public class appCharaBossAction : appBossAction
+public class appCharaBossAction : appCharaAction
 {
 	public appCharaBossAction(string name, Type type, appChara owner) : base(name, type, owner)
 	{

@@ -264,7 +264,6 @@ public class appHomeGachaResultView : sysViewBase
 				m_BtnContainer = appUIUtil.SetupButtonContainer( request, "gachaResult" );
 				m_OpenClose = new appUiOpenCloseController();
 				m_OpenClose.Initialize( m_BtnContainer.RootObject );
-				m_BtnContainer.RootObject.SetActive( false );
 			}
 
 			if( m_Gets != null ) {
@@ -273,6 +272,9 @@ public class appHomeGachaResultView : sysViewBase
 				CreateClone( datas );
 				Setup( datas );
 				ButtonSetup();
+			}
+			if( m_BtnContainer != null ) {
+				m_BtnContainer.RootObject.SetActive( false );
 			}
 			state.proc = 30;
 			break;

@@ -12,11 +12,6 @@ public class appNativeUtil
 	// メンテナンスカウンタの保存キー
 	private const string NETWORK_COUNT_KEY = "network_maintenance_count";
 
-	// 送信中のデータ(ヘッダー作成まで保持)
-	private static int		s_ConnectType = 0;
-	private static string	s_QueryParam = string.Empty;
-	private static string	s_PostData = string.Empty;
-
 	//============================================================================================================
 	/// <summary>Zip復号キー(無し)</summary>
 	public static string GetZipKey()
@@ -40,27 +35,21 @@ public class appNativeUtil
 	/// <summary>通信方式 (0:GET 1:POST)</summary>
 	public static void SetNetworkConnectType( int type )
 	{
-		s_ConnectType = type;
 	}
 
 	/// <summary>GETのクエリ</summary>
 	public static void SetNetworkQueryParam( string query )
 	{
-		s_QueryParam = (query != null) ? query : string.Empty;
 	}
 
 	/// <summary>POSTの本文</summary>
 	public static void SetNetworkPostData( string data )
 	{
-		s_PostData = (data != null) ? data : string.Empty;
 	}
 
 	/// <summary>送信データの破棄</summary>
 	public static void FreeNetworkData()
 	{
-		s_ConnectType = 0;
-		s_QueryParam = string.Empty;
-		s_PostData = string.Empty;
 	}
 
 	/// <summary>

@@ -99,6 +99,14 @@ public class appTeam
 			return json;
 		}
 
+		/// <summary>
+		/// 内容から作るハッシュ (appHomeQuestMultiView はこれでチームの変化を見る)
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return Encode().Print().GetHashCode();
+		}
+
 		public void Decode(sysJson json)
 		{
 			list.Clear();

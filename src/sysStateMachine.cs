@@ -156,12 +156,8 @@ public class sysStateMachine {
 	/// ステートをすぐに設定する(今のステートの終了は呼ばない。開始は次の Update で呼ぶ)
 	/// </summary>
 	public void Reset( string name ) {
-		int id = GetStateId( name );
-		if ( id < 0 ) {
-			Debug.LogError( "sysStateMachine : state not found > " + name );
-			return;
-		}
-		Reset( id );
+		// 未登録の名前なら「ステートなし」から始める（後の要求で本当のステートへ入る）
+		Reset( GetStateId( name ) );
 	}
 
 	public void Reset( int id ) {

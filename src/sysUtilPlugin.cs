@@ -1,4 +1,4 @@
-// Stand-in for the game's native device plugin (sysUtilPlugin): version, UUID, clock, device names; URLs are only logged; the old app is the file old_app.bks under persistentDataPath (its text: the old app's migration answer, token=..&username=..&migRes=..&fid=..).
+// Stand-in for the game's native device plugin (sysUtilPlugin): version, UUID, clock, device names; URLs are only logged; the old app is the file old_app.bks under persistentDataPath (its text: the old app's migration answer, token=..&username=..&migRes=..&fid=..); the invite link the player came by is the file invitation.txt there (its text: the inviter's friend code).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -42,6 +42,9 @@ public class sysUtilPlugin
 	// 旧アプリのキーストアファイル(この端末に旧アプリがあるときだけ存在する)
 	private static string OldBKSPath { get { return Path.Combine( Application.persistentDataPath, "old_app.bks" ); } }
 
+	// 招待リンク(招待のURLからこの端末に来たときだけ存在する)
+	private static string InvitationPath { get { return Path.Combine( Application.persistentDataPath, "invitation.txt" ); } }
+
 	/// <summary>旧形式のキーストアファイルがあるか</summary>
 	public static bool IsExistOldBKS()
 	{
@@ -70,11 +73,19 @@ public class sysUtilPlugin
 	//------------------------------------------------------------------------------------------------------------
 	/// <summary>
 	/// URLを開く(記録のみ)。移行のURLで旧アプリがあれば、旧アプリからの戻りとして
-	/// その答えを PlayerPrefs (migrateProc, token, username, migRes, fid) に書く
+	/// その答えを PlayerPrefs (migrateProc, token, username, migRes, fid) に書く。
+	/// 招待のリダイレクトで招待リンクがあれば、URLスキームでの戻りとして招待者のコードを PlayerPrefs (inviteProc, invitation) に書く
 	/// </summary>
 	public static void OpenURL( string url )
 	{
 		appDebugMenu.Log( "sysUtilPlugin > OpenURL " + url );
+		if( url.EndsWith( "/redirect" ) && File.Exists( InvitationPath ) )
+		{
+			PlayerPrefs.SetString( "invitation", File.ReadAllText( InvitationPath ).Trim() );
+			PlayerPrefs.SetInt( "inviteProc", 1 );
+			appDebugMenu.Log( "sysUtilPlugin > returned from the invite link" );
+			return;
+		}
 		if( !url.Contains( "://migrate/" ) || !File.Exists( OldBKSPath ) ) return;
 
 		foreach( string pair in File.ReadAllText( OldBKSPath ).Trim().Split( '&' ) )

@@ -55,22 +55,32 @@ namespace Game.Tests
 		/// <summary>Runs the runner with a script (lines) against this server; returns its whole output.</summary>
 		public string RunGame(string persistFolder, string[] script, params string[] args)
 		{
+			return RunGameAsync(persistFolder, null, script, args).Result;
+		}
+
+		/// <summary>RunGame with extra environment variables, as a task (several runners can play at once).</summary>
+		public System.Threading.Tasks.Task<string> RunGameAsync(string persistFolder, System.Collections.Generic.IDictionary<string, string> env, string[] script, params string[] args)
+		{
 			string scriptFile = Path.Combine(Folder, "script-" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllLines(scriptFile, script);
 			StringBuilder log = new StringBuilder();
-			using( Process p = Start("Runner.dll", "--server " + Url + " --script \"" + scriptFile + "\" " + string.Join(" ", args), persistFolder ?? Path.Combine(Folder, "persist"), log) )
+			Process p = Start("Runner.dll", "--server " + Url + " --script \"" + scriptFile + "\" " + string.Join(" ", args), persistFolder ?? Path.Combine(Folder, "persist"), log, env);
+			return System.Threading.Tasks.Task.Run(() =>
 			{
-				if( !p.WaitForExit(180000) )
+				using( p )
 				{
-					p.Kill(true);
-					log.AppendLine("(runner killed after 180 s)");
+					if( !p.WaitForExit(180000) )
+					{
+						p.Kill(true);
+						log.AppendLine("(runner killed after 180 s)");
+					}
+					p.WaitForExit();
+					lock( log ) return log.ToString() + "\nexit " + (p.HasExited ? p.ExitCode : -1);
 				}
-				p.WaitForExit();
-				lock( log ) return log.ToString() + "\nexit " + (p.HasExited ? p.ExitCode : -1);
-			}
+			});
 		}
 
-		static Process Start(string dll, string args, string persist, StringBuilder log)
+		static Process Start(string dll, string args, string persist, StringBuilder log, System.Collections.Generic.IDictionary<string, string> env = null)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, dll) + "\" " + args)
 			{
@@ -82,6 +92,7 @@ namespace Game.Tests
 			if( persist != null ) info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persist;
 			// Unity's download cache (WWW.LoadFromCacheOrDownload, Caching) goes with the run's data, not beside the build.
 			if( persist != null ) info.Environment["UNITY_TEMPORARY_CACHE_PATH"] = Path.Combine(persist, "TemporaryCache");
+			if( env != null ) foreach( System.Collections.Generic.KeyValuePair<string, string> e in env ) info.Environment[e.Key] = e.Value;
 			Process p = new Process { StartInfo = info };
 			DataReceivedEventHandler add = (s, e) => { if( e.Data != null ) lock( log ) log.AppendLine(e.Data); };
 			p.OutputDataReceived += add;

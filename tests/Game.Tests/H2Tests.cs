@@ -2,8 +2,12 @@
 // through its screens with the runner's script against the server stand-in, and checks what the game
 // logged and what the server received.
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Game.Tests
@@ -52,6 +56,19 @@ namespace Game.Tests
 				Assert.True(lines.Any(l => l.StartsWith("POST " + api + " ") && l.Contains("-> 10000")), "no answered " + api + "\n" + server.Log);
 		}
 
+		// A call to the server as another player (its session), as the game makes them.
+		static string Post(ServerProcess server, string path, string session = null)
+		{
+			using( HttpClient http = new HttpClient() )
+			{
+				HttpRequestMessage req = new HttpRequestMessage(HttpMethod.Post, server.Url + path) { Content = new StringContent("") };
+				if( session != null ) req.Headers.Add("X-Session", session);
+				HttpResponseMessage res = http.Send(req);
+				res.EnsureSuccessStatusCode();
+				return res.Content.ReadAsStringAsync().Result;
+			}
+		}
+
 		static void Seen(string log, params string[] parts)
 		{
 			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
@@ -74,12 +91,14 @@ namespace Game.Tests
 					"click SingleButton/SingleButton",
 					"waitview gachaDirection",
 					"drag Curtain/CurtainLeft -400 0",
-					"waitview gachaResult",
+					"waitview newUnit",
 					"wait 1",
-					"click Panel_GachaResult(Clone)/Btn_Return",
+					"touch 100 100",
 					"wait 3");
-				Seen(log, "/gacha/play", "gachaDirection (appHomeGachaDirectionView) dropCrystals", "gachaResult (appHomeGachaResultView) wait");
-				Assert.Contains("gachaTop (appGachaTopView) main", log.Substring(log.LastIndexOf("Btn_Return")));
+				// The single draw's one unit, got for the first time: the result hands over to the new-unit screen.
+				Seen(log, "/gacha/play", "gachaDirection (appHomeGachaDirectionView) dropCrystals", "gachaResult (appHomeGachaResultView) singleDirectionWait",
+					"newUnit (appNewUnitView) endWait");
+				Assert.Contains("gachaTop (appGachaTopView) main", log.Substring(log.LastIndexOf("newUnit (appNewUnitView) endWait")));
 				Answered(server, "/gacha/play");
 			}
 		}
@@ -120,15 +139,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_Friends()
+		public async Task J15_Friends()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
-				// Another player to find: the first user of this server, friend code 300100001.
-				using( HttpClient http = new HttpClient() )
+				// Other players: Other (friend code 300100001) to find and apply to, whose invite link this device
+				// came by; Fan (100002), who applies to the game's player (100003) once it has logged in.
+				Directory.CreateDirectory(Path.Combine(server.Folder, "persist"));
+				File.WriteAllText(Path.Combine(server.Folder, "persist", "invitation.txt"), "300100001");
+				Post(server, "/user/signup?uuid=h2-other-player&name=Other");
+				Post(server, "/user/signup?uuid=h2-fan&name=Fan");
+				Task apply = Task.Run(() =>
 				{
-					http.PostAsync(server.Url + "/user/signup?uuid=h2-other-player&name=Other", new StringContent("")).Result.EnsureSuccessStatusCode();
-				}
+					for( int i = 0; i < 1200 && !server.Log.Contains("(user 100003)"); i++ ) Thread.Sleep(50);
+					Post(server, "/friend/apply?target_user_id=100003", JsonNode.Parse(Post(server, "/user/login?uuid=h2-fan"))["session_id"].ToString());
+				});
 				string log = Run(server,
 					"click Toggles/btn_friend",
 					"waitview friendTop",
@@ -143,13 +168,31 @@ namespace Game.Tests
 					"wait 1",
 					"click Panel_FriendSearch(Clone)/Btn_Return",
 					"waitview friendTop",
-					"click btn_list",
-					"waitview friendList",
+					// The invite link: away to the redirect and back, the inviter joined and befriended.
+					"click Toggles/btn_other",
+					"waitview otherTop",
+					"click btn_invite",
+					"waitview invite",
+					"click MakeFriend/btn_MakeYes",
 					"wait 1",
-					"click Panel_FriendList(Clone)/Close",
+					"pause",
+					"resume",
+					"wait 2",
+					"click BeFriend/btn_BeYes",
+					"wait 2",
+					"click Btn_Ok",
+					"waitview otherTop",
+					"click Toggles/btn_friend",
 					"waitview friendTop",
 					"click btn_request",
 					"waitview friendRequest",
+					"wait 1",
+					"click Btn_Accept",
+					"wait 1",
+					"click Panel_FriendList(Clone)/Close",
+					"waitview friendTop",
+					"click btn_list",
+					"waitview friendList",
 					"wait 1",
 					"click Panel_FriendList(Clone)/Close",
 					"waitview friendTop",
@@ -157,8 +200,10 @@ namespace Game.Tests
 					"waitview friendInvite",
 					"click Btn_Line",
 					"wait 1");
-				Seen(log, "/friend/find", "/friend/apply", "friend LIST > 0", "friend REQUEST > 0", "/invitation/generate", "invitation > ");
-				Answered(server, "/friend/find", "/friend/apply", "/friend/list", "/invitation/generate");
+				await apply;
+				Seen(log, "/friend/find", "/friend/apply", "returned from the invite link", "/invitation/join", "/friend/establish",
+					"friend REQUEST > 1", "/friend/accept", "friend REQUEST > 0", "friend LIST > 2", "/invitation/generate", "invitation > ");
+				Answered(server, "/friend/find", "/friend/apply", "/invitation/join", "/friend/establish", "/friend/accept", "/friend/list", "/invitation/generate");
 			}
 		}
 
@@ -190,6 +235,16 @@ namespace Game.Tests
 					"click btn_mission",
 					"waitview mission",
 					"wait 1",
+					// The first mission opens its URL; back in the app it is achieved, then its reward received.
+					"click MissonDetail/Btn_Receive",
+					"wait 1",
+					"pause",
+					"resume",
+					"wait 2",
+					"click MissonDetail/Btn_Receive",
+					"waitview achievementReceived",
+					"click SingleButton/SingleButton",
+					"wait 1",
 					"click Panel_MissionHome(Clone)/Close",
 					"waitview homeMain",
 					"click btn_crown",
@@ -197,10 +252,19 @@ namespace Game.Tests
 					"click SingleButton/SingleButton",
 					"waitview crown",
 					"wait 1",
+					// Rank 1 reaches the first crown: received with its reward.
+					"click btn_acquisition",
+					"wait 3",
+					"click btn_ok",
+					"wait 1",
 					"click Panel_Crown(Clone)/Close",
 					"wait 1");
-				Seen(log, "mission (appHomeMissionView) main", "crown (appHomeCrownView) main");
+				Seen(log, "mission (appHomeMissionView) main", "Application.OpenURL: http://127.0.0.1/follow?invitation_id=", "mission (appHomeMissionView) callAPI",
+					"/achievement/achieve", "/achievement/receive", "achievementReceived (appCommonWindowView) main",
+					"crown (appHomeCrownView) main", "/crown/receive", "crown (appHomeCrownView) rewardMain");
 				Assert.Contains("homeMain (appHomeMainView) main", log.Substring(log.LastIndexOf("Panel_Crown(Clone)/Close")));
+				Answered(server, "/achievement/achieve", "/achievement/receive", "/crown/receive");
+				Seen(File.ReadAllText(server.StateFile), "\"crown_reward_id\": 1");
 			}
 		}
 

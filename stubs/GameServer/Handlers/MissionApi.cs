@@ -10,7 +10,7 @@ static partial class Api
 		s.Route("/achievement/list", c => new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = new JsonArray() });
 		s.Route("/achievement/achieve", AchievementAchieve);
 		s.Route("/achievement/receive", AchievementReceive);
-		s.Route("/crown/progress", c => new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) });
+		s.Route("/crown/progress", c => { UpdateCrownProgress(c); return new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) }; });
 		s.Route("/crown/status", CrownStatus);
 		s.Route("/crown/receive", CrownReceive);
 	}
@@ -47,6 +47,20 @@ static partial class Api
 
 	static JsonArray CrownList(Ctx c, string list) { return c.Data.Tables.TryGetValue("crowns", out JsonNode n) ? J.A(n, list) : new JsonArray(); }
 
+	/// <summary>Crown progress: for each crown achievement current_value is the user's value for its condition_type
+	/// (1 rank, 2 coin, 5 orbs used, 6 friends; others 0); past_value is the value at the last receive.</summary>
+	static void UpdateCrownProgress(Ctx c)
+	{
+		foreach( JsonNode ca in CrownList(c, "crown_achievements") )
+		{
+			long id = J.L(ca, "id");
+			JsonObject p = J.Find(c.User.CrownAchievements, "crown_achievement_id", id);
+			if( p == null ) c.User.CrownAchievements.Add(p = new JsonObject { ["crown_achievement_id"] = id, ["past_value"] = 0 });
+			long type = J.L(ca, "condition_type");
+			p["current_value"] = type == 1 ? c.User.Get("rank") : type == 2 ? c.User.Get("coin") : type == 5 ? c.User.Get("consumed_money") : type == 6 ? c.User.Friends.Count : 0;
+		}
+	}
+
 	/// <summary>Abilities from the received crown rewards: each received reward listing an ability raises its level by one; the value is level_values[level].</summary>
 	static void UpdateCrownAbilities(Ctx c)
 	{
@@ -62,6 +76,7 @@ static partial class Api
 
 	static JsonObject CrownStatus(Ctx c)
 	{
+		UpdateCrownProgress(c);
 		UpdateCrownAbilities(c);
 		return new JsonObject
 		{
@@ -71,9 +86,19 @@ static partial class Api
 		};
 	}
 
-	/// <summary>Every crown reward whose require_crown_cnt is reached and not yet received is received; its items are given.</summary>
+	/// <summary>Each crown achievement level reached since the last receive (past_value &lt; value &lt;= current_value) adds its
+	/// crown_cnt to the user's crowns; then every crown reward whose require_crown_cnt is reached and not yet received is
+	/// received; its items are given.</summary>
 	static JsonObject CrownReceive(Ctx c)
 	{
+		UpdateCrownProgress(c);
+		foreach( JsonNode ca in CrownList(c, "crown_achievements") )
+		{
+			JsonObject p = J.Find(c.User.CrownAchievements, "crown_achievement_id", J.L(ca, "id"));
+			foreach( JsonNode v in J.A(ca, "condition_values") )
+				if( J.L(v, "value") > J.L(p, "past_value") && J.L(v, "value") <= J.L(p, "current_value") ) c.User.Add("crown_cnt", J.L(v, "crown_cnt"));
+			p["past_value"] = J.L(p, "current_value");
+		}
 		JsonArray got = new JsonArray();
 		foreach( JsonNode rw in CrownList(c, "crown_rewards") )
 		{

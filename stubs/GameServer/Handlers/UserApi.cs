@@ -117,6 +117,7 @@ static partial class Api
 	static JsonObject UserData(Ctx c)
 	{
 		User u = c.User;
+		UpdateCrownProgress(c);
 		return new JsonObject
 		{
 			["user_chars"] = J.Copy(u.Chars),
