@@ -95,6 +95,24 @@ public class appGameManager : sysGameManager
 	}
 
 	/// <summary>
+	/// 戦闘中（ソロ）にアプリが中断されたら、その場の中断データを保存する。
+	/// アプリがそのまま終了されても、次のタイトルで /quest/resume と再開ウィンドウから続きを始められる
+	/// </summary>
+	private void SuspendQuest()
+	{
+		if (sysSceneManager.instance == null || !appCommon.HasInstance()) return;
+		appGameScene game = sysSceneManager.instance.current as appGameScene;
+		if (game == null || game.viewController == null) return;
+		sysViewBase view = game.viewController.GetView("gameMain");
+		if (view == null || !view.isMainState) return;
+		if (appCommon.instance.battleInfo.isMultiPlay) return;
+		appTeam team = appTeamManager.localTeam;
+		if (team == null || team.stageSetting == null) return;
+		appPlayerPrefs.SetQuest(appStageSetting.Suspend(team.stageSetting));
+		appPlayerPrefs.SaveSuspend();
+	}
+
+	/// <summary>
 	/// アプリの中断/復帰
 	/// </summary>
 	void OnApplicationPause(bool pause)
@@ -103,6 +121,7 @@ public class appGameManager : sysGameManager
 		{
 			m_Paused = true;
 			m_PauseTime = Time.realtimeSinceStartup;
+			SuspendQuest();
 			return;
 		}
 		if (!m_Paused) return;

@@ -653,17 +653,28 @@ public class appObjectElement
 	}
 
 	/// <summary>
-	/// 中断保存：状態（ライフ・位置・オプション・AI）
+	/// 中断保存：状態（ライフ・オプション・表示）。"0" は要素の識別（guid）で、再開時はこのハッシュで要素を引き当てる。
+	/// 位置は保存しない（再開したエリアは配置どおりに始まる）
 	/// </summary>
 	public IDictionary OnSuspend()
 	{
 		IDictionary json = MiniJSONUtil.CreateDictionary();
+		json.Add("0", m_Guid ?? string.Empty);
 		json.Add("life", m_Life);
 		json.Add("opt", m_Option);
 		json.Add("disp", m_Disp);
-		json.Add("x", m_Pos.x);
-		json.Add("y", m_Pos.y);
 		return json;
+	}
+
+	/// <summary>
+	/// 再開：中断保存の状態（ライフ・オプション・表示）を戻す
+	/// </summary>
+	public void OnResume(IDictionary json)
+	{
+		if (json == null) { return; }
+		m_Life = MiniJSONUtil.GetSafeFloat(json, "life", m_Life);
+		m_Option = MiniJSONUtil.GetSafeInt(json, "opt", m_Option);
+		m_Disp = MiniJSONUtil.GetSafeBool(json, "disp", m_Disp);
 	}
 	#endregion
 

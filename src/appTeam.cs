@@ -321,7 +321,30 @@ public class appTeam
 		for (int i = 0; i < stageSetting.GetAreaNum(); i++) { stageSetting.CreateElement(i); }
 	}
 	public void LoadAreaObject(int areaIndex) { stageSetting.LoadAreaObject(areaIndex); }
-	public void Resume(appStageSetting.ResumeInfo info) { }
+	/// <summary>
+	/// 再開：各エリアの要素へ中断時の状態を戻し、エナジーボムのたまりを戻す
+	/// </summary>
+	public void Resume(appStageSetting.ResumeInfo info)
+	{
+		if (info.map_area_infos != null)
+		{
+			for (int i = 0; i < info.map_area_infos.Length && i < stageSetting.GetAreaNum(); i++)
+			{
+				appStageSetting.AreaInfo area = stageSetting.GetAreaInfo(i);
+				if (area == null || info.map_area_infos[i] == null) { continue; }
+				for (int j = 0; j < area.elements.Count; j++)
+				{
+					appObjectElement element = area.elements[j];
+					System.Collections.IDictionary data;
+					if (element != null && info.map_area_infos[i].TryGetValue((element.GetGuid() ?? string.Empty).GetHashCode(), out data))
+					{
+						element.OnResume(data);
+					}
+				}
+			}
+		}
+		SetEnergyBombChargeCount(info.player_energyBomb);
+	}
 
 	/// <summary>
 	/// プレイヤーのキャラクタ要素を作り、インスタンス化する

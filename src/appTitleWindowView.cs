@@ -3,8 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// タイトルの確認ウィンドウ (中断したクエストの再開)
-/// YES resumes: valueList "resume" = true and "quest" = the stored quest id, then the game scene.
-/// NO drops the stored quest and closes.
+/// A YES/NO system window asks. YES resumes: valueList "resume" = true and "quest" = the stored
+/// quest id, then the game scene. NO drops the stored quest and closes.
 /// </summary>
 public class appTitleWindowView : sysViewBase
 {
@@ -35,6 +35,22 @@ public class appTitleWindowView : sysViewBase
 		touchEvent.Initialize((int)TouchEvent.MAX);
 		touchEvent.SetProcess(0, TouchEvent.YES, OnYes);
 		touchEvent.SetProcess(0, TouchEvent.NO, OnNo);
+	}
+
+	// 確認ウィンドウ (はい: YES 再開する, いいえ: NO 再開しない)
+	protected override void StateMain_Begin(sysStateMachine state)
+	{
+		base.StateMain_Begin(state);
+		NGUIWindowBase window = appSystemWindow.Create(appSystemWindow.TYPE.HAVE_YESNO);
+		if (window == null) return;
+		appSystemWindow.SetTitleText(string.Empty);
+		appSystemWindow.SetMessageText("中断したクエストを再開しますか？");
+		window.valueList.SetField("yes", appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "yes"));
+		window.valueList.SetField("no", appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "no"));
+		window.SetChildActive("Close", false);
+		window.AddEvent(NGUIWindowBase.EVENT_YES, (NGUIWindowBase.EventDesc desc) => { touchEvent.Send(TouchEvent.YES); appSystemWindow.instance.Disactivate(); });
+		window.AddEvent(NGUIWindowBase.EVENT_NO, (NGUIWindowBase.EventDesc desc) => { touchEvent.Send(TouchEvent.NO); appSystemWindow.instance.Disactivate(); });
+		window.AddEvent(NGUIWindowBase.EVENT_CLOSED, (NGUIWindowBase.EventDesc desc) => { appSystemWindow.Destroy(); });
 	}
 
 	private bool OnYes(sysEventController.Message msg)

@@ -109,6 +109,26 @@ namespace Game.Tests
 			return Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "data"));
 		}
 
+		/// <summary>A copy of data/ (in a new temp folder) whose new players own eight units: a deck takes four.</summary>
+		public static string DataWithUnits()
+		{
+			string data = DataFolder();
+			string copy = Directory.CreateTempSubdirectory("game-data-").FullName;
+			foreach( string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories) )
+			{
+				string to = Path.Combine(copy, Path.GetRelativePath(data, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			string newUser = Path.Combine(copy, "server", "new_user.json");
+			System.Text.Json.Nodes.JsonObject json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			System.Text.Json.Nodes.JsonArray chars = new System.Text.Json.Nodes.JsonArray();
+			foreach( int id in new[] { 11102101, 11202101, 11302101, 11102101, 11202101, 11302101, 21102101, 11102101 } ) chars.Add(new System.Text.Json.Nodes.JsonObject { ["char_id"] = id });
+			json["chars"] = chars;
+			File.WriteAllText(newUser, json.ToJsonString());
+			return copy;
+		}
+
 		static int FreePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);

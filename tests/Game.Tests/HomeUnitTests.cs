@@ -32,31 +32,9 @@ namespace Game.Tests
 			return all.ToArray();
 		}
 
-		/// <summary>A copy of data/ whose new players own eight units (a sale keeps four, a deck takes four).</summary>
-		static string DataWithUnits([CallerFilePath] string source = "")
+		static string DataWithUnits()
 		{
-			string data = null;
-			foreach( string start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(source) } )
-			{
-				for( DirectoryInfo d = new DirectoryInfo(start); d != null && data == null; d = d.Parent )
-				{
-					if( Directory.Exists(Path.Combine(d.FullName, "data", "masters")) ) data = Path.Combine(d.FullName, "data");
-				}
-			}
-			string copy = Directory.CreateTempSubdirectory("game-data-").FullName;
-			foreach( string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories) )
-			{
-				string to = Path.Combine(copy, Path.GetRelativePath(data, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			string newUser = Path.Combine(copy, "server", "new_user.json");
-			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
-			JsonArray chars = new JsonArray();
-			foreach( int id in new[] { 11102101, 11202101, 11302101, 11102101, 11202101, 11302101, 21102101, 11102101 } ) chars.Add(new JsonObject { ["char_id"] = id });
-			json["chars"] = chars;
-			File.WriteAllText(newUser, json.ToJsonString());
-			return copy;
+			return ServerProcess.DataWithUnits();
 		}
 
 		static JsonObject SavedUser(ServerProcess server)

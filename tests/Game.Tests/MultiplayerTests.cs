@@ -30,7 +30,7 @@ namespace Game.Tests
 			"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
 			"waitview questTop", "click Btn_Normal", "waitview questList", "wait 1",
 			"click Btn_Stage01", "wait 2", "click Btn_Quest01", "wait 2", "click Btn_Multi",
-			"click LuckTutorial_Btn", "wait 1", "click Btn_Start",
+			"wait 2", "click LuckTutorial_Btn", "wait 1", "click Btn_Start",
 			"wait 25", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
 			"waitview checkStart", "click DoubleButtonLeft",
 			"waitscene game", "wait 20",
@@ -39,7 +39,7 @@ namespace Game.Tests
 		// Guest: the home MULTI button, deck select, START; the lobby lists the host's room; joins it.
 		static readonly string[] Guest = ToHome("Guest").Concat(new[]
 		{
-			"click btn_multi", "click LuckTutorial_Btn", "wait 1", "click Btn_Start",
+			"click btn_multi", "wait 2", "click LuckTutorial_Btn", "wait 1", "click Btn_Start",
 			"wait 10", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2", "click Panel_QuestMultiLobby(Clone)/Room01",
 			"waitscene game", "wait 20",
 		}).ToArray();

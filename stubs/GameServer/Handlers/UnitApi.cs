@@ -96,15 +96,35 @@ static partial class Api
 		return WithChars(c);
 	}
 
-	/// <summary>rules.json char_exchanges: [{id, char_id, items:[{item_type,item_id,cnt}]}]; the material units sent are used up.</summary>
+	/// <summary>
+	/// rules.json char_exchanges (appHomeParams.ExchangeParams by pattern id): [{id, char_id, cnt, exc_limit, need_rarity,
+	/// need_luck_one, need_luck_sum, items:[{item_type,item_id,cnt}]}]. The material units sent (rarity need_rarity or more,
+	/// luck need_luck_one or more each, need_luck_sum in all) are used up for cnt units of char_id, at most exc_limit times.
+	/// </summary>
 	static JsonObject CharExchange(Ctx c)
 	{
-		JsonObject ex = J.Find(J.A(c.Data.Rules, "char_exchanges"), "id", c.L("char_exchange_id"));
+		long exId = c.L("char_exchange_id");
+		JsonObject ex = J.Find(J.A(c.Data.Rules, "char_exchanges"), "id", exId);
 		if( ex == null ) return c.Fail(Server.INVALID_PARAMETER);
+		List<long> mats = c.Longs("material_user_char_ids");
+		long luckSum = 0;
+		foreach( long id in mats )
+		{
+			JsonObject m = c.User.Char(id);
+			if( m == null ) return c.Fail(Server.INVALID_PARAMETER);
+			long luck = J.L(m, "luck") + J.L(m, "bonus_luck") + J.L(m, "extend_luck");
+			if( c.Data.Rare(J.L(m, "char_id")) < J.L(ex, "need_rarity") || luck < J.L(ex, "need_luck_one") ) return c.Fail(Server.INVALID_PARAMETER);
+			luckSum += luck;
+		}
+		JsonArray counts = J.Arr(c.User.Data, "char_exchange_counts");
+		JsonObject done = J.Find(counts, "char_exchange_id", exId);
+		if( luckSum < J.L(ex, "need_luck_sum") || (J.L(ex, "exc_limit") > 0 && J.L(done, "count") >= J.L(ex, "exc_limit")) ) return c.Fail(Server.INVALID_PARAMETER);
 		foreach( JsonNode i in J.A(ex, "items") )
 			if( !TakeItem(c.User, J.L(i, "item_type"), J.L(i, "item_id"), J.L(i, "cnt")) ) return c.Fail(Server.INVALID_PARAMETER);
-		if( !RemoveChars(c, c.Longs("material_user_char_ids")) ) return c.Fail(Server.INVALID_PARAMETER);
-		AddChar(c, c.User, J.L(ex, "char_id"));
+		if( !RemoveChars(c, mats) ) return c.Fail(Server.INVALID_PARAMETER);
+		for( long n = 0; n < Math.Max(1, J.L(ex, "cnt", 1)); n++ ) AddChar(c, c.User, J.L(ex, "char_id"));
+		if( done == null ) counts.Add(new JsonObject { ["char_exchange_id"] = exId, ["count"] = 1 });
+		else done["count"] = J.L(done, "count") + 1;
 		return WithChars(c);
 	}
 
@@ -118,14 +138,14 @@ static partial class Api
 		return WithChars(c);
 	}
 
-	/// <summary>evolution_items row's exchange {exchange_id, require_cnt}: require_cnt of item exchange_id (type 6) become one evolution_item_id.</summary>
+	/// <summary>evolution_items row's exchange {exchange_id, require_cnt}: require_cnt of item evolution_item_id (type 6) become one exchange_id.</summary>
 	static JsonObject ItemExchange(Ctx c)
 	{
 		long id = c.L("evolution_item_id");
 		JsonObject row = J.Find(c.Data.Table("evolution_items"), "id", id);
 		JsonNode b = row?["exchange"];
-		if( b == null || J.L(b, "exchange_id") == 0 || !TakeItem(c.User, 6, J.L(b, "exchange_id"), J.L(b, "require_cnt", 1)) ) return c.Fail(Server.INVALID_PARAMETER);
-		GiveItem(c, c.User, 6, id, 1);
+		if( b == null || J.L(b, "exchange_id") == 0 || !TakeItem(c.User, 6, id, J.L(b, "require_cnt", 1)) ) return c.Fail(Server.INVALID_PARAMETER);
+		GiveItem(c, c.User, 6, J.L(b, "exchange_id"), 1);
 		return WithUser(c);
 	}
 

@@ -32,7 +32,7 @@ static partial class Api
 		s.Route("/user/get", c => WithUser(c));
 		s.Route("/user/update", c => { c.User.Data["name"] = c.Str("name"); return WithUser(c); });
 		s.Route("/user/set_leader_char", SetLeader);
-		s.Route("/user/set_first_char", SetLeader);
+		s.Route("/user/set_first_char", SetFirstChar);
 		s.Route("/user/quest_statuses", c => new JsonObject { ["user_quest_groups"] = J.Copy(c.User.QuestGroups) });
 		s.Route("/user_data/get", UserData);
 		s.Route("/char/list", c => new JsonObject { ["user_chars"] = J.Copy(c.User.Chars) });
@@ -112,6 +112,18 @@ static partial class Api
 		if( c.User.Char(id) == null ) return c.Fail(Server.INVALID_PARAMETER);
 		c.User.Set("leader_user_char_id", id);
 		return WithUser(c);
+	}
+
+	/// <summary>The tutorial is skipped: the first unit becomes the leader and the tutorial quest (appPlayerPrefs.tutorialQuestId) counts as cleared.</summary>
+	static JsonObject SetFirstChar(Ctx c)
+	{
+		JsonObject r = SetLeader(c);
+		if( c.Result != Server.OK || !c.Data.Quest(61000101, out JsonObject stage, out JsonObject quest, out int index) ) return r;
+		long stageId = J.L(stage, "id");
+		JsonObject group = J.Find(c.User.QuestGroups, "stage_id", stageId);
+		if( group == null ) { group = new JsonObject { ["stage_id"] = stageId, ["clear_flags"] = 0, ["best_clear_times"] = new JsonArray() }; c.User.QuestGroups.Add(group); }
+		group["clear_flags"] = J.L(group, "clear_flags") | (1L << index);
+		return r;
 	}
 
 	static JsonObject UserData(Ctx c)
