@@ -34,7 +34,9 @@ namespace Game.Tests
 				{
 					try
 					{
-						if( http.GetAsync(Url + "/version").Result.StatusCode == HttpStatusCode.OK ) return;
+						// No connection before the server says it listens: a connection that arrives while
+						// HttpListener starts can make its start throw on this platform.
+						if( Log.Contains("game server on ") && http.GetAsync(Url + "/version").Result.StatusCode == HttpStatusCode.OK ) return;
 					}
 					catch( AggregateException ) { }
 					Thread.Sleep(100);
