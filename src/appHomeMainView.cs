@@ -170,7 +170,7 @@ public class appHomeMainView : sysViewBase
 		if(m_CurrentDesc != null && m_CurrentDesc.GetValidMemberCount()> 0) {
 			bool isSame = m_CurrentDesc.count == playerDesc.count;
 			for(int i0=0; isSame && i0<m_CurrentDesc.count; ++i0) {
-				if(m_CurrentDesc[i0].id != playerDesc[i0].id) isSame = false;
+				if(m_CurrentDesc[i0]?.id != playerDesc[i0]?.id) isSame = false;
 			}
 			if(isSame) {
 				return;

@@ -113,7 +113,6 @@ public class appHomeUnitExchangeTopView : sysViewBase
 		{
 			ids.Add(list[i].id);
 			m_LuckSum += list[i].totalLuck;
-			appDebugMenu.Log("exchange > material " + list[i].id + " " + list[i].char_id + " luck " + list[i].luck + "+" + list[i].bonus_luck + "+" + list[i].extend_luck);
 		}
 		m_Materials = ids.ToArray();
 

@@ -8,71 +8,55 @@ namespace Game.Tests
 {
 	public class BattleTests
 	{
-		const string HomeNotThrough = "the way from home to the game scene is not through yet: for a new user the deck select answers wrongTeam (the user's deck is empty)";
+		// First start to home (terms, title, name entry, tutorial skipped, news, the invite and start-gift windows),
+		// then the normal quest 10000101 solo: the deck select's four slots filled from the eight units the data
+		// copy gives a new player, the confirm, the in-game tutorial window (the tutorial quest is not cleared),
+		// then auto mode.
+		static readonly string[] ToQuest = QuestScript();
 
-		// First start to home (terms, title, name entry, tutorial declined, news, the invite and start-gift
-		// windows), then the normal quest 10000101 solo with the current deck, in auto mode.
-		static readonly string[] ToQuest =
+		static string[] QuestScript()
 		{
-			"waitview constract",
-			"click Panel_Constract(Clone)/Agree",
-			"waitview titleMain",
-			"click TapLabel",
-			"waitview playerMake",
-			"type Input Tester",
-			"click btn_Decide",
-			"waitview tutorialskip",
-			"wait 0.5",
-			"click Btn_No",
-			"waitview info",
-			"click btn_ok1",
-			"waitscene home",
-			"waitview invite",
-			"wait 0.5",
-			"click btn_MakeNo",
-			"wait 1",
-			"click btn_LaterOk",
-			"waitview startPresent",
-			"wait 0.5",
-			"click BnSingleButton",
-			"wait 1",
-			"click btn_quest",
-			"waitview questTutorial",
-			"wait 0.5",
-			"click SingleButton",
-			"waitview questTop",
-			"click Btn_Normal",
-			"wait 1",
-			"click Btn_Stage01",
-			"wait 1",
-			"click Btn_Quest01",
-			"wait 1",
-			"click Btn_Solo",
-			"wait 1",
-			"click LuckTutorial_Btn",
-			"wait 1",
-			"click Btn_Start",
-			"wait 1",
-			"click Btn_OK",
-			"waitscene game",
-			"waitview gameMain",
-			"click AutoBtn",
-		};
+			System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>
+			{
+				"waitview constract", "click Agree",
+				"waitview titleMain", "click TapLabel",
+				"waitview playerMake", "type Input Tester", "click btn_Decide",
+				"waitview tutorialskip", "wait 1", "click Btn_Yes",
+				"waitview info", "click btn_ok1",
+				"waitscene home",
+				"waitview invite", "click btn_MakeNo", "click btn_LaterOk",
+				"waitview startPresent", "click BnSingleButton",
+				"waitview homeMain", "wait 1",
+				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
+				"waitview questTop", "click Btn_Normal",
+				"waitview questList", "wait 1", "click Btn_Stage02", "wait 2", "click Btn_Quest01",
+				"waitview questMode", "click Btn_Solo",
+				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
+				"click Team01/btn_FriendRental", "wait 1", "waitview deckSelect",
+			};
+			for( int i = 1; i <= 4; i++ )
+			{
+				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+			}
+			lines.AddRange(new[]
+			{
+				"click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK",
+				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton",
+				"waitview gameMain", "click AutoBtn",
+			});
+			return lines.ToArray();
+		}
 
-		// The result steps: score, rewards, rank-up (taps skip its animations), friend request, then home.
+		// The result steps: score, rewards, then home.
 		static readonly string[] ThroughResult =
 		{
-			"wait 2",
-			"click Btn_ScoreBg",
-			"wait 1",
-			"click Btn_RewardDetailNext",
-			"wait 1",
-			"touch 568 320",
-			"wait 0.5",
-			"touch 568 320",
-			"wait 0.5",
-			"touch 568 320",
+			"waitview result", "wait 2", "click Btn_ScoreBg", "wait 1", "click Btn_RewardDetailNext",
 		};
+
+		static ServerProcess Server()
+		{
+			return new ServerProcess("--data", "\"" + ServerProcess.DataWithUnits() + "\"");
+		}
 
 		static void Seen(string log, params string[] parts)
 		{
@@ -84,12 +68,12 @@ namespace Game.Tests
 			return parts.SelectMany(p => p).ToArray();
 		}
 
-		[Fact(Skip = HomeNotThrough)]
+		[Fact]
 		public void J8_BattleInAutoMode()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			using( ServerProcess server = Server() )
 			{
-				string log = server.RunGame(null, Script(ToQuest, new[] { "wait 45" }), "--timeout", "60");
+				string log = server.RunGame(null, Script(ToQuest, new[] { "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "POST " + server.Url + "/quest/prepare", "POST " + server.Url + "/quest/start",
 					"[View] gameMain (appGameMainView) main", "[View] gameMain (appGameMainView) gameclear",
@@ -100,12 +84,12 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact(Skip = HomeNotThrough)]
+		[Fact]
 		public void J9_ResultBackHome()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			using( ServerProcess server = Server() )
 			{
-				string log = server.RunGame(null, Script(ToQuest, new[] { "wait 45" }, ThroughResult, new[] { "waitscene home", "wait 2" }), "--timeout", "60");
+				string log = server.RunGame(null, Script(ToQuest, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "[View] result (appGameResultWindowView) score", "[View] result (appGameResultWindowView) rewardDetail",
 					"[View] result (appGameResultWindowView) end");
@@ -116,10 +100,65 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact(Skip = HomeNotThrough)]
+		// A new player who may run auto-laps on 10000101: the crown ability AUTO_LAPS, auto-plays left and an S-rank
+		// clear time on that quest.
+		static ServerProcess AutoLapServer()
+		{
+			string data = ServerProcess.DataWithUnits();
+			string newUser = Path.Combine(data, "server", "new_user.json");
+			System.Text.Json.Nodes.JsonObject json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			json["user"]["auto_play_count"] = 3;
+			json["crown_abilities"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"ability_type\":1,\"ability_value\":1}]");
+			json["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":0,\"best_clear_times\":[{\"quest_id\":10000101,\"type\":0,\"clear_time\":30,\"speed_clear_rank\":0}]}]");
+			File.WriteAllText(newUser, json.ToJsonString());
+			return new ServerProcess("--data", "\"" + data + "\"");
+		}
+
+		[Fact]
+		public void J10_AutoLaps()
+		{
+			// To the quest's mode select as ToQuest goes, then auto-laps: the deck filled, two laps set and started.
+			System.Collections.Generic.List<string> lines = ToQuest.TakeWhile(l => l != "waitview questMode").ToList();
+			lines.AddRange(new[]
+			{
+				"waitview autoLapTutorial", "click SingleButton/SingleButton",
+				"waitview questMode", "wait 1", "click Btn_AutoLaps",
+				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 2",
+			});
+			for( int i = 1; i <= 4; i++ )
+			{
+				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+			}
+			lines.AddRange(new[]
+			{
+				"click Btn_LapSetting", "waitview lapSetting", "wait 1", "click ChallengeCount/Btn_PlaceUp", "wait 0.5",
+				"click ButtonConfirm", "wait 1", "click ButtonQuestStart",
+				// Each lap shows the in-game tutorial window (the tutorial quest is not cleared), then plays in auto mode.
+				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton", "wait 2",
+				"waitview tutorial", "click SingleButton/SingleButton",
+				// The end of the laps, then home.
+				"press End/Success/Btn_Home down", "wait 1", "press End/Success/Btn_Home up",
+				"waitscene home", "waitview homeMain",
+			});
+			using( ServerProcess server = AutoLapServer() )
+			{
+				string log = server.RunGame(null, lines.ToArray(), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] lapSetting (appHomeQuestLapSettingView) confirmMain", "[View] roundPlayResult (appGameRoundPlayResultView) continue",
+					"GET " + server.Url + "/user/get", "[View] roundPlayResult (appGameRoundPlayResultView) end");
+				// Two auto-play laps started and cleared.
+				Assert.Equal(2, server.Log.Split("\"auto_play\":true").Length - 1);
+				Assert.Equal(2, server.Log.Split("POST /quest/finish {").Length - 1);
+				int end = log.IndexOf("[View] roundPlayResult (appGameRoundPlayResultView) end");
+				Assert.Contains("[Scene] appHomeScene setup", log.Substring(end));
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
+		[Fact]
 		public void J5_ResumeSuspendedQuest()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			using( ServerProcess server = Server() )
 			{
 				// The app leaves for another app in the middle of the battle and is then ended.
 				string persist = Path.Combine(server.Folder, "persist");
@@ -127,7 +166,7 @@ namespace Game.Tests
 				Assert.True(first.Contains("\nexit 0"), first);
 
 				// The next start resumes it from the title: /quest/resume, the resume window, the game without a new
-				// prepare, then the clear.
+				// prepare, then the clear (the auto mode comes back with the battle).
 				string log = server.RunGame(persist, new[]
 				{
 					"waitview titleMain",
@@ -137,8 +176,7 @@ namespace Game.Tests
 					"click Btn_Yes",
 					"waitscene game",
 					"waitview gameMain",
-					"click AutoBtn",
-					"wait 45",
+					"waitview result",
 				}, "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "POST " + server.Url + "/quest/resume", "[View] titleResume (appTitleWindowView) main",

@@ -32,9 +32,17 @@ namespace Game.Tests
 			return all.ToArray();
 		}
 
+		/// <summary>ServerProcess.DataWithUnits (eight units for new players) with luck 10 on three of them (an exchange needs
+		/// 30) and four evolution items (an item exchange takes three).</summary>
 		static string DataWithUnits()
 		{
-			return ServerProcess.DataWithUnits();
+			string copy = ServerProcess.DataWithUnits();
+			string newUser = Path.Combine(copy, "server", "new_user.json");
+			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			foreach( int i in new[] { 4, 5, 7 } ) json["chars"][i]["luck"] = 10;
+			foreach( JsonNode item in json["user"]["items"].AsArray() ) if( (long)item["item_id"] == 60000101 ) item["cnt"] = 4;
+			File.WriteAllText(newUser, json.ToJsonString());
+			return copy;
 		}
 
 		static JsonObject SavedUser(ServerProcess server)
@@ -44,26 +52,48 @@ namespace Game.Tests
 			return null;
 		}
 
+		static int Count(JsonObject user, long charId)
+		{
+			int n = 0;
+			foreach( JsonNode c in user["user_chars"].AsArray() ) if( (long)c["char_id"] == charId ) n++;
+			return n;
+		}
+
+		// The first visit's beginner support points at the unread mail; after the tutorial skip the next login asks no
+		// more and points at the quests (the tutorial quest counts as cleared).
 		[Fact]
 		public void HomeHub_TabsAndButtonsOpenTheirScreens()
 		{
 			using ServerProcess server = new ServerProcess();
 			string log = server.RunGame(null, Script(
-				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
-				"waitview questTop", "wait 1",
-				"click btn_Home", "wait 1", "waitview homeMain",
 				"click btn_unit", "waitview unitTop", "wait 1",
-				"click btn_Home", "wait 1", "waitview homeMain", "wait 1"));
-			Assert.EndsWith("exit 0", log.TrimEnd());
-			Assert.Contains("[View] questTop (appHomeQuestTopView) main", log);
+				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
+				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1"));
+			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] unitTop (appUnitTopView) main", log);
 			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] unitTop (appUnitTopView) main"), log);
+			Assert.Contains("[View] mail (appHomeMailView) main", log);
+
+			string again = server.RunGame(null, new[]
+			{
+				"waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 2",
+				"click Panel_BeginnerSupport(Clone)/Quest/button", "waitview questTutorial", "click SingleButton/SingleButton",
+				"waitview questTop", "wait 1",
+				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
+			});
+			Assert.True(again.TrimEnd().EndsWith("exit 0"), again);
+			Assert.DoesNotContain("tutorialskip", again);
+			Assert.Contains("[View] questTop (appHomeQuestTopView) main", again);
+			Assert.Contains(SavedUser(server)["user_quest_groups"].AsArray(), g => (long)g["stage_id"] == 61000100L && ((long)g["clear_flags"] & 1) == 1);
 		}
 
 		[Fact]
 		public void QuestSelection_DeckAndConfirmLoadTheGameScene()
 		{
 			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
+			// another player, who is offered as a helper
+			using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
+				http.PostAsync(server.Url + "/user/signup?uuid=helper-player&name=Helper", new System.Net.Http.StringContent("")).Result.EnsureSuccessStatusCode();
 			List<string> lines = new List<string>
 			{
 				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
@@ -71,16 +101,21 @@ namespace Game.Tests
 				"waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
-				"click Team01/btn_FriendRental", "wait 1", "waitview deckSelect",
+				"click Team01/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
 			};
-			for( int i = 1; i <= 4; i++ )
+			// the helper takes the fourth place
+			for( int i = 1; i <= 3; i++ )
 			{
 				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
 			}
+			// a unit put in a filled slot asks first
+			lines.AddRange(new[] { "click Team01/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
 			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK", "wait 3" });
 			string log = server.RunGame(null, Script(lines.ToArray()));
-			Assert.EndsWith("exit 0", log.TrimEnd());
+			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);
+			Assert.Contains("[View] friendRental (appHomeQuestFriendSelectView) main", log);
+			Assert.Contains("[View] confirmSwirch (appHomeConfirmUnitSwitchView) main", log);
 			Assert.Contains("[View] questConfirm (appHomeQuestConfirmView) main", log);
 			Assert.Contains("[Scene] appGameScene", log);
 			Assert.Contains("POST " + server.Url + "/quest/start", log);
@@ -113,7 +148,7 @@ namespace Game.Tests
 				"click Btn_UnitComposeSelectOk", "wait 1", "waitview unitComposite",
 				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
 				"touch 568 320", "wait 3"));
-			Assert.EndsWith("exit 0", log.TrimEnd());
+			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] unitStatus (appHomeUnitStatusView) main", log);
 			Assert.Contains("POST " + server.Url + "/char/sell", log);
 			Assert.Contains("POST " + server.Url + "/user/set_leader_char", log);
@@ -125,31 +160,58 @@ namespace Game.Tests
 			Assert.NotEqual(1000001L, (long)user["user"]["leader_user_char_id"]);
 		}
 			[Fact]
-		public void Units_EvolveCollectionEvolutionItemsAndExchange()
+		public void Units_EvolveMutateCollectionItemsExchangeAndItemComposite()
 		{
 			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop",
 				"click btn_UnitEvolutionItem", "waitview evolutionItem", "wait 1",
+				"click btn_evolution_01", "waitview itemEvolve", "click Icon/IconButtonLeft", "waitview itemExchange", "wait 1",
+				"click Icon/IconButtonLeft", "wait 1",
 				"click Panel_UnitEvolutionItem(Clone)/Btn_Return", "wait 1", "waitview unitTop",
 				"click btn_UnitCollection", "waitview collection", "wait 1",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1", "waitview unitTop",
+				// the newest unit mutates (its second page), the next one evolves
 				"click btn_UnitEvolve", "waitview selectEvolve", "click Btn_Chara001",
 				"waitview evolveTutorial", "click SingleButton/SingleButton", "waitview unitEvolve", "wait 1",
+				"click Btn_Tab_02", "wait 1",
+				"click Btn_Evolve", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
+				"touch 568 320", "waitview unitStatus", "wait 1",
+				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview selectEvolve",
+				"click Btn_Chara002", "waitview unitEvolve", "wait 1",
 				"click Btn_Evolve", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
 				"touch 568 320", "waitview unitStatus", "wait 1",
 				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview selectEvolve",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1",
-				"click btn_UnitExchange", "waitview exchangeSelect", "wait 1"));
-			Assert.EndsWith("exit 0", log.TrimEnd());
+				// three units of luck 10 for five of the first group's unit
+				"click btn_UnitExchange", "waitview exchangeSelect", "wait 1",
+				"click Group01/Exchange01/Btn_Exchange", "waitview exchangeTop", "wait 1",
+				"click Btn_Exchange", "wait 1", "waitview exchangeSelect", "wait 1",
+				"click Panel_UnitExchangeSelect(Clone)/Btn_Return", "wait 1", "waitview unitTop",
+				// composite with a power-up item
+				"click btn_UnitComposite", "waitview selectComposite", "click Btn_Chara001",
+				"waitview compositeTutorial", "click SingleButton/SingleButton", "waitview unitComposite", "wait 1",
+				"click ItemMaterial/ItemButton01", "waitview selectMaterial", "wait 1", "click Grid/ItemButton01", "wait 1",
+				"click Btn_OnesPlaceUp", "wait 1", "click Btn_CounterOK", "wait 1", "click Btn_SelectOk", "wait 1", "waitview unitComposite",
+				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5"));
+			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] evolutionItem (appHomeEvolutionItemView) main", log);
 			Assert.Contains("[View] collection (appHomeUnitListView) main", log);
+			Assert.Contains("POST " + server.Url + "/item/exchange", log);
+			Assert.Contains("POST " + server.Url + "/char/mutate", log);
 			Assert.Contains("POST " + server.Url + "/char/evolve", log);
+			Assert.Contains("[View] exchangeTop (appHomeUnitExchangeTopView) main", log);
+			Assert.Contains("POST " + server.Url + "/char/exchange", log);
+			Assert.Contains("[View] selectMaterial (appHomeCompositeItemListView) main", log);
+			Assert.Contains("\"buildup_items\":[{\"item_id\":50000101,\"cnt\":1}]", server.Log);
 			Assert.Contains("[View] evolveDir (appHomeEvolveDirectionView) main", log);
 			Assert.Contains("[View] exchangeSelect (appHomeUnitExchangeSelectView) main", log);
 			JsonObject user = SavedUser(server);
-			// the first unit evolved into its next form
-			Assert.Contains(user["user_chars"].AsArray(), c => (long)c["char_id"] == 11102201L || (long)c["char_id"] == 11202201L || (long)c["char_id"] == 11302201L);
+			// three evolution items became one of the next kind; the mutation used up 21102101; the exchange three units
+			Assert.Contains(user["user"]["items"].AsArray(), i => (long)i["item_id"] == 60000102L && (long)i["cnt"] == 1);
+			Assert.Equal(0, Count(user, 21102101));
+			Assert.Equal(5, Count(user, 11900206));
+			Assert.Equal(9, user["user_chars"].AsArray().Count);
 		}
 	}
 }

@@ -78,6 +78,7 @@ static partial class Api
 		foreach( JsonNode ch in J.A(def, "chars") ) AddChar(c, u, J.L(ch, "char_id"), ch as JsonObject);
 		if( u.Chars.Count > 0 ) data["leader_user_char_id"] = J.L(u.Chars[0], "id");
 		foreach( JsonNode q in J.A(def, "quest_groups") ) u.QuestGroups.Add(J.Copy(q));
+		foreach( JsonNode a in J.A(def, "crown_abilities") ) u.CrownAbilities.Add(J.Copy(a));
 		foreach( JsonNode m in J.A(def, "mails") ) AddMail(c, u, m as JsonObject);
 		Console.WriteLine("new user " + id + " (" + uuid + ")");
 		return u;
