@@ -89,8 +89,11 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = Server() )
 			{
-				string log = server.RunGame(null, Script(ToQuest, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
+				// The quest is the tutorial quest 61000101, the first of the Normal list.
+				string[] toTutorialQuest = ToQuest.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l).ToArray();
+				string log = server.RunGame(null, Script(toTutorialQuest, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(server.Log, "POST /quest/prepare {\"quest_id\":61000101", "\"status\":10", "\"map_id\":610001011");
 				Seen(log, "[View] result (appGameResultWindowView) score", "[View] result (appGameResultWindowView) rewardDetail",
 					"[View] result (appGameResultWindowView) end");
 				// Back home after the result: the home scene is set up a second time.
@@ -101,7 +104,7 @@ namespace Game.Tests
 		}
 
 		// A new player who may run auto-laps on 10000101: the crown ability AUTO_LAPS, auto-plays left and an S-rank
-		// clear time on that quest.
+		// clear time on that quest; the quest costs 10 stamina (of 21), so the third lap needs an orb.
 		static ServerProcess AutoLapServer()
 		{
 			string data = ServerProcess.DataWithUnits();
@@ -111,13 +114,21 @@ namespace Game.Tests
 			json["crown_abilities"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"ability_type\":1,\"ability_value\":1}]");
 			json["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":0,\"best_clear_times\":[{\"quest_id\":10000101,\"type\":0,\"clear_time\":30,\"speed_clear_rank\":0}]}]");
 			File.WriteAllText(newUser, json.ToJsonString());
+			string stages = Path.Combine(data, "masters", "stages.json");
+			System.Text.Json.Nodes.JsonNode stageList = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(stages));
+			foreach( System.Text.Json.Nodes.JsonNode q in stageList.AsArray().SelectMany(st => st["quests"].AsArray()) )
+			{
+				if( (long)q["quest_id"] == 10000101 ) q["stmn"] = 10;
+			}
+			File.WriteAllText(stages, stageList.ToJsonString());
 			return new ServerProcess("--data", "\"" + data + "\"");
 		}
 
 		[Fact]
 		public void J10_AutoLaps()
 		{
-			// To the quest's mode select as ToQuest goes, then auto-laps: the deck filled, two laps set and started.
+			// To the quest's mode select as ToQuest goes, then auto-laps: the deck filled, three laps and one orb set
+			// (not waiting for stamina to recover), started.
 			System.Collections.Generic.List<string> lines = ToQuest.TakeWhile(l => l != "waitview questMode").ToList();
 			lines.AddRange(new[]
 			{
@@ -132,9 +143,11 @@ namespace Game.Tests
 			lines.AddRange(new[]
 			{
 				"click Btn_LapSetting", "waitview lapSetting", "wait 1", "click ChallengeCount/Btn_PlaceUp", "wait 0.5",
+				"click ChallengeCount/Btn_PlaceUp", "wait 0.5", "click OrbChargeCount/Btn_PlaceUp", "wait 0.5",
 				"click ButtonConfirm", "wait 1", "click ButtonQuestStart",
 				// Each lap shows the in-game tutorial window (the tutorial quest is not cleared), then plays in auto mode.
 				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton", "wait 2",
+				"waitview tutorial", "click SingleButton/SingleButton", "wait 2",
 				"waitview tutorial", "click SingleButton/SingleButton",
 				// The end of the laps, then home.
 				"press End/Success/Btn_Home down", "wait 1", "press End/Success/Btn_Home up",
@@ -146,9 +159,11 @@ namespace Game.Tests
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "[View] lapSetting (appHomeQuestLapSettingView) confirmMain", "[View] roundPlayResult (appGameRoundPlayResultView) continue",
 					"GET " + server.Url + "/user/get", "[View] roundPlayResult (appGameRoundPlayResultView) end");
-				// Two auto-play laps started and cleared.
-				Assert.Equal(2, server.Log.Split("\"auto_play\":true").Length - 1);
-				Assert.Equal(2, server.Log.Split("POST /quest/finish {").Length - 1);
+				// Three auto-play laps started and cleared: the second after /user/get, the third after /money/use.
+				Assert.Equal(3, server.Log.Split("\"auto_play\":true").Length - 1);
+				Assert.Equal(3, server.Log.Split("POST /quest/finish {").Length - 1);
+				Seen(server.Log, "GET /user/get", "POST /money/use {\"shop_item_id\":");
+				Assert.True(log.IndexOf("GET " + server.Url + "/user/get") < log.IndexOf("POST " + server.Url + "/money/use"), log);
 				int end = log.IndexOf("[View] roundPlayResult (appGameRoundPlayResultView) end");
 				Assert.Contains("[Scene] appHomeScene setup", log.Substring(end));
 				Assert.DoesNotContain("[Exception]", log);
