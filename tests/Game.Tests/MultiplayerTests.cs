@@ -11,7 +11,7 @@ namespace Game.Tests
 {
 	public class MultiplayerTests
 	{
-		// First start to home: terms, title, name entry, tutorial skipped, news, the invite window.
+		// First start to home: terms, title, name entry, tutorial skipped, news, the invite and present windows.
 		static string[] ToHome(string name)
 		{
 			return new[]
@@ -19,29 +19,42 @@ namespace Game.Tests
 				"waitview constract", "click Agree", "waitview titleMain", "click TapLabel",
 				"waitview playerMake", "type Input " + name, "click btn_Decide",
 				"waitview tutorialskip", "wait 1", "click Btn_Yes",
-				"waitview info", "wait 1", "click btn_ok1",
-				"waitscene home", "waitview invite", "click MakeFriend/btn_Return", "waitview homeMain",
+				"waitview info", "click btn_ok1",
+				"waitscene home", "waitview invite", "click btn_MakeNo", "click btn_LaterOk",
+				"waitview startPresent", "click BnSingleButton", "waitview homeMain", "wait 1",
 			};
 		}
 
-		// Host: the first normal quest, MULTI, deck select, START; waits in the room for the guest, then starts.
+		// Deck select: the luck tutorial closed, then the first team's four slots filled with the first four units.
+		static IEnumerable<string> Deck()
+		{
+			yield return "waitview deckSelect";
+			yield return "wait 1";
+			yield return "click LuckTutorial_Btn";
+			yield return "wait 1";
+			for( int i = 1; i <= 4; i++ )
+			{
+				foreach( string l in new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" } ) yield return l;
+			}
+		}
+
+		// Host: the first normal quest, MULTI, deck, START; in the room, waits for the guest, then starts.
 		static readonly string[] Host = ToHome("Host").Concat(new[]
 		{
 			"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
 			"waitview questTop", "click Btn_Normal", "waitview questList", "wait 1",
-			"click Btn_Stage01", "wait 2", "click Btn_Quest01", "wait 2", "click Btn_Multi",
-			"wait 2", "click LuckTutorial_Btn", "wait 1", "click Btn_Start",
-			"wait 25", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
-			"waitview checkStart", "click DoubleButtonLeft",
-			"waitscene game", "wait 20",
+			"click Btn_Stage01", "wait 2", "click Btn_Quest01", "waitview questMode", "click Btn_Multi",
+		}).Concat(Deck()).Concat(new[]
+		{
+			"click Btn_Start", "wait 20", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
+			"waitview checkStart", "click DoubleButtonLeft", "wait 12",
 		}).ToArray();
 
-		// Guest: the home MULTI button, deck select, START; the lobby lists the host's room; joins it.
-		static readonly string[] Guest = ToHome("Guest").Concat(new[]
+		// Guest: the home MULTI button, deck, START; the lobby, refreshed once the host has registered, lists its room.
+		static readonly string[] Guest = ToHome("Guest").Concat(new[] { "click btn_multi" }).Concat(Deck()).Concat(new[]
 		{
-			"click btn_multi", "wait 2", "click LuckTutorial_Btn", "wait 1", "click Btn_Start",
-			"wait 10", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2", "click Panel_QuestMultiLobby(Clone)/Room01",
-			"waitscene game", "wait 20",
+			"click Btn_Start", "wait 8", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2",
+			"click Panel_QuestMultiLobby(Clone)/Room01", "wait 16",
 		}).ToArray();
 
 		static void Seen(string log, params string[] parts)
@@ -49,14 +62,14 @@ namespace Game.Tests
 			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
 		}
 
-		[Fact(Skip = "the way to the room needs a deck of 4 (a new user has 3 units and an empty deck: wrongTeam) and the quest mode select window (Panel_QuestModeSelect has no NGUIWindowList: NullReferenceException); both are other parts'")]
+		[Fact]
 		public void J11_HostAndGuestMeetInARoomAndEnterTheGame()
 		{
 			LoopbackServer photon = new LoopbackServer();
 			photon.Start(0);
 			try
 			{
-				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port) )
+				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
 				{
 					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
 					Task<string> host = server.RunGameAsync(Path.Combine(server.Folder, "host"), env, Host, "--realtime", "--timeout", "60");
@@ -64,6 +77,8 @@ namespace Game.Tests
 					Task<string> guest = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, Guest, "--realtime", "--timeout", "60");
 					string hostLog = host.Result, guestLog = guest.Result;
 
+					Assert.EndsWith("exit 0", hostLog.TrimEnd());
+					Assert.EndsWith("exit 0", guestLog.TrimEnd());
 					Seen(hostLog, "/matching/hosts", "[View] multiQuest (appHomeQuestMultiView) mainRoom", "/matching/register",
 						"[View] checkStart (appCommonWindowView) main", "[View] gameMain (appGameMultiView) init", "/quest/start");
 					Seen(guestLog, "/matching/list", "[View] multiQuest (appHomeQuestMultiView) joinRoom",
