@@ -271,7 +271,23 @@ namespace Game.Tests
 		[Fact]
 		public void J18_News()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			// A home telop that leads to the quests, and a quest banner.
+			string data = ServerProcess.DataWithUnits();
+			string infoFile = Path.Combine(data, "server", "information.json");
+			JsonObject info = JsonNode.Parse(File.ReadAllText(infoFile)).AsObject();
+			info["home_telops"] = JsonNode.Parse("[{\"type_id\":0,\"priority\":1,\"message\":\"Telop\",\"start_at\":0,\"end_at\":4102444800,\"move_dest\":\"3\",\"dest_val\":0}]");
+			info["banners"] = JsonNode.Parse("[{\"id\":1,\"enabled\":true,\"start_at\":0,\"end_at\":4102444800,\"disp_id\":4,\"disp_cond\":0,\"priority\":1,\"move_dest\":2,\"asset\":\"atlas_banner\",\"banner\":\"banner_quest\"}]");
+			File.WriteAllText(infoFile, info.ToJsonString());
+			// quest banners show while an event stage is open
+			string stagesFile = Path.Combine(data, "masters", "stages.json");
+			JsonArray stages = JsonNode.Parse(File.ReadAllText(stagesFile)).AsArray();
+			JsonNode eventStage = stages[1].DeepClone();
+			eventStage["id"] = 20000100;
+			eventStage["category"] = 1;
+			foreach( JsonNode q in eventStage["quests"].AsArray() ) q["quest_id"] = 20000100 + (long)q["quest_id"] % 100;
+			stages.Add(eventStage);
+			File.WriteAllText(stagesFile, stages.ToJsonString());
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
 			{
 				string log = Run(server,
 					"click btn_info",
@@ -283,11 +299,22 @@ namespace Game.Tests
 					"wait 1",
 					"click Panel_Information(Clone)/btn_ok1",
 					"wait 1",
+					"click btn_telop",
+					"waitview questTutorial",
+					"click SingleButton/SingleButton",
+					"waitview questTop",
+					"wait 1",
+					"click btn_Home",
+					"waitview homeMain",
+					"wait 1",
 					"click btn_mail",
 					"waitview mail");
 				Seen(log, "/information/list", "info (appInfomationView) detail", "infoMsg (appInfomationMsgView) main");
 				// Back on the list after the message, and home takes input again after OK.
 				Assert.Contains("info (appInfomationView) main", log.Substring(log.LastIndexOf("behindBack")));
+				// The telop leads to the quests; the quest top's banner controller has the banner to load.
+				Assert.Contains("questTop (appHomeQuestTopView) main", log.Substring(log.IndexOf("Telop/btn_telop")));
+				Assert.DoesNotContain("m_ParamTbl invalid RequestLoad", log);
 			}
 		}
 

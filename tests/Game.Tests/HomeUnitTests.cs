@@ -45,6 +45,33 @@ namespace Game.Tests
 			return copy;
 		}
 
+		/// <summary>DataWithUnits plus an event stage (category 1), a ticket stage (category 2) and a ticket for it
+		/// that new players hold: the event and ticket lists show only such stages.</summary>
+		static string DataWithEventAndTicket()
+		{
+			string copy = DataWithUnits();
+			string stagesFile = Path.Combine(copy, "masters", "stages.json");
+			JsonArray stages = JsonNode.Parse(File.ReadAllText(stagesFile)).AsArray();
+			foreach( long id in new[] { 20000100L, 40000100L } )
+			{
+				JsonNode stage = stages[1].DeepClone();
+				stage["id"] = id;
+				stage["category"] = id == 20000100L ? 1 : 2;
+				foreach( JsonNode q in stage["quests"].AsArray() ) q["quest_id"] = id + (long)q["quest_id"] % 100;
+				stages.Add(stage);
+			}
+			File.WriteAllText(stagesFile, stages.ToJsonString());
+			string ticketsFile = Path.Combine(copy, "masters", "ticket_items.json");
+			JsonArray tickets = JsonNode.Parse(File.ReadAllText(ticketsFile)).AsArray();
+			tickets.Add(new JsonObject { ["id"] = 70000201, ["category"] = 0, ["base"] = new JsonObject { ["enabled"] = true, ["stage_id"] = 40000100 } });
+			File.WriteAllText(ticketsFile, tickets.ToJsonString());
+			string newUser = Path.Combine(copy, "server", "new_user.json");
+			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			json["user"]["items"].AsArray().Add(new JsonObject { ["item_id"] = 70000201, ["item_type"] = 7, ["cnt"] = 1 });
+			File.WriteAllText(newUser, json.ToJsonString());
+			return copy;
+		}
+
 		static JsonObject SavedUser(ServerProcess server)
 		{
 			JsonObject users = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject();
@@ -79,25 +106,38 @@ namespace Game.Tests
 				"waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 2",
 				"click Panel_BeginnerSupport(Clone)/Quest/button", "waitview questTutorial", "click SingleButton/SingleButton",
 				"waitview questTop", "wait 1",
-				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
+				// two units in deck 1 (Team01 is the record deck) fill the home's unit carousel
+				"click Btn_Normal", "waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
+				"waitview questMode", "click Btn_Solo", "waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
+				"click Team02/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara001", "wait 1", "waitview deckSelect",
+				"click Team02/Root02/btn_deck2", "wait 1", "waitview unitList", "click Btn_Chara002", "wait 1", "waitview deckSelect",
+				"click Panel_UnitDeckSelect(Clone)/Btn_Return", "wait 2",
+				"click btn_Home", "wait 1", "waitview homeMain", "wait 2",
+				"drag flickCollider -300 0", "wait 2", "click btn_Status", "waitview unitStatus", "wait 1",
 			});
 			Assert.True(again.TrimEnd().EndsWith("exit 0"), again);
 			Assert.DoesNotContain("tutorialskip", again);
 			Assert.Contains("[View] questTop (appHomeQuestTopView) main", again);
+			Assert.Contains("[View] unitStatus (appHomeUnitStatusView) main", again.Substring(again.IndexOf("[Script] drag ")));
 			Assert.Contains(SavedUser(server)["user_quest_groups"].AsArray(), g => (long)g["stage_id"] == 61000100L && ((long)g["clear_flags"] & 1) == 1);
 		}
 
 		[Fact]
 		public void QuestSelection_DeckAndConfirmLoadTheGameScene()
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
+			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithEventAndTicket() + "\"");
 			// another player, who is offered as a helper
 			using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
 				http.PostAsync(server.Url + "/user/signup?uuid=helper-player&name=Helper", new System.Net.Http.StringContent("")).Result.EnsureSuccessStatusCode();
 			List<string> lines = new List<string>
 			{
 				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
-				"waitview questTop", "click Btn_Normal",
+				"waitview questTop",
+				// the event and ticket lists (each closes at once when it has no stage) and the event schedule
+				"click Btn_Event", "waitview questList", "wait 2", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
+				"click Btn_Ticket", "waitview questList", "wait 2", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
+				"click btn_schadule", "waitview eventSchedule", "wait 2", "click Panel_EventSchedule(Clone)/Btn_Return", "wait 1", "waitview questTop",
+				"click Btn_Normal",
 				"waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
@@ -114,6 +154,9 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);
+			Assert.Contains("ActiveRoot/Btn_Ticket", log);
+			Assert.Contains("[View] eventSchedule (appHomeEventScheduleView) main", log);
+			Assert.True(log.Split("[View] questList (appHomeQuestListView) main").Length >= 4, log);
 			Assert.Contains("[View] friendRental (appHomeQuestFriendSelectView) main", log);
 			Assert.Contains("[View] confirmSwirch (appHomeConfirmUnitSwitchView) main", log);
 			Assert.Contains("[View] questConfirm (appHomeQuestConfirmView) main", log);
