@@ -161,6 +161,9 @@ public class appTeamManager : sysMonoBehaviour
 		{
 			if (list[i].isMasterClient) { return list[i]; }
 		}
+		// The room's master client on another machine (not among the team players): a player that reads its Photon state.
+		ExitGames.Client.Photon.LoadBalancing.Player master = appPhotonManager.IsConnected() ? appPhotonUtil.GetMasterPlayer(appPhotonManager.instance.GetRoom()) : null;
+		if (master != null && !master.IsLocal) { return new appTeamPlayer(localTeam, master.NickName, master.ID, appPhotonUtil.GetUserId(master), appPhotonUtil.GetTroops(master)); }
 		return localPlayer;
 	}
 	public bool IsMasterClient()

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ExitGames.Client.Photon.LoadBalancing;
 using Xunit;
@@ -54,7 +55,7 @@ namespace Game.Tests
 		static readonly string[] Guest = ToHome("Guest").Concat(new[] { "click btn_multi" }).Concat(Deck()).Concat(new[]
 		{
 			"click Btn_Start", "wait 8", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2",
-			"click Panel_QuestMultiLobby(Clone)/Room01", "wait 16",
+			"click Panel_QuestMultiLobby(Clone)/Room01", "wait 24",
 		}).ToArray();
 
 		static void Seen(string log, params string[] parts)
@@ -86,6 +87,12 @@ namespace Game.Tests
 					// Both build the battle's random sequence from the room's seed.
 					string seed = guestLog.Split('\n').Last(l => l.Contains("Random Seed > "));
 					Assert.Contains(seed.Substring(seed.IndexOf("Random Seed > ")).Trim(), hostLog);
+					// Once the host has started, the guest prepares, starts the host's quest (its /quest/start names the host's user_quest_id) and opens the game.
+					Seen(guestLog, "/quest/prepare", "/quest/start", "[View] gameMain (appGameMultiView) open");
+					string[] starts = server.Log.Split('\n').Where(l => l.Contains("POST /quest/start ")).ToArray();
+					string hostStart = starts.Single(l => l.Contains("\"is_host\":true")), guestStart = starts.Single(l => l.Contains("\"is_host\":false"));
+					string hostQuest = Regex.Match(hostStart, "\"user_quest_id\":(\\d+)").Groups[1].Value;
+					Assert.Contains("\"host_user_quest_id\":" + hostQuest + ",", guestStart);
 					Assert.DoesNotContain("[Exception]", hostLog + guestLog);
 				}
 			}
