@@ -84,6 +84,79 @@ namespace Game.Tests
 			}
 		}
 
+		// The tutorial quest cleared in a data copy: the pause window's quit is on, a death costs a revive,
+		// and neither the tutorial skip nor the in-game tutorial window shows.
+		static string TutorialCleared(string data)
+		{
+			string newUser = Path.Combine(data, "server", "new_user.json");
+			System.Text.Json.Nodes.JsonObject json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			json["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":61000100,\"clear_flags\":1,\"best_clear_times\":[]}]");
+			File.WriteAllText(newUser, json.ToJsonString());
+			return data;
+		}
+
+		// ToQuest for that player, to the battle's start (not in auto mode).
+		static string[] ToBattleTutorialCleared()
+		{
+			System.Collections.Generic.List<string> lines = ToQuest.Take(ToQuest.Length - 4).ToList();
+			lines.RemoveRange(lines.IndexOf("waitview tutorialskip"), 3);
+			lines.Add("waitview gameMain");
+			return lines.ToArray();
+		}
+
+		[Fact]
+		public void J8_RetireFromPause()
+		{
+			using( ServerProcess server = new ServerProcess("--data", "\"" + TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
+			{
+				// No auto mode: the pause button, the pause window's quit, the retire confirm's yes.
+				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
+				{
+					"wait 1", "click Pause", "waitview pause", "wait 0.5", "click PQuit",
+					"waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
+					// The tips shown after the finish, closed, then home.
+					"wait 3", "click btn_close", "waitscene home", "waitview homeMain",
+				}), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] pause (appGameWindowView) main", "[View] checkRetire (appCommonWindowView) main",
+					"[View] gameMain (appGameMainView) gameover", "[View] homeMain (appHomeMainView) main");
+				// A retire from the pause window ends the quest as lost (the retire status 12 is the back-home path).
+				Seen(server.Log, "POST /quest/finish {", "\"status\":11", "\"continue_cnt\":0");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
+		[Fact]
+		public void J8_GameOverContinue()
+		{
+			// The boss far too strong for the party: the party is beaten at the boss.
+			string data = ServerProcess.DataWithUnits();
+			string bosses = Path.Combine(data, "masters", "bosses.json");
+			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(bosses));
+			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray().SelectMany(c => c["levels"].AsArray()) )
+			{
+				c["life"] = 10000000;
+				c["atk"] = 10000000;
+			}
+			File.WriteAllText(bosses, list.ToJsonString());
+			using( ServerProcess server = new ServerProcess("--data", "\"" + TutorialCleared(data) + "\"") )
+			{
+				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
+				{
+					"click AutoBtn", "waitview continue", "wait 1", "click CHYes", "waitview gameMain",
+					// Then retired from the pause window: the tips after the finish, home.
+					"wait 1", "click Pause", "waitview pause", "wait 0.5", "click PQuit", "waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
+					"wait 3", "click btn_close", "waitscene home", "waitview homeMain",
+				}), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] continue (appGameWindowView) main", "[View] homeMain (appHomeMainView) main");
+				// One continue paid with orbs, then the quest ended as lost with that continue counted.
+				Seen(server.Log, "POST /quest/continue {\"user_quest_id\":", "\"continue_cnt\":1,\"use_free_continue\":false",
+					"POST /quest/finish {", "\"status\":11,\"continue_cnt\":1");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
 		[Fact]
 		public void J9_ResultBackHome()
 		{
