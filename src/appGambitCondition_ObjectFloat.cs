@@ -22,6 +22,16 @@ public class appGambitCondition_ObjectFloat : appGambitCondition_Object
 		}
 	}
 
+	//! 足元の床からの高さ（床に立っていれば 0）
+	protected float GetGroundHeight()
+	{
+		appObject owner = m_ObjectElement.GetOwner();
+		if (owner == null || owner.IsFloorHitResult()) { return 0f; }
+		sysHitObject.Result floor = owner.GetFloorHitResult();
+		if (!floor.isHit) { return m_ObjectElement.GetBaseObjectLayerPos().y; }
+		return m_ObjectElement.GetPos().y - floor.intersection.y;
+	}
+
 	//! エディター用出力文字列取得
 	public override string ToString()
 	{
