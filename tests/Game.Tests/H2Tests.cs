@@ -304,6 +304,9 @@ namespace Game.Tests
 					"click SingleButton/SingleButton",
 					"waitview questTop",
 					"wait 1",
+					"click BannerPanel",
+					"waitview shopTop",
+					"wait 1",
 					"click btn_Home",
 					"waitview homeMain",
 					"wait 1",
@@ -312,9 +315,11 @@ namespace Game.Tests
 				Seen(log, "/information/list", "info (appInfomationView) detail", "infoMsg (appInfomationMsgView) main");
 				// Back on the list after the message, and home takes input again after OK.
 				Assert.Contains("info (appInfomationView) main", log.Substring(log.LastIndexOf("behindBack")));
-				// The telop leads to the quests; the quest top's banner controller has the banner to load.
+				// The telop leads to the quests; the quest banner (banner_quest from atlas_banner) shows and leads to the shop.
 				Assert.Contains("questTop (appHomeQuestTopView) main", log.Substring(log.IndexOf("Telop/btn_telop")));
-				Assert.DoesNotContain("m_ParamTbl invalid RequestLoad", log);
+				int bannerClick = log.IndexOf("Banner/BannerPanel");
+				Assert.DoesNotContain("m_ParamTbl invalid RequestLoad", log.Substring(0, bannerClick));
+				Assert.Contains("shopTop (appShopTopView) main", log.Substring(bannerClick));
 			}
 		}
 
@@ -383,6 +388,31 @@ namespace Game.Tests
 					"homeTips (appHomeOtherTipsView) main", "playerTitle (appHomePlayerTitleView) main");
 				Answered(server, "/user/update");
 				Seen(server.Log, "\"name\":\"Renamed\"");
+			}
+		}
+
+		[Fact]
+		public void J19_OptionDownload()
+		{
+			// A new player downloads in parts: the stages left out at the title are fetched from the options.
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string log = Run(server,
+					"click Toggles/btn_other",
+					"waitview otherTop",
+					"click btn_option",
+					"waitview option",
+					"click Btn_DownloadConfig",
+					"waitview downloadOption",
+					"click SplitDownload/Btn_isCheck",
+					"waitview downloadConfirm",
+					"click DoubleButtons/DoubleButtonLeft",
+					"waitview downloadEnd",
+					"click SingleButton/SingleButton",
+					"waitview option");
+				Seen(log, "download (appHomeDownloadView) main", "downloadOption (appHomeOtherWindowView) download", "downloadEnd (appCommonWindowView) main");
+				// The rest (stages and resources that the split download left) came from the server.
+				Seen(server.Log, "GET /download/stages/10000100 -> 200", "GET /download/resources/common/atlas_ingame -> 200");
 			}
 		}
 	}
