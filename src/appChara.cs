@@ -168,6 +168,18 @@ public class appChara : appObject
 	}
 
 	/// <summary>
+	/// 復活：死亡行動は復活行動でのみ抜けるので、死亡行動中なら復活行動へ移る
+	/// </summary>
+	public override void OnRevive()
+	{
+		base.OnRevive();
+		if( m_Action != null && m_Action.current != null && m_Action.current.type == (int)appCharaAction.Type.DEAD )
+		{
+			RequestActionForce( appCharaAction.Type.REVIVE );
+		}
+	}
+
+	/// <summary>
 	/// 攻撃行動の要求：空中ならジャンプ攻撃、溜め操作なら溜め攻撃、それ以外は通常攻撃
 	/// </summary>
 	public override bool RequestAttackAction( object work )

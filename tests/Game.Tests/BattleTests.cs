@@ -12,7 +12,7 @@ namespace Game.Tests
 		// then the normal quest 10000101 solo: the deck select's four slots filled from the eight units the data
 		// copy gives a new player, the confirm, the in-game tutorial window (the tutorial quest is not cleared),
 		// then auto mode.
-		static readonly string[] ToQuest = QuestScript();
+		internal static readonly string[] ToQuest = QuestScript();
 
 		static string[] QuestScript()
 		{
@@ -53,17 +53,17 @@ namespace Game.Tests
 			"waitview result", "wait 2", "click Btn_ScoreBg", "wait 1", "click Btn_RewardDetailNext",
 		};
 
-		static ServerProcess Server()
+		internal static ServerProcess Server()
 		{
 			return new ServerProcess("--data", "\"" + ServerProcess.DataWithUnits() + "\"");
 		}
 
-		static void Seen(string log, params string[] parts)
+		internal static void Seen(string log, params string[] parts)
 		{
 			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
 		}
 
-		static string[] Script(params string[][] parts)
+		internal static string[] Script(params string[][] parts)
 		{
 			return parts.SelectMany(p => p).ToArray();
 		}
@@ -86,7 +86,7 @@ namespace Game.Tests
 
 		// The tutorial quest cleared in a data copy: the pause window's quit is on, a death costs a revive,
 		// and neither the tutorial skip nor the in-game tutorial window shows.
-		static string TutorialCleared(string data)
+		internal static string TutorialCleared(string data)
 		{
 			string newUser = Path.Combine(data, "server", "new_user.json");
 			System.Text.Json.Nodes.JsonObject json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
@@ -96,7 +96,7 @@ namespace Game.Tests
 		}
 
 		// ToQuest for that player, to the battle's start (not in auto mode).
-		static string[] ToBattleTutorialCleared()
+		internal static string[] ToBattleTutorialCleared()
 		{
 			System.Collections.Generic.List<string> lines = ToQuest.Take(ToQuest.Length - 4).ToList();
 			lines.RemoveRange(lines.IndexOf("waitview tutorialskip"), 3);

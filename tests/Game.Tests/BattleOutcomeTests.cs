@@ -1,0 +1,69 @@
+// Part "outcome" (issue 14): how a quest ends after the party is beaten — lost without a continue, cleared after one —
+// run from the program's start with the runner and a script against the server stand-in.
+using System.IO;
+using System.Linq;
+using Xunit;
+using static Game.Tests.BattleTests;
+
+namespace Game.Tests
+{
+	public class BattleOutcomeTests
+	{
+		// A data copy for a player who cleared the tutorial quest, with the boss of 10000101 set to these stats
+		// (mov 0: it stays where it stands, so the party meets it at the area's end).
+		static string BossData(int life, int atk, double? mov)
+		{
+			string data = TutorialCleared(ServerProcess.DataWithUnits());
+			string bosses = Path.Combine(data, "masters", "bosses.json");
+			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(bosses));
+			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray().SelectMany(c => c["levels"].AsArray()) )
+			{
+				c["life"] = life;
+				c["atk"] = atk;
+				if( mov.HasValue ) c["mov"] = mov.Value;
+			}
+			File.WriteAllText(bosses, list.ToJsonString());
+			return data;
+		}
+
+		[Fact]
+		public void J8_GameOverWithoutContinue()
+		{
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(10000000, 10000000, null) + "\"") )
+			{
+				// Beaten at the boss; the continue window's "no", the retire confirm's yes, the tips, home.
+				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
+				{
+					"click AutoBtn", "waitview continue", "wait 1", "click CHNo",
+					"waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
+					"wait 3", "click btn_close", "waitscene home", "waitview homeMain",
+				}), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] continue (appGameWindowView) main", "[View] gameMain (appGameMainView) gameover",
+					"[View] homeMain (appHomeMainView) main");
+				// No continue asked of the server; the quest ends as lost (a retire from the continue window is a
+				// game over, as from the pause window).
+				Assert.DoesNotContain("/quest/continue", server.Log);
+				Seen(server.Log, "POST /quest/finish {", "\"status\":11,\"continue_cnt\":0");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
+		[Fact]
+		public void J8_ClearAfterContinue()
+		{
+			// A boss that beats the party once but not twice: the party fights on after the continue and clears.
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(3000, 1400, 0) + "\"") )
+			{
+				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
+				{
+					"click AutoBtn", "waitview continue", "wait 1", "click CHYes", "waitview gameMain", "waitview result",
+				}), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] gameMain (appGameMainView) gameclear");
+				Seen(server.Log, "POST /quest/continue {", "POST /quest/finish {", "\"status\":10,\"continue_cnt\":1");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+	}
+}
