@@ -152,8 +152,6 @@ public class appTeam
 	private int m_DeadCount = 0;
 	private Dictionary<int, float> m_AreaTimes = new Dictionary<int, float>();
 	private Dictionary<int, int> m_AreaRanks = new Dictionary<int, int>();
-	private int m_EnergyBombChargeCount = 0;
-	private int m_EnergyBombPoint = 0;
 	private Dictionary<int, appConditionProcessor.ParamInfo> m_Buffers = new Dictionary<int, appConditionProcessor.ParamInfo>();
 
 	private bool m_DashAttack = false;
@@ -188,6 +186,11 @@ public class appTeam
 	{
 		stageSetting.Initialize(this);
 		m_CheckPoint.Initialize();
+		if (energyBombCtrl == null)
+		{
+			energyBombCtrl = new appEnergyBombController(this);
+			energyBombCtrl.Initialize();
+		}
 		for (int i = 0; i < m_Players.Count; i++)
 		{
 			m_Players[i].Initialize();
@@ -202,6 +205,11 @@ public class appTeam
 			flexibleDroper = null;
 		}
 		m_DroperStarted = false;
+		if (energyBombCtrl != null)
+		{
+			energyBombCtrl.Release();
+			energyBombCtrl = null;
+		}
 		for (int i = 0; i < m_Players.Count; i++)
 		{
 			m_Players[i].Release();
@@ -230,6 +238,7 @@ public class appTeam
 		{
 			m_Players[i].Update();
 		}
+		if (energyBombCtrl != null) { energyBombCtrl.Update(); }
 	}
 
 	public void AddPlayer(appTeamPlayer player)
@@ -448,17 +457,25 @@ public class appTeam
 	#endregion
 
 	#region エナジーボム
-	public int GetEnergyBombChargeCount() { return m_EnergyBombChargeCount; }
-	public void SetEnergyBombChargeCount(int count) { m_EnergyBombChargeCount = count; }
-	public void AddEnergyBombChargeSum(int value) { m_EnergyBombChargeCount += value; }
-	public void AddEnergyBombPoint(int value) { m_EnergyBombPoint += value; }
-	public void AddEnergyBombSegment(appUICheerController.ParamInfo info, Vector3 pos) { }
-	public void SetEnergyBombLevelMax() { }
-	public void RegistEnergyBombCameraPos() { }
-	public void StartEnergyBombDirectionMode() { }
-	public bool IsFireEnergyBombEnable() { return false; }
-	public void FireEnergyBomb() { }
-	public void FireEnergyBombMulti(Vector2 pos, Vector2 target, int level) { }
-	public void TouchEnergyBomb() { }
+	// たまり数（飛んでいる途中の分も含む。中断データに入る）
+	public int GetEnergyBombChargeCount() { return energyBombCtrl != null ? Mathf.Max(0, energyBombCtrl.GetChargeCount()) : 0; }
+	public void SetEnergyBombChargeCount(int count) { if (energyBombCtrl != null) { energyBombCtrl.SetChargeCount(count); } }
+	// 応援でたまる合計を先に登録する（玉は AddEnergyBombSegment で届く）
+	public void AddEnergyBombChargeSum(int value) { if (energyBombCtrl != null) { energyBombCtrl.AddChargeSum(value); } }
+	// 能力でのたまり：合計を登録し、画面端から玉を飛ばす
+	public void AddEnergyBombPoint(int value)
+	{
+		if (energyBombCtrl == null) { return; }
+		energyBombCtrl.AddChargeSum(value);
+		energyBombCtrl.AddDirect(value);
+	}
+	public void AddEnergyBombSegment(appUICheerController.ParamInfo info, Vector3 pos) { if (energyBombCtrl != null) { energyBombCtrl.Add(info, pos); } }
+	public void SetEnergyBombLevelMax() { if (energyBombCtrl != null) { energyBombCtrl.SetLevelMax(); } }
+	public void RegistEnergyBombCameraPos() { if (energyBombCtrl != null) { energyBombCtrl.RegistCameraPos(); } }
+	public void StartEnergyBombDirectionMode() { if (energyBombCtrl != null) { energyBombCtrl.StartDirectionMode(); } }
+	public bool IsFireEnergyBombEnable() { return energyBombCtrl != null && energyBombCtrl.enableFire; }
+	public void FireEnergyBomb() { if (energyBombCtrl != null) { energyBombCtrl.Fire(); } }
+	public void FireEnergyBombMulti(Vector2 pos, Vector2 target, int level) { if (energyBombCtrl != null) { energyBombCtrl.FireMulti(pos, target, level); } }
+	public void TouchEnergyBomb() { if (energyBombCtrl != null) { energyBombCtrl.Touch(); } }
 	#endregion
 }

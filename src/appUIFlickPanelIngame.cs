@@ -57,6 +57,7 @@ public class appUIFlickPanelIngame : MonoBehaviour
 		m_TouchId = -1;
 		ResetState();
 		Clear();
+		ClearEnergyBomb();
 	}
 
 	public void Release()
@@ -65,6 +66,7 @@ public class appUIFlickPanelIngame : MonoBehaviour
 		m_OperateDelegate = null;
 		ResetState();
 		Clear();
+		ClearEnergyBomb();
 	}
 
 	/// <summary>
@@ -77,11 +79,16 @@ public class appUIFlickPanelIngame : MonoBehaviour
 
 	/// <summary>
 	/// 1回分の入力を消す(押している状態とスワイプの状態は残す)
+	/// エナジーボムの入力は次のタッチまで残す(送ったイベントは次のフレームにこれを見る)
 	/// </summary>
 	public void Clear()
 	{
 		IsChanged = false;
 		IsClickOn = false;
+	}
+
+	private void ClearEnergyBomb()
+	{
 		isInputEnergyBomb = false;
 		getInputEBPhase = BBInputPhase.None;
 	}
@@ -176,6 +183,7 @@ public class appUIFlickPanelIngame : MonoBehaviour
 		m_StartPos = info.pos;
 		m_TouchTime = 0f;
 		ResetState();
+		ClearEnergyBomb();
 		m_Ignore = (m_OperateDelegate != null && m_OperateDelegate(info.pos));
 	}
 
