@@ -490,7 +490,7 @@ public class appGameMultiView : appGameMainView
 			if (appPhotonManager.IsRoomHost() && !appCommon.instance.battleInfo.isHostPlayer) {
 				appTeamPlayer hostPlayer = appCommon.instance.battleInfo.hostPlayer;
 				if (hostPlayer != null &&
-					hostPlayer.GetState() < appTeamPlayer.State.CONTINUE) {
+					hostPlayer.GetState() < appTeamPlayer.State.CALL_FINISH_API) {
 					if ( m_MultiWait != null && !m_MultiWait.isOpen ) {
 						m_MultiWait.SetActive( true );
 						m_MultiWait.Open();

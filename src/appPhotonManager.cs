@@ -36,6 +36,7 @@ public class appPhotonManager : MonoBehaviour
 	private static appPhotonManager m_Instance = null;
 	private static string m_MasterServerAddress = string.Empty;
 	private static Dictionary<appBattleEventData.Type, Type> s_RequestTypes = null;
+	private static HashSet<appBattleEventData.Type> s_Received = new HashSet<appBattleEventData.Type>();	// 受け取った種別 (種別ごとに初回だけログ)
 
 	private appPhoton m_Client = null;			// クライアント
 	private string m_PlayerName = string.Empty;	// プレイヤー名
@@ -550,7 +551,7 @@ public class appPhotonManager : MonoBehaviour
 		{
 			byte[] bytes = content as byte[];
 			if (bytes == null) return;
-			ReadPack(bytes);
+			ReadPack(bytes, sender);
 			return;
 		}
 		if (code == EVENT_TEAM_ADD || code == EVENT_TEAM_ADD_AUTO || code == EVENT_TEAM_REMOVE)
@@ -562,7 +563,7 @@ public class appPhotonManager : MonoBehaviour
 		}
 	}
 
-	private static void ReadPack(byte[] bytes)
+	private static void ReadPack(byte[] bytes, int sender)
 	{
 		BinaryReader reader = new BinaryReader(new MemoryStream(bytes));
 		while (reader.BaseStream.Position + 8 <= reader.BaseStream.Length)
@@ -577,7 +578,11 @@ public class appPhotonManager : MonoBehaviour
 				continue;
 			}
 			req.Deserialize(body, 0);
-			Dispatch(req);
+			// The sender's own objects and team are on its layer 0 / team 0; here they are its team's (Clone).
+			appBattleEventData.Request local = appTeamManager.instance != null && appTeamManager.instance.GetPlayer(sender) != null ? req.Clone(sender) : req;
+			if (local == null) { continue; }
+			if (s_Received.Add(type)) { appDebugMenu.Log("photon > battle event from " + sender + " > " + local); }
+			Dispatch(local);
 		}
 	}
 

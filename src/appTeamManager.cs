@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using ExitGames.Client.Photon.LoadBalancing;
 
 /// <summary>
 /// チーム管理
@@ -66,6 +67,29 @@ public class appTeamManager : sysMonoBehaviour
 		localPlayer = player;
 
 		team.Initialize();
+
+		// マルチ：ルームのチーム構成（"team"）から他のメンバーを作る。ローカルはチーム0・レイヤー0、
+		// 他のチームは構成の順に1から（各メンバーの部隊は Photon の "troops"）
+		Room room = appPhotonManager.IsConnected() ? appPhotonManager.instance.GetRoom() : null;
+		appTeam.Desc desc = room != null ? appPhotonUtil.GetTeamDesc(room) : null;
+		for (int i = 0; desc != null && i < desc.list.Count; i++)
+		{
+			if (desc.list[i] == null) { continue; }
+			appTeam remote = desc.list[i] == desc.GetParamFromPlayerId(id, 0) ? team : null;
+			for (int j = 0; j < desc.list[i].members.Count; j++)
+			{
+				Player member = appPhotonUtil.GetPlayer(room, desc.list[i].members[j].id);
+				if (member == null || member.ID == id) { continue; }
+				if (remote == null)
+				{
+					remote = new appTeam(m_Teams.Count, appObjectLayer.GetLayer(m_Teams.Count), true);
+					m_Teams.Add(remote);
+				}
+				remote.AddPlayer(new appTeamPlayer(remote, member.NickName, member.ID, appPhotonUtil.GetUserId(member), appPhotonUtil.GetTroops(member)));
+				appDebugMenu.Log("team " + remote.GetIndex() + " member > " + member.ID + " " + member.NickName);
+			}
+			if (remote != null && remote != team) { remote.Initialize(); }
+		}
 		return true;
 	}
 
@@ -161,9 +185,6 @@ public class appTeamManager : sysMonoBehaviour
 		{
 			if (list[i].isMasterClient) { return list[i]; }
 		}
-		// The room's master client on another machine (not among the team players): a player that reads its Photon state.
-		ExitGames.Client.Photon.LoadBalancing.Player master = appPhotonManager.IsConnected() ? appPhotonUtil.GetMasterPlayer(appPhotonManager.instance.GetRoom()) : null;
-		if (master != null && !master.IsLocal) { return new appTeamPlayer(localTeam, master.NickName, master.ID, appPhotonUtil.GetUserId(master), appPhotonUtil.GetTroops(master)); }
 		return localPlayer;
 	}
 	public bool IsMasterClient()
@@ -218,9 +239,19 @@ public class appTeamManager : sysMonoBehaviour
 	#endregion
 
 	#region 状態
-	public void SetMasterState(MasterState state) { m_MasterState = state; }
-	public MasterState GetMasterState() { return m_MasterState; }
-	public bool IsMasterState(MasterState state) { return m_MasterState == state; }
+	// マルチではルームの "state" で全員が共有する
+	public void SetMasterState(MasterState state)
+	{
+		m_MasterState = state;
+		Room room = appPhotonManager.IsConnected() ? appPhotonManager.instance.GetRoom() : null;
+		if (room != null) { appPhotonUtil.SetState(room, state); }
+	}
+	public MasterState GetMasterState()
+	{
+		Room room = appPhotonManager.IsConnected() ? appPhotonManager.instance.GetRoom() : null;
+		return room != null ? appPhotonUtil.GetState(room) : m_MasterState;
+	}
+	public bool IsMasterState(MasterState state) { return GetMasterState() == state; }
 	public int GetRescueNum() { return m_RescueNum; }
 	/// <summary>
 	/// 復活回数（ルーム全体で共有する）

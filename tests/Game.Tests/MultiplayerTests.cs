@@ -39,6 +39,9 @@ namespace Game.Tests
 			}
 		}
 
+		// In the game: the in-game tutorial window closed, auto mode, played to the result.
+		static readonly string[] Play = { "waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "click AutoBtn", "waitview result" };
+
 		// Host: the first normal quest, MULTI, deck, START; in the room, waits for the guest, then starts.
 		static readonly string[] Host = ToHome("Host").Concat(new[]
 		{
@@ -47,16 +50,16 @@ namespace Game.Tests
 			"click Btn_Stage01", "wait 2", "click Btn_Quest01", "waitview questMode", "click Btn_Multi",
 		}).Concat(Deck()).Concat(new[]
 		{
-			"click Btn_Start", "wait 20", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
-			"waitview checkStart", "click DoubleButtonLeft", "wait 12",
-		}).ToArray();
+			"click Btn_Start", "wait 13", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
+			"waitview checkStart", "click DoubleButtonLeft",
+		}).Concat(Play).ToArray();
 
 		// Guest: the home MULTI button, deck, START; the lobby, refreshed once the host has registered, lists its room.
 		static readonly string[] Guest = ToHome("Guest").Concat(new[] { "click btn_multi" }).Concat(Deck()).Concat(new[]
 		{
-			"click Btn_Start", "wait 8", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2",
-			"click Panel_QuestMultiLobby(Clone)/Room01", "wait 24",
-		}).ToArray();
+			"click Btn_Start", "wait 3", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2",
+			"click Panel_QuestMultiLobby(Clone)/Room01",
+		}).Concat(Play).ToArray();
 
 		static void Seen(string log, params string[] parts)
 		{
@@ -64,7 +67,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J11_HostAndGuestMeetInARoomAndEnterTheGame()
+		public void J11_HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
 		{
 			LoopbackServer photon = new LoopbackServer();
 			photon.Start(0);
@@ -93,6 +96,22 @@ namespace Game.Tests
 					string hostStart = starts.Single(l => l.Contains("\"is_host\":true")), guestStart = starts.Single(l => l.Contains("\"is_host\":false"));
 					string hostQuest = Regex.Match(hostStart, "\"user_quest_id\":(\\d+)").Groups[1].Value;
 					Assert.Contains("\"host_user_quest_id\":" + hostQuest + ",", guestStart);
+					// Each builds the other as a team player of its own team (from the room's "team" and the member's "troops"),
+					// and receives the other's battle events (its characters' moves and hits, its enemies' deaths).
+					Seen(hostLog, "team 1 member > 2 Guest", "photon > battle event from 2 > ObjectMove", "photon > battle event from 2 > ObjectDamage", "photon > battle event from 2 > ObjectDead");
+					Seen(guestLog, "team 1 member > 1 Host", "photon > battle event from 1 > ObjectMove", "photon > battle event from 1 > ObjectDamage", "photon > battle event from 1 > ObjectDead");
+					// Both clear and finish: each /quest/finish names both users and carries its contribution.
+					Seen(hostLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
+					Seen(guestLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
+					string[] finishes = server.Log.Split('\n').Where(l => l.Contains("POST /quest/finish ")).ToArray();
+					Assert.Equal(2, finishes.Length);
+					string hostUser = Regex.Match(hostStart, "\\(user (\\d+)\\)").Groups[1].Value, guestUser = Regex.Match(guestStart, "\\(user (\\d+)\\)").Groups[1].Value;
+					foreach( string f in finishes )
+					{
+						Assert.Contains("\"status\":10,", f);
+						Assert.Contains("\"finish_users\":[" + hostUser + "," + guestUser + "]", f);
+						Assert.Matches("\"contribute_rank\":[12],\"contribute_point\":[1-9]", f);
+					}
 					Assert.DoesNotContain("[Exception]", hostLog + guestLog);
 				}
 			}
