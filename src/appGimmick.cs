@@ -28,6 +28,39 @@ public class appGimmick : appObject
 	public override bool Initialize( appObjectElement element )
 	{
 		m_Element = element as appGimmickElement;
-		return base.Initialize( element );
+		bool ret = base.Initialize( element );
+		// ギミックは地形判定あり（死亡で床判定を切る: appGimmickAction_Dead）
+		SetHitCheckGeo( true );
+		return ret;
+	}
+
+	/// <summary>
+	/// ロード開始：ギミックのバンドル（prefabs/gimmick/ファイル名）を読む
+	/// </summary>
+	protected override void StateLoad_Begin( sysStateMachine state )
+	{
+		base.StateLoad_Begin( state );
+		appObjectData.AssetBase asset = ( m_ElementBase != null && m_ElementBase.dataBase != null ) ? m_ElementBase.dataBase.GetAsset() : null;
+		if( asset != null && !string.IsNullOrEmpty( asset.GetFileName() ) )
+		{
+			m_LoadRequest = appAsset.loader.Load( true, "prefabs/gimmick/" + asset.GetFileName() );
+		}
+	}
+
+	/// <summary>
+	/// セットアップ開始：読んだバンドルからモデルを生成して子にする
+	/// </summary>
+	protected override void StateSetup_Begin( sysStateMachine state )
+	{
+		base.StateSetup_Begin( state );
+		if( m_LoadRequest == null || m_Model != null ) { return; }
+		appObjectData.AssetBase asset = m_ElementBase.dataBase.GetAsset();
+		string name = !string.IsNullOrEmpty( asset.GetObjectName() ) ? asset.GetObjectName() : asset.GetFileName();
+		GameObject prefab = m_LoadRequest.LoadObject<GameObject>( name + ".prefab" );
+		if( prefab == null ) { return; }
+		m_Model = Instantiate( prefab ) as GameObject;
+		m_Model.transform.parent = transform;
+		m_Model.transform.localPosition = Vector3.zero;
+		SetupModel();
 	}
 }

@@ -56,6 +56,8 @@ public class sysMonoBehaviour : MonoBehaviour {
 	/// </summary>
 	public virtual void Initialize() {
 		m_Initialize = true;
+		// 生成時に一番上のポーズ単位を持つ(sysPauseProc)
+		m_PauseProc = sysPauseProc.Peek();
 	}
 
 	/// <summary>

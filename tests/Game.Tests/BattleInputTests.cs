@@ -46,9 +46,10 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = BattleTests.Server() )
 			{
-				// The tutorial quest fills the bomb when its boss appears; a quick flick upward fires it, taps fight on.
+				// The tutorial quest fills the bomb when its boss appears; a quick flick upward fires it, taps fight on (the
+				// bomb's hit ends the quest early: the input stops before the result shows).
 				List<string> lines = ToTutorialBattle();
-				for( int i = 0; i < 60; i++ ) lines.AddRange(i % 10 == 5 ? new[] { "flick 568 200 568 500", "wait 0.3" } : new[] { "touch 568 320", "wait 0.3" });
+				for( int i = 0; i < 30; i++ ) lines.AddRange(i % 10 == 5 ? new[] { "flick 568 200 568 500", "wait 0.3" } : new[] { "touch 568 320", "wait 0.3" });
 				string log = Play(server, lines);
 				// Fired once (the bomb charged afterwards is empty): counted in the security log of the finish.
 				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"num_energybomb\":1");

@@ -164,7 +164,8 @@ namespace Game.Tests
 			{
 				// The quest is the tutorial quest 61000101, the first of the Normal list.
 				string[] toTutorialQuest = ToQuest.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l).ToArray();
-				string log = server.RunGame(null, Script(toTutorialQuest, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
+				// On the way the party passes the quest's tutorial gimmick, whose pages are closed.
+				string log = server.RunGame(null, Script(toTutorialQuest, TutorialTests.ClosePages, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(server.Log, "POST /quest/prepare {\"quest_id\":61000101", "\"status\":10", "\"map_id\":610001011");
 				Seen(log, "[View] result (appGameResultWindowView) score", "[View] result (appGameResultWindowView) rewardDetail",
