@@ -223,6 +223,11 @@ public class sysActionController
 		m_RequestWork = work;
 		m_RequestPriority = priority;
 		m_RequestForce = force;
+		// 実行中のアクションが無ければ即開始（セットアップ直後の最初のAI更新から current がある）
+		if(m_Current == null)
+		{
+			ChangeAction();
+		}
 		return true;
 	}
 
