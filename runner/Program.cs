@@ -156,7 +156,11 @@ static class Program
 			Obj("TeamManager", null, "appTeamManager");
 			Obj("BattleEvent", null, "appBattleEvent");
 			Obj("AttackController", null, "appAttackController");
-			Obj("DropItemManager", null, "appDropItemManager");
+			GameObject drops = Obj("DropItemManager", null, "appDropParamBehavior", "appDropItemManager");
+			// its drop models, one per appDropItemManager.ItemType up to MATERIAL: the one placeholder for all
+			Component dropManager = drops.GetComponent("appDropItemManager");
+			GameObject dropModel = Resources.Load("Prefabs/DropItem/DropItem") as GameObject;
+			if( dropManager != null ) dropManager.GetType().GetField("m_Prefabs").SetValue(dropManager, new[] { dropModel, dropModel, dropModel, dropModel, dropModel, dropModel, dropModel, dropModel, dropModel });
 			GameObject light = Obj("Light", null, "appGameLight");
 			light.AddComponent(typeof(Light));
 			UIRoot();

@@ -31,6 +31,8 @@ public class appGimmick : appObject
 		bool ret = base.Initialize( element );
 		// ギミックは地形判定あり（死亡で床判定を切る: appGimmickAction_Dead）
 		SetHitCheckGeo( true );
+		// 行動は派生クラスが SetupAction で登録する（宝箱: 待機と倒された）
+		InitializeAction( (int)appGimmickAction.Type.MAX );
 		return ret;
 	}
 
@@ -44,6 +46,27 @@ public class appGimmick : appObject
 		if( asset != null && !string.IsNullOrEmpty( asset.GetFileName() ) )
 		{
 			m_LoadRequest = appAsset.loader.Load( true, "prefabs/gimmick/" + asset.GetFileName() );
+		}
+	}
+
+	/// <summary>
+	/// セットアップ終了：待機(NUT)の行動を持つギミックはそこから始める（宝箱は待機で着地してから開く）
+	/// </summary>
+	protected override void StateSetup_End( sysStateMachine state )
+	{
+		base.StateSetup_End( state );
+		if( m_Action != null ) { m_Action.Request( (int)appGimmickAction.Type.NUT ); }
+	}
+
+	/// <summary>
+	/// 死亡：倒された(DEAD)の行動を持つギミックはそこへ移る（宝箱は開いて中身を出す）
+	/// </summary>
+	protected override void OnDead()
+	{
+		base.OnDead();
+		if( !RequestAction( appGimmickAction.Type.DEAD ) )
+		{
+			RequestActionForce( appGimmickAction.Type.DEAD );
 		}
 	}
 

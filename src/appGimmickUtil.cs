@@ -1,16 +1,15 @@
 /// <summary>
-/// ギミック関連の共通処理（ドロップ抽選）
+/// ギミック関連の共通処理（ドロップ）
 /// </summary>
 public static class appGimmickUtil
 {
 	/// <summary>
-	/// 要素のドロップ情報から、ドロップ種別に合う宝箱を抽選する
+	/// 要素の宝箱：サーバがクエスト開始時に抽選したドロップ（battleInfo のドロップデータ、エリアと guid で引く）から、ドロップ種別に合うものを出す
 	/// </summary>
 	public static appObjectData.DropBase.Box[] GetDropBoxes( appObjectElement element, appCommonParam.DropType dropType )
 	{
-		if( element == null || element.dropBase == null ) { return null; }
-		sysRandom random = element.Random != null ? element.Random : new sysRandom();
-		return element.dropBase.GetDrops( random, dropType );
+		if( element == null ) { return null; }
+		return appCommon.instance.battleInfo.GetDrops( element, dropType );
 	}
 
 	public static appObjectData.DropBase.Box[] GetDropBoxes( appGimmickElement element, appCommonParam.DropType dropType )

@@ -39,8 +39,15 @@ namespace Game.Tests
 			}
 		}
 
-		// In the game: the in-game tutorial window closed, auto mode, played to the result.
-		static readonly string[] Play = { "waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "click AutoBtn", "waitview result" };
+		// In the game: the in-game tutorial window closed, auto mode, played to the result; there a tap speeds up the
+		// multiplayer score (each player's gauges: wave, boss damage, no-death, last attack), then its next button,
+		// the score, the rewards and the friend request (the other player) lead home.
+		static readonly string[] Play =
+		{
+			"waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "click AutoBtn",
+			"waitview result", "touch 568 320", "wait 17", "click Btn_ResultMultiScoreNext", "wait 2", "click Btn_ScoreBg", "wait 1",
+			"click Btn_RewardDetailNext", "wait 1", "click Btn_FriendRequestNext", "waitscene home",
+		};
 
 		// Host: the first normal quest, MULTI, deck, START; in the room, waits for the guest, then starts.
 		static readonly string[] Host = ToHome("Host").Concat(new[]
@@ -111,6 +118,13 @@ namespace Game.Tests
 						Assert.Contains("\"status\":10,", f);
 						Assert.Contains("\"finish_users\":[" + hostUser + "," + guestUser + "]", f);
 						Assert.Matches("\"contribute_rank\":[12],\"contribute_point\":[1-9]", f);
+					}
+					// Both go through the result's steps, the multiplayer score first, and back home.
+					foreach( string log in new[] { hostLog, guestLog } )
+					{
+						Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) score",
+							"[View] result (appGameResultWindowView) rewardDetail", "[View] result (appGameResultWindowView) friend");
+						Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
 					}
 					Assert.DoesNotContain("[Exception]", hostLog + guestLog);
 				}

@@ -27,7 +27,7 @@ static partial class Api
 		return new JsonObject { ["user_quest_id"] = id };
 	}
 
-	/// <summary>Stamina (quest stmn) is spent; the map is drawn from the quest's maps by weight; the weather sent is kept.</summary>
+	/// <summary>Stamina (quest stmn) is spent; the map is drawn from the quest's maps by weight; the weather sent is kept; the drops are drawn once per play.</summary>
 	static JsonObject QuestStart(Ctx c)
 	{
 		JsonObject play = Play(c);
@@ -52,7 +52,8 @@ static partial class Api
 		r["user_quest_id"] = c.L("user_quest_id");
 		r["map_id"] = mapId;
 		r["weather"] = new JsonObject { ["type"] = Math.Max(0, c.I("weather_type")), ["block_ids"] = new JsonArray() };
-		r["drops"] = new JsonArray();
+		if( play["drops"] == null ) play["drops"] = Drops(c, stage, mapId);
+		r["drops"] = J.Copy(play["drops"]);
 		r["crystal_cnt"] = 0;
 		r["crystal_piece_cnt"] = 0;
 		r["crystal_items"] = new JsonArray();
@@ -60,6 +61,38 @@ static partial class Api
 		r["free_continue"] = false;
 		r["s_val"] = 1;
 		return r;
+	}
+
+	/// <summary>
+	/// The drops of the map's blocks, drawn from the stage file: each gimmick, enemy and boss with "boxes" gets the boxes that pass
+	/// their prob (of 1000), each with one item picked by weight. block_id is the block id as the client reads it (a number, else 0).
+	/// </summary>
+	static JsonArray Drops(Ctx c, JsonObject stage, long mapId)
+	{
+		JsonArray drops = new JsonArray();
+		if( !c.Data.Stages.TryGetValue(J.L(stage, "id"), out Data.ServedFile file) ) return drops;
+		JsonNode res = J.Parse(System.Text.Encoding.UTF8.GetString(file.bytes));
+		JsonNode map = J.A(res, "stage_maps").FirstOrDefault(m => J.L(m, "id") == mapId);
+		foreach( JsonNode areaId in J.A(map, "area") )
+		{
+			JsonNode block = J.A(res, "stage_blocks").FirstOrDefault(b => J.S(b, "id") == J.Raw(areaId));
+			long.TryParse(J.Raw(areaId), out long blockId);
+			foreach( JsonNode e in new[] { "gimmick", "enemy", "boss" }.SelectMany(k => J.A(block, k)) )
+			{
+				JsonArray boxes = new JsonArray();
+				foreach( JsonNode box in J.A(e, "boxes") )
+				{
+					JsonArray items = J.A(box, "items");
+					if( items.Count == 0 || J.L(box, "prob") < c.S.Random.Next(1000) ) continue;
+					long pick = (long)(c.S.Random.NextDouble() * items.Sum(it => J.L(it, "weight"))), n = 0;
+					JsonNode item = items.FirstOrDefault(it => (n += J.L(it, "weight")) > pick) ?? items[items.Count - 1];
+					boxes.Add(new JsonObject { ["type"] = J.L(box, "type"), ["area"] = J.L(box, "area"), ["rank"] = J.L(box, "rank"),
+						["item"] = new JsonObject { ["item_id"] = J.L(item, "item_id"), ["item_type"] = J.L(item, "item_type"), ["cnt"] = J.L(item, "cnt") } });
+				}
+				if( boxes.Count > 0 ) drops.Add(new JsonObject { ["block_id"] = blockId, ["guid"] = J.S(e, "guid"), ["boxes"] = boxes });
+			}
+		}
+		return drops;
 	}
 
 	/// <summary>stamina_recover_at is when stamina is full again: each point spent moves it stamina_sec later.</summary>
