@@ -74,6 +74,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void J11_HostLeavesItsRoomAndClosesTheMatching()
+		{
+			LoopbackServer photon = new LoopbackServer();
+			photon.Start(0);
+			try
+			{
+				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				{
+					// The host's room is listed (/matching/register), then the host leaves it with the room's return button.
+					string[] script = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[]
+					{
+						"click Btn_Start", "wait 4", "click Panel_QuestMultiRoom(Clone)/Btn_Return", "wait 3",
+					}).ToArray();
+					string log = server.RunGameAsync(null, new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" }, script, "--timeout", "60").Result;
+					Assert.True(log.Contains("\nexit 0"), log);
+					Seen(log, "[View] multiQuest (appHomeQuestMultiView) mainRoom", "[View] multiQuest (appHomeQuestMultiView) close");
+					Seen(server.Log, "POST /matching/register", "POST /matching/close");
+				}
+			}
+			finally
+			{
+				photon.Stop();
+			}
+		}
+
+		[Fact]
 		public void J11_HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
 		{
 			LoopbackServer photon = new LoopbackServer();
