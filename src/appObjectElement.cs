@@ -446,10 +446,20 @@ public class appObjectElement
 	#region ライフ・アンガー
 	public virtual float GetLifeMax()
 	{
+		appGameParam.MultiLife.Param multiLife = GetMultiLife();
+		if (multiLife != null) { return multiLife.lifeMax; }
 		if (m_OverwriteLife > 0.0f) { return m_OverwriteLife; }
 		return m_ParamBase != null ? m_ParamBase.GetLife() : 1.0f;
 	}
-	public virtual float GetLife() { return m_Life; }
+	public virtual float GetLife() { appGameParam.MultiLife.Param multiLife = GetMultiLife(); return multiLife != null ? (float)multiLife.life : m_Life; }
+
+	/// <summary>
+	/// マルチライフのボスは、どのレイヤーの複製もエリアと guid で一つのライフ（battleInfo）を持つ
+	/// </summary>
+	private appGameParam.MultiLife.Param GetMultiLife()
+	{
+		return IsOption(OPTION_MULTILIFE) ? appCommon.instance.battleInfo.GetMultiLife(GetAreaIndex(), GetGuid()) : null;
+	}
 
 	/// <summary>
 	/// ライフ設定。force でなければ死亡後は変えない
@@ -459,10 +469,17 @@ public class appObjectElement
 		if (!force && isDead) { return; }
 		m_Life = life;
 		m_LifeInitialized = true;
+		appGameParam.MultiLife.Param multiLife = GetMultiLife();
+		if (multiLife != null)
+		{
+			multiLife.life = life;
+			if (life <= 0.0f && !multiLife.dead) { multiLife.Dead(playerId, this); }
+		}
 	}
 	public void SetLife(appObjectElement senderElement, float life, bool force)
 	{
-		SetLife(senderElement != null ? senderElement.GetIndex() : -1, life, force);
+		// 倒したプレイヤー（マルチライフの lastAttacker）はプレイヤーID
+		SetLife(senderElement != null && senderElement.GetPlayer() != null ? senderElement.GetPlayer().GetId() : -1, life, force);
 	}
 	public void SetLife(float life, bool force)
 	{

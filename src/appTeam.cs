@@ -373,6 +373,8 @@ public class appTeam
 			if (m_Players[i].GetMemberCount() == 0)
 			{
 				m_Players[i].CreateElement(m_ObjectLayer, pos, areaNum);
+				// 隊列（SetupGroup）はメンバーを作る前に組まれている: 作ったメンバーで組み直す
+				m_Players[i].SetupGroup();
 			}
 			m_Players[i].Instantiate();
 		}

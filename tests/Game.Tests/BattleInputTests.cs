@@ -9,12 +9,14 @@ namespace Game.Tests
 	public class BattleInputTests
 	{
 		// BattleTests.ToQuest to the tutorial quest 61000101 (the first of the Normal list), to the battle's main
-		// state without the auto mode; then a flick to the right (the party runs on).
+		// state without the auto mode; then flicks to the right: the party runs while a swipe lasts (its release
+		// is an attack), so repeated swipes bring it up to the boss.
 		static List<string> ToTutorialBattle()
 		{
 			List<string> lines = BattleTests.ToQuest.Take(BattleTests.ToQuest.Length - 1)
 				.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l).ToList();
-			lines.AddRange(new[] { "wait 1", "flick 300 320 700 320", "wait 2" });
+			lines.Add("wait 1");
+			for( int i = 0; i < 30; i++ ) lines.AddRange(new[] { "flick 300 320 700 320", "wait 0.2" });
 			return lines;
 		}
 
@@ -34,7 +36,7 @@ namespace Game.Tests
 			{
 				// Taps on the screen: the party attacks (without input it stands and is beaten).
 				List<string> lines = ToTutorialBattle();
-				for( int i = 0; i < 60; i++ ) lines.AddRange(new[] { "touch 568 320", "wait 0.3" });
+				for( int i = 0; i < 30; i++ ) lines.AddRange(new[] { "touch 568 320", "wait 0.3" });
 				string log = Play(server, lines);
 				BattleTests.Seen(log, "[View] gameMain (appGameMainView) gameclear", "POST " + server.Url + "/quest/finish");
 				BattleTests.Seen(server.Log, "\"auto_play\":false", "POST /quest/finish {", "\"status\":10", "\"kill_enemy_num\":2");

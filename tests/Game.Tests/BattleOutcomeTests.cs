@@ -53,7 +53,7 @@ namespace Game.Tests
 		public void J8_ClearAfterContinue()
 		{
 			// A boss that beats the party once but not twice: the party fights on after the continue and clears.
-			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(2000, 1400, 0) + "\"") )
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(6000, 5000, 0) + "\"") )
 			{
 				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
 				{
