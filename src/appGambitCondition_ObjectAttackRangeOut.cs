@@ -1,13 +1,11 @@
 //! Xの攻撃範囲に敵がいない
 public class appGambitCondition_ObjectAttackRangeOut : appGambitCondition_Object
 {
-	//! 対象の視界（view）の範囲に反対側のキャラがいるか
+	//! 対象の攻撃判定に反対側のキャラが当たっているか
 	private bool IsEnemyInRange()
 	{
-		if (m_ObjectElement == null || m_ObjectElement.GetObjectLayer() == null) { return false; }
-		appObject owner = m_ObjectElement.GetOwner();
-		float range = owner != null ? owner.GetView() : m_ObjectElement.GetView();
-		return appObjectUtil.IsObjectRangeX(m_ObjectElement.GetObjectLayer().GetCharaList(m_ObjectElement.GetReverseSide()), m_ObjectElement.GetPos(), range, (appObject p) => p.IsAlive());
+		appObject owner = m_ObjectElement != null ? m_ObjectElement.GetOwner() : null;
+		return owner != null && owner.IsAttackTarget();
 	}
 
 	//-----------------------------------------------------------

@@ -22,7 +22,8 @@ namespace Game.Tests
 
 		static string Play(ServerProcess server, List<string> lines)
 		{
-			lines.Add("waitview result");
+			// The result's score page (it may show before the input ends: its main state then has passed).
+			lines.Add("click Btn_ScoreBg");
 			string log = server.RunGame(null, lines.ToArray(), "--timeout", "60");
 			Assert.True(log.Contains("\nexit 0"), log);
 			Assert.DoesNotContain("[Exception]", log);
@@ -48,8 +49,7 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = BattleTests.Server() )
 			{
-				// The tutorial quest fills the bomb when its boss appears; a quick flick upward fires it, taps fight on (the
-				// bomb's hit ends the quest early: the input stops before the result shows).
+				// The tutorial quest fills the bomb when its boss appears; a quick flick upward fires it, taps fight on.
 				List<string> lines = ToTutorialBattle();
 				for( int i = 0; i < 30; i++ ) lines.AddRange(i % 10 == 5 ? new[] { "flick 568 200 568 500", "wait 0.3" } : new[] { "touch 568 320", "wait 0.3" });
 				string log = Play(server, lines);
