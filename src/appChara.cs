@@ -133,7 +133,7 @@ public class appChara : appObject
 		if( m_LoadRequest == null || m_Model != null ) { return; }
 		appObjectData.AssetBase asset = m_ElementBase.dataBase.GetAsset();
 		string name = ( asset != null && !string.IsNullOrEmpty( asset.GetObjectName() ) ) ? asset.GetObjectName() : asset.GetFileName();
-		GameObject prefab = m_LoadRequest.LoadObject<GameObject>( name + ".prefab" );
+		GameObject prefab = LoadRequest( name );
 		if( prefab == null )
 		{
 			appDebugMenu.LogError( "モデルが存在しません > " + GetId() + ": " + name );

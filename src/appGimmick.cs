@@ -79,7 +79,7 @@ public class appGimmick : appObject
 		if( m_LoadRequest == null || m_Model != null ) { return; }
 		appObjectData.AssetBase asset = m_ElementBase.dataBase.GetAsset();
 		string name = !string.IsNullOrEmpty( asset.GetObjectName() ) ? asset.GetObjectName() : asset.GetFileName();
-		GameObject prefab = m_LoadRequest.LoadObject<GameObject>( name + ".prefab" );
+		GameObject prefab = LoadRequest( name );
 		if( prefab == null ) { return; }
 		m_Model = Instantiate( prefab ) as GameObject;
 		m_Model.transform.parent = transform;

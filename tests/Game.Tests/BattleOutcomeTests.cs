@@ -1,7 +1,5 @@
 // Part "outcome" (issue 14): how a quest ends after the party is beaten — lost without a continue, cleared after one —
 // run from the program's start with the runner and a script against the server stand-in.
-using System.IO;
-using System.Linq;
 using Xunit;
 using static Game.Tests.BattleTests;
 
@@ -9,23 +7,6 @@ namespace Game.Tests
 {
 	public class BattleOutcomeTests
 	{
-		// A data copy for a player who cleared the tutorial quest, with the boss of 10000101 set to these stats
-		// (mov 0: it stays where it stands, so the party meets it at the area's end).
-		static string BossData(int life, int atk, double? mov)
-		{
-			string data = TutorialCleared(ServerProcess.DataWithUnits());
-			string bosses = Path.Combine(data, "masters", "bosses.json");
-			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(bosses));
-			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray().SelectMany(c => c["levels"].AsArray()) )
-			{
-				c["life"] = life;
-				c["atk"] = atk;
-				if( mov.HasValue ) c["mov"] = mov.Value;
-			}
-			File.WriteAllText(bosses, list.ToJsonString());
-			return data;
-		}
-
 		[Fact]
 		public void J8_GameOverWithoutContinue()
 		{

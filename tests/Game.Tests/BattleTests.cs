@@ -95,6 +95,23 @@ namespace Game.Tests
 			return data;
 		}
 
+		// A data copy for a player who cleared the tutorial quest, with the boss of 10000101 set to these stats
+		// (mov 0: it stays where it stands, so the party meets it at the area's end).
+		internal static string BossData(int life, int atk, double? mov)
+		{
+			string data = TutorialCleared(ServerProcess.DataWithUnits());
+			string bosses = Path.Combine(data, "masters", "bosses.json");
+			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(bosses));
+			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray().SelectMany(c => c["levels"].AsArray()) )
+			{
+				c["life"] = life;
+				c["atk"] = atk;
+				if( mov.HasValue ) c["mov"] = mov.Value;
+			}
+			File.WriteAllText(bosses, list.ToJsonString());
+			return data;
+		}
+
 		// ToQuest for that player, to the battle's start (not in auto mode).
 		internal static string[] ToBattleTutorialCleared()
 		{
@@ -130,16 +147,7 @@ namespace Game.Tests
 		public void J8_GameOverContinue()
 		{
 			// The boss far too strong for the party: the party is beaten at the boss.
-			string data = ServerProcess.DataWithUnits();
-			string bosses = Path.Combine(data, "masters", "bosses.json");
-			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(bosses));
-			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray().SelectMany(c => c["levels"].AsArray()) )
-			{
-				c["life"] = 10000000;
-				c["atk"] = 10000000;
-			}
-			File.WriteAllText(bosses, list.ToJsonString());
-			using( ServerProcess server = new ServerProcess("--data", "\"" + TutorialCleared(data) + "\"") )
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(10000000, 10000000, null) + "\"") )
 			{
 				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
 				{
