@@ -124,7 +124,16 @@ public class appHomeMailView : sysViewBase
 			{
 				m_Mails.Clear();
 				m_Mails.AddRange(resp.user_mails);
+				m_Offset = m_Mails.Count;
+				appPlayerPrefs.mailDatas = resp.user_mails;
 			}
+			// The received items: orbs and coins shown from the user the answer returns.
+			if (resp != null)
+			{
+				appPlayerPrefs.playerData = resp.user;
+				appPlayerPrefs.SavePlayer();
+			}
+			appDebugMenu.Log("mail > " + status + " > orbs " + appPlayerPrefs.playerData.totalMoney + ", coins " + appPlayerPrefs.playerData.coin);
 		};
 		elm.OnError = (appNetworkElement e) => { m_Busy = false; };
 		appNetwork.instance.RequestAdd((sysNetworkElement)elm);

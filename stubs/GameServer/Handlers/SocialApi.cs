@@ -26,7 +26,7 @@ static partial class Api
 			["invitation_message"] = "Friend code " + c.User.Get("friend_code"),
 		});
 		s.Route("/invitation/join", InvitationJoin);
-		s.Route("/mail/list", c => new JsonObject { ["user_mails"] = J.Copy(c.User.Mails) });
+		s.Route("/mail/list", c => new JsonObject { ["user_mails"] = J.CopyAll(c.User.Mails.Skip(c.I("offset")).Take((int)c.Data.Rule("mail_page_size", 20))) });
 		s.Route("/mail/set_statuses", MailSetStatuses);
 		s.Route("/matching/hosts", MatchingHosts);
 		s.Route("/matching/register", MatchingRegister);
@@ -49,6 +49,8 @@ static partial class Api
 		RemoveId(o.FriendRequests, c.User.Id);
 		if( !c.User.Friends.Any(n => J.ToL(n) == otherId) ) c.User.Friends.Add(otherId);
 		if( !o.Friends.Any(n => J.ToL(n) == c.User.Id) ) o.Friends.Add(c.User.Id);
+		c.User.Data["is_beginner"] = false;	// a friend ends the beginner (as the game does on its first friend)
+		o.Data["is_beginner"] = false;
 		c.Notify(1);
 	}
 
@@ -95,11 +97,10 @@ static partial class Api
 	{
 		User o = c.Store.ByFriendCode(c.L("friend_code"));
 		if( o == null || o.Id == c.User.Id ) return c.Fail(Server.INVALID_PARAMETER, new JsonObject { ["invite_user"] = new JsonObject { ["leader_user_char"] = new JsonObject() } });
-		MakeFriends(c, o.Id);
 		return new JsonObject { ["invite_user"] = Summary(o) };
 	}
 
-	/// <summary>status 2 (received) gives the mail's items once.</summary>
+	/// <summary>status 1 (received) gives an unread mail's items once; status 2 (deleted) gives nothing.</summary>
 	static JsonObject MailSetStatuses(Ctx c)
 	{
 		int status = c.I("status");
@@ -107,8 +108,11 @@ static partial class Api
 		{
 			JsonObject m = J.Find(c.User.Mails, "id", id);
 			if( m == null ) continue;
-			if( status == 2 && J.I(m, "status") != 2 )
+			if( status == 1 && J.I(m, "status") == 0 )
+			{
 				foreach( JsonNode it in J.A(m, "items") ) GiveItem(c, c.User, J.L(it, "item_type"), J.L(it, "item_id"), J.L(it, "cnt"));
+				m["has_reward"] = false;
+			}
 			m["status"] = status;
 		}
 		JsonObject r = WithUser(c);
