@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// 購入前の年齢確認 (課金上限年齢を選んでからストアの商品を出す)
-/// AGE_* events store the age; BUY buys the product of the message value "index" through
-/// appPurchaseController, whose purchase never completes (it answers unpaid).
+/// AGE_* events store and save the age; the remaining amount for it is asked before the store opens.
+/// BUY buys the product of the message value "index" through appPurchaseController, whose purchase
+/// never completes (it answers unpaid); a product above the remaining amount is refused.
 /// </summary>
 public class appShopAgeVeificationView : sysViewBase
 {
@@ -90,16 +91,30 @@ public class appShopAgeVeificationView : sysViewBase
 		if (isAgeSelected) OpenStore();
 	}
 
+	/// <summary>
+	/// 残課金可能額を /money/remaining_amount で聞いて保存してからストアの商品を出す (制限なしは上限なし)
+	/// </summary>
 	private void OpenStore()
 	{
-		appPurchaseController.Instance.Initialize();
-		appPurchaseController.Instance.RequestProductData();
-		appDebugMenu.Log("store > " + appPurchaseController.Instance.products.Count + " products");
+		appNetElm_MoneyRemainingAmount.Request req = new appNetElm_MoneyRemainingAmount.Request();
+		req.age = appPlayerPrefs.GetMoneyLimitAge();
+		appNetElm_MoneyRemainingAmount elm = new appNetElm_MoneyRemainingAmount(req);
+		elm.OnSuccess = (appNetworkElement e) =>
+		{
+			appNetElm_MoneyRemainingAmount.Response resp = elm.GetResponse<appNetElm_MoneyRemainingAmount.Response>();
+			if (resp == null) return;
+			appPlayerPrefs.SetMoneyRemainAmount(resp.limited ? resp.remaining : int.MaxValue);
+			appPurchaseController.Instance.Initialize();
+			appPurchaseController.Instance.RequestProductData();
+			appDebugMenu.Log("store > " + appPurchaseController.Instance.products.Count + " products, remaining " + appPlayerPrefs.GetMoneyRemainAmount());
+		};
+		appNetwork.instance.RequestAdd((sysNetworkElement)elm);
 	}
 
 	private bool SelectAge(appPlayerPrefs.MoneyLimitAge age)
 	{
 		appPlayerPrefs.SetMoneyLimitAge(age);
+		appPlayerPrefs.SavePlayer();
 		appSoundManager.instance.PlaySE("btnNext");
 		OpenStore();
 		return false;
@@ -126,9 +141,31 @@ public class appShopAgeVeificationView : sysViewBase
 		int index = msg.GetValueInt("index");
 		var products = appPurchaseController.Instance.products;
 		if (index < 0 || index >= products.Count) return false;
-		m_Result = appPurchaseController.Instance.Purchase(products[index].ProductId);
 		appSoundManager.instance.PlaySE("btnNext");
+		if (products[index].Price > appPlayerPrefs.GetMoneyRemainAmount())
+		{
+			OpenLimitWindow();
+			return false;
+		}
+		m_Result = appPurchaseController.Instance.Purchase(products[index].ProductId);
 		return false;
+	}
+
+	/// <summary>
+	/// 残課金可能額を超える商品は買えない旨のウィンドウ
+	/// </summary>
+	private void OpenLimitWindow()
+	{
+		appCommonWindowView window = new appCommonWindowView("moneyLimit", appCommonWindowView.WindowType.SINGLE, false);
+		appMessageParam.MessageSet set = appMessageParam.GetMessageSet(appMessageParam.Category.UI, "Shop", "MoneyLimit");
+		if (set != null)
+		{
+			window.SetTitle(set.GetString("title"));
+			window.SetMessage(set.GetString("message").Replace("<n>", appPlayerPrefs.GetMoneyRemainAmount().ToString()));
+		}
+		window.SetButtonLabel(appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok"), (int)appCommonWindowView.ButtonIndex.SINGLE);
+		viewController.Push(window.GetId(), window);
+		appDebugMenu.Log("purchase > over the remaining amount " + appPlayerPrefs.GetMoneyRemainAmount());
 	}
 
 	private bool OnClose(sysEventController.Message msg)

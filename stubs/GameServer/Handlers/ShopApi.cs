@@ -1,24 +1,33 @@
-// Stands in for the game's server: spending orbs (/money/use) and billing, which never completes (the state stays unpaid).
+// Stands in for the game's server: spending orbs (/money/use), the monthly spending limit by age, and billing, which never completes (the state stays unpaid).
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 static partial class Api
 {
 	const long STAMINA_SHOP_ITEM_ID = 95000100;
-	static readonly Dictionary<long, long> s_Purchases = new Dictionary<long, long>();	// confirmation_id -> user id (memory only)
 
 	static void RegisterShop(Server s)
 	{
 		s.Route("/money/use", MoneyUse);
-		s.Route("/money/remaining_amount", c => new JsonObject { ["limited"] = false, ["remaining"] = 0 });
-		s.Route("/money/purchase", c =>
-		{
-			long id = c.Store.NextId("confirmation", 1);
-			s_Purchases[id] = c.User.Id;
-			return new JsonObject { ["state"] = 0, ["interval"] = 3000, ["confirmation_id"] = id };
-		});
+		s.Route("/money/remaining_amount", MoneyRemainingAmount);
+		s.Route("/money/purchase", c => new JsonObject { ["state"] = 0, ["interval"] = 3000, ["confirmation_id"] = c.Store.NextId("confirmation", 1) });
 		s.Route("/money/check", c => WithUser(c, new JsonObject { ["state"] = 1, ["interval"] = 3000, ["product_id"] = 0 }));
+	}
+
+	/// <summary>
+	/// The monthly spending limit of the age sent (rules.json money_limits: age -> limit; an age without one is not limited)
+	/// less what the user bought this month (UTC): the user's purchases [{price, at}], which a completed purchase adds
+	/// (billing here never completes, so only a state file that holds them has any).
+	/// </summary>
+	static JsonObject MoneyRemainingAmount(Ctx c)
+	{
+		JsonNode limit = c.Data.Rules["money_limits"]?[c.I("age").ToString()];
+		if( limit == null ) return new JsonObject { ["limited"] = false, ["remaining"] = 0 };
+		DateTime now = DateTimeOffset.FromUnixTimeSeconds(c.Now).UtcDateTime;
+		long month = new DateTimeOffset(now.Year, now.Month, 1, 0, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
+		long spent = J.A(c.User.R, "purchases").Where(p => J.L(p, "at") >= month).Sum(p => J.L(p, "price"));
+		return new JsonObject { ["limited"] = true, ["remaining"] = Math.Max(0, J.ToL(limit) - spent) };
 	}
 
 	/// <summary>
