@@ -1,5 +1,6 @@
 // Stands in for the game's server: achievements (missions) and crowns.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -7,12 +8,30 @@ static partial class Api
 {
 	static void RegisterMission(Server s)
 	{
-		s.Route("/achievement/list", c => new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = new JsonArray() });
+		s.Route("/achievement/list", c => new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = MissionProgress(c.User) });
 		s.Route("/achievement/achieve", AchievementAchieve);
 		s.Route("/achievement/receive", AchievementReceive);
 		s.Route("/crown/progress", c => { UpdateCrownProgress(c); return new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) }; });
 		s.Route("/crown/status", CrownStatus);
 		s.Route("/crown/receive", CrownReceive);
+	}
+
+	/// <summary>Counts a clear of the quest in the user's state (quest_clears: quest id -> clears), for mission progress.</summary>
+	public static void CountQuestClear(User u, long questId)
+	{
+		JsonObject clears = J.Obj(u.R, "quest_clears");
+		clears[questId.ToString()] = J.L(clears, questId.ToString()) + 1;
+	}
+
+	/// <summary>DataAchievementProgress rows: QuestClear (1) for each quest cleared with its clears, and OpenCollection (7) with
+	/// the collection entries opened. The other conditions' progress comes from the user (logins, multi clears) or has none.</summary>
+	static JsonArray MissionProgress(User u)
+	{
+		JsonArray rows = new JsonArray();
+		foreach( KeyValuePair<string, JsonNode> q in u.R["quest_clears"] as JsonObject ?? new JsonObject() )
+			rows.Add(new JsonObject { ["type"] = 1, ["progress"] = new JsonObject { ["quest_id"] = long.Parse(q.Key), ["count"] = J.ToL(q.Value) } });
+		rows.Add(new JsonObject { ["type"] = 7, ["progress"] = new JsonObject { ["count"] = u.Collections.Count(n => J.I(n, "state") != 0) } });
+		return rows;
 	}
 
 	/// <summary>Records the achievement (state 0 achieved) once.</summary>

@@ -139,6 +139,7 @@ static partial class Api
 			long flags = J.L(group, "clear_flags"), all = (1L << J.A(stage, "quests").Count) - 1;
 			long newFlags = flags | (1L << index);
 			group["clear_flags"] = newFlags;
+			CountQuestClear(c.User, questId);
 			if( flags != all && newFlags == all )
 			{
 				foreach( JsonNode it in J.A(stage?["base"], "rewards") )

@@ -135,7 +135,7 @@ static partial class Api
 		{
 			["user_chars"] = J.Copy(u.Chars),
 			["user_achievements"] = J.Copy(u.Achievements),
-			["mission_progress"] = new JsonArray(),
+			["mission_progress"] = MissionProgress(u),
 			["user_quest_groups"] = J.Copy(u.QuestGroups),
 			["user_mails"] = J.Copy(u.Mails),
 			["user_char_collections"] = J.Copy(u.Collections),
