@@ -95,6 +95,7 @@ public class UIInput : MonoBehaviour
 		{
 			if (mDoInit) Init();
 			if (value == null) value = "";
+			if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);	// as NGUI's Validate
 			if (value == this.value) return;
 			mValue = value;
 			UpdateLabel();
