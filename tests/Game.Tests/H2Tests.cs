@@ -74,6 +74,30 @@ namespace Game.Tests
 			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
 		}
 
+		// The errors that missing home data (message texts, mission progress, atlas sprites) logs.
+		static void NoDataErrors(string log)
+		{
+			foreach( string e in new[] { "ミッション進捗データがnullか空", "messageArray がnull", "MessageSet がnull", "該当するアトラスがない" } ) Assert.DoesNotContain(e, log);
+		}
+
+		// A copy of data/ with one server/ file changed.
+		static string DataWith(string file, Action<JsonObject> change)
+		{
+			string data = ServerProcess.DataWithUnits();
+			string path = Path.Combine(data, "server", file);
+			JsonObject json = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+			change(json);
+			File.WriteAllText(path, json.ToJsonString());
+			return data;
+		}
+
+		// A new player signed up and logged in: its session.
+		static string Login(ServerProcess server, string uuid)
+		{
+			Post(server, "/user/signup?uuid=" + uuid + "&name=" + uuid);
+			return JsonNode.Parse(Post(server, "/user/login?uuid=" + uuid))["session_id"].ToString();
+		}
+
 		[Fact]
 		public void J13_Gacha()
 		{
@@ -100,13 +124,16 @@ namespace Game.Tests
 					"newUnit (appNewUnitView) endWait");
 				Assert.Contains("gachaTop (appGachaTopView) main", log.Substring(log.LastIndexOf("newUnit (appNewUnitView) endWait")));
 				Answered(server, "/gacha/play");
+				NoDataErrors(log);
 			}
 		}
 
 		[Fact]
 		public void J14_Shop()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			// Under 16 may spend 100 a month here: the 120 product is refused; over 20 is not limited.
+			string data = DataWith("rules.json", r => r["money_limits"] = JsonNode.Parse("{\"1\":100}"));
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
 			{
 				string log = Run(server,
 					"click Toggles/btn_shop",
@@ -129,12 +156,43 @@ namespace Game.Tests
 					"waitview shopTop",
 					"click btn_buyOrb",
 					"waitview ageVeification",
+					"click Btn_AgeLess16",
+					"wait 1",
+					"click Btn_Product01",
+					"waitview moneyLimit",
+					"click SingleButton/SingleButton",
+					"wait 1",
 					"click Btn_AgeOver20",
 					"wait 1",
 					"click Btn_Product01",
 					"wait 1");
-				Seen(log, "/money/use", "extendSuccess (appCommonWindowView) main", "buyTicket (appHomeShopTicketSelectView) main", "purchase > orb_5 : UNPAID");
-				Answered(server, "/money/use");
+				Seen(log, "/money/use", "extendSuccess (appCommonWindowView) main", "buyTicket (appHomeShopTicketSelectView) main",
+					"store > 1 products, remaining 100", "purchase > over the remaining amount 100", "purchase > orb_5 : UNPAID");
+				Assert.DoesNotContain("purchase > orb_5", log.Substring(0, log.IndexOf("Btn_AgeOver20")));
+				Answered(server, "/money/use", "/money/remaining_amount");
+				Seen(server.Log, "/money/remaining_amount {\"age\":1}", "/money/remaining_amount {\"age\":3}");
+				// The age is kept: the next start checks pending purchases at the title.
+				log = server.RunGame(null, new[] { "waitview titleMain", "click TapLabel", "waitview info" }, "--timeout", "30");
+				Seen(log, "checkpurchase (appTitleCheckPurchaseView) main", "\nexit 0");
+			}
+		}
+
+		[Fact]
+		public void MoneyRemaining_LessThisMonthsPurchases()
+		{
+			// A player who bought for 3000 this month and 4000 last month.
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			string state = Path.Combine(Directory.CreateTempSubdirectory("game-state-").FullName, "state.json");
+			File.WriteAllText(state, "{\"users\":{\"buyer\":{\"uuid\":\"buyer\",\"user\":{\"id\":100001,\"rank\":1},\"purchases\":[{\"price\":3000,\"at\":" + now
+				+ "},{\"price\":4000,\"at\":" + (now - 40 * 86400) + "}]}}}");
+			using( ServerProcess server = new ServerProcess("--state", "\"" + state + "\"") )
+			{
+				string session = JsonNode.Parse(Post(server, "/user/login?uuid=buyer"))["session_id"].ToString();
+				JsonNode minor = JsonNode.Parse(Post(server, "/money/remaining_amount?age=1", session));
+				JsonNode adult = JsonNode.Parse(Post(server, "/money/remaining_amount?age=3", session));
+				Assert.True((bool)minor["limited"]);
+				Assert.Equal(2000, (int)minor["remaining"]);
+				Assert.False((bool)adult["limited"]);
 			}
 		}
 
@@ -143,32 +201,21 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
-				// Other players: Other (friend code 300100001) to find and apply to, whose invite link this device
-				// came by; Fan (100002), who applies to the game's player (100003) once it has logged in.
+				// Other players: Other (friend code 300100001), whose invite link this device came by; Fan (100002),
+				// who applies to the game's player (100004) once it has logged in; Third (300100003) to find and apply to.
 				Directory.CreateDirectory(Path.Combine(server.Folder, "persist"));
 				File.WriteAllText(Path.Combine(server.Folder, "persist", "invitation.txt"), "300100001");
 				Post(server, "/user/signup?uuid=h2-other-player&name=Other");
 				Post(server, "/user/signup?uuid=h2-fan&name=Fan");
+				Post(server, "/user/signup?uuid=h2-third&name=Third");
 				Task apply = Task.Run(() =>
 				{
-					for( int i = 0; i < 1200 && !server.Log.Contains("(user 100003)"); i++ ) Thread.Sleep(50);
-					Post(server, "/friend/apply?target_user_id=100003", JsonNode.Parse(Post(server, "/user/login?uuid=h2-fan"))["session_id"].ToString());
+					for( int i = 0; i < 1200 && !server.Log.Contains("(user 100004)"); i++ ) Thread.Sleep(50);
+					Post(server, "/friend/apply?target_user_id=100004", JsonNode.Parse(Post(server, "/user/login?uuid=h2-fan"))["session_id"].ToString());
 				});
 				string log = Run(server,
-					"click Toggles/btn_friend",
-					"waitview friendTop",
-					"click btn_search",
-					"waitview friendSearch",
-					"type Panel_FriendSearch(Clone)/Input 300100001",
-					"click Btn_Search",
-					"waitview searchResult",
-					"click Btn_Prefer",
-					"waitview friendRequest",
-					"click SingleButton/SingleButton",
-					"wait 1",
-					"click Panel_FriendSearch(Clone)/Btn_Return",
-					"waitview friendTop",
-					// The invite link: away to the redirect and back, the inviter joined and befriended.
+					// The invite link: away to the redirect and back, the inviter joined and befriended (the first friend:
+					// no longer a beginner, who may not search).
 					"click Toggles/btn_other",
 					"waitview otherTop",
 					"click btn_invite",
@@ -183,6 +230,23 @@ namespace Game.Tests
 					"click Btn_Ok",
 					"waitview otherTop",
 					"click Toggles/btn_friend",
+					"waitview friendTop",
+					"click btn_search",
+					"waitview friendSearch",
+					// One's own code is refused before any request.
+					"type Panel_FriendSearch(Clone)/Input 300100004",
+					"click Btn_Search",
+					"waitview searchResult",
+					"click SingleButton/SingleButton",
+					"wait 1",
+					"type Panel_FriendSearch(Clone)/Input 300100003",
+					"click Btn_Search",
+					"waitview appHomeFriendSearchResultView",
+					"click Btn_Prefer",
+					"waitview friendRequest",
+					"click SingleButton/SingleButton",
+					"wait 1",
+					"click Panel_FriendSearch(Clone)/Btn_Return",
 					"waitview friendTop",
 					"click btn_request",
 					"waitview friendRequest",
@@ -201,28 +265,63 @@ namespace Game.Tests
 					"click Btn_Line",
 					"wait 1");
 				await apply;
-				Seen(log, "/friend/find", "/friend/apply", "returned from the invite link", "/invitation/join", "/friend/establish",
-					"friend REQUEST > 1", "/friend/accept", "friend REQUEST > 0", "friend LIST > 2", "/invitation/generate", "invitation > ");
+				Seen(log, "returned from the invite link", "/invitation/join", "/friend/establish", "searchResult (appCommonWindowView) main", "/friend/find",
+					"/friend/apply", "friend REQUEST > 1", "/friend/accept", "friend REQUEST > 0", "friend LIST > 2", "/invitation/generate", "invitation > ");
+				Assert.DoesNotContain("/friend/find {\"friend_code\":300100004}", server.Log);
 				Answered(server, "/friend/find", "/friend/apply", "/invitation/join", "/friend/establish", "/friend/accept", "/friend/list", "/invitation/generate");
+				NoDataErrors(log);
+			}
+		}
+
+		[Fact]
+		public void InvitationJoin_MakesNoFriends()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				Login(server, "inviter");
+				string session = Login(server, "invited");
+				Post(server, "/invitation/join?friend_code=300100001", session);
+				Assert.Empty(JsonNode.Parse(Post(server, "/friend/list", session))["friend_list"].AsArray());
+				Post(server, "/friend/establish?friend_id=100001", session);
+				Assert.Single(JsonNode.Parse(Post(server, "/friend/list", session))["friend_list"].AsArray());
 			}
 		}
 
 		[Fact]
 		public void J16_Mail()
 		{
-			using( ServerProcess server = new ServerProcess() )
+			// Two start mails (5 orbs, 100 coins), one a page.
+			string data = DataWith("rules.json", r => r["mail_page_size"] = 1);
+			string newUser = Path.Combine(data, "server", "new_user.json");
+			JsonObject def = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
+			def["mails"].AsArray().Add(JsonNode.Parse("{\"title\":\"Coins\",\"message\":\"\",\"items\":[{\"item_type\":2,\"item_id\":0,\"cnt\":100}]}"));
+			File.WriteAllText(newUser, def.ToJsonString());
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
 			{
 				string log = Run(server,
 					"click btn_mail",
 					"waitview mail",
 					"wait 1",
+					"click Panel_Mail(Clone)/Btn_Next",
+					"wait 1",
 					"click Panel_Mail(Clone)/Btn_Receive",
+					"wait 1",
+					"click Panel_Mail(Clone)/Btn_Receive",
+					"wait 1",
+					"click Panel_Mail(Clone)/Btn_Delete",
 					"wait 1",
 					"click Panel_Mail(Clone)/Close",
 					"wait 1");
-				Seen(log, "/mail/list", "mail > 1 mails", "/mail/set_statuses");
+				// The second page follows the first; each item is given once on receive, none on delete; the
+				// screens show the user the answers return.
+				Seen(log, "mail > 1 mails", "mail > 2 mails", "mail > RECEIVED > orbs 55, coins 10100", "mail > DELETED > orbs 55, coins 10100");
+				Assert.DoesNotContain("orbs 60", log);
 				Assert.Contains("homeMain (appHomeMainView) main", log.Substring(log.LastIndexOf("Panel_Mail(Clone)/Close")));
+				Seen(server.Log, "/mail/list {\"offset\":1}");
 				Answered(server, "/mail/list", "/mail/set_statuses");
+				JsonNode user = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().First().Value;
+				Assert.Equal(55, (int)user["user"]["free_money"]);
+				Assert.All(user["user_mails"].AsArray(), m => Assert.Equal(2, (int)m["status"]));
 			}
 		}
 
@@ -265,6 +364,28 @@ namespace Game.Tests
 				Assert.Contains("homeMain (appHomeMainView) main", log.Substring(log.LastIndexOf("Panel_Crown(Clone)/Close")));
 				Answered(server, "/achievement/achieve", "/achievement/receive", "/crown/receive");
 				Seen(File.ReadAllText(server.StateFile), "\"crown_reward_id\": 1");
+				NoDataErrors(log);
+			}
+		}
+
+		[Fact]
+		public void MissionProgress_CountsClearsAndCollection()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string session = Login(server, "player");
+				for( int i = 0; i < 2; i++ )
+				{
+					string play = JsonNode.Parse(Post(server, "/quest/prepare?quest_id=10000101", session))["user_quest_id"].ToString();
+					Post(server, "/quest/start?user_quest_id=" + play, session);
+					Post(server, "/quest/finish?status=10&user_quest_id=" + play, session);
+				}
+				string lost = JsonNode.Parse(Post(server, "/quest/prepare?quest_id=10000102", session))["user_quest_id"].ToString();
+				Post(server, "/quest/start?user_quest_id=" + lost, session);
+				Post(server, "/quest/finish?status=0&user_quest_id=" + lost, session);
+				// Two clears of the first quest, none of the lost one; the three start units opened in the collection.
+				JsonArray rows = JsonNode.Parse(Post(server, "/achievement/list", session))["mission_progress"].AsArray();
+				Assert.Equal(new[] { "1:10000101:2", "7::3" }, rows.Select(r => r["type"] + ":" + r["progress"]["quest_id"] + ":" + r["progress"]["count"]).ToArray());
 			}
 		}
 
@@ -335,7 +456,7 @@ namespace Game.Tests
 					"waitview option",
 					"click Btn_NickName",
 					"waitview nickName",
-					"type NickNameWindow/Input Renamed",
+					"type NickNameWindow/Input RenamedPlayerNumber1",
 					"click NickNameWindow/Btn_Decision",
 					"waitview option",
 					"click Btn_Sound",
@@ -356,6 +477,8 @@ namespace Game.Tests
 					"waitview otherTop",
 					"click btn_gameInfo",
 					"waitview homeTips",
+					"wait 1",
+					"click Panel_TipsBack(Clone)/Btn_Next",
 					"wait 1",
 					"click Panel_TipsBack(Clone)/Btn_Return",
 					"wait 1",
@@ -387,7 +510,12 @@ namespace Game.Tests
 				Seen(log, "/user/update", "Application.OpenURL: http://127.0.0.1/", "Application.OpenURL: http://127.0.0.1/inquiry?friend_code=",
 					"homeTips (appHomeOtherTipsView) main", "playerTitle (appHomePlayerTitleView) main");
 				Answered(server, "/user/update");
-				Seen(server.Log, "\"name\":\"Renamed\"");
+				// The name input keeps the name entry's limit (10).
+				Seen(server.Log, "\"name\":\"RenamedPla\"}");
+				// The tips of the other menu: the next one after the first.
+				string tips = log.Substring(log.IndexOf("homeTips (appHomeOtherTipsView) init"));
+				Assert.Equal(2, tips.Split('\n').Where(l => l.Contains("tips > Tip ")).Select(l => l.Substring(l.IndexOf("tips > "))).Distinct().Count());
+				NoDataErrors(log);
 			}
 		}
 
