@@ -24,7 +24,8 @@ static partial class Api
 	}
 
 	/// <summary>DataAchievementProgress rows: QuestClear (1) for each quest cleared with its clears, and OpenCollection (7) with
-	/// the collection entries opened. The other conditions' progress comes from the user (logins, multi clears) or has none.</summary>
+	/// the collection entries opened. Logins and multi clears the game reads from the user; OpenURL and FirstFriend show none;
+	/// unit level, evolution and guest-clear conditions, which the achievements master does not list, get no rows.</summary>
 	static JsonArray MissionProgress(User u)
 	{
 		JsonArray rows = new JsonArray();
