@@ -122,6 +122,11 @@ public class sysSceneManager {
 		}
 		m_Current = null;
 
+		// Loads the old scene left queued are cancelled (a failed one waits at the head for a cancel or retry)
+		if ( sysAsset.HasInstance() ) {
+			sysAsset.instance.GetLoader().Cancel();
+		}
+
 		// Unity のシーンを読み込む(フレームの終わりに入れ替わる)
 		Application.LoadLevel( name );
 

@@ -226,6 +226,8 @@ public class sysViewBase {
 		if ( m_TouchEvent != null ) {
 			m_TouchEvent.Release();
 		}
+		// Lets go of what this view asked the loader for
+		m_Requests.Unload();
 	}
 
 	/// <summary>

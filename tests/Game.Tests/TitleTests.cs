@@ -1,4 +1,4 @@
-// The boot (issue 11) and the title jobs J1-J4 and J22 (issue 12): each runs from the program's start with the
+// The boot (issue 11), the title jobs J1-J4 and J22 (issue 12) and the viewer scene (J24): each runs from the program's start with the
 // runner and a script against the server stand-in, and checks what the game logged, what the server received and
 // what both saved. The first start (J1) makes the user the later jobs log in with (same server and data folder).
 using System;
@@ -159,6 +159,36 @@ namespace Game.Tests
 			string[] files = Directory.GetFiles(cache);
 			Assert.NotEmpty(files);
 			Assert.All(files, f => Assert.True(File.GetLastWriteTimeUtc(f) >= start.AddSeconds(-1), f));
+		}
+
+		[Fact]
+		public void J3_BrokenStoredFileIsLoadedAgainFromTheNextTitle()
+		{
+			Ended(m_F.FirstStart);
+			// The stored charas table overwritten with other bytes of the same size, its time kept: the cache still takes it.
+			string file = Path.Combine(m_F.Persist, "storage", sysAsset.ConvertPathToHashPath("charas"));
+			DateTime time = File.GetLastWriteTimeUtc(file);
+			File.WriteAllBytes(file, Enumerable.Repeat((byte)'A', (int)new FileInfo(file).Length).ToArray());
+			File.SetLastWriteTimeUtc(file, time);
+			int from = Server.Log.Length;
+			string log = Server.RunGame(m_F.Persist, new[] { "waitscene title", "waitview titleMain", "click TapLabel", "wait 3", "click Btn_Ok",
+				"waitscene title", "waitview titleMain" }.Concat(TitleToNews).ToArray(), "--timeout", "60");
+			Ended(log);
+			// The load error's OK goes to the title, which downloads the broken file again and loads on.
+			string after = log.Substring(log.IndexOf("charas RESOURCES_INVALIDLOAD_UNNKOWNTAG(110)", StringComparison.Ordinal));
+			Seen(after, "[Script] click appSystemWindow(Clone)/Ok/Btn_Ok", "[Scene] appTitleScene setup", "[View] setupparam (appTitleSetupParamView) main",
+				"[View] info (appInfomationView) main");
+			Assert.Equal(1, Count(Server.Log.Substring(from), "GET /download/masters/charas"));
+		}
+
+		[Fact]
+		public void J24_ViewerWithNothingDownloadedGoesToTheTitle()
+		{
+			string log = Server.RunGame(Path.Combine(Server.Folder, "viewer"), new[] { "wait 1", "click Btn_Ok", "waitscene title", "waitview constract" },
+				"--scene", "viewer");
+			Ended(log);
+			Seen(log, "[Scene] appViewerScene", "pack_messages RESOURCES_FILENOTFOUND(101)", "[Script] click appSystemWindow(Clone)/Ok/Btn_Ok",
+				"[View] constract (appTitleConstractView) main");
 		}
 
 		[Fact]
