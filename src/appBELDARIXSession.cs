@@ -16,10 +16,11 @@ public static class appBELDARIXSession
 	}
 
 	/// <summary>
-	/// アプリ復帰時のセッション確認 (割り込み処理; 何もしない)
+	/// アプリ復帰時のセッション確認 (割り込み処理; セッションは無い)
 	/// </summary>
 	public static IEnumerator Coroutine_Interrupt(object work)
 	{
+		appDebugMenu.Log("beldarix > resume: no partner-app session");
 		yield break;
 	}
 }

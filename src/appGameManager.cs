@@ -75,6 +75,9 @@ public class appGameManager : sysGameManager
 			asset.Initialize();
 		}
 
+		// Interrupt jobs run when the app comes back (the scenes register them)
+		sysInterruptManager interrupt = sysMonoSingleton<sysInterruptManager>.instance;
+
 		// 共通データ
 		appCommon common = appCommon.instance;
 		if (common != null)

@@ -157,6 +157,11 @@ public class sysSceneManager {
 
 	private void SetCurrent( sysScene scene ) {
 		m_Current = scene;
+		// An app scene registers its interrupt jobs (run when the app comes back)
+		appScene app = scene as appScene;
+		if ( app != null ) {
+			app.CreateInterrupt();
+		}
 		scene.Activate();
 	}
 }
