@@ -125,7 +125,11 @@ static class Program
 
 	static void RegisterScenes()
 	{
-		EngineHost.RegisterScene("splash", () => Obj("Splash", null, "appSplashScene"));
+		EngineHost.RegisterScene("splash", () =>
+		{
+			Obj("Splash", null, "appSplashScene");
+			Obj("MAT", null, "appMAT");		// the ad-tracking object of the first scene (kept across scenes)
+		});
 		EngineHost.RegisterScene("title", () =>
 		{
 			Obj("Title", null, "appTitleScene");

@@ -1,7 +1,9 @@
 // J20 and J21 from the start: migration from the old app, handoff by numeric id, backup from the Other menu,
 // and the partner-app session, each on the plain stand-in of its service.
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using Xunit;
 
 namespace Game.Tests
@@ -43,14 +45,55 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void Migration_with_the_old_apps_token_signs_up_executes_and_checks()
+		// The link the game opens the old app by (appTitleMigrateView's own constant).
+		static readonly string MigrateUrl = (string)typeof(appTitleMigrateView).GetField("URL", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+
+		/// <summary>A fresh persistent folder whose old app answers with this token.</summary>
+		static string OldApp(ServerProcess server, string token)
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataFolder() + "\"");
 			string persist = Path.Combine(server.Folder, "persist");
 			Directory.CreateDirectory(persist);
 			// The old app on this device: its answer when the game opens it by its URL scheme.
-			File.WriteAllText(Path.Combine(persist, "old_app.bks"), "token=tok-123&username=Old%20Knight&migRes=1&fid=123456789");
+			File.WriteAllText(Path.Combine(persist, "old_app.bks"), "token=" + token + "&username=Old%20Player&migRes=1&fid=123456789");
+			return persist;
+		}
+
+		[Fact]
+		public void Migration_of_a_listed_old_app_account_reaches_home_as_that_user()
+		{
+			using ServerProcess server = new ServerProcess("--data", "\"" + DataFolder() + "\"");
+			// The token data/server/old_app.json lists (README).
+			string log = server.RunGame(OldApp(server, "old-app-account-0001"), Script(
+				"click btn_Migrate",
+				"waitview appSlideWindowView",
+				"click SingleButton",
+				"waitview appTitleMigrateView",
+				"wait 1",
+				"click Btn_Yes",		// confirm the migration
+				"wait 2",
+				"click Btn_Ok",			// the migration has ended
+				"waitview appInfomationView",
+				"click btn_ok1",
+				"waitscene home"));
+
+			InOrder(log, "POST " + server.Url + "/user/signup", "POST " + server.Url + "/migration/execute", "POST " + server.Url + "/migration/check",
+				"POST " + server.Url + "/user/login", "[View] homeMain (appHomeMainView) main", "\nexit 0");
+			// The migrated account's tutorial is cleared: no tutorial question.
+			Assert.DoesNotContain("appTitleTutorialSkipView", log);
+			using JsonDocument state = JsonDocument.Parse(File.ReadAllText(server.StateFile));
+			foreach( JsonProperty u in state.RootElement.GetProperty("users").EnumerateObject() )
+			{
+				Assert.Equal("old-app-account-0001", u.Value.GetProperty("migration_token").GetString());
+				Assert.Equal("Veteran", u.Value.GetProperty("user").GetProperty("name").GetString());
+				Assert.Equal(4, u.Value.GetProperty("user_chars").GetArrayLength());
+			}
+		}
+
+		[Fact]
+		public void Migration_with_an_unlisted_token_fails_back_to_the_name_entry()
+		{
+			using ServerProcess server = new ServerProcess("--data", "\"" + DataFolder() + "\"");
+			string persist = OldApp(server, "tok-123");
 
 			string log = server.RunGame(persist, Script(
 				"click btn_Migrate",
@@ -58,16 +101,17 @@ namespace Game.Tests
 				"click SingleButton",
 				"waitview appTitleMigrateView",
 				"wait 1",
-				"click Btn_Yes",		// confirm the migration of Old Knight
+				"click Btn_Yes",		// confirm the migration of Old Player
 				"wait 2",
 				"click Btn_Yes",		// the check answers failure: back (no retry)
 				"wait 1",
 				"click Btn_Ok",			// the cancel notice
 				"waitview appPlayerMakeView"));
 
-			InOrder(log, "IsExistOldBKS True", "OpenURL blackknightstrikers-app://migrate/", "old app returned to migrate",
+			InOrder(log, "IsExistOldBKS True", "OpenURL " + MigrateUrl, "old app returned to migrate",
 				"POST " + server.Url + "/user/signup", "POST " + server.Url + "/migration/execute", "POST " + server.Url + "/migration/check",
 				"migrate (appTitleMigrateView) migrateCancel", "playerMake (appPlayerMakeView) main", "\nexit 0");
+			Assert.DoesNotContain("migration_token", File.ReadAllText(server.StateFile));
 		}
 
 		[Fact]
@@ -96,10 +140,13 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(
 				"type Input Tester",
 				"click btn_Decide",
-				"waitview appTitleSetupParamView"));
+				"waitview appTitleSetupParamView",
+				"pause",
+				"resume",
+				"wait 0.5"));
 
 			InOrder(log, "login (appTitleLoginView) main", "POST " + server.Url + "/user/login", "beldarix > no partner-app session",
-				"download (appTitleDownloadView) init", "\nexit 0");
+				"download (appTitleDownloadView) init", "[Script] pause", "beldarix > resume: no partner-app session", "\nexit 0");
 			Assert.DoesNotContain("appBELDARIXSessionView", log);
 			Assert.DoesNotContain("/beldarix/token", log);
 		}

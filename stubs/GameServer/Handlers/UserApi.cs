@@ -23,8 +23,8 @@ static partial class Api
 		s.Route("/user/login", Login, false);
 		s.Route("/master/version", c => { JsonObject r = new JsonObject(); c.Data.VersionLists(r); return r; }, false);
 		s.Route("/information/list", Information, false);
-		s.Route("/migration/check", c => new JsonObject { ["status"] = 2, ["interval"] = 3000 }, false);
-		s.Route("/migration/execute", c => new JsonObject(), false);
+		s.Route("/migration/check", MigrationCheck, false);
+		s.Route("/migration/execute", MigrationExecute, false);
 		s.Route("/user/pre_restore", c => new JsonObject(), false);
 		s.Route("/user/restore", c => { c.Store.Move(c.Str("old_uuid"), c.Str("new_uuid")); return new JsonObject(); }, false);
 		s.Route("/user/backup", c => new JsonObject());
@@ -105,6 +105,42 @@ static partial class Api
 		r["next_day_at"] = nextDay;
 		r["local_data_clear_cnt"] = c.Data.Rule("local_data_clear_cnt", 0);
 		return r;
+	}
+
+	/// <summary>The old app's account of a token, listed in data/server/old_app.json; null for any other token.</summary>
+	static JsonObject OldAppAccount(Ctx c, string token)
+	{
+		string path = System.IO.Path.Combine(c.Data.Dir, "server", "old_app.json");
+		if( string.IsNullOrEmpty(token) || !System.IO.File.Exists(path) ) return null;
+		return J.A(J.Parse(System.IO.File.ReadAllText(path)), "accounts").OfType<JsonObject>().FirstOrDefault(a => J.S(a, "token") == token);
+	}
+
+	/// <summary>A listed token's account migrates onto the user of uuid, once: its user fields, units and quest progress
+	/// replace the new user's. Any other token, or one already migrated, changes nothing.</summary>
+	static JsonObject MigrationExecute(Ctx c)
+	{
+		string token = c.Str("token");
+		JsonObject account = OldAppAccount(c, token);
+		User u = c.Store.ByUuid(c.Str("uuid"));
+		if( account == null || u == null || c.Store.Users.Any(o => J.S(o.R, "migration_token") == token) ) return new JsonObject();
+		foreach( KeyValuePair<string, JsonNode> p in J.Obj(account, "user") ) u.Data[p.Key] = J.Copy(p.Value);
+		u.Chars.Clear();
+		u.Collections.Clear();
+		foreach( JsonNode ch in J.A(account, "chars") ) AddChar(c, u, J.L(ch, "char_id"), ch as JsonObject);
+		u.Set("leader_user_char_id", u.Chars.Count > 0 ? J.L(u.Chars[0], "id") : 0);
+		u.QuestGroups.Clear();
+		foreach( JsonNode q in J.A(account, "quest_groups") ) u.QuestGroups.Add(J.Copy(q));
+		u.R["migration_token"] = token;
+		Console.WriteLine("migration " + token + " -> user " + u.Id + " (" + u.Uuid + ")");
+		return new JsonObject();
+	}
+
+	/// <summary>status 1 Success once the token's account has migrated, 2 Failure otherwise.</summary>
+	static JsonObject MigrationCheck(Ctx c)
+	{
+		string token = c.Str("token");
+		bool done = !string.IsNullOrEmpty(token) && c.Store.Users.Any(u => J.S(u.R, "migration_token") == token);
+		return new JsonObject { ["status"] = done ? 1 : 2, ["interval"] = 3000 };
 	}
 
 	static JsonObject SetLeader(Ctx c)
