@@ -221,7 +221,10 @@ static class Program
 		root.AddComponent(typeof(global::UIRoot));
 		root.AddComponent(typeof(UIPanel));
 		GameObject cam = Obj("Camera", root.transform);
-		cam.AddComponent(typeof(Camera));
+		// NGUI's UI camera: orthographic, a half height of 1 unit (the root scales the UI to 2 units high).
+		Camera camera = (Camera)cam.AddComponent(typeof(Camera));
+		camera.orthographic = true;
+		camera.orthographicSize = 1f;
 		cam.AddComponent(typeof(UICamera));
 		GameObject a2 = Obj("Anchor2D", root.transform);
 		GameObject black = Obj("Black", a2.transform);

@@ -11,7 +11,7 @@ using UnityEngine;
 /// <summary>
 /// Script lines, one command each ('#' comments):
 ///   click PATH | press PATH down|up | type PATH TEXT | submit PATH | drag PATH DX DY
-///   touch X Y | flick X1 Y1 X2 Y2 | wait SECONDS | waitview VIEW_ID_OR_CLASS | waitscene NAME | log TEXT
+///   touch X Y | flick X1 Y1 X2 Y2 | hold X Y SECONDS | slide X1 Y1 X2 Y2 SECONDS | wait SECONDS | waitview VIEW_ID_OR_CLASS | waitscene NAME | log TEXT
 ///   pause | resume (the app leaves for another app and comes back: OnApplicationPause)
 /// PATH is an object path under a root (the UI root, the scene or a singleton): the full path or its end
 /// ("Panel_Title(Clone)/TapLabel", "TapLabel"). Commands on objects wait (up to the timeout) for the
@@ -23,7 +23,8 @@ class Script
 	readonly float m_Timeout;
 	int m_Index;
 	float m_Waited;
-	// Touches still to be sent, one per frame (touch and flick).
+	float m_Dt;
+	// Touches still to be sent, one per frame (touch, flick, hold, slide).
 	readonly Queue<Action> m_Pending = new Queue<Action>();
 
 	public bool failed;
@@ -37,6 +38,7 @@ class Script
 	/// <summary>Runs the script before a frame; false once it has ended.</summary>
 	public bool Next(float dt)
 	{
+		m_Dt = dt;
 		if( m_Pending.Count > 0 ) { m_Pending.Dequeue()(); return true; }
 		while( m_Index < m_Lines.Length )
 		{
@@ -127,21 +129,38 @@ class Script
 		case "touch":
 		{
 			float x = F(w[1]), y = F(w[2]);
-			m_Pending.Enqueue(() => EngineHost.AddTouch(0, x, y, TouchPhase.Began));
-			m_Pending.Enqueue(() => EngineHost.AddTouch(0, x, y, TouchPhase.Ended));
+			m_Pending.Enqueue(() => Finger(x, y, TouchPhase.Began));
+			m_Pending.Enqueue(() => Finger(x, y, TouchPhase.Ended));
 			return true;
 		}
 		case "flick":
 		{
 			float x1 = F(w[1]), y1 = F(w[2]), x2 = F(w[3]), y2 = F(w[4]);
 			const int steps = 4;
-			m_Pending.Enqueue(() => EngineHost.AddTouch(0, x1, y1, TouchPhase.Began));
+			m_Pending.Enqueue(() => Finger(x1, y1, TouchPhase.Began));
 			for( int i = 1; i <= steps; i++ )
 			{
 				float k = (float)i / steps;
-				m_Pending.Enqueue(() => EngineHost.AddTouch(0, x1 + (x2 - x1) * k, y1 + (y2 - y1) * k, TouchPhase.Moved));
+				m_Pending.Enqueue(() => Finger(x1 + (x2 - x1) * k, y1 + (y2 - y1) * k, TouchPhase.Moved));
 			}
-			m_Pending.Enqueue(() => EngineHost.AddTouch(0, x2, y2, TouchPhase.Ended));
+			m_Pending.Enqueue(() => Finger(x2, y2, TouchPhase.Ended));
+			return true;
+		}
+		case "hold":
+		case "slide":
+		{
+			// A finger kept down for the time: still at a point (hold), or moving evenly between two (slide).
+			bool slide = cmd == "slide";
+			float x1 = F(w[1]), y1 = F(w[2]);
+			float x2 = slide ? F(w[3]) : x1, y2 = slide ? F(w[4]) : y1;
+			int frames = Math.Max(1, (int)Math.Round(F(w[slide ? 5 : 3]) / m_Dt));
+			m_Pending.Enqueue(() => Finger(x1, y1, TouchPhase.Began));
+			for( int i = 1; i <= frames; i++ )
+			{
+				float k = (float)i / frames;
+				m_Pending.Enqueue(() => Finger(x1 + (x2 - x1) * k, y1 + (y2 - y1) * k, slide ? TouchPhase.Moved : TouchPhase.Stationary));
+			}
+			m_Pending.Enqueue(() => Finger(x2, y2, TouchPhase.Ended));
 			return true;
 		}
 		}
@@ -149,6 +168,18 @@ class Script
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	/// <summary>A finger on the screen (id 0) for the next frame; NGUI's raycast of a screen touch makes the
+	/// first active event camera UICamera.currentCamera, which the game reads to find what is under it.</summary>
+	static void Finger(float x, float y, TouchPhase phase)
+	{
+		EngineHost.AddTouch(0, x, y, phase);
+		for( int i = 0; i < UICamera.list.size; i++ )
+		{
+			UICamera cam = UICamera.list[i];
+			if( cam != null && cam.enabled && cam.gameObject.activeInHierarchy ) { UICamera.currentCamera = cam.cachedCamera; break; }
+		}
+	}
 
 	/// <summary>An object by its path under a root (whole path or its end), active ones first; of several
 	/// active ones under a root, the last (the panel created last, drawn on top: a view left open under a
