@@ -32,46 +32,6 @@ namespace Game.Tests
 			return all.ToArray();
 		}
 
-		/// <summary>ServerProcess.DataWithUnits (eight units for new players) with luck 10 on three of them (an exchange needs
-		/// 30) and four evolution items (an item exchange takes three).</summary>
-		static string DataWithUnits()
-		{
-			string copy = ServerProcess.DataWithUnits();
-			string newUser = Path.Combine(copy, "server", "new_user.json");
-			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
-			foreach( int i in new[] { 4, 5, 7 } ) json["chars"][i]["luck"] = 10;
-			foreach( JsonNode item in json["user"]["items"].AsArray() ) if( (long)item["item_id"] == 60000101 ) item["cnt"] = 4;
-			File.WriteAllText(newUser, json.ToJsonString());
-			return copy;
-		}
-
-		/// <summary>DataWithUnits plus an event stage (category 1), a ticket stage (category 2) and a ticket for it
-		/// that new players hold: the event and ticket lists show only such stages.</summary>
-		static string DataWithEventAndTicket()
-		{
-			string copy = DataWithUnits();
-			string stagesFile = Path.Combine(copy, "masters", "stages.json");
-			JsonArray stages = JsonNode.Parse(File.ReadAllText(stagesFile)).AsArray();
-			foreach( long id in new[] { 20000100L, 40000100L } )
-			{
-				JsonNode stage = stages[1].DeepClone();
-				stage["id"] = id;
-				stage["category"] = id == 20000100L ? 1 : 2;
-				foreach( JsonNode q in stage["quests"].AsArray() ) q["quest_id"] = id + (long)q["quest_id"] % 100;
-				stages.Add(stage);
-			}
-			File.WriteAllText(stagesFile, stages.ToJsonString());
-			string ticketsFile = Path.Combine(copy, "masters", "ticket_items.json");
-			JsonArray tickets = JsonNode.Parse(File.ReadAllText(ticketsFile)).AsArray();
-			tickets.Add(new JsonObject { ["id"] = 70000201, ["category"] = 0, ["base"] = new JsonObject { ["enabled"] = true, ["stage_id"] = 40000100 } });
-			File.WriteAllText(ticketsFile, tickets.ToJsonString());
-			string newUser = Path.Combine(copy, "server", "new_user.json");
-			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
-			json["user"]["items"].AsArray().Add(new JsonObject { ["item_id"] = 70000201, ["item_type"] = 7, ["cnt"] = 1 });
-			File.WriteAllText(newUser, json.ToJsonString());
-			return copy;
-		}
-
 		static JsonObject SavedUser(ServerProcess server)
 		{
 			JsonObject users = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject();
@@ -125,7 +85,7 @@ namespace Game.Tests
 		[Fact]
 		public void QuestSelection_DeckAndConfirmLoadTheGameScene()
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithEventAndTicket() + "\"");
+			using ServerProcess server = new ServerProcess();
 			// another player, who is offered as a helper
 			using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
 				http.PostAsync(server.Url + "/user/signup?uuid=helper-player&name=Helper", new System.Net.Http.StringContent("")).Result.EnsureSuccessStatusCode();
@@ -133,12 +93,14 @@ namespace Game.Tests
 			{
 				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
 				"waitview questTop",
-				// the event and ticket lists (each closes at once when it has no stage) and the event schedule
-				"click Btn_Event", "waitview questList", "wait 2", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
-				"click Btn_Ticket", "waitview questList", "wait 2", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
+				// the event list's stage opens, back (the first press closes the stage); the event schedule
+				"click Btn_Event", "waitview questList", "wait 2", "click Btn_Stage01", "wait 2",
+				"click Panel_QuestList(Clone)/Btn_Return", "wait 1", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
 				"click btn_schadule", "waitview eventSchedule", "wait 2", "click Panel_EventSchedule(Clone)/Btn_Return", "wait 1", "waitview questTop",
-				"click Btn_Normal",
-				"waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
+				// the ticket quest (a new player holds its ticket) asks to use a ticket
+				"click Btn_Ticket",
+				"waitview questList", "wait 2", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
+				"waitview useTicketConfirm", "click DoubleButtons/DoubleButtonLeft",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
 				"click Team01/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
@@ -154,20 +116,20 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);
-			Assert.Contains("ActiveRoot/Btn_Ticket", log);
+			Assert.Contains("[View] useTicketConfirm (appCommonWindowView) main", log);
 			Assert.Contains("[View] eventSchedule (appHomeEventScheduleView) main", log);
-			Assert.True(log.Split("[View] questList (appHomeQuestListView) main").Length >= 4, log);
 			Assert.Contains("[View] friendRental (appHomeQuestFriendSelectView) main", log);
 			Assert.Contains("[View] confirmSwirch (appHomeConfirmUnitSwitchView) main", log);
 			Assert.Contains("[View] questConfirm (appHomeQuestConfirmView) main", log);
 			Assert.Contains("[Scene] appGameScene", log);
 			Assert.Contains("POST " + server.Url + "/quest/start", log);
+			Assert.Contains("\"quest_id\":40000101", server.Log);
 		}
 
 		[Fact]
 		public void Units_ListStatusSaleLeaderAndComposite()
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
+			using ServerProcess server = new ServerProcess();
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop",
 				// list and status
@@ -176,7 +138,7 @@ namespace Game.Tests
 				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview unitList",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1", "waitview unitTop",
 				// sale
-				"click btn_UnitSale", "waitview unitSale", "click Btn_Chara003", "wait 1",
+				"click btn_UnitSale", "waitview unitSale", "click Btn_Chara004", "wait 1",
 				"click Btn_UnitSaleSelectOk", "waitview saleConfirm", "click Icon/IconButtonLeft", "wait 3",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1", "waitview unitTop",
 				// leader (the unit lent to friends)
@@ -198,14 +160,14 @@ namespace Game.Tests
 			Assert.Contains("POST " + server.Url + "/char/combine", log);
 			Assert.Contains("[View] compositeDir (appHomeCompositeDirectionView) compositeWait", log);
 			JsonObject user = SavedUser(server);
-			// eight units: one sold, two used as material
-			Assert.Equal(5, user["user_chars"].AsArray().Count);
+			// a new player's nine units: one sold, two used as material
+			Assert.Equal(6, user["user_chars"].AsArray().Count);
 			Assert.NotEqual(1000001L, (long)user["user"]["leader_user_char_id"]);
 		}
 			[Fact]
 		public void Units_EvolveMutateCollectionItemsExchangeAndItemComposite()
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
+			using ServerProcess server = new ServerProcess();
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop",
 				"click btn_UnitEvolutionItem", "waitview evolutionItem", "wait 1",
@@ -214,19 +176,20 @@ namespace Game.Tests
 				"click Panel_UnitEvolutionItem(Clone)/Btn_Return", "wait 1", "waitview unitTop",
 				"click btn_UnitCollection", "waitview collection", "wait 1",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1", "waitview unitTop",
-				// the newest unit mutates (its second page), the next one evolves
-				"click btn_UnitEvolve", "waitview selectEvolve", "click Btn_Chara001",
+				// the new player's level-10 units: 11202101 (the third) evolves, then 11102101 (the first) mutates (its second
+				// page, with 21102101)
+				"click btn_UnitEvolve", "waitview selectEvolve", "click Btn_Chara003",
 				"waitview evolveTutorial", "click SingleButton/SingleButton", "waitview unitEvolve", "wait 1",
+				"click Btn_Evolve", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
+				"touch 568 320", "waitview unitStatus", "wait 1",
+				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview selectEvolve",
+				"click Btn_Chara001", "waitview unitEvolve", "wait 1",
 				"click Btn_Tab_02", "wait 1",
 				"click Btn_Evolve", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
 				"touch 568 320", "waitview unitStatus", "wait 1",
 				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview selectEvolve",
-				"click Btn_Chara002", "waitview unitEvolve", "wait 1",
-				"click Btn_Evolve", "waitview warning", "click Icon/IconButtonLeft", "wait 5",
-				"touch 568 320", "waitview unitStatus", "wait 1",
-				"click Panel_UnitCharacterDetails(Clone)/Btn_Return", "wait 1", "waitview selectEvolve",
 				"click Panel_UnitList(Clone)/Btn_Return", "wait 1",
-				// three units of luck 10 for five of the first group's unit
+				// the three units of luck 10 for five of the first group's unit
 				"click btn_UnitExchange", "waitview exchangeSelect", "wait 1",
 				"click Group01/Exchange01/Btn_Exchange", "waitview exchangeTop", "wait 1",
 				"click Btn_Exchange", "wait 1", "waitview exchangeSelect", "wait 1",
@@ -250,11 +213,17 @@ namespace Game.Tests
 			Assert.Contains("[View] evolveDir (appHomeEvolveDirectionView) main", log);
 			Assert.Contains("[View] exchangeSelect (appHomeUnitExchangeSelectView) main", log);
 			JsonObject user = SavedUser(server);
-			// three evolution items became one of the next kind; the mutation used up 21102101; the exchange three units
+			// three of the four evolution items became one of the next kind, the evolution took the fourth; the mutation used
+			// up 21102101; the exchange three units
 			Assert.Contains(user["user"]["items"].AsArray(), i => (long)i["item_id"] == 60000102L && (long)i["cnt"] == 1);
+			Assert.Contains(user["user"]["items"].AsArray(), i => (long)i["item_id"] == 60000101L && (long)i["cnt"] == 0);
 			Assert.Equal(0, Count(user, 21102101));
+			Assert.Equal(1, Count(user, 11102201));
+			Assert.Equal(1, Count(user, 11202201));
+			// the two that changed were the level-10 ones (a change starts again at level 1)
+			Assert.DoesNotContain(user["user_chars"].AsArray(), c => (long)c["level"] == 10);
 			Assert.Equal(5, Count(user, 11900206));
-			Assert.Equal(9, user["user_chars"].AsArray().Count);
+			Assert.Equal(10, user["user_chars"].AsArray().Count);
 		}
 	}
 }
