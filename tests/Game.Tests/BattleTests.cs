@@ -73,8 +73,10 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = Server() )
 			{
-				string log = server.RunGame(null, Script(ToQuest, new[] { "waitview result" }), "--timeout", "60");
+				// Two flicks up on the way: the party jumps and attacks in the air (the bomb is not charged yet).
+				string log = server.RunGame(null, Script(ToQuest, new[] { "wait 1", "flick 568 200 568 500", "wait 1", "flick 568 200 568 500", "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.DoesNotContain("攻撃モーションが存在しません", log);
 				Seen(log, "POST " + server.Url + "/quest/prepare", "POST " + server.Url + "/quest/start",
 					"[View] gameMain (appGameMainView) main", "[View] gameMain (appGameMainView) gameclear",
 					"POST " + server.Url + "/quest/finish");
