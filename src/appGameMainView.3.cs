@@ -643,6 +643,8 @@ public partial class appGameMainView : sysViewBase
 			// Local objects take no more damage after the clear, so a late hit cannot kill them.
 			p.SetInvin( float.MaxValue );	
 		});
+		// The last wave ends at the clear (the others end on the move to the next area).
+		sysMonoSingleton<sysSecurityLog>.instance.EndWave( appTeamManager.localTeam.stageSetting.GetCurrentArea() );
 		
 		appTeamManager.localTeam.stageSetting.OffWeather();
 

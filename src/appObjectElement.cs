@@ -493,6 +493,7 @@ public class appObjectElement
 	{
 		appObjectElement sender = (msgReg != null && msgReg.sender != null) ? msgReg.sender.elementBase : null;
 		SetLife(sender, GetLife() - damage, false);
+		sysMonoSingleton<sysSecurityLog>.instance.SetDamage(msgReg, damage);
 		if (appPhotonManager.IsConnected() && appBattleEvent.instance != null && IsDefaultLayer())
 		{
 			appBattleEvent.instance.ObjectDamage(appBattleEvent.ReceiverGroup.OTHERS, this, sender, damage);

@@ -82,6 +82,12 @@ namespace Game.Tests
 					"POST " + server.Url + "/quest/finish");
 				// The enemy and the boss were beaten (both counted in the wave's kills) and the clear was reported.
 				Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"kill_enemy_num\":2");
+				// The wave's security log: the party's life at the clear, the biggest hit by a unit and the smallest by an enemy.
+				System.Text.RegularExpressions.Match wave = System.Text.RegularExpressions.Regex.Match(server.Log,
+					"\"start_hp\":([\\d.]+),\"end_hp\":([\\d.]+),\"tota_recover_hp\":\\d+,\"max_damage\":([\\d.]+),\"min_damage\":([\\d.]+)");
+				Assert.True(wave.Success, server.Log);
+				double[] v = Enumerable.Range(1, 4).Select(i => double.Parse(wave.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				Assert.True(v[1] > 0 && v[1] <= v[0] && v[2] > 0 && v[3] < 100000000, wave.Value);
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
