@@ -71,6 +71,7 @@ public class appTitleWindowView : sysViewBase
 	private bool OnNo(sysEventController.Message msg)
 	{
 		appPlayerPrefs.ClearQuest();
+		appPlayerPrefs.SaveSuspend();
 		appSoundManager.instance.PlaySE("btnBack");
 		viewController.Pop();
 		return false;

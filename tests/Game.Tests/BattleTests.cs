@@ -290,5 +290,25 @@ namespace Game.Tests
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
+
+		[Fact]
+		public void J5_DeclinedResumeNotOfferedAgain()
+		{
+			using( ServerProcess server = Server() )
+			{
+				// A quest suspended as in J5_ResumeSuspendedQuest; the next start declines the resume offer and is ended before home.
+				string persist = Path.Combine(server.Folder, "persist");
+				string first = server.RunGame(persist, Script(ToQuest, new[] { "wait 6", "pause", "wait 1" }), "--timeout", "60");
+				Assert.True(first.Contains("\nexit 0"), first);
+				string declined = server.RunGame(persist, new[] { "waitview titleMain", "click TapLabel", "waitview titleResume", "wait 0.5", "click Btn_No", "wait 1" }, "--timeout", "60");
+				Assert.True(declined.Contains("\nexit 0"), declined);
+
+				// The start after it goes on to the news without asking the server to resume.
+				string log = server.RunGame(persist, new[] { "waitview titleMain", "click TapLabel", "waitview info" }, "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.DoesNotContain("/quest/resume", log);
+				Assert.DoesNotContain("[Exception]", declined + log);
+			}
+		}
 	}
 }
