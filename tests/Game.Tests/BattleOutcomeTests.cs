@@ -41,8 +41,10 @@ namespace Game.Tests
 					"click AutoBtn", "waitview continue", "wait 1", "click CHYes", "waitview gameMain", "waitview result",
 				}), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
-				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] gameMain (appGameMainView) gameclear");
-				Seen(server.Log, "POST /quest/continue {", "POST /quest/finish {", "\"status\":10,\"continue_cnt\":1");
+				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] continue (appGameWindowView) main", "[View] gameMain (appGameMainView) gameclear");
+				// One continue paid with orbs, counted in the finish.
+				Seen(server.Log, "POST /quest/continue {\"user_quest_id\":", "\"continue_cnt\":1,\"use_free_continue\":false",
+					"POST /quest/finish {", "\"status\":10,\"continue_cnt\":1");
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}

@@ -152,28 +152,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_GameOverContinue()
-		{
-			// The boss far too strong for the party: the party is beaten at the boss.
-			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(10000000, 10000000, null) + "\"") )
-			{
-				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
-				{
-					"click AutoBtn", "waitview continue", "wait 1", "click CHYes", "waitview gameMain",
-					// Then retired from the pause window: the tips after the finish, home.
-					"wait 1", "click Pause", "waitview pause", "wait 0.5", "click PQuit", "waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
-					"wait 3", "click btn_close", "waitscene home", "waitview homeMain",
-				}), "--timeout", "60");
-				Assert.True(log.Contains("\nexit 0"), log);
-				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] continue (appGameWindowView) main", "[View] homeMain (appHomeMainView) main");
-				// One continue paid with orbs, then the quest ended as lost with that continue counted.
-				Seen(server.Log, "POST /quest/continue {\"user_quest_id\":", "\"continue_cnt\":1,\"use_free_continue\":false",
-					"POST /quest/finish {", "\"status\":11,\"continue_cnt\":1");
-				Assert.DoesNotContain("[Exception]", log);
-			}
-		}
-
-		[Fact]
 		public void J9_ResultBackHome()
 		{
 			using( ServerProcess server = Server() )
