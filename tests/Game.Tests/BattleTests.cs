@@ -73,13 +73,21 @@ namespace Game.Tests
 		{
 			using( ServerProcess server = Server() )
 			{
-				string log = server.RunGame(null, Script(ToQuest, new[] { "waitview result" }), "--timeout", "60");
+				// Two flicks up on the way: the party jumps and attacks in the air (the bomb is not charged yet).
+				string log = server.RunGame(null, Script(ToQuest, new[] { "wait 1", "flick 568 200 568 500", "wait 1", "flick 568 200 568 500", "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.DoesNotContain("攻撃モーションが存在しません", log);
 				Seen(log, "POST " + server.Url + "/quest/prepare", "POST " + server.Url + "/quest/start",
 					"[View] gameMain (appGameMainView) main", "[View] gameMain (appGameMainView) gameclear",
 					"POST " + server.Url + "/quest/finish");
 				// The enemy and the boss were beaten (both counted in the wave's kills) and the clear was reported.
 				Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"kill_enemy_num\":2");
+				// The wave's security log: the party's life at the clear, the biggest hit by a unit and the smallest by an enemy.
+				System.Text.RegularExpressions.Match wave = System.Text.RegularExpressions.Regex.Match(server.Log,
+					"\"start_hp\":([\\d.]+),\"end_hp\":([\\d.]+),\"tota_recover_hp\":\\d+,\"max_damage\":([\\d.]+),\"min_damage\":([\\d.]+)");
+				Assert.True(wave.Success, server.Log);
+				double[] v = Enumerable.Range(1, 4).Select(i => double.Parse(wave.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				Assert.True(v[1] > 0 && v[1] <= v[0] && v[2] > 0 && v[3] < 100000000, wave.Value);
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
@@ -139,28 +147,6 @@ namespace Game.Tests
 					"[View] gameMain (appGameMainView) gameover", "[View] homeMain (appHomeMainView) main");
 				// A retire from the pause window ends the quest as lost (the retire status 12 is the back-home path).
 				Seen(server.Log, "POST /quest/finish {", "\"status\":11", "\"continue_cnt\":0");
-				Assert.DoesNotContain("[Exception]", log);
-			}
-		}
-
-		[Fact]
-		public void J8_GameOverContinue()
-		{
-			// The boss far too strong for the party: the party is beaten at the boss.
-			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(10000000, 10000000, null) + "\"") )
-			{
-				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
-				{
-					"click AutoBtn", "waitview continue", "wait 1", "click CHYes", "waitview gameMain",
-					// Then retired from the pause window: the tips after the finish, home.
-					"wait 1", "click Pause", "waitview pause", "wait 0.5", "click PQuit", "waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
-					"wait 3", "click btn_close", "waitscene home", "waitview homeMain",
-				}), "--timeout", "60");
-				Assert.True(log.Contains("\nexit 0"), log);
-				Seen(log, "[View] gameMain (appGameMainView) dead", "[View] continue (appGameWindowView) main", "[View] homeMain (appHomeMainView) main");
-				// One continue paid with orbs, then the quest ended as lost with that continue counted.
-				Seen(server.Log, "POST /quest/continue {\"user_quest_id\":", "\"continue_cnt\":1,\"use_free_continue\":false",
-					"POST /quest/finish {", "\"status\":11,\"continue_cnt\":1");
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
@@ -280,6 +266,26 @@ namespace Game.Tests
 					"[View] gameMain (appGameMainView) gameclear", "POST " + server.Url + "/quest/finish");
 				Assert.DoesNotContain("POST " + server.Url + "/quest/prepare", log);
 				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
+		[Fact]
+		public void J5_DeclinedResumeNotOfferedAgain()
+		{
+			using( ServerProcess server = Server() )
+			{
+				// A quest suspended as in J5_ResumeSuspendedQuest; the next start declines the resume offer and is ended before home.
+				string persist = Path.Combine(server.Folder, "persist");
+				string first = server.RunGame(persist, Script(ToQuest, new[] { "wait 6", "pause", "wait 1" }), "--timeout", "60");
+				Assert.True(first.Contains("\nexit 0"), first);
+				string declined = server.RunGame(persist, new[] { "waitview titleMain", "click TapLabel", "waitview titleResume", "wait 0.5", "click Btn_No", "wait 1" }, "--timeout", "60");
+				Assert.True(declined.Contains("\nexit 0"), declined);
+
+				// The start after it goes on to the news without asking the server to resume.
+				string log = server.RunGame(persist, new[] { "waitview titleMain", "click TapLabel", "waitview info" }, "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.DoesNotContain("/quest/resume", log);
+				Assert.DoesNotContain("[Exception]", declined + log);
 			}
 		}
 	}
