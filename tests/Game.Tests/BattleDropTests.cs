@@ -49,8 +49,8 @@ namespace Game.Tests
 				long itemId = (long)drawn["boxes"][0]["item"]["item_id"];
 				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"drop_items\":[{\"item_id\":" + itemId + ",\"item_type\":6,\"cnt\":1},{\"item_id\":0,\"item_type\":2,\"cnt\":50},"
 					+ "{\"item_id\":11102201,\"item_type\":4,\"cnt\":1},{\"item_id\":50000101,\"item_type\":5,\"cnt\":1},{\"item_id\":0,\"item_type\":2,\"cnt\":150}]", "\"num_coin\":200");
-				// The server gave the dropped item and unit to the player (a new player has one 60000101).
-				Assert.Equal(itemId == 60000101 ? 2 : 1, (int)user["user"]["items"].AsArray().Single(i => (long)i["item_id"] == itemId)["cnt"]);
+				// The server gave the dropped item and unit to the player (a new player has four 60000101).
+				Assert.Equal(itemId == 60000101 ? 5 : 1, (int)user["user"]["items"].AsArray().Single(i => (long)i["item_id"] == itemId)["cnt"]);
 				Assert.Contains(user["user_chars"].AsArray(), c => (long)c["char_id"] == 11102201);
 			}
 		}
