@@ -135,11 +135,15 @@ static partial class Api
 		return new JsonObject();
 	}
 
-	/// <summary>Open registrations of other users (renewed within 5 minutes); with a passcode only those with the same passcode.</summary>
+	/// <summary>
+	/// Open registrations of other users (renewed within 5 minutes); with a passcode only those with the same passcode. Those
+	/// within rules.json matching_near_m metres of the position sent are matching_hosts, the others far_matching_hosts.
+	/// </summary>
 	static JsonObject MatchingList(Ctx c)
 	{
 		string pass = c.Str("passcode");
-		JsonArray near = new JsonArray();
+		double lat = J.D(c.Args, "latitude"), lon = J.D(c.Args, "longitude");
+		JsonArray near = new JsonArray(), far = new JsonArray();
 		foreach( Registration r in s_Matching.Values.ToList() )
 		{
 			if( c.Now - r.at > 300 ) { s_Matching.Remove(r.userId); continue; }
@@ -148,7 +152,7 @@ static partial class Api
 			if( host == null ) continue;
 			JsonObject luck = host.Char(r.luckCharId);
 			c.Data.Quest(r.questId, out _, out JsonObject quest, out _);
-			near.Add(new JsonObject
+			(Distance(lat, lon, r.lat, r.lon) <= c.Data.Rule("matching_near_m", 500) ? near : far).Add(new JsonObject
 			{
 				["quest_id"] = r.questId,
 				["host_user"] = Summary(host),
@@ -159,6 +163,13 @@ static partial class Api
 				["guest_play_limit"] = J.L(quest, "guest_play_limit"),
 			});
 		}
-		return new JsonObject { ["matching_hosts"] = near, ["far_matching_hosts"] = new JsonArray() };
+		return new JsonObject { ["matching_hosts"] = near, ["far_matching_hosts"] = far };
+	}
+
+	/// <summary>Metres between two positions (degrees) on the earth's surface.</summary>
+	static double Distance(double lat1, double lon1, double lat2, double lon2)
+	{
+		double r = Math.PI / 180, a = Math.Pow(Math.Sin((lat2 - lat1) * r / 2), 2) + Math.Cos(lat1 * r) * Math.Cos(lat2 * r) * Math.Pow(Math.Sin((lon2 - lon1) * r / 2), 2);
+		return 2 * 6371000 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
 	}
 }

@@ -40,7 +40,10 @@ static partial class Api
 		ch["level"] = Math.Min(level, max);
 	}
 
-	/// <summary>Materials give their comp_exp (x level), buildup items their base.exp; a material of the same chara adds 1 luck up to the rarity's luck_max.</summary>
+	/// <summary>
+	/// Materials give their comp_exp (x level), buildup items their base.exp; a material of the same chara adds 1 luck up to the
+	/// rarity's luck_max. A great success is drawn at rules.json great_success_prob (of 1000).
+	/// </summary>
 	static JsonObject Combine(Ctx c)
 	{
 		JsonObject ch = c.User.Char(c.L("user_char_id"));
@@ -68,7 +71,7 @@ static partial class Api
 		JsonObject rarity = c.Data.Table("rarity_tbl").OfType<JsonObject>().FirstOrDefault(r => J.I(r, "rare") == c.Data.Rare(charId));
 		ch["luck"] = Math.Min(J.L(ch, "luck") + luck, J.L(rarity, "luck_max", 99));
 		JsonObject res = WithChars(c);
-		res["great_success"] = 0;
+		res["great_success"] = c.S.Random.Next(1000) < c.Data.Rule("great_success_prob", 0) ? 1 : 0;
 		return res;
 	}
 

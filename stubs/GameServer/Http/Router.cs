@@ -34,7 +34,8 @@ class Ctx
 class Server
 {
 	public const int OK = 10000, NO_SESSION = 10006, MAINTENANCE = 10007, DIFFERENT_MAINTENANCE_COUNT = 10008, INVALID_PARAMETER = 10009,
-		GACHA_OVER_LIMIT = 2000, MONEY_INSUFFICIENT = 40000, FRIEND_ALREADY_RECEIVED = 60000;
+		QUEST_FREE_CONTINUE_MISMATCHED = 10011, GACHA_OVER_LIMIT = 2000, MONEY_INSUFFICIENT = 40000, FRIEND_ALREADY_RECEIVED = 60000,
+		ITEM_INSUFFICIENT = 40001;	// items or stamina short: the game has no code of its own for stamina
 
 	public readonly Settings Settings;
 	public readonly Store Store;
@@ -150,7 +151,7 @@ class Server
 		}
 		else
 		{
-			c.User = Store.BySession(req.Headers["X-Session"]) ?? Store.ByUuid(Store.LastUuid);
+			c.User = Store.BySession(req.Headers["X-Session"]);
 			if( !m_Routes.TryGetValue(path, out Func<Ctx, JsonObject> handler) ) res = c.Fail(INVALID_PARAMETER);
 			else if( c.User == null && !m_NoUser.Contains(path) ) res = c.Fail(NO_SESSION);
 			else
