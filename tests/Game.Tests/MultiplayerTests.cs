@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ExitGames.Client.Photon.LoadBalancing;
@@ -144,6 +145,10 @@ namespace Game.Tests
 						Assert.Contains("\"status\":10,", f);
 						Assert.Contains("\"finish_users\":[" + hostUser + "," + guestUser + "]", f);
 						Assert.Matches("\"contribute_rank\":[12],\"contribute_point\":[1-9]", f);
+						// The server gave the contribution bonus of the rank sent (data/server/rules.json: 300 coins for 1, 200 for 2).
+						string play = Regex.Match(f, "\"user_quest_id\":(\\d+)").Groups[1].Value;
+						JsonNode contribute = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value["plays"][play]).Single(p => p != null)["finished"]["got_bonuses"]["contribute"];
+						Assert.Equal(400 - 100 * int.Parse(Regex.Match(f, "\"contribute_rank\":(\\d)").Groups[1].Value), (int)contribute[0]["cnt"]);
 					}
 					// Both go through the result's steps, the multiplayer score first, and back home.
 					foreach( string log in new[] { hostLog, guestLog } )
