@@ -40,20 +40,17 @@ class Store
 	readonly string m_Path;
 	JsonObject m_Root = new JsonObject();
 	public readonly object Lock = new object();
-	public string LastUuid;
 
 	public Store(string path)
 	{
 		m_Path = path;
 		if( File.Exists(path) ) m_Root = J.Parse(File.ReadAllText(path)) as JsonObject ?? new JsonObject();
-		LastUuid = J.S(m_Root, "last_uuid", null);
 	}
 
 	public string StateDir { get { return Path.GetDirectoryName(Path.GetFullPath(m_Path)); } }
 
 	public void Save()
 	{
-		m_Root["last_uuid"] = LastUuid;
 		Directory.CreateDirectory(StateDir);
 		string tmp = m_Path + ".tmp";
 		File.WriteAllText(tmp, m_Root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));

@@ -51,7 +51,6 @@ static partial class Api
 		if( string.IsNullOrEmpty(uuid) ) return c.Fail(Server.INVALID_PARAMETER);
 		User u = c.Store.ByUuid(uuid) ?? NewUser(c, uuid, c.Str("name"));
 		c.User = u;
-		c.Store.LastUuid = uuid;
 		return WithUser(c);
 	}
 
@@ -89,7 +88,6 @@ static partial class Api
 		User u = c.Store.ByUuid(c.Str("uuid"));
 		if( u == null ) return c.Fail(Server.NO_SESSION);
 		c.User = u;
-		c.Store.LastUuid = u.Uuid;
 		string sid = Guid.NewGuid().ToString("N");
 		u.R["session_id"] = sid;
 		long last = u.Get("login_at");
