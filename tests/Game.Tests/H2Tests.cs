@@ -383,9 +383,9 @@ namespace Game.Tests
 				string lost = JsonNode.Parse(Post(server, "/quest/prepare?quest_id=10000102", session))["user_quest_id"].ToString();
 				Post(server, "/quest/start?user_quest_id=" + lost, session);
 				Post(server, "/quest/finish?status=0&user_quest_id=" + lost, session);
-				// Two clears of the first quest, none of the lost one; the three start units opened in the collection.
+				// Two clears of the first quest, none of the lost one; the four kinds of start unit opened in the collection.
 				JsonArray rows = JsonNode.Parse(Post(server, "/achievement/list", session))["mission_progress"].AsArray();
-				Assert.Equal(new[] { "1:10000101:2", "7::3" }, rows.Select(r => r["type"] + ":" + r["progress"]["quest_id"] + ":" + r["progress"]["count"]).ToArray());
+				Assert.Equal(new[] { "1:10000101:2", "7::4" }, rows.Select(r => r["type"] + ":" + r["progress"]["quest_id"] + ":" + r["progress"]["count"]).ToArray());
 			}
 		}
 

@@ -119,7 +119,7 @@ namespace Game.Tests
 				Assert.Equal(new[] { 2, 1, 0 }, ranks);
 				JsonArray items = Post(server, "/user/get", "{}", s)["user"]["items"].AsArray();
 				Assert.Equal(3, (int)items.Single(i => (long)i["item_id"] == 60000102)["cnt"]);
-				Assert.Equal(1, (int)items.Single(i => (long)i["item_id"] == 60000101)["cnt"]);
+				Assert.Equal(4, (int)items.Single(i => (long)i["item_id"] == 60000101)["cnt"]);
 			}
 		}
 
