@@ -52,6 +52,9 @@ public class sysViewController {
 	}
 
 	public void ClosePush( string id, sysViewBase[] views ) {
+		if ( IsStanding( views ) ) {
+			return;
+		}
 		sysViewLayer top = GetCurrentLayer();
 		if ( top != null ) {
 			sysViewBase last = top.GetLastView();
@@ -62,7 +65,23 @@ public class sysViewController {
 		PushLayer( id, views, true );
 	}
 
+	// A view whose id already stands (a closing one until it is released) is not pushed again,
+	// nor is anything closed for it
+	private bool IsStanding( sysViewBase[] views ) {
+		for ( int i = 0; views != null && i < views.Length; ++i ) {
+			for ( int j = 0; views[i] != null && j < m_Layers.Count; ++j ) {
+				if ( m_Layers[j].GetView( views[i].GetId() ) != null ) {
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
 	private void PushLayer( string id, sysViewBase[] views, bool main ) {
+		if ( IsStanding( views ) ) {
+			return;
+		}
 		sysViewLayer prev = GetCurrentLayer();
 		if ( prev != null ) {
 			prev.pendingActivate = false;

@@ -48,12 +48,17 @@ internal static class NGUITools
 		else go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
 	}
 
-	// Whether the object can receive pointer events: colliders, if any, must be enabled.
+	// Whether the object can receive pointer events: colliders, if any, must be enabled; without one, a
+	// button on it must be enabled (a disabled button takes no click, as its collider would be off).
 	public static bool IsTouchable(GameObject go)
 	{
 		if (!GetActive(go)) return false;
 		Collider2D[] cols = go.GetComponents<Collider2D>();
-		if (cols == null || cols.Length == 0) return true;
+		if (cols == null || cols.Length == 0)
+		{
+			UIButton button = go.GetComponent<UIButton>();
+			return button == null || button.isEnabled;
+		}
 		for (int i = 0; i < cols.Length; ++i) if (cols[i].enabled) return true;
 		return false;
 	}

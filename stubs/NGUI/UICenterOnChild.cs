@@ -15,7 +15,8 @@ public class UICenterOnChild : MonoBehaviour
 
 	public GameObject centeredObject { get { return mCenteredObject; } }
 
-	protected virtual void Start() { Recenter(); }
+	// Finds the scroll view (for the drag end); centring waits until the view asks for it or a drag ends.
+	protected virtual void Start() { FindScrollView(); }
 
 	protected virtual void OnEnable()
 	{

@@ -33,13 +33,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>ServerProcess.DataWithUnits (eight units for new players) with luck 10 on three of them (an exchange needs
-		/// 30) and four evolution items (an item exchange takes three).</summary>
-		static string DataWithUnits()
+		/// 30), four evolution items (an item exchange takes three) and 20000 coins (a composite of two units costs 12200);
+		/// the units named are at their last level.</summary>
+		static string DataWithUnits(params int[] lastLevel)
 		{
 			string copy = ServerProcess.DataWithUnits();
 			string newUser = Path.Combine(copy, "server", "new_user.json");
 			JsonObject json = JsonNode.Parse(File.ReadAllText(newUser)).AsObject();
 			foreach( int i in new[] { 4, 5, 7 } ) json["chars"][i]["luck"] = 10;
+			json["user"]["coin"] = 20000;
+			foreach( int i in lastLevel ) { json["chars"][i]["level"] = 10; json["chars"][i]["experience"] = 4050; }
 			foreach( JsonNode item in json["user"]["items"].AsArray() ) if( (long)item["item_id"] == 60000101 ) item["cnt"] = 4;
 			File.WriteAllText(newUser, json.ToJsonString());
 			return copy;
@@ -95,11 +98,15 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop", "wait 1",
 				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
-				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1"));
+				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1",
+				// the prompt shown twice binds its button twice: one tap opens one mail view, one Close leads home
+				"click Panel_Mail(Clone)/Close", "wait 1", "waitview homeMain"));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] unitTop (appUnitTopView) main", log);
-			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] unitTop (appUnitTopView) main"), log);
+			Assert.True(log.IndexOf("[View] homeMain (appHomeMainView) main", log.LastIndexOf("[View] unitTop (appUnitTopView) main")) > 0, log);
 			Assert.Contains("[View] mail (appHomeMailView) main", log);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"\[View\] mail \(appHomeMailView\) init"));
+			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] mail (appHomeMailView) idle"), log);
 
 			string again = server.RunGame(null, new[]
 			{
@@ -141,15 +148,15 @@ namespace Game.Tests
 				"waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
-				"click Team01/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
+				"click Team02/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
 			};
 			// the helper takes the fourth place
 			for( int i = 1; i <= 3; i++ )
 			{
-				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
 			}
 			// a unit put in a filled slot asks first
-			lines.AddRange(new[] { "click Team01/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
+			lines.AddRange(new[] { "click Team02/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
 			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK", "wait 3" });
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
@@ -205,7 +212,8 @@ namespace Game.Tests
 			[Fact]
 		public void Units_EvolveMutateCollectionItemsExchangeAndItemComposite()
 		{
-			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits() + "\"");
+			// the units that mutate and evolve are at their last level (a level-1 unit's evolve button is disabled)
+			using ServerProcess server = new ServerProcess("--data", "\"" + DataWithUnits(7, 3) + "\"");
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop",
 				"click btn_UnitEvolutionItem", "waitview evolutionItem", "wait 1",
@@ -236,8 +244,12 @@ namespace Game.Tests
 				"waitview compositeTutorial", "click SingleButton/SingleButton", "waitview unitComposite", "wait 1",
 				"click ItemMaterial/ItemButton01", "waitview selectMaterial", "wait 1", "click Grid/ItemButton01", "wait 1",
 				"click Btn_OnesPlaceUp", "wait 1", "click Btn_CounterOK", "wait 1", "click Btn_SelectOk", "wait 1", "waitview unitComposite",
-				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5"));
-			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
+				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5", "touch 568 320", "wait 3",
+				// a level-1 unit's evolve button is disabled: the click is never taken (the run ends waiting on it)
+				"click btn_unit", "waitview unitTop", "click btn_UnitEvolve", "waitview selectEvolve", "click Btn_Chara003",
+				"waitview unitEvolve", "wait 1", "click Btn_Evolve"), "--timeout", "20");
+			Assert.Contains("\"click Btn_Evolve\": timed out", log.Substring(log.LastIndexOf("[View] unitEvolve (appHomeUnitEvolveView) main")));
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(server.Log, "POST /char/evolve "));
 			Assert.Contains("[View] evolutionItem (appHomeEvolutionItemView) main", log);
 			Assert.Contains("[View] collection (appHomeUnitListView) main", log);
 			Assert.Contains("POST " + server.Url + "/item/exchange", log);

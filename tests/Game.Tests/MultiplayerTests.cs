@@ -26,8 +26,9 @@ namespace Game.Tests
 			};
 		}
 
-		// Deck select: the luck tutorial closed, then the first team's four slots filled with the first four units.
-		static IEnumerable<string> Deck()
+		// Deck select, on the saved own deck (the host's Team02 after the quest's record deck, the guest's Team01): the
+		// luck tutorial closed, then the deck's four slots filled with the first four units.
+		static IEnumerable<string> Deck(string team)
 		{
 			yield return "waitview deckSelect";
 			yield return "wait 1";
@@ -35,7 +36,7 @@ namespace Game.Tests
 			yield return "wait 1";
 			for( int i = 1; i <= 4; i++ )
 			{
-				foreach( string l in new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" } ) yield return l;
+				foreach( string l in new[] { "click " + team + "/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" } ) yield return l;
 			}
 		}
 
@@ -55,14 +56,14 @@ namespace Game.Tests
 			"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
 			"waitview questTop", "click Btn_Normal", "waitview questList", "wait 1",
 			"click Btn_Stage01", "wait 2", "click Btn_Quest01", "waitview questMode", "click Btn_Multi",
-		}).Concat(Deck()).Concat(new[]
+		}).Concat(Deck("Team02")).Concat(new[]
 		{
 			"click Btn_Start", "wait 13", "click Panel_QuestMultiRoom(Clone)/Btn_Start",
 			"waitview checkStart", "click DoubleButtonLeft",
 		}).Concat(Play).ToArray();
 
 		// Guest: the home MULTI button, deck, START; the lobby, refreshed once the host has registered, lists its room.
-		static readonly string[] Guest = ToHome("Guest").Concat(new[] { "click btn_multi" }).Concat(Deck()).Concat(new[]
+		static readonly string[] Guest = ToHome("Guest").Concat(new[] { "click btn_multi" }).Concat(Deck("Team01")).Concat(new[]
 		{
 			"click Btn_Start", "wait 3", "click Panel_QuestMultiLobby(Clone)/Btn_Retry", "wait 2",
 			"click Panel_QuestMultiLobby(Clone)/Room01",
@@ -96,6 +97,25 @@ namespace Game.Tests
 			finally
 			{
 				photon.Stop();
+			}
+		}
+
+		// The Photon server is not running when the host presses START: one error view (the room keeps retrying under
+		// it), whose OK leaves Photon and goes back to the deck select.
+		[Fact]
+		public void J11_NoPhotonServerShowsOneErrorWhoseOkGoesBack()
+		{
+			using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:1", "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+			{
+				string[] script = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[]
+				{
+					"click Btn_Start", "waitview disconnect", "wait 3", "click Btn_Ok", "wait 2", "waitview deckSelect",
+				}).ToArray();
+				string log = server.RunGameAsync(null, new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" }, script, "--timeout", "60").Result;
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.Single(Regex.Matches(log, @"\[View\] disconnect \(appPhotonErrorView\) init"));
+				Assert.Contains("[View] deckSelect (appHomeDeckSelectView) main", log.Substring(log.IndexOf("[Script] click appSystemWindow(Clone)/Ok/Btn_Ok")));
+				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
 
