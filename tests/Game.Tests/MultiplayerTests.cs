@@ -119,6 +119,36 @@ namespace Game.Tests
 			}
 		}
 
+		// The host's room is listed, then the host is gone (its run ends without leaving the matching): the guest who taps
+		// the room sees one error view, whose OK takes it back to the lobby.
+		[Fact]
+		public void J11_GuestTapsARoomWhoseHostHasLeft()
+		{
+			LoopbackServer photon = new LoopbackServer();
+			photon.Start(0);
+			try
+			{
+				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				{
+					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
+					string[] host = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[] { "click Btn_Start", "wait 6" }).ToArray();
+					Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainRoom", server.RunGameAsync(Path.Combine(server.Folder, "host"), env, host, "--timeout", "60").Result);
+					string[] guest = Guest.TakeWhile(l => !l.EndsWith("/Room01")).Concat(new[]
+					{
+						"click Panel_QuestMultiLobby(Clone)/Room01", "waitview disconnect", "wait 3", "click Btn_Ok", "wait 3",
+					}).ToArray();
+					string log = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, guest, "--timeout", "60").Result;
+					Assert.True(log.Contains("\nexit 0"), log);
+					Assert.Single(Regex.Matches(log, @"\[View\] disconnect \(appPhotonErrorView\) init"));
+					Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainLobby", log.Substring(log.IndexOf("[Script] click appSystemWindow(Clone)/Ok/Btn_Ok")));
+				}
+			}
+			finally
+			{
+				photon.Stop();
+			}
+		}
+
 		[Fact]
 		public void J11_HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
 		{
