@@ -32,11 +32,11 @@ namespace Game.Tests
 				"waitview questList", "wait 1", "click Btn_Stage02", "wait 2", "click Btn_Quest01",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
-				"click Team01/btn_FriendRental", "wait 1", "waitview deckSelect",
+				"click Team02/btn_FriendRental", "wait 1", "waitview deckSelect",
 			};
 			for( int i = 1; i <= 4; i++ )
 			{
-				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
 			}
 			lines.AddRange(new[]
 			{
@@ -220,7 +220,7 @@ namespace Game.Tests
 			});
 			for( int i = 1; i <= 4; i++ )
 			{
-				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
 			}
 			lines.AddRange(new[]
 			{
