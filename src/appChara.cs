@@ -259,10 +259,6 @@ public class appChara : appObject
 		}
 		return m_OperationUpdate;
 	}
-	public float GetOperationTime()
-	{
-		return m_OperationTime;
-	}
 	/// <summary>
 	/// 溜め時間（ホールドしている間の経過時間）
 	/// </summary>

@@ -125,11 +125,6 @@ public class appCommon : sysMonoSingleton<appCommon>
 	}
 
 	/// <summary>
-	/// 共通データロード済みか
-	/// </summary>
-	public bool isCommonLoaded { get { return m_CommonLoaded; } }
-
-	/// <summary>
 	/// バトルをクリアしたか
 	/// </summary>
 	public bool IsBattleClear()

@@ -16,7 +16,6 @@ public class appDamageFlashController
 
 	public static bool IsDamage { get { return s_IsDamage; } }
 	public static bool IsMaxmumDamage { get { return s_IsMax; } }
-	public static bool IsFlash { get { return s_FlashTime > 0f; } }
 
 	public static void Enable()
 	{

@@ -70,9 +70,7 @@ public class appGambit
 
 	public appObjectElement GetElement() { return m_Element; }
 	public void SetTemplate(Template template) { m_Template = template; }
-	public Template GetTemplateType() { return m_Template; }
 	public void SetPause(bool sw) { m_Pause = sw; }
-	public bool IsPause() { return m_Pause; }
 
 	public int GetWork(int index) { return (index >= 0 && index < m_Work.Length) ? m_Work[index] : 0; }
 	public void SetWork(int index, int value) { if (index >= 0 && index < m_Work.Length) { m_Work[index] = value; } }

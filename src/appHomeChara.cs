@@ -33,11 +33,6 @@ public class appHomeChara : MonoBehaviour
 	public string charaId { get { return m_CharaId; } }
 
 	/// <summary>
-	/// 再生中のアニメーション
-	/// </summary>
-	public string currentAnim { get { return m_Anim; } }
-
-	/// <summary>
 	/// 作成直後の設定
 	/// </summary>
 	public void Setup(int level, string charaId)

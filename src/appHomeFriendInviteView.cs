@@ -24,9 +24,6 @@ public class appHomeFriendInviteView : sysViewBase
 	{
 	}
 
-	public string invitationUrl { get { return m_Url; } }
-	public string invitationMessage { get { return m_Message; } }
-
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);

@@ -552,7 +552,6 @@ public class appObjectElement
 
 	#region 移動
 	public void SetMoveMode(MoveMode mode) { m_MoveMode = mode; }
-	public MoveMode GetMoveMode() { return m_MoveMode; }
 	public MoveType GetMoveType() { return m_MoveType; }
 	public void SetMoveType(MoveType type) { m_MoveType = type; }
 	public void SetMoveType(appObject.MoveType type) { m_MoveType = (MoveType)(int)type; }

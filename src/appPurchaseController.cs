@@ -1,8 +1,8 @@
-// Stand-in for the store (in-app billing): not rebuilt. It lists the products of appProductParam; a purchase never completes and answers unpaid, unless a test's own call sets otherwise.
+// Stand-in for the store (in-app billing): not rebuilt. It lists the products of appProductParam; a purchase never completes and answers unpaid.
 using System.Collections.Generic;
 
 /// <summary>
-/// 課金管理 (ストアの代わり: 商品一覧は appProductParam, 購入はテストが設定しない限り未払いで終わる)
+/// 課金管理 (ストアの代わり: 商品一覧は appProductParam, 購入は未払いで終わる)
 /// </summary>
 public class appPurchaseController
 {
@@ -93,13 +93,5 @@ public class appPurchaseController
 		m_Result = m_Answer;
 		appDebugMenu.Log("purchase > " + productId + " : " + m_Result);
 		return m_Result;
-	}
-
-	/// <summary>
-	/// 購入への答えを変える (テストからだけ呼ぶ)
-	/// </summary>
-	public void SetAnswerForTest(PurchaseResult answer)
-	{
-		m_Answer = answer;
 	}
 }

@@ -419,7 +419,6 @@ public class appTeam
 	#region チェックポイント
 	// チェックポイント（旗・ボス出現・警告・ウェーブ表示など）の記録と表示の順番待ち
 	private appCheckPoint m_CheckPoint;
-	public appCheckPoint checkPoint { get { return m_CheckPoint; } }
 	public void AddCheckPointBossAppear(int areaIndex, float time) { m_CheckPoint.AddBossAppear(areaIndex, time); }
 	public void AddCheckPointBossAppearAlert() { m_CheckPoint.AddEnableAlert(); }
 	// 警告表示が順番待ちか表示中の間は true

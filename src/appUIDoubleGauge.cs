@@ -84,11 +84,6 @@ public class appUIDoubleGauge : MonoBehaviour
 	/// </summary>
 	public float Value { get { return m_Value; } }
 
-	/// <summary>
-	/// 表示値
-	/// </summary>
-	public float DispValue { get { return m_Disp; } }
-
 	//------------------------------------------
 	// 構成
 	//------------------------------------------

@@ -273,11 +273,6 @@ public class sysEffect : MonoBehaviour
 		UpdateDisp();
 	}
 
-	public bool IsDraw()
-	{
-		return m_Draw;
-	}
-
 	/// <summary>
 	/// 表示状態を描画物へ反映
 	/// </summary>

@@ -6,10 +6,6 @@ using UnityEngine;
 [AddComponentMenu("Scripts/System/Effect/sysEffectParticle")]
 public class sysEffectParticle : MonoBehaviour
 {
-	private bool m_Draw = true;
-
-	public bool isDraw { get { return m_Draw; } }
-
 	public void DrawEnable()
 	{
 		SetDraw(true);
@@ -22,7 +18,6 @@ public class sysEffectParticle : MonoBehaviour
 
 	private void SetDraw(bool sw)
 	{
-		m_Draw = sw;
 		Renderer[] renderers = GetComponentsInChildren<Renderer>();
 		for(int i = 0; i < renderers.Length; i++)
 		{

@@ -70,10 +70,6 @@ public class sysEventController {
 			return valueList.GetFieldBool( key );
 		}
 
-		public float GetValueFloat( string key ) {
-			return valueList.GetFieldFloat( key );
-		}
-
 		public string GetValueString( string key ) {
 			return valueList.GetFieldString( key );
 		}
@@ -168,10 +164,6 @@ public class sysEventController {
 			s_Groups.Add( m_GroupName, g );
 		}
 		g.Add( this );
-	}
-
-	public string groupName {
-		get { return m_GroupName; }
 	}
 
 	public string key {

@@ -49,13 +49,6 @@ public class sysHitObjectGeoLine : sysHitObject
 		return line;
 	}
 
-	public GeoLine AddLine(Vector3 start, Vector3 end, int attr)
-	{
-		GeoLine line = AddWall(start, end);
-		line.attr = attr;
-		return line;
-	}
-
 	/// <summary>
 	/// 今の位置で線分を計算し直す
 	/// </summary>

@@ -19,11 +19,6 @@ public class sysHitObjectSphere2D : sysHitObject
 		UpdateShape();
 	}
 
-	public float GetRadiusValue()
-	{
-		return radius;
-	}
-
 	protected override Shape GetShape()
 	{
 		return Shape.CIRCLE;

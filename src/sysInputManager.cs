@@ -60,10 +60,6 @@ public class sysInputManager {
 		get { Refresh(); return s_Touches.Length; }
 	}
 
-	public static float shakeThreshold {
-		get { return s_ShakeThreshold; }
-	}
-
 	public static void Enable() {
 		isEnable = true;
 	}

@@ -34,13 +34,6 @@ public class sysInterruptManager : sysMonoSingleton<sysInterruptManager> {
 		m_Jobs.Add( job );
 	}
 
-	/// <summary>
-	/// 割り込み処理の削除
-	/// </summary>
-	public void RemoveJob( string name ) {
-		m_Jobs.RemoveAll( ( Job j ) => { return j.name == name; } );
-	}
-
 	//------------------------------------------------------------------------------------------------------------
 	private void OnApplicationPause( bool pause ) {
 		if ( pause ) {

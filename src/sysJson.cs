@@ -153,10 +153,8 @@ public class sysJson {
 	//------------------------------------------------------------------------------------------------------------
 	public Type type { get { return m_Type; } }
 	public bool isNull { get { return m_Type == Type.NULL; } }
-	public bool isObject { get { return m_Type == Type.OBJECT; } }
 	public bool isArray { get { return m_Type == Type.ARRAY; } }
 	public bool isString { get { return m_Type == Type.STRING; } }
-	public bool isNumber { get { return m_Type == Type.NUMBER; } }
 	public bool isBool { get { return m_Type == Type.BOOL; } }
 
 	/// <summary>
@@ -482,12 +480,6 @@ public class sysJson {
 	}
 	public float GetFieldFloatSafe( string key ) { return GetFieldFloat( key, 0.0f ); }
 
-	public double GetFieldDouble( string key ) { return GetFieldDouble( key, 0.0 ); }
-	public double GetFieldDouble( string key, double defaultValue ) {
-		sysJson v;
-		return ( TryGetField( key, out v ) && !v.isNull ) ? v.n : defaultValue;
-	}
-
 	public bool GetFieldBool( string key ) { return GetFieldBool( key, false ); }
 	public bool GetFieldBool( string key, bool defaultValue ) {
 		sysJson v;
@@ -512,12 +504,6 @@ public class sysJson {
 	public Vector3 GetFieldVector3( string key, Vector3 defaultValue ) {
 		sysJson v;
 		return ( TryGetField( key, out v ) && v.isArray ) ? v.vct3 : defaultValue;
-	}
-
-	public Color GetFieldColor( string key ) { return GetFieldColor( key, Color.white ); }
-	public Color GetFieldColor( string key, Color defaultValue ) {
-		sysJson v;
-		return ( TryGetField( key, out v ) && v.isArray ) ? v.color : defaultValue;
 	}
 
 	//------------------------------------------------------------------------------------------------------------

@@ -240,10 +240,6 @@ public class sysStateMachine {
 		return m_Request;
 	}
 
-	public int GetPrevState() {
-		return m_Prev;
-	}
-
 	public string GetCurrentStateName() {
 		return GetStateName( m_Current );
 	}
@@ -261,16 +257,6 @@ public class sysStateMachine {
 			return m_States[id].name;
 		}
 		return string.Empty;
-	}
-
-	/// <summary>
-	/// 親のステート番号(無ければ -1)
-	/// </summary>
-	public int GetParentState( int id ) {
-		if ( id >= 0 && id < m_States.Count ) {
-			return m_States[id].parent;
-		}
-		return NO_PARENT;
 	}
 
 	public float GetTime() {
