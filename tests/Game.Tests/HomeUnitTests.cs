@@ -55,11 +55,15 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop", "wait 1",
 				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
-				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1"));
+				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1",
+				// the prompt shown twice binds its button twice: one tap opens one mail view, one Close leads home
+				"click Panel_Mail(Clone)/Close", "wait 1", "waitview homeMain"));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] unitTop (appUnitTopView) main", log);
-			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] unitTop (appUnitTopView) main"), log);
+			Assert.True(log.IndexOf("[View] homeMain (appHomeMainView) main", log.LastIndexOf("[View] unitTop (appUnitTopView) main")) > 0, log);
 			Assert.Contains("[View] mail (appHomeMailView) main", log);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"\[View\] mail \(appHomeMailView\) init"));
+			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] mail (appHomeMailView) idle"), log);
 
 			string again = server.RunGame(null, new[]
 			{
@@ -103,15 +107,15 @@ namespace Game.Tests
 				"waitview useTicketConfirm", "click DoubleButtons/DoubleButtonLeft",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
-				"click Team01/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
+				"click Team02/btn_FriendRental", "waitview friendRental", "wait 1", "click Friend01", "wait 1", "waitview deckSelect",
 			};
 			// the helper takes the fourth place
 			for( int i = 1; i <= 3; i++ )
 			{
-				lines.AddRange(new[] { "click Team01/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
 			}
 			// a unit put in a filled slot asks first
-			lines.AddRange(new[] { "click Team01/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
+			lines.AddRange(new[] { "click Team02/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
 			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK", "wait 3" });
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
@@ -199,8 +203,12 @@ namespace Game.Tests
 				"waitview compositeTutorial", "click SingleButton/SingleButton", "waitview unitComposite", "wait 1",
 				"click ItemMaterial/ItemButton01", "waitview selectMaterial", "wait 1", "click Grid/ItemButton01", "wait 1",
 				"click Btn_OnesPlaceUp", "wait 1", "click Btn_CounterOK", "wait 1", "click Btn_SelectOk", "wait 1", "waitview unitComposite",
-				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5"));
-			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
+				"click Btn_Edit", "waitview warning", "click Icon/IconButtonLeft", "wait 5", "touch 568 320", "wait 3",
+				// a level-1 unit's evolve button is disabled: the click is never taken (the run ends waiting on it)
+				"click btn_unit", "waitview unitTop", "click btn_UnitEvolve", "waitview selectEvolve", "click Btn_Chara003",
+				"waitview unitEvolve", "wait 1", "click Btn_Evolve"), "--timeout", "20");
+			Assert.Contains("\"click Btn_Evolve\": timed out", log.Substring(log.LastIndexOf("[View] unitEvolve (appHomeUnitEvolveView) main")));
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(server.Log, "POST /char/evolve "));
 			Assert.Contains("[View] evolutionItem (appHomeEvolutionItemView) main", log);
 			Assert.Contains("[View] collection (appHomeUnitListView) main", log);
 			Assert.Contains("POST " + server.Url + "/item/exchange", log);
