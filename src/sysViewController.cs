@@ -65,14 +65,13 @@ public class sysViewController {
 		PushLayer( id, views, true );
 	}
 
-	// A view whose id already stands (a closing one until it is released) is not pushed again,
-	// nor is anything closed for it
+	// A view whose id stands in the top layer (a closing one until it is released) is not pushed
+	// again, nor is anything closed for it; one under another layer may be pushed anew (a reload)
 	private bool IsStanding( sysViewBase[] views ) {
-		for ( int i = 0; views != null && i < views.Length; ++i ) {
-			for ( int j = 0; views[i] != null && j < m_Layers.Count; ++j ) {
-				if ( m_Layers[j].GetView( views[i].GetId() ) != null ) {
-					return true;
-				}
+		sysViewLayer last = m_Layers.Count > 0 ? m_Layers[m_Layers.Count - 1] : null;
+		for ( int i = 0; last != null && views != null && i < views.Length; ++i ) {
+			if ( views[i] != null && last.GetView( views[i].GetId() ) != null ) {
+				return true;
 			}
 		}
 		return false;
