@@ -1183,7 +1183,7 @@ public partial class appGameMainView : sysViewBase
 	private void OpenLuckBonus(Dictionary<int, int> dict, List<appTeamPlayer> plys)
 	{
 		// 募るボーナスオブジェを表示.
-		GameObject lckbonusObj = GameObjectUtil.FindChildAll(m_BtnContainer.RootObject, "LuckBonus");
+		GameObject lckbonusObj = GameObjectUtil.FindChildAll(m_BtnContainer.RootObject, "LuckBonus", true);
 		if(lckbonusObj != null)
 		{
 			lckbonusObj.SetActive(true);

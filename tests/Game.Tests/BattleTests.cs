@@ -154,14 +154,17 @@ namespace Game.Tests
 		[Fact]
 		public void J9_ResultBackHome()
 		{
-			using( ServerProcess server = Server() )
+			using( ServerProcess server = new ServerProcess() )
 			{
-				// The quest is the tutorial quest 61000101, the first of the Normal list.
-				string[] toTutorialQuest = ToQuest.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l).ToArray();
+				// The quest is the tutorial quest 61000101, the first of the Normal list; on the stock data the deck's first unit
+				// is one of a new player's 11302101 of luck 10, so the clear gives the luck bonus.
+				string[] toTutorialQuest = ToQuest.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l == "click Btn_Chara001" ? "click Btn_Chara007" : l).ToArray();
 				// On the way the party passes the quest's tutorial gimmick, whose pages are closed.
 				string log = server.RunGame(null, Script(toTutorialQuest, TutorialTests.ClosePages, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(server.Log, "POST /quest/prepare {\"quest_id\":61000101", "\"status\":10", "\"map_id\":610001011");
+				// The luck bonus's box (one crystal shard for the party's luck 13) came out and was opened.
+				Assert.Matches("POST /quest/finish .*\"luck\":10.*\"num_crystalshard\":1", server.Log);
 				Seen(log, "[View] result (appGameResultWindowView) score", "[View] result (appGameResultWindowView) rewardDetail",
 					"[View] result (appGameResultWindowView) end");
 				// Back home after the result: the home scene is set up a second time.
