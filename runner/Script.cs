@@ -256,15 +256,16 @@ static class Watch
 		catch( Exception ) { return null; }
 	}
 
-	/// <summary>The views of the running scene's view controller, bottom layer first.</summary>
-	static List<object> Views()
+	/// <summary>The views of the running scene's view controller, bottom layer first (with closing: also those of
+	/// layers being taken off, which close until they are released).</summary>
+	static List<object> Views(bool closing = false)
 	{
 		List<object> list = new List<object>();
 		IList layers = Get(Get(Scene(), "viewController"), "m_Layers") as IList;
 		if( layers == null ) return list;
 		foreach( object layer in layers )
 		{
-			if( Get(layer, "removing") is bool r && r ) continue;
+			if( !closing && Get(layer, "removing") is bool r && r ) continue;
 			IList views = Get(layer, "views") as IList;
 			if( views != null ) foreach( object v in views ) list.Add(v);
 		}
@@ -287,7 +288,7 @@ static class Watch
 			s_Scene = s;
 		}
 		HashSet<object> seen = new HashSet<object>();
-		foreach( object v in Views() )
+		foreach( object v in Views(true) )
 		{
 			seen.Add(v);
 			string state = ViewState(v);

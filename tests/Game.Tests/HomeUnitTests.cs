@@ -100,6 +100,10 @@ namespace Game.Tests
 				// the ticket quest (a new player holds its ticket) asks to use a ticket
 				"click Btn_Ticket",
 				"waitview questList", "wait 2", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
+				// no on the ticket confirm and back on the mode select each close their window; the quest again each time
+				"waitview useTicketConfirm", "click DoubleButtons/DoubleButtonRight", "wait 1", "click Btn_Quest01",
+				"waitview useTicketConfirm", "click DoubleButtons/DoubleButtonLeft",
+				"waitview questMode", "click ModeSelect/Btn_Return", "wait 1", "click Btn_Quest01",
 				"waitview useTicketConfirm", "click DoubleButtons/DoubleButtonLeft",
 				"waitview questMode", "click Btn_Solo",
 				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
@@ -117,6 +121,9 @@ namespace Game.Tests
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);
 			Assert.Contains("[View] useTicketConfirm (appCommonWindowView) main", log);
+			// the confirm's no and the mode select's back close their views (logged as they close)
+			Assert.Matches(@"DoubleButtonRight\r?\n\[\d+ home\] \[View\] useTicketConfirm \(appCommonWindowView\) close", log);
+			Assert.Matches(@"ModeSelect/Btn_Return\r?\n\[\d+ home\] \[View\] questMode \(appHomeQuestModeSelectView\) close", log);
 			Assert.Contains("[View] eventSchedule (appHomeEventScheduleView) main", log);
 			Assert.Contains("[View] friendRental (appHomeQuestFriendSelectView) main", log);
 			Assert.Contains("[View] confirmSwirch (appHomeConfirmUnitSwitchView) main", log);
