@@ -24,7 +24,7 @@ class Data
 	public readonly Dictionary<long, ServedFile> Stages = new Dictionary<long, ServedFile>();
 	public readonly Dictionary<string, ServedFile> Resources = new Dictionary<string, ServedFile>();	// key "<osdir>/<name>"
 	public readonly Dictionary<string, JsonNode> Tables = new Dictionary<string, JsonNode>();
-	public JsonObject NewUser = new JsonObject(), Information = new JsonObject(), Rules = new JsonObject();
+	public JsonObject NewUser = new JsonObject(), Information = new JsonObject(), Rules = new JsonObject(), OldApp = new JsonObject();
 	public JsonArray Gacha = new JsonArray();
 
 	readonly Dictionary<long, JsonObject> m_Charas = new Dictionary<long, JsonObject>();
@@ -83,6 +83,7 @@ class Data
 		NewUser = ReadObject(Path.Combine(server, "new_user.json"));
 		Information = ReadObject(Path.Combine(server, "information.json"));
 		Rules = ReadObject(Path.Combine(server, "rules.json"));
+		OldApp = ReadObject(Path.Combine(server, "old_app.json"));
 		Gacha = ReadObject(Path.Combine(server, "gacha.json"))["gacha_lineups"] as JsonArray ?? new JsonArray();
 
 		foreach( string table in new[] { "charas", "bosses" } )

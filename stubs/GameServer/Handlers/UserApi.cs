@@ -108,9 +108,14 @@ static partial class Api
 	/// <summary>The old app's account of a token, listed in data/server/old_app.json; null for any other token.</summary>
 	static JsonObject OldAppAccount(Ctx c, string token)
 	{
-		string path = System.IO.Path.Combine(c.Data.Dir, "server", "old_app.json");
-		if( string.IsNullOrEmpty(token) || !System.IO.File.Exists(path) ) return null;
-		return J.A(J.Parse(System.IO.File.ReadAllText(path)), "accounts").OfType<JsonObject>().FirstOrDefault(a => J.S(a, "token") == token);
+		if( string.IsNullOrEmpty(token) ) return null;
+		return J.A(c.Data.OldApp, "accounts").OfType<JsonObject>().FirstOrDefault(a => J.S(a, "token") == token);
+	}
+
+	/// <summary>Whether an account has migrated under the token.</summary>
+	static bool Migrated(Ctx c, string token)
+	{
+		return !string.IsNullOrEmpty(token) && c.Store.Users.Any(u => J.S(u.R, "migration_token") == token);
 	}
 
 	/// <summary>A listed token's account migrates onto the user of uuid, once: its user fields, units and quest progress
@@ -120,7 +125,7 @@ static partial class Api
 		string token = c.Str("token");
 		JsonObject account = OldAppAccount(c, token);
 		User u = c.Store.ByUuid(c.Str("uuid"));
-		if( account == null || u == null || c.Store.Users.Any(o => J.S(o.R, "migration_token") == token) ) return new JsonObject();
+		if( account == null || u == null || Migrated(c, token) ) return new JsonObject();
 		foreach( KeyValuePair<string, JsonNode> p in J.Obj(account, "user") ) u.Data[p.Key] = J.Copy(p.Value);
 		u.Chars.Clear();
 		u.Collections.Clear();
@@ -136,9 +141,7 @@ static partial class Api
 	/// <summary>status 1 Success once the token's account has migrated, 2 Failure otherwise.</summary>
 	static JsonObject MigrationCheck(Ctx c)
 	{
-		string token = c.Str("token");
-		bool done = !string.IsNullOrEmpty(token) && c.Store.Users.Any(u => J.S(u.R, "migration_token") == token);
-		return new JsonObject { ["status"] = done ? 1 : 2, ["interval"] = 3000 };
+		return new JsonObject { ["status"] = Migrated(c, c.Str("token")) ? 1 : 2, ["interval"] = 3000 };
 	}
 
 	static JsonObject SetLeader(Ctx c)
