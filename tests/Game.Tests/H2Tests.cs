@@ -457,6 +457,10 @@ namespace Game.Tests
 					"click Btn_NickName",
 					"waitview nickName",
 					"type NickNameWindow/Input RenamedPlayerNumber1",
+					"submit NickNameWindow/Input",
+					"waitview nameLimit",
+					"click SingleButton/SingleButton",
+					"wait 1",
 					"click NickNameWindow/Btn_Decision",
 					"waitview option",
 					"click Btn_Sound",
@@ -510,8 +514,9 @@ namespace Game.Tests
 				Seen(log, "/user/update", "Application.OpenURL: http://127.0.0.1/", "Application.OpenURL: http://127.0.0.1/inquiry?friend_code=",
 					"homeTips (appHomeOtherTipsView) main", "playerTitle (appHomePlayerTitleView) main");
 				Answered(server, "/user/update");
-				// The name input keeps the name entry's limit (10).
-				Seen(server.Log, "\"name\":\"RenamedPla\"}");
+				// The name above the limit (12) is cut to it on submit, and the limit window tells so.
+				Seen(log, "nameLimit (appCommonWindowView) main");
+				Seen(server.Log, "\"name\":\"RenamedPlaye\"}");
 				// The tips of the other menu: the next one after the first.
 				string tips = log.Substring(log.IndexOf("homeTips (appHomeOtherTipsView) init"));
 				Assert.Equal(2, tips.Split('\n').Where(l => l.Contains("tips > Tip ")).Select(l => l.Substring(l.IndexOf("tips > "))).Distinct().Count());
@@ -541,6 +546,26 @@ namespace Game.Tests
 				Seen(log, "download (appHomeDownloadView) main", "downloadOption (appHomeOtherWindowView) download", "downloadEnd (appCommonWindowView) main");
 				// The rest (stages and resources that the split download left) came from the server.
 				Seen(server.Log, "GET /download/stages/10000100 -> 200", "GET /download/resources/common/atlas_ingame -> 200");
+			}
+		}
+
+		[Fact]
+		public void J19_SoundSliders()
+		{
+			// A drag on the BGM slider sets the volume; the decision saves it, and after a restart the slider goes on from it.
+			using( ServerProcess server = new ServerProcess() )
+			{
+				string[] sound = { "click Toggles/btn_other", "waitview otherTop", "click btn_option", "waitview option", "click Btn_Sound", "waitview sound" };
+				Run(server, sound.Concat(new[] { "drag SoundWindow/BGM/Slider -200 0", "click SoundWindow/Btn_Decision", "waitview option" }).ToArray());
+				string prefs = Path.Combine(server.Folder, "persist", "PlayerPrefs.txt");
+				Func<double> bgm = () => double.Parse(System.Text.RegularExpressions.Regex.Match(File.ReadAllText(prefs), "\"bgm\":([0-9.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+				// 200 screen pixels (225 of the UI root's 720 high) over the 400 wide bar.
+				Assert.Equal(0.4375, bgm(), 0.001);
+				string log = server.RunGame(null, new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain" }
+					.Concat(sound).Concat(new[] { "drag SoundWindow/BGM/Slider 100 0", "click SoundWindow/Btn_Decision", "waitview option" }).ToArray(), "--timeout", "30");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.Equal(0.71875, bgm(), 0.001);
+				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
 	}

@@ -28,7 +28,11 @@ namespace Game.Tests
 				"waitview titleMain",
 				"click TapLabel",
 				"waitview playerMake",
-				"type Input Tester",
+				"type Input Theodora_Vantablack",
+				"submit Input",
+				"waitview nameLimit",
+				"click SingleButton/SingleButton",
+				"wait 1",
 				"click btn_Decide",
 				"waitview tutorialskip",
 				"wait 0.5",
@@ -102,10 +106,11 @@ namespace Game.Tests
 		{
 			string log = m_F.FirstStart;
 			Ended(log);
-			Seen(log, "[Script] click UI/UI Root/Anchor2D/Panel_Constract(Clone)/Agree", "[View] playerMake (appPlayerMakeView) main",
+			// A name above the limit (12) is cut to it on submit, and the limit window tells so.
+			Seen(log, "[Script] click UI/UI Root/Anchor2D/Panel_Constract(Clone)/Agree", "[View] playerMake (appPlayerMakeView) main", "[View] nameLimit (appCommonWindowView) main",
 				"POST " + Server.Url + "/user/signup", "POST " + Server.Url + "/user/login", "GET " + Server.Url + "/master/version",
 				"[View] setupparam (appTitleSetupParamView) main", "[View] tutorialskip (appTitleTutorialSkipView) main", "[View] info (appInfomationView) main");
-			Seen(Server.Log, "\"name\":\"Tester\"", "GET /download/masters/charas -> 200", "GET /download/stages/61000100 -> 200",
+			Seen(Server.Log, "\"name\":\"Theodora_Van\"", "GET /download/masters/charas -> 200", "GET /download/stages/61000100 -> 200",
 				"GET /download/resources/common/pack_messages -> 200", "GET /download/resources/common/pack_settings -> 200", "GET /information/list");
 			// The device keeps the agreed contract and the uuid the server knows by the typed name.
 			string prefs = File.ReadAllText(Path.Combine(m_F.Persist, "PlayerPrefs.txt"));
@@ -113,7 +118,7 @@ namespace Game.Tests
 			string uuid = Regex.Match(prefs, "\"uuid\":\"([^\"]+)\"").Groups[1].Value;
 			using( JsonDocument state = JsonDocument.Parse(File.ReadAllText(Server.StateFile)) )
 			{
-				Assert.Equal("Tester", state.RootElement.GetProperty("users").GetProperty(uuid).GetProperty("user").GetProperty("name").GetString());
+				Assert.Equal("Theodora_Van", state.RootElement.GetProperty("users").GetProperty(uuid).GetProperty("user").GetProperty("name").GetString());
 			}
 		}
 
