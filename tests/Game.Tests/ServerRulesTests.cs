@@ -198,5 +198,25 @@ namespace Game.Tests
 				Assert.Equal("rules-far", (string)list["far_matching_hosts"].AsArray().Single()["room_id"]);
 			}
 		}
+
+		[Fact]
+		public void CharCombine_charges_the_games_cost_and_refuses_a_shortage_changing_nothing()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// A new player's 10000 coins: three power-up items on a unit of luck 10 cost 10300, on the level-10 one less.
+				string s = Player(server, "rules-combine-cost");
+				JsonArray chars = Post(server, "/char/list", "{}", s)["user_chars"].AsArray();
+				JsonNode lucky = chars.First(c => (int)c["luck"] == 10), top = chars.First(c => (int)c["level"] == 10);
+				string items = ",\"material_user_char_ids\":[],\"buildup_items\":[{\"item_id\":50000101,\"cnt\":3}]}";
+				Assert.Equal(40000, Result(Post(server, "/char/combine", "{\"user_char_id\":" + lucky["id"] + items, s)));
+				JsonNode user = Post(server, "/user/get", "{}", s)["user"];
+				Assert.Equal(10000, (int)user["coin"]);
+				Assert.Equal(3, (int)user["items"].AsArray().Single(i => (long)i["item_id"] == 50000101)["cnt"]);
+				JsonNode res = Post(server, "/char/combine", "{\"user_char_id\":" + top["id"] + items, s);
+				appNetworkElement.DataChara game = new appNetworkElement.DataChara { level = (int)top["level"], luck = (int)top["luck"] };
+				Assert.Equal(10000 - appUIUtil.GetCompCost(game, new[] { new appNetworkElement.DataSendBuildupItem(50000101, 3) }), (int)res["user"]["coin"]);
+			}
+		}
 	}
 }

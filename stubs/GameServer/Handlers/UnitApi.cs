@@ -42,31 +42,36 @@ static partial class Api
 
 	/// <summary>
 	/// Materials give their comp_exp (x level), buildup items their base.exp; a material of the same chara adds 1 luck up to the
-	/// rarity's luck_max. A great success is drawn at rules.json great_success_prob (of 1000).
+	/// rarity's luck_max. A great success is drawn at rules.json great_success_prob (of 1000). The coin is appUIUtil.GetCompCost's:
+	/// with any material, (level - 1) x 100 + luck x 1000 of the unit, luck x 1000 + 100 a material unit, 100 an item (luck with
+	/// bonus and extend, at most 100).
 	/// </summary>
 	static JsonObject Combine(Ctx c)
 	{
 		JsonObject ch = c.User.Char(c.L("user_char_id"));
 		List<long> mats = c.Longs("material_user_char_ids");
+		JsonArray items = J.A(c.Args, "buildup_items");
 		if( ch == null || mats.Contains(J.L(ch, "id")) ) return c.Fail(Server.INVALID_PARAMETER);
 		long charId = J.L(ch, "char_id"), exp = 0, luck = 0;
+		long cost = mats.Count + items.Count > 0 ? (J.L(ch, "level") - 1) * 100 + CompLuck(ch) * 1000 + items.Sum(b => J.L(b, "cnt")) * 100 : 0;
 		foreach( long id in mats )
 		{
 			JsonObject m = c.User.Char(id);
 			if( m == null ) return c.Fail(Server.INVALID_PARAMETER);
 			exp += J.L(c.Data.Chara(J.L(m, "char_id"))?["base"], "comp_exp", 100) * Math.Max(1, J.L(m, "level"));
 			if( J.L(m, "char_id") == charId ) luck++;
+			cost += CompLuck(m) * 1000 + 100;
 		}
-		foreach( JsonNode b in J.A(c.Args, "buildup_items") )
+		if( c.User.Get("coin") < cost ) return c.Fail(Server.MONEY_INSUFFICIENT);
+		foreach( JsonNode b in items )
 		{
 			long itemId = J.L(b, "item_id"), cnt = J.L(b, "cnt");
 			if( !TakeItem(c.User, 5, itemId, cnt) ) return c.Fail(Server.INVALID_PARAMETER);
 			JsonObject item = J.Find(c.Data.Table("buildup_items"), "id", itemId);
 			exp += J.L(item?["base"], "exp", 100) * cnt;
 		}
-		long cost = c.Data.Rule("combine_coin_per_material", 0) * mats.Count;
-		if( !TakeItem(c.User, 2, 0, cost) ) return c.Fail(Server.MONEY_INSUFFICIENT);
 		if( !RemoveChars(c, mats) ) return c.Fail(Server.INVALID_PARAMETER);
+		TakeItem(c.User, 2, 0, cost);
 		GiveExp(c, ch, exp);
 		JsonObject rarity = c.Data.Table("rarity_tbl").OfType<JsonObject>().FirstOrDefault(r => J.I(r, "rare") == c.Data.Rare(charId));
 		ch["luck"] = Math.Min(J.L(ch, "luck") + luck, J.L(rarity, "luck_max", 99));
@@ -74,6 +79,8 @@ static partial class Api
 		res["great_success"] = c.S.Random.Next(1000) < c.Data.Rule("great_success_prob", 0) ? 1 : 0;
 		return res;
 	}
+
+	static long CompLuck(JsonObject ch) { return Math.Min(J.L(ch, "luck") + J.L(ch, "bonus_luck") + J.L(ch, "extend_luck"), 100); }
 
 	/// <summary>Evolve (evolutions: coin + evolution items) or mutate (mutations: coin + material units + material_items) to next_char_id.</summary>
 	static JsonObject Evolve(Ctx c, string list)
