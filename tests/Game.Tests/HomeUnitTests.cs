@@ -120,7 +120,9 @@ namespace Game.Tests
 			}
 			// a unit put in a filled slot asks first
 			lines.AddRange(new[] { "click Team02/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
-			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK", "wait 3" });
+			// the game scene's battle starts (the in-game tutorial window first)
+			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK",
+				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "wait 1" });
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);
@@ -135,6 +137,11 @@ namespace Game.Tests
 			Assert.Contains("[Scene] appGameScene", log);
 			Assert.Contains("POST " + server.Url + "/quest/start", log);
 			Assert.Contains("\"quest_id\":40000101", server.Log);
+			// the map of the ticket quest was found and one of the player's three tickets was spent (the helper kept its own)
+			Assert.Contains("[View] gameMain (appGameMainView) start", log);
+			Assert.DoesNotContain("[Error]", log);
+			JsonNode tester = System.Linq.Enumerable.Single(JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject(), u => (string)u.Value["user"]["name"] == "Tester").Value;
+			Assert.Equal(2, (int)System.Linq.Enumerable.Single(tester["user"]["items"].AsArray(), i => (long)i["item_id"] == 70000201)["cnt"]);
 		}
 
 		[Fact]

@@ -198,5 +198,47 @@ namespace Game.Tests
 				Assert.Equal("rules-far", (string)list["far_matching_hosts"].AsArray().Single()["room_id"]);
 			}
 		}
+
+		[Fact]
+		public void QuestStart_takes_the_stages_ticket_at_a_plays_first_start_and_refuses_without_one()
+		{
+			string data = Data("server/new_user.json", u => u["user"]["items"].AsArray().Single(i => (long)i["item_id"] == 70000201)["cnt"] = 1);
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				// The ticket quest 40000101 (ticket 70000201): the one ticket is taken, not again at the same play's next start;
+				// a new play is refused as a stamina shortage is, and spends no stamina.
+				string s = Player(server, "rules-ticket");
+				JsonNode start = Start(server, s, 40000101);
+				Assert.Equal(0, (int)start["user"]["items"].AsArray().Single(i => (long)i["item_id"] == 70000201)["cnt"]);
+				Assert.Equal(10000, Result(Post(server, "/quest/start", "{\"user_quest_id\":" + start["user_quest_id"] + ",\"quest_id\":40000101,\"is_host\":true}", s)));
+				JsonNode refused = Start(server, s, 40000101);
+				Assert.Equal(40001, Result(refused));
+				Assert.Equal((long)start["user"]["stamina_recover_at"], (long)refused["user"]["stamina_recover_at"]);
+			}
+		}
+
+		[Fact]
+		public void QuestFinish_gives_a_sent_drop_by_the_drawn_one_of_its_count()
+		{
+			// The normal quest's enemy always drops 40 coins, its boss 175; only the boss's box was picked up (sent twice).
+			string data = Data("stages/10000100.json", st =>
+			{
+				string box = "[{\"type\":1,\"area\":0,\"rank\":0,\"prob\":1000,\"items\":[{\"weight\":1,\"item_type\":2,\"item_id\":0,\"cnt\":";
+				foreach( JsonNode block in st["stage_blocks"].AsArray() )
+				{
+					foreach( JsonNode enemy in block["enemy"].AsArray() ) enemy["boxes"] = JsonNode.Parse(box + "40}]}]");
+					foreach( JsonNode boss in block["boss"].AsArray() ) boss["boxes"] = JsonNode.Parse(box + "175}]}]");
+				}
+			});
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				string s = Player(server, "rules-drop-count");
+				JsonNode start = Start(server, s, 10000101);
+				JsonNode finish = Post(server, "/quest/finish", "{\"user_quest_id\":" + start["user_quest_id"] + ",\"status\":10,\"drop_items\":["
+					+ "{\"item_id\":0,\"item_type\":2,\"cnt\":175},{\"item_id\":0,\"item_type\":2,\"cnt\":175}]}", s);
+				Assert.Equal(175, (int)finish["got_bonuses"]["drop"].AsArray().Single()["cnt"]);
+				Assert.Equal((long)start["user"]["coin"] + 175, (long)finish["user"]["coin"]);
+			}
+		}
 	}
 }

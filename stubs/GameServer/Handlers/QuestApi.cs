@@ -34,10 +34,11 @@ static partial class Api
 	}
 
 	/// <summary>
-	/// The first start of a play spends the quest's stamina (refused with 40001 when the user has less) and for an auto play one
-	/// of the auto plays left (refused when none is left). The map (drawn from the quest's maps by weight) and the drops are drawn
-	/// once per play; a guest (is_host false) takes those of the host's play (host_user_quest_id) and joins its members. The
-	/// weather sent is kept; free_continue is kept with the play for /quest/continue.
+	/// The first start of a play spends the quest's stamina (refused with 40001 when the user has less), one of the stage's tickets
+	/// (base.ticket_id, item_type 7; refused with 40001 when the user has none) and for an auto play one of the auto plays left
+	/// (refused when none is left). The map (drawn from the quest's maps by weight) and the drops are drawn once per play; a guest
+	/// (is_host false) takes those of the host's play (host_user_quest_id) and joins its members. The weather sent is kept;
+	/// free_continue is kept with the play for /quest/continue.
 	/// </summary>
 	static JsonObject QuestStart(Ctx c)
 	{
@@ -50,6 +51,8 @@ static partial class Api
 			bool auto = J.B(c.Args, "auto_play");
 			if( Stamina(c) < J.L(quest, "stmn") ) return c.Fail(Server.ITEM_INSUFFICIENT, WithUser(c));
 			if( auto && c.User.Get("auto_play_count") <= 0 ) return c.Fail(Server.INVALID_PARAMETER, WithUser(c));
+			long ticket = J.L(stage["base"], "ticket_id");
+			if( !TakeItem(c.User, 7, ticket, ticket != 0 ? 1 : 0) ) return c.Fail(Server.ITEM_INSUFFICIENT, WithUser(c));
 			SpendStamina(c, J.L(quest, "stmn"));
 			if( auto ) c.User.Add("auto_play_count", -1);
 		}
@@ -151,9 +154,9 @@ static partial class Api
 
 	/// <summary>
 	/// status 10 CLEAR sets the quest's bit in clear_flags, the best time and speed-clear rank; the quest's exp goes to the user and
-	/// to the user's units in parties; of drop_items only those the server drew for the play at /quest/start are given (each box
-	/// once); in a room of two or more players who finish (finish_users), the contribution bonus of the rank sent (rules.json
-	/// contribute_bonuses [{rank, items}]). The answer is kept: a repeated finish answers 10008 with the same body.
+	/// to the user's units in parties; of drop_items only those the server drew for the play at /quest/start are given (matched by
+	/// type, id and count; each box once); in a room of two or more players who finish (finish_users), the contribution bonus of the
+	/// rank sent (rules.json contribute_bonuses [{rank, items}]). The answer is kept: a repeated finish answers 10008 with the same body.
 	/// </summary>
 	static JsonObject QuestFinish(Ctx c)
 	{
@@ -203,7 +206,7 @@ static partial class Api
 			List<JsonNode> drawn = J.A(play, "drops").SelectMany(d => J.A(d, "boxes")).Select(box => box["item"]).ToList();
 			foreach( JsonNode it in J.A(c.Args, "drop_items") )
 			{
-				JsonNode item = drawn.FirstOrDefault(d => J.L(d, "item_type") == J.L(it, "item_type") && J.L(d, "item_id") == J.L(it, "item_id"));
+				JsonNode item = drawn.FirstOrDefault(d => J.L(d, "item_type") == J.L(it, "item_type") && J.L(d, "item_id") == J.L(it, "item_id") && J.L(d, "cnt") == J.L(it, "cnt"));
 				if( item == null ) continue;
 				drawn.Remove(item);
 				GiveItem(c, c.User, J.L(item, "item_type"), J.L(item, "item_id"), J.L(item, "cnt"));
