@@ -31,7 +31,7 @@ public class appGimmick : appObject
 		bool ret = base.Initialize( element );
 		// ギミックは地形判定あり（死亡で床判定を切る: appGimmickAction_Dead）
 		SetHitCheckGeo( true );
-		// 行動は派生クラスが SetupAction で登録する（宝箱: 待機と倒された）
+		// 行動は SetupAction で登録する（宝箱は自前の待機と倒された）
 		InitializeAction( (int)appGimmickAction.Type.MAX );
 		return ret;
 	}
@@ -56,6 +56,64 @@ public class appGimmick : appObject
 	{
 		base.StateSetup_End( state );
 		if( m_Action != null ) { m_Action.Request( (int)appGimmickAction.Type.NUT ); }
+	}
+
+	/// <summary>
+	/// ヒット準備：被ダメージ判定を有効にする（宝箱・チュートリアルは派生側で切る）
+	/// </summary>
+	protected override void SetupHit()
+	{
+		base.SetupHit();
+		SetDamageHitEnable( true );
+	}
+
+	/// <summary>
+	/// 行動準備：待機と倒された、発射台は弾を撃つ行動（導火線 cannon_eff01 を持つモデルは大砲）
+	/// </summary>
+	protected override void SetupAction()
+	{
+		if( m_Action == null ) { return; }
+		m_Action.Add( new appGimmickAction_Nut( this ) );
+		m_Action.Add( new appGimmickAction_Dead( this ) );
+		if( m_Element.isLauncher )
+		{
+			if( gameObject.FindChildAll( "cannon_eff01" ) != null ) { m_Action.Add( new appGimmickAction_ProjectileCannon( this ) ); }
+			else { m_Action.Add( new appGimmickAction_Projectile( this ) ); }
+		}
+	}
+
+	/// <summary>
+	/// gambit：攻撃で発射台は弾のある限り撃つ行動へ
+	/// </summary>
+	public override void OnGambitEvent( appGambitCommand.Type gambitType )
+	{
+		base.OnGambitEvent( gambitType );
+		switch( gambitType )
+		{
+		case appGambitCommand.Type.ATTACK_1:
+		case appGambitCommand.Type.ATTACK_2:
+		case appGambitCommand.Type.ATTACK_3:
+			if( m_Element.isLauncher && m_Element.isEnableFire ) { RequestAction( appGimmickAction.Type.ACTION ); }
+			break;
+		}
+	}
+
+	/// <summary>
+	/// 発射台の弾はパーティ（味方側）を狙う。爆弾の弾は要素の攻撃判定のまま敵に当たる
+	/// </summary>
+	protected override appProjectile CreateProjectile( appSpecialParam.Attack special, AttackParam atkParam, GameObject attach, Vector3 pos, Vector3 target, sysHitController.Result hitResult )
+	{
+		if( !m_Element.isLauncher || this is appGimmickBomb ) { return base.CreateProjectile( special, atkParam, attach, pos, target, hitResult ); }
+		return appProjectileManager.instance.CreateProjectileTargetAlly( GetObjectLayer(), m_ElementBase, pos, target, atkParam.param.damageProjectile.id );
+	}
+
+	/// <summary>
+	/// 弾のダメージ：この端末のギミックの弾はダメージを持つ（基底はローカルプレイヤーのユニットの弾だけに持たせる）
+	/// </summary>
+	protected override void AttackProjectile( AttackInfo attakInfo, appSpecialParam.Attack special, AttackParam atkParam, GameObject attach, Vector3 pos, Vector3 target, sysHitController.Result hitResult )
+	{
+		base.AttackProjectile( attakInfo, special, atkParam, attach, pos, target, hitResult );
+		if( m_Projectile != null && IsDefaultLayer() ) { m_Projectile.SetDamageMarginRate( attakInfo.damageRate * atkParam.param.damageProjectile.rate ); }
 	}
 
 	/// <summary>

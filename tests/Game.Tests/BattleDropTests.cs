@@ -54,5 +54,39 @@ namespace Game.Tests
 				Assert.Contains(user["user_chars"].AsArray(), c => (long)c["char_id"] == 11102201);
 			}
 		}
+
+		[Fact]
+		public void J8_GimmickBrokenForItsDropAndLauncherShootsParty()
+		{
+			// A player who cleared 10000101 plays 10000102 (now the list's first) on the stock map 1000010201: its gimmick 41000101
+			// carries a power-up item, the launcher 42000101 shoots at the party. In the data copy the map's enemy is taken out and
+			// the boss hits for at most a point or two (atk 0), so the party's lost life is the launcher's shots (about 100 each).
+			string data = ServerProcess.DataWithUnits();
+			void Edit(string file, System.Action<JsonNode> edit)
+			{
+				JsonNode json = JsonNode.Parse(File.ReadAllText(Path.Combine(data, file)));
+				edit(json);
+				File.WriteAllText(Path.Combine(data, file), json.ToJsonString());
+			}
+			Edit("server/new_user.json", u => u["quest_groups"] = JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":1,\"best_clear_times\":[]}]"));
+			Edit("stages/10000100.json", st => st["stage_blocks"].AsArray().Single(b => (string)b["id"] == "1000010201_1")["enemy"] = new JsonArray());
+			Edit("masters/bosses.json", b => { foreach( JsonNode lv in b.AsArray().SelectMany(c => c["levels"].AsArray()) ) lv["atk"] = 0; });
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				string log = server.RunGame(null, BattleTests.Script(BattleTests.ToQuest, new[] { "waitview result" }), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.DoesNotContain("[Exception]", log);
+				// The gimmick's box the server drew at /quest/start was let out and counted in the finish, and given.
+				JsonNode state = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Single().Value;
+				Assert.Equal("g1000010201_1", (string)state["plays"].AsObject().Single().Value["drops"].AsArray().Single()["guid"]);
+				BattleTests.Seen(server.Log, "POST /quest/prepare {\"quest_id\":10000102", "POST /quest/finish {", "\"status\":10",
+					"\"drop_items\":[{\"item_id\":50000101,\"item_type\":5,\"cnt\":1}]", "\"map_id\":1000010201");
+				Assert.Equal(4, (int)state["user"]["items"].AsArray().Single(i => (long)i["item_id"] == 50000101)["cnt"]);
+				// The party's life at the wave's start and at the clear (the finish's security log): the launcher's shots took from it.
+				System.Text.RegularExpressions.Match wave = System.Text.RegularExpressions.Regex.Match(server.Log, "\"start_hp\":([\\d.]+),\"end_hp\":([\\d.]+)");
+				Assert.True(wave.Success && double.Parse(wave.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)
+					- double.Parse(wave.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) > 50, wave.Value);
+			}
+		}
 	}
 }
