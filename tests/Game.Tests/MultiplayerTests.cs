@@ -215,5 +215,55 @@ namespace Game.Tests
 				photon.Stop();
 			}
 		}
+
+		// Two friends (befriended between their first start and the next) meet in a room: each result's friend window shows
+		// the other as a friend with the next bond bonus the server gives (data/server/rules.json friend_bonus), and both
+		// go through it home.
+		[Fact]
+		public void J11_FriendsPlayTogetherAndBothResultsGoThroughTheFriendWindow()
+		{
+			LoopbackServer photon = new LoopbackServer();
+			photon.Start(0);
+			try
+			{
+				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				{
+					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
+					string hostDir = Path.Combine(server.Folder, "host"), guestDir = Path.Combine(server.Folder, "guest");
+					Task.WaitAll(server.RunGameAsync(hostDir, env, ToHome("Host"), "--timeout", "60"), server.RunGameAsync(guestDir, env, ToHome("Guest"), "--timeout", "60"));
+					JsonNode[] users = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value).ToArray();
+					JsonNode hostUser = users.Single(u => (string)u["user"]["name"] == "Host"), guestUser = users.Single(u => (string)u["user"]["name"] == "Guest");
+					using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
+					{
+						System.Net.Http.HttpRequestMessage req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.Url + "/friend/establish")
+							{ Content = new System.Net.Http.StringContent("{\"friend_id\":" + guestUser["user"]["id"] + "}") };
+						req.Headers.Add("X-Session", (string)hostUser["session_id"]);
+						Assert.Contains("\"next_bonus\":{\"item_type\":5,\"item_id\":50000101,\"cnt\":1}", http.Send(req).Content.ReadAsStringAsync().Result);
+					}
+					// The next start (the title, the news, home), then as the first time but for the in-game tutorial window, which
+					// a friend (no longer a beginner) does not see.
+					string[] Again(string[] script, string name)
+					{
+						List<string> lines = new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 1" }.Concat(script.Skip(ToHome(name).Length)).ToList();
+						lines.RemoveRange(lines.IndexOf("waitview tutorial"), 2);
+						return lines.ToArray();
+					}
+					Task<string> host = server.RunGameAsync(hostDir, env, Again(Host, "Host"), "--realtime", "--timeout", "60");
+					Task.Delay(5000).Wait();
+					Task<string> guest = server.RunGameAsync(guestDir, env, Again(Guest, "Guest"), "--realtime", "--timeout", "60");
+					foreach( string log in new[] { host.Result, guest.Result } )
+					{
+						Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
+						Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) friend");
+						Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
+						Assert.DoesNotContain("[Exception]", log);
+					}
+				}
+			}
+			finally
+			{
+				photon.Stop();
+			}
+		}
 	}
 }

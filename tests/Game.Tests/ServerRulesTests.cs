@@ -198,5 +198,42 @@ namespace Game.Tests
 				Assert.Equal("rules-far", (string)list["far_matching_hosts"].AsArray().Single()["room_id"]);
 			}
 		}
+
+		[Fact]
+		public void MailSetStatuses_leaves_a_deleted_mail_deleted_on_receive()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// The welcome mail deleted, then sent again in a receive-all.
+				string s = Player(server, "rules-mail");
+				string ids = "\"user_mail_ids\":[" + Post(server, "/mail/list", "{\"offset\":0}", s)["user_mails"][0]["id"] + "]";
+				Post(server, "/mail/set_statuses", "{\"status\":2," + ids + "}", s);
+				Assert.Equal(2, (int)Post(server, "/mail/set_statuses", "{\"status\":1," + ids + "}", s)["user_mails"][0]["status"]);
+			}
+		}
+
+		[Fact]
+		public void AchievementList_records_a_mission_once_its_count_is_reached_and_its_reward_is_given_once()
+		{
+			// A mission for two clears of 10000101, 100 coins.
+			string data = Data("masters/achievements.json", a => a.AsArray().Add(JsonNode.Parse("{\"id\":2003,\"message_id\":2003,\"cond_type\":1,\"is_mission\":true,"
+				+ "\"message_key\":\"Mission2002\",\"cond_values\":[10000101,2],\"rewards\":[{\"item_type\":2,\"item_id\":0,\"cnt\":100}],\"enabled\":true}")));
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				string s = Player(server, "rules-mission");
+				JsonArray[] lists = Enumerable.Range(0, 2).Select(_ =>
+				{
+					Post(server, "/quest/finish", "{\"user_quest_id\":" + Start(server, s, 10000101)["user_quest_id"] + ",\"status\":10}", s);
+					return Post(server, "/achievement/list", "{}", s)["user_achievements"].AsArray();
+				}).ToArray();
+				// Nothing after one clear (nor for the stock mission of seven logins); achieved after the second.
+				Assert.Empty(lists[0]);
+				JsonNode achieved = lists[1].Single();
+				Assert.Equal((2003, 0), ((int)achieved["achievement_id"], (int)achieved["state"]));
+				long coin = (long)Post(server, "/user/get", "{}", s)["user"]["coin"];
+				long[] coins = Enumerable.Range(0, 2).Select(_ => (long)Post(server, "/achievement/receive", "{\"user_achievement_id\":" + achieved["id"] + "}", s)["user"]["coin"]).ToArray();
+				Assert.Equal(new[] { coin + 100, coin + 100 }, coins);
+			}
+		}
 	}
 }

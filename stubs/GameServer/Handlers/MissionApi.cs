@@ -8,7 +8,7 @@ static partial class Api
 {
 	static void RegisterMission(Server s)
 	{
-		s.Route("/achievement/list", c => new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = MissionProgress(c.User) });
+		s.Route("/achievement/list", c => { UpdateAchievements(c); return new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = MissionProgress(c.User) }; });
 		s.Route("/achievement/achieve", AchievementAchieve);
 		s.Route("/achievement/receive", AchievementReceive);
 		s.Route("/crown/progress", c => { UpdateCrownProgress(c); return new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) }; });
@@ -33,6 +33,23 @@ static partial class Api
 			rows.Add(new JsonObject { ["type"] = 1, ["progress"] = new JsonObject { ["quest_id"] = long.Parse(q.Key), ["count"] = J.ToL(q.Value) } });
 		rows.Add(new JsonObject { ["type"] = 7, ["progress"] = new JsonObject { ["count"] = u.Collections.Count(n => J.I(n, "state") != 0) } });
 		return rows;
+	}
+
+	/// <summary>Records as achieved (state 0), once, each mission whose count reaches its condition's: the user's logins (4), a quest's
+	/// clears (1, cond_values quest id and clears) and the collection (7) from the mission_progress rows.</summary>
+	static void UpdateAchievements(Ctx c)
+	{
+		JsonArray rows = MissionProgress(c.User);
+		foreach( JsonNode m in c.Data.Table("achievements") )
+		{
+			long id = J.L(m, "id"), type = J.L(m, "cond_type");
+			List<long> v = J.Longs(m, "cond_values");
+			if( !J.B(m, "is_mission") || v.Count == 0 || J.Find(c.User.Achievements, "achievement_id", id) != null ) continue;
+			JsonNode row = rows.FirstOrDefault(r => J.L(r, "type") == type && (type != 1 || J.L(r["progress"], "quest_id") == v[0]));
+			long count = type == 4 ? c.User.Get("count_of_login") : row != null ? J.L(row["progress"], "count") : -1;
+			if( count >= v.ElementAtOrDefault(type == 1 ? 1 : 0) )
+				c.User.Achievements.Add(new JsonObject { ["id"] = c.Store.NextId("achievement", 1), ["achievement_id"] = id, ["state"] = 0 });
+		}
 	}
 
 	/// <summary>Records the achievement (state 0 achieved) once.</summary>

@@ -100,14 +100,14 @@ static partial class Api
 		return new JsonObject { ["invite_user"] = Summary(o) };
 	}
 
-	/// <summary>status 1 (received) gives an unread mail's items once; status 2 (deleted) gives nothing.</summary>
+	/// <summary>status 1 (received) gives an unread mail's items once and leaves a deleted mail deleted; status 2 (deleted) gives nothing.</summary>
 	static JsonObject MailSetStatuses(Ctx c)
 	{
 		int status = c.I("status");
 		foreach( long id in c.Longs("user_mail_ids") )
 		{
 			JsonObject m = J.Find(c.User.Mails, "id", id);
-			if( m == null ) continue;
+			if( m == null || (status == 1 && J.I(m, "status") == 2) ) continue;
 			if( status == 1 && J.I(m, "status") == 0 )
 			{
 				foreach( JsonNode it in J.A(m, "items") ) GiveItem(c, c.User, J.L(it, "item_type"), J.L(it, "item_id"), J.L(it, "cnt"));

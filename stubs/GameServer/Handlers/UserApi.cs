@@ -168,6 +168,7 @@ static partial class Api
 	{
 		User u = c.User;
 		UpdateCrownProgress(c);
+		UpdateAchievements(c);
 		return new JsonObject
 		{
 			["user_chars"] = J.Copy(u.Chars),
@@ -274,7 +275,7 @@ static partial class Api
 		};
 	}
 
-	/// <summary>DataFriend list for user ids (next_bonus and friend_user always objects).</summary>
+	/// <summary>DataFriend list for user ids (friend_user always an object); next_bonus is rules.json friend_bonus, the item a friend's full bond gives.</summary>
 	public static JsonArray FriendList(Ctx c, IEnumerable<JsonNode> ids)
 	{
 		JsonArray a = new JsonArray();
@@ -287,7 +288,7 @@ static partial class Api
 				["user_id"] = f.Id,
 				["buddy_point"] = 0,
 				["buddy_point_locked"] = false,
-				["next_bonus"] = new JsonObject { ["item_id"] = 0, ["item_type"] = 0, ["cnt"] = 0 },
+				["next_bonus"] = J.Copy(c.Data.Rules["friend_bonus"]),
 				["friend_user"] = Summary(f),
 			});
 		}
