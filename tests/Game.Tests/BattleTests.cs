@@ -291,5 +291,30 @@ namespace Game.Tests
 				Assert.DoesNotContain("[Exception]", declined + log);
 			}
 		}
+
+		[Fact]
+		public void HardQuest_AfterTheHardIntroReachesTheBattle()
+		{
+			// A data copy whose new player is at the hard mode's rank (30) with the normal stage cleared.
+			string data = ServerProcess.DataWithUnits();
+			string newUser = Path.Combine(data, "server", "new_user.json");
+			System.Text.Json.Nodes.JsonNode json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser));
+			json["user"]["rank"] = 30;
+			json["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":3,\"best_clear_times\":[]}]");
+			File.WriteAllText(newUser, json.ToJsonString());
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				// the normal list (two stages) lends out the stage UIs 01 and 02; the hard list's pivot takes 03 from the pool
+				string[] hard = { "click btn_quest", "waitview questTop", "click Btn_Normal", "waitview hardTutorial",
+					"click DoubleButtons/DoubleButtonLeft", "waitview questList", "wait 1", "click StagePivot01/Btn_Stage03", "wait 2",
+					"click Btn_Quest01", "waitview questMode" };
+				string log = server.RunGame(null, Script(ToQuest.TakeWhile(l => l != "click btn_quest").ToArray(), hard,
+					ToQuest.SkipWhile(l => l != "click Btn_Solo").TakeWhile(l => l != "click AutoBtn").ToArray()), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] hardTutorial (appCommonWindowView) main", "[View] gameMain (appGameMainView) start");
+				Assert.Contains("\"quest_id\":30000101", server.Log);
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
 	}
 }
