@@ -122,9 +122,12 @@ public class sysSceneManager {
 		}
 		m_Current = null;
 
-		// Loads the old scene left queued are cancelled (a failed one waits at the head for a cancel or retry)
+		// The loads and downloads the old scene left are cancelled (a failed one waits at the head for a cancel or retry)
+		// and the change waits until none is in flight; then the loader unloads what is not dontDestroy
 		if ( sysAsset.HasInstance() ) {
-			sysAsset.instance.GetLoader().Cancel();
+			while ( !sysAsset.instance.GetLoader().OnSceneChange() | !sysAsset.instance.GetDownloader().OnSceneChange() ) {
+				yield return null;
+			}
 		}
 
 		// Unity のシーンを読み込む(フレームの終わりに入れ替わる)

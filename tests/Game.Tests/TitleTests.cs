@@ -266,5 +266,23 @@ namespace Game.Tests
 			Seen(change, "[Script] click appSystemWindow(Clone)/Ok/Btn_Ok", "POST " + Server.Url + "/user/login", "[Scene] appHomeScene");
 			Assert.Equal(2, Count(Server.Log.Substring(from), "POST /user/login"));
 		}
+
+		[Fact]
+		public void J3_FailedDownloadIsFetchedAgainFromTheNextTitle()
+		{
+			// A master the server lists but cannot serve: '#' ends the download's path, which answers 404.
+			string data = ServerProcess.DataWithUnits();
+			File.Copy(Path.Combine(data, "masters", "scores.json"), Path.Combine(data, "masters", "bad#x.json"));
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				// The error's back goes to the title, which downloads the file again: the scene change cancelled the failed
+				// download, not left it at the queue's head for the new title's downloads to wait behind.
+				string log = server.RunGame(null, new[] { "waitview constract", "click Agree", "waitview titleMain", "click TapLabel",
+					"waitview playerMake", "type Input Rowan", "click btn_Decide", "wait 3", "click Btn_Back", "waitview titleMain", "click TapLabel",
+					"wait 3", "click Btn_Back" }, "--timeout", "60");
+				Ended(log);
+				Assert.Equal(2, Count(server.Log, "GET /download/masters/bad -> 404"));
+			}
+		}
 	}
 }
