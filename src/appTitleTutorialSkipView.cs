@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// チュートリアルを飛ばすかの確認 (/user/set_first_char)
-/// SKIP sends the first character (message value "user_char_id", else the leader) and closes;
+/// SKIP sends the first character (message value "user_char_id", else the leader), takes the quest statuses again
+/// (the tutorial now cleared) and closes;
 /// PLAY closes and the tutorial goes on.
 /// </summary>
 public class appTitleTutorialSkipView : sysViewBase
@@ -53,7 +54,18 @@ public class appTitleTutorialSkipView : sysViewBase
 		if (id <= 0) id = appPlayerPrefs.playerData.leader_user_char_id;
 		req.user_char_id = id;
 		m_Request = new appNetElm_UserSetFirstChar(req);
-		m_Request.OnSuccess = (appNetworkElement elm) => { viewController.Pop(); };
+		m_Request.OnSuccess = (appNetworkElement elm) =>
+		{
+			// スキップでクリア済みになったチュートリアルを取り直す
+			appNetElm_UserQuestStatuses statuses = new appNetElm_UserQuestStatuses();
+			statuses.OnSuccess = (appNetworkElement res) =>
+			{
+				appNetElm_UserQuestStatuses.Response response = res.GetResponse<appNetElm_UserQuestStatuses.Response>();
+				if (response != null) appEventParam.CreateStageClearGraph(response.user_quest_groups);
+				viewController.Pop();
+			};
+			appNetwork.instance.RequestAdd((sysNetworkElement)statuses);
+		};
 		m_Request.OnError = (appNetworkElement elm) => { m_Request = null; };
 		appNetwork.instance.RequestAdd((sysNetworkElement)m_Request);
 		appSoundManager.instance.PlaySE("btnNext");

@@ -319,7 +319,7 @@ public class appUIWindowViewBase : sysViewBase
 		else
 		{
 			NGUIWindowBase bg = GetActiveBg();
-			if(bg != null)
+			if(bg != null && !bg.IsClosed())
 			{
 				bg.AddEvent(NGUIWindowBase.EVENT_CLOSED, (_) =>
 					{

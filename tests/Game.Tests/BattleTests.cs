@@ -10,8 +10,8 @@ namespace Game.Tests
 	{
 		// First start to home (terms, title, name entry, tutorial skipped, news, the invite and start-gift windows),
 		// then the normal quest 10000101 solo: the deck select's four slots filled from the eight units the data
-		// copy gives a new player, the confirm, the in-game tutorial window (the tutorial quest is not cleared),
-		// then auto mode.
+		// copy gives a new player, the confirm (no in-game tutorial window: the skip cleared the tutorial quest), then
+		// auto mode.
 		internal static readonly string[] ToQuest = QuestScript();
 
 		static string[] QuestScript()
@@ -41,8 +41,7 @@ namespace Game.Tests
 			lines.AddRange(new[]
 			{
 				"click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK",
-				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton",
-				"waitview gameMain", "click AutoBtn",
+				"waitscene game", "waitview gameMain", "click AutoBtn",
 			});
 			return lines.ToArray();
 		}
@@ -123,7 +122,7 @@ namespace Game.Tests
 		// ToQuest for that player, to the battle's start (not in auto mode).
 		internal static string[] ToBattleTutorialCleared()
 		{
-			System.Collections.Generic.List<string> lines = ToQuest.Take(ToQuest.Length - 4).ToList();
+			System.Collections.Generic.List<string> lines = ToQuest.Take(ToQuest.Length - 2).ToList();
 			lines.RemoveRange(lines.IndexOf("waitview tutorialskip"), 3);
 			lines.Add("waitview gameMain");
 			return lines.ToArray();
@@ -132,10 +131,11 @@ namespace Game.Tests
 		[Fact]
 		public void J8_RetireFromPause()
 		{
-			using( ServerProcess server = new ServerProcess("--data", "\"" + TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
+			using( ServerProcess server = Server() )
 			{
-				// No auto mode: the pause button, the pause window's quit, the retire confirm's yes.
-				string log = server.RunGame(null, Script(ToBattleTutorialCleared(), new[]
+				// A new player who skipped the tutorial, in the same session (no auto mode): the pause button, the pause window's
+				// quit, the retire confirm's yes.
+				string log = server.RunGame(null, Script(ToQuest.Take(ToQuest.Length - 1).ToArray(), new[]
 				{
 					"wait 1", "click Pause", "waitview pause", "wait 0.5", "click PQuit",
 					"waitview checkRetire", "click DoubleButtons/DoubleButtonLeft",
@@ -159,8 +159,7 @@ namespace Game.Tests
 				// The quest is the tutorial quest 61000101, the first of the Normal list; on the stock data the deck's first unit
 				// is one of a new player's 11302101 of luck 10, so the clear gives the luck bonus.
 				string[] toTutorialQuest = ToQuest.Select(l => l == "click Btn_Stage02" ? "click Btn_Stage01" : l == "click Btn_Chara001" ? "click Btn_Chara007" : l).ToArray();
-				// On the way the party passes the quest's tutorial gimmick, whose pages are closed.
-				string log = server.RunGame(null, Script(toTutorialQuest, TutorialTests.ClosePages, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
+				string log = server.RunGame(null, Script(toTutorialQuest, ThroughResult, new[] { "waitscene home" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(server.Log, "POST /quest/prepare {\"quest_id\":61000101", "\"status\":10", "\"map_id\":610001011");
 				// The luck bonus's box (one crystal shard for the party's luck 13) came out and was opened.
@@ -216,17 +215,15 @@ namespace Game.Tests
 				"click Btn_LapSetting", "waitview lapSetting", "wait 1", "click ChallengeCount/Btn_PlaceUp", "wait 0.5",
 				"click ChallengeCount/Btn_PlaceUp", "wait 0.5", "click OrbChargeCount/Btn_PlaceUp", "wait 0.5",
 				"click ButtonConfirm", "wait 1", "click ButtonQuestStart",
-				// Each lap shows the in-game tutorial window (the tutorial quest is not cleared), then plays in auto mode.
-				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton", "wait 2",
-				"waitview tutorial", "click SingleButton/SingleButton", "wait 2",
-				"waitview tutorial", "click SingleButton/SingleButton",
+				// Each lap plays in auto mode (the three take about 130 s of game time).
+				"waitscene game",
 				// The end of the laps, then home.
 				"press End/Success/Btn_Home down", "wait 1", "press End/Success/Btn_Home up",
 				"waitscene home", "waitview homeMain",
 			});
 			using( ServerProcess server = AutoLapServer() )
 			{
-				string log = server.RunGame(null, lines.ToArray(), "--timeout", "60");
+				string log = server.RunGame(null, lines.ToArray(), "--timeout", "150");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "[View] lapSetting (appHomeQuestLapSettingView) confirmMain", "[View] roundPlayResult (appGameRoundPlayResultView) continue",
 					"GET " + server.Url + "/user/get", "[View] roundPlayResult (appGameRoundPlayResultView) end");

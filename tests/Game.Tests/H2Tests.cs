@@ -568,5 +568,23 @@ namespace Game.Tests
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
+	
+
+		[Fact]
+		public void J15_InviteAcceptedAtTheFirstStartLeavesTheMenuWorking()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// The first start came by the invite link of Other (300100001); its prompt accepted, then the top menu's friend tab.
+				Directory.CreateDirectory(Path.Combine(server.Folder, "persist"));
+				File.WriteAllText(Path.Combine(server.Folder, "persist", "invitation.txt"), "300100001");
+				Post(server, "/user/signup?uuid=h2-other-player&name=Other");
+				string log = server.RunGame(null, ToHome.TakeWhile(l => l != "click MakeFriend/btn_MakeNo")
+					.Concat(new[] { "click MakeFriend/btn_MakeYes", "wait 1", "pause", "resume", "wait 2", "click BeFriend/btn_BeYes", "wait 2", "click Btn_Ok" })
+					.Concat(ToHome.SkipWhile(l => l != "waitview startPresent")).Concat(new[] { "click Toggles/btn_friend", "waitview friendTop" }).ToArray(), "--timeout", "30");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Answered(server, "/invitation/join", "/friend/establish");
+			}
+		}
 	}
 }

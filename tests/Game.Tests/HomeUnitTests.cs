@@ -46,8 +46,8 @@ namespace Game.Tests
 			return n;
 		}
 
-		// The first visit's beginner support points at the unread mail; after the tutorial skip the next login asks no
-		// more and points at the quests (the tutorial quest counts as cleared).
+		// After the tutorial skip (the tutorial quest counts as cleared) the first visit's beginner support points at the
+		// quests; the next login at the unread mail.
 		[Fact]
 		public void HomeHub_TabsAndButtonsOpenTheirScreens()
 		{
@@ -55,21 +55,20 @@ namespace Game.Tests
 			string log = server.RunGame(null, Script(
 				"click btn_unit", "waitview unitTop", "wait 1",
 				"click btn_Home", "wait 1", "waitview homeMain", "wait 1",
-				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1",
-				// the prompt shown twice binds its button twice: one tap opens one mail view, one Close leads home
-				"click Panel_Mail(Clone)/Close", "wait 1", "waitview homeMain"));
+				"click Panel_BeginnerSupport(Clone)/Quest/button", "waitview questTutorial", "click SingleButton/SingleButton",
+				// the prompt shown twice binds its button twice: one tap opens one quest top
+				"waitview questTop", "wait 1", "click btn_Home", "wait 1", "waitview homeMain"));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("[View] unitTop (appUnitTopView) main", log);
 			Assert.True(log.IndexOf("[View] homeMain (appHomeMainView) main", log.LastIndexOf("[View] unitTop (appUnitTopView) main")) > 0, log);
-			Assert.Contains("[View] mail (appHomeMailView) main", log);
-			Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"\[View\] mail \(appHomeMailView\) init"));
-			Assert.True(log.LastIndexOf("[View] homeMain (appHomeMainView) main") > log.LastIndexOf("[View] mail (appHomeMailView) idle"), log);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, @"\[View\] questTop \(appHomeQuestTopView\) init"));
 
 			string again = server.RunGame(null, new[]
 			{
 				"waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 2",
-				"click Panel_BeginnerSupport(Clone)/Quest/button", "waitview questTutorial", "click SingleButton/SingleButton",
-				"waitview questTop", "wait 1",
+				"click Panel_BeginnerSupport(Clone)/Mailbox/button", "waitview mail", "wait 1",
+				// one Close leads home
+				"click Panel_Mail(Clone)/Close", "wait 1", "waitview homeMain", "click btn_quest", "waitview questTop", "wait 1",
 				// two units in deck 1 (Team01 is the record deck) fill the home's unit carousel
 				"click Btn_Normal", "waitview questList", "wait 1", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
 				"waitview questMode", "click Btn_Solo", "waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 1",
@@ -81,7 +80,8 @@ namespace Game.Tests
 			});
 			Assert.True(again.TrimEnd().EndsWith("exit 0"), again);
 			Assert.DoesNotContain("tutorialskip", again);
-			Assert.Contains("[View] questTop (appHomeQuestTopView) main", again);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(again, @"\[View\] mail \(appHomeMailView\) init"));
+			Assert.True(again.IndexOf("[View] homeMain (appHomeMainView) main", again.IndexOf("[View] mail (appHomeMailView) close")) > 0, again);
 			Assert.Contains("[View] unitStatus (appHomeUnitStatusView) main", again.Substring(again.IndexOf("[Script] drag ")));
 			Assert.Contains(SavedUser(server)["user_quest_groups"].AsArray(), g => (long)g["stage_id"] == 61000100L && ((long)g["clear_flags"] & 1) == 1);
 		}
@@ -120,9 +120,9 @@ namespace Game.Tests
 			}
 			// a unit put in a filled slot asks first
 			lines.AddRange(new[] { "click Team02/Root01/btn_deck1", "wait 1", "waitview unitList", "click Btn_Chara004", "waitview confirmSwirch", "click Btn_decide", "wait 1", "waitview deckSelect" });
-			// the game scene's battle starts (the in-game tutorial window first)
+			// the game scene's battle starts
 			lines.AddRange(new[] { "click Btn_Start", "waitview questConfirm", "click Panel_QuestConfirm(Clone)/Btn_OK",
-				"waitscene game", "waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "wait 1" });
+				"waitscene game", "waitview gameMain", "wait 1" });
 			string log = server.RunGame(null, Script(lines.ToArray()));
 			Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
 			Assert.Contains("/friend/buddy_list", log);

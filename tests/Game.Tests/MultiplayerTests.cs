@@ -41,12 +41,12 @@ namespace Game.Tests
 			}
 		}
 
-		// In the game: the in-game tutorial window closed, auto mode, played to the result; there a tap speeds up the
+		// In the game: auto mode, played to the result; there a tap speeds up the
 		// multiplayer score (each player's gauges: wave, boss damage, no-death, last attack), then its next button,
 		// the score, the rewards and the friend request (the other player) lead home.
 		static readonly string[] Play =
 		{
-			"waitview tutorial", "click SingleButton/SingleButton", "waitview gameMain", "click AutoBtn",
+			"waitview gameMain", "click AutoBtn",
 			"waitview result", "touch 568 320", "wait 17", "click Btn_ResultMultiScoreNext", "wait 2", "click Btn_ScoreBg", "wait 1",
 			"click Btn_RewardDetailNext", "wait 1", "click Btn_FriendRequestNext", "waitscene home",
 		};
@@ -240,13 +240,10 @@ namespace Game.Tests
 						req.Headers.Add("X-Session", (string)hostUser["session_id"]);
 						Assert.Contains("\"next_bonus\":{\"item_type\":5,\"item_id\":50000101,\"cnt\":1}", http.Send(req).Content.ReadAsStringAsync().Result);
 					}
-					// The next start (the title, the news, home), then as the first time but for the in-game tutorial window, which
-					// a friend (no longer a beginner) does not see.
+					// The next start (the title, the news, home), then as the first time.
 					string[] Again(string[] script, string name)
 					{
-						List<string> lines = new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 1" }.Concat(script.Skip(ToHome(name).Length)).ToList();
-						lines.RemoveRange(lines.IndexOf("waitview tutorial"), 2);
-						return lines.ToArray();
+						return new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 1" }.Concat(script.Skip(ToHome(name).Length)).ToArray();
 					}
 					Task<string> host = server.RunGameAsync(hostDir, env, Again(Host, "Host"), "--realtime", "--timeout", "60");
 					Task.Delay(5000).Wait();

@@ -16,9 +16,10 @@ namespace Game.Tests
 			using( ServerProcess server = BattleTests.Server() )
 			{
 				// BattleTests' way to the quest, with the title's tutorial question answered "no" (play it) and the
-				// first quest of the Normal list (the tutorial quest).
+				// first quest of the Normal list (the tutorial quest), whose in-game tutorial window is closed.
 				string[] toTutorialQuest = BattleTests.ToQuest
-					.Select(l => l == "click Btn_Yes" ? "click Btn_No" : l == "click Btn_Stage02" ? "click Btn_Stage01" : l).ToArray();
+					.Select(l => l == "click Btn_Yes" ? "click Btn_No" : l == "click Btn_Stage02" ? "click Btn_Stage01" : l)
+					.SelectMany(l => l == "waitscene game" ? new[] { l, "waitview tutorial", "click SingleButton/SingleButton" } : new[] { l }).ToArray();
 				string log = server.RunGame(null, BattleTests.Script(toTutorialQuest, ClosePages, new[] { "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				BattleTests.Seen(log, "[Script] click appSystemWindow(Clone)/YesNo/Btn_No",
