@@ -108,15 +108,6 @@ public class appGimmick : appObject
 	}
 
 	/// <summary>
-	/// 弾のダメージ：この端末のギミックの弾はダメージを持つ（基底はローカルプレイヤーのユニットの弾だけに持たせる）
-	/// </summary>
-	protected override void AttackProjectile( AttackInfo attakInfo, appSpecialParam.Attack special, AttackParam atkParam, GameObject attach, Vector3 pos, Vector3 target, sysHitController.Result hitResult )
-	{
-		base.AttackProjectile( attakInfo, special, atkParam, attach, pos, target, hitResult );
-		if( m_Projectile != null && IsDefaultLayer() ) { m_Projectile.SetDamageMarginRate( attakInfo.damageRate * atkParam.param.damageProjectile.rate ); }
-	}
-
-	/// <summary>
 	/// 死亡：倒された(DEAD)の行動を持つギミックはそこへ移る（宝箱は開いて中身を出す）
 	/// </summary>
 	protected override void OnDead()

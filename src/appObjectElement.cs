@@ -296,7 +296,8 @@ public class appObjectElement
 		m_Player = member != null ? member.GetPlayer() : null;
 	}
 	public appTeamPlayer.Operation GetPlayerOperation() { return m_Player != null ? m_Player.operation : null; }
-	public bool IsLocalPlayer() { return m_Player != null && m_Player.isLocal; }
+	// A unit is local when its player is; an object without a player (an enemy, a gimmick) when it stands on this device's layer
+	public bool IsLocalPlayer() { return m_Player != null ? m_Player.isLocal : IsDefaultLayer(); }
 
 	public appStageSetting GetStageSetting()
 	{
