@@ -61,16 +61,9 @@ namespace Game.Tests
 			// A player who cleared 10000101 plays 10000102 (now the list's first) on the stock map 1000010201: its gimmick 41000101
 			// carries a power-up item, the launcher 42000101 shoots at the party. In the data copy the map's enemy is taken out and
 			// the boss hits for at most a point or two (atk 0), so the party's lost life is the launcher's shots (about 100 each).
-			string data = ServerProcess.DataWithUnits();
-			void Edit(string file, System.Action<JsonNode> edit)
-			{
-				JsonNode json = JsonNode.Parse(File.ReadAllText(Path.Combine(data, file)));
-				edit(json);
-				File.WriteAllText(Path.Combine(data, file), json.ToJsonString());
-			}
-			Edit("server/new_user.json", u => u["quest_groups"] = JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":1,\"best_clear_times\":[]}]"));
-			Edit("stages/10000100.json", st => st["stage_blocks"].AsArray().Single(b => (string)b["id"] == "1000010201_1")["enemy"] = new JsonArray());
-			Edit("masters/bosses.json", b => { foreach( JsonNode lv in b.AsArray().SelectMany(c => c["levels"].AsArray()) ) lv["atk"] = 0; });
+			string data = ServerRulesTests.Data("server/new_user.json", u => u["quest_groups"] = JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":1,\"best_clear_times\":[]}]"));
+			ServerRulesTests.Data("stages/10000100.json", st => st["stage_blocks"].AsArray().Single(b => (string)b["id"] == "1000010201_1")["enemy"] = new JsonArray(), data);
+			ServerRulesTests.Data("masters/bosses.json", b => { foreach( JsonNode lv in b.AsArray().SelectMany(c => c["levels"].AsArray()) ) lv["atk"] = 0; }, data);
 			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
 			{
 				string log = server.RunGame(null, BattleTests.Script(BattleTests.ToQuest, new[] { "waitview result" }), "--timeout", "60");

@@ -293,12 +293,11 @@ namespace Game.Tests
 		public void HardQuest_AfterTheHardIntroReachesTheBattle()
 		{
 			// A data copy whose new player is at the hard mode's rank (30) with the normal stage cleared.
-			string data = ServerProcess.DataWithUnits();
-			string newUser = Path.Combine(data, "server", "new_user.json");
-			System.Text.Json.Nodes.JsonNode json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(newUser));
-			json["user"]["rank"] = 30;
-			json["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":3,\"best_clear_times\":[]}]");
-			File.WriteAllText(newUser, json.ToJsonString());
+			string data = ServerRulesTests.Data("server/new_user.json", u =>
+			{
+				u["user"]["rank"] = 30;
+				u["quest_groups"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":3,\"best_clear_times\":[]}]");
+			});
 			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
 			{
 				// the normal list (two stages) lends out the stage UIs 01 and 02; the hard list's pivot takes 03 from the pool

@@ -44,7 +44,7 @@ namespace Game.Tests
 		static int Result(JsonNode answer) { return (int)answer["result"]; }
 
 		// A data copy with an edit of one of its JSON files (path under data/).
-		static string Data(string file, Action<JsonNode> edit, string data = null)
+		internal static string Data(string file, Action<JsonNode> edit, string data = null)
 		{
 			data ??= ServerProcess.DataWithUnits();
 			string path = Path.Combine(data, file);
