@@ -89,6 +89,12 @@ namespace Game.Tests
 
 		static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
 
+		/// <summary>The frames of the log lines that hold `part`.</summary>
+		static int[] Frames(string log, string part)
+		{
+			return log.Split('\n').Where(l => l.Contains(part)).Select(l => Regex.Match(l, @"^\[(\d+) ")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		}
+
 		[Fact]
 		public void Boot_SplashPushesTitle()
 		{
@@ -179,10 +185,12 @@ namespace Game.Tests
 			string log = Server.RunGame(m_F.Persist, new[] { "waitscene title", "waitview titleMain", "click TapLabel", "wait 3", "click Btn_Ok",
 				"waitscene title", "waitview titleMain" }.Concat(TitleToNews).ToArray(), "--timeout", "60");
 			Ended(log);
-			// The load error's OK goes to the title, which downloads the broken file again and loads on.
-			string after = log.Substring(log.IndexOf("charas RESOURCES_INVALIDLOAD_UNNKOWNTAG(110)", StringComparison.Ordinal));
-			Seen(after, "[Script] click appSystemWindow(Clone)/Ok/Btn_Ok", "[Scene] appTitleScene setup", "[View] setupparam (appTitleSetupParamView) main",
-				"[View] info (appInfomationView) main");
+			// The load error's OK goes to the title, which downloads the broken file again and loads on. Errors come on the
+			// runner's stderr, the rest on its stdout, so the order is told by the frames the lines start with.
+			int error = Frames(log, "charas RESOURCES_INVALIDLOAD_UNNKOWNTAG(110)").Min();
+			foreach( string after in new[] { "[Script] click appSystemWindow(Clone)/Ok/Btn_Ok", "[Scene] appTitleScene setup", "[View] setupparam (appTitleSetupParamView) main",
+				"[View] info (appInfomationView) main" } )
+				Assert.True(Frames(log, after).Any(f => f > error), "not seen after the error: " + after + "\n" + log);
 			Assert.Equal(1, Count(Server.Log.Substring(from), "GET /download/masters/charas"));
 		}
 
