@@ -200,7 +200,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CharCombine_charges_the_games_cost_and_refuses_a_shortage_changing_nothing()
+		public void CharCombine_charges_the_games_cost_and_refuses_a_shortage_or_a_bad_material_changing_nothing()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -210,6 +210,9 @@ namespace Game.Tests
 				JsonNode lucky = chars.First(c => (int)c["luck"] == 10), top = chars.First(c => (int)c["level"] == 10);
 				string items = ",\"material_user_char_ids\":[],\"buildup_items\":[{\"item_id\":50000101,\"cnt\":3}]}";
 				Assert.Equal(40000, Result(Post(server, "/char/combine", "{\"user_char_id\":" + lucky["id"] + items, s)));
+				// Refused too, the items kept: the leader (the first unit) as material, and more items than had in two entries.
+				foreach( string bad in new[] { "[" + chars[0]["id"] + "],\"buildup_items\":[{\"item_id\":50000101,\"cnt\":1}]}", "[],\"buildup_items\":[{\"item_id\":50000101,\"cnt\":2},{\"item_id\":50000101,\"cnt\":2}]}" } )
+					Assert.Equal(10009, Result(Post(server, "/char/combine", "{\"user_char_id\":" + top["id"] + ",\"material_user_char_ids\":" + bad, s)));
 				JsonNode user = Post(server, "/user/get", "{}", s)["user"];
 				Assert.Equal(10000, (int)user["coin"]);
 				Assert.Equal(3, (int)user["items"].AsArray().Single(i => (long)i["item_id"] == 50000101)["cnt"]);

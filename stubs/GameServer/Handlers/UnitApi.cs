@@ -57,12 +57,14 @@ static partial class Api
 		foreach( long id in mats )
 		{
 			JsonObject m = c.User.Char(id);
-			if( m == null ) return c.Fail(Server.INVALID_PARAMETER);
+			if( m == null || id == c.User.Get("leader_user_char_id") ) return c.Fail(Server.INVALID_PARAMETER);
 			exp += J.L(c.Data.Chara(J.L(m, "char_id"))?["base"], "comp_exp", 100) * Math.Max(1, J.L(m, "level"));
 			if( J.L(m, "char_id") == charId ) luck++;
 			cost += CompLuck(m) * 1000 + 100;
 		}
 		if( c.User.Get("coin") < cost ) return c.Fail(Server.MONEY_INSUFFICIENT);
+		if( items.GroupBy(b => J.L(b, "item_id")).Any(g => !J.Arr(c.User.Data, "items").OfType<JsonObject>().Any(i => J.L(i, "item_type") == 5 && J.L(i, "item_id") == g.Key && J.L(i, "cnt") >= g.Sum(b => J.L(b, "cnt")))) )
+			return c.Fail(Server.INVALID_PARAMETER);
 		foreach( JsonNode b in items )
 		{
 			long itemId = J.L(b, "item_id"), cnt = J.L(b, "cnt");
