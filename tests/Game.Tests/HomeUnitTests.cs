@@ -247,5 +247,17 @@ namespace Game.Tests
 			Assert.Equal(5, Count(user, 11900206));
 			Assert.Equal(10, user["user_chars"].AsArray().Count);
 		}
+
+		// A unit list takes only its own bar's OK: the rental bar's OK is not in the sale list (the run ends waiting on it).
+		[Fact]
+		public void Units_SaleListShowsOnlyTheSaleBar()
+		{
+			using ServerProcess server = new ServerProcess();
+			string log = server.RunGame(null, Script(
+				"click btn_unit", "waitview unitTop", "click btn_UnitSale", "waitview unitSale", "wait 1",
+				"click Btn_UnitFriendRentalOk"), "--timeout", "20");
+			Assert.Contains("\"click Btn_UnitFriendRentalOk\": timed out", log);
+			Assert.DoesNotContain("/user/set_leader_char", log);
+		}
 	}
 }
