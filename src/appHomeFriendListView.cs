@@ -117,7 +117,7 @@ public class appHomeFriendListView : sysViewBase
 
 	private void SendThenReload(appNetworkElement elm)
 	{
-		elm.OnSuccess = (appNetworkElement e) => { m_Request = null; RequestList(); };
+		elm.OnSuccess += (appNetworkElement e) => { m_Request = null; RequestList(); };
 		elm.OnError = (appNetworkElement e) => { m_Request = null; };
 		Send(elm);
 		appSoundManager.instance.PlaySE("btnNext");
@@ -130,7 +130,9 @@ public class appHomeFriendListView : sysViewBase
 		if (id == 0) return false;
 		appNetElm_FriendAccept.Request req = new appNetElm_FriendAccept.Request();
 		req.friend_id = id;
-		SendThenReload(new appNetElm_FriendAccept(req));
+		appNetElm_FriendAccept elm = new appNetElm_FriendAccept(req);
+		elm.OnSuccess = (appNetworkElement e) => { appPlayerPrefs.playerData.is_beginner = false; };	// a friend ends the beginner flag
+		SendThenReload(elm);
 		return false;
 	}
 

@@ -79,6 +79,9 @@ class Store
 
 	JsonObject UsersObj { get { return J.Obj(m_Root, "users"); } }
 
+	/// <summary>Migration token -> whether its latest /migration/execute migrated it.</summary>
+	public JsonObject Migrations { get { return J.Obj(m_Root, "migrations"); } }
+
 	public IEnumerable<User> Users { get { return UsersObj.Select(p => new User(p.Value as JsonObject)); } }
 
 	public User ByUuid(string uuid) { return uuid != null && UsersObj[uuid] is JsonObject o ? new User(o) : null; }

@@ -586,5 +586,21 @@ namespace Game.Tests
 				Answered(server, "/invitation/join", "/friend/establish");
 			}
 		}
+
+		[Fact]
+		public void J15_RequestAcceptedFromTheListLetsTheBeginnerSearch()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// The first start (user 100001, a beginner); then Pal applies to it; the second start accepts from the request list.
+				Run(server);
+				Post(server, "/friend/apply?target_user_id=100001", Login(server, "h2-pal"));
+				string log = server.RunGame(null, new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain",
+					"click Toggles/btn_friend", "waitview friendTop", "click btn_request", "waitview friendRequest", "wait 1", "click Btn_Accept", "wait 1",
+					"click Panel_FriendList(Clone)/Close", "waitview friendTop", "click btn_search", "waitview friendSearch", "wait 1" }, "--timeout", "30");
+				Seen(log, "friend REQUEST > 1", "/friend/accept", "friend REQUEST > 0", "\nexit 0");
+				Assert.DoesNotContain("begnner", log);
+			}
+		}
 	}
 }

@@ -297,5 +297,21 @@ namespace Game.Tests
 				Assert.Equal(new[] { coin + 100, coin + 100 }, coins);
 			}
 		}
+
+		[Fact]
+		public void MigrationCheck_answers_failure_to_a_second_device_of_a_migrated_token()
+		{
+			using( ServerProcess server = new ServerProcess() )
+			{
+				// Two devices signed up, then each executes the old app's listed token; each checks after its execute.
+				int[] statuses = new[] { "rules-mig-a", "rules-mig-b" }.Select(uuid =>
+				{
+					Player(server, uuid);
+					Post(server, "/migration/execute", "{\"uuid\":\"" + uuid + "\",\"token\":\"old-app-account-0001\"}");
+					return (int)Post(server, "/migration/check", "{\"token\":\"old-app-account-0001\"}")["status"];
+				}).ToArray();
+				Assert.Equal(new[] { 1, 2 }, statuses);
+			}
+		}
 	}
 }

@@ -119,13 +119,14 @@ static partial class Api
 	}
 
 	/// <summary>A listed token's account migrates onto the user of uuid, once: its user fields, units and quest progress
-	/// replace the new user's. Any other token, or one already migrated, changes nothing.</summary>
+	/// replace the new user's. Any other token, or one already migrated, changes nothing. The outcome is kept for the check.</summary>
 	static JsonObject MigrationExecute(Ctx c)
 	{
 		string token = c.Str("token");
 		JsonObject account = OldAppAccount(c, token);
 		User u = c.Store.ByUuid(c.Str("uuid"));
-		if( account == null || u == null || Migrated(c, token) ) return new JsonObject();
+		c.Store.Migrations[token] = account != null && u != null && !Migrated(c, token);
+		if( !J.B(c.Store.Migrations, token) ) return new JsonObject();
 		foreach( KeyValuePair<string, JsonNode> p in J.Obj(account, "user") ) u.Data[p.Key] = J.Copy(p.Value);
 		u.Chars.Clear();
 		u.Collections.Clear();
@@ -138,10 +139,10 @@ static partial class Api
 		return new JsonObject();
 	}
 
-	/// <summary>status 1 Success once the token's account has migrated, 2 Failure otherwise.</summary>
+	/// <summary>status 1 Success when the token's latest execute migrated it, 2 Failure otherwise.</summary>
 	static JsonObject MigrationCheck(Ctx c)
 	{
-		return new JsonObject { ["status"] = Migrated(c, c.Str("token")) ? 1 : 2, ["interval"] = 3000 };
+		return new JsonObject { ["status"] = J.B(c.Store.Migrations, c.Str("token")) ? 1 : 2, ["interval"] = 3000 };
 	}
 
 	static JsonObject SetLeader(Ctx c)
