@@ -312,5 +312,20 @@ namespace Game.Tests
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
+
+		[Fact]
+		public void J7_CancelAtTheConfirmThenStart()
+		{
+			using( ServerProcess server = Server() )
+			{
+				// The confirm's cancel brings the deck select back to its main state (its arrows' in tween ends), where its start opens the confirm again.
+				string log = server.RunGame(null, Script(ToQuest.TakeWhile(l => l != "click Panel_QuestConfirm(Clone)/Btn_OK").ToArray(),
+					new[] { "click Panel_QuestConfirm(Clone)/Btn_Cancel", "waitview deckSelect" },
+					ToQuest.SkipWhile(l => l != "click Btn_Start").TakeWhile(l => l != "click AutoBtn").ToArray()), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] deckSelect (appHomeDeckSelectView) confirmClose", "POST " + server.Url + "/quest/start");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
 	}
 }
