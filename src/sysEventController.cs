@@ -289,15 +289,16 @@ public class sysEventController {
 	}
 
 	/// <summary>
-	/// 溜まっているメッセージを処理関数へ渡す(処理中に送られたものは次回)
+	/// 溜まっているメッセージを処理関数へ渡す(処理中に送られたものは次回)。
+	/// accept が false を返したら(前のメッセージでビューが閉じた等)残りは捨てる
 	/// </summary>
-	public void Update() {
+	public void Update( Func<bool> accept = null ) {
 		if ( m_Queue.Count == 0 ) {
 			return;
 		}
 		Message[] msgs = m_Queue.ToArray();
 		m_Queue.Clear();
-		for ( int i = 0; i < msgs.Length; ++i ) {
+		for ( int i = 0; i < msgs.Length && ( accept == null || accept() ); ++i ) {
 			Process p = Find( msgs[i] );
 			if ( p != null && p.func != null ) {
 				p.func( msgs[i] );

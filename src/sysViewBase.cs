@@ -249,7 +249,7 @@ public class sysViewBase {
 	public virtual void UpdateEvent() {
 		if ( m_TouchEvent != null ) {
 			if ( m_Layer != null && m_Layer.isInput ) {
-				m_TouchEvent.Update();
+				m_TouchEvent.Update( () => m_Layer.isInput );
 			} else {
 				m_TouchEvent.Clear();
 			}

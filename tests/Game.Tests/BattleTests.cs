@@ -197,26 +197,10 @@ namespace Game.Tests
 		[Fact]
 		public void J10_AutoLaps()
 		{
-			// To the quest's mode select as ToQuest goes, then auto-laps: the deck filled, three laps and one orb set
-			// (not waiting for stamina to recover), started.
-			System.Collections.Generic.List<string> lines = ToQuest.TakeWhile(l => l != "waitview questMode").ToList();
+			// Each lap plays in auto mode (the three take about 130 s of game time).
+			System.Collections.Generic.List<string> lines = ToAutoLaps();
 			lines.AddRange(new[]
 			{
-				"waitview autoLapTutorial", "click SingleButton/SingleButton",
-				"waitview questMode", "wait 1", "click Btn_AutoLaps",
-				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 2",
-			});
-			for( int i = 1; i <= 4; i++ )
-			{
-				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
-			}
-			lines.AddRange(new[]
-			{
-				"click Btn_LapSetting", "waitview lapSetting", "wait 1", "click ChallengeCount/Btn_PlaceUp", "wait 0.5",
-				"click ChallengeCount/Btn_PlaceUp", "wait 0.5", "click OrbChargeCount/Btn_PlaceUp", "wait 0.5",
-				"click ButtonConfirm", "wait 1", "click ButtonQuestStart",
-				// Each lap plays in auto mode (the three take about 130 s of game time).
-				"waitscene game",
 				// The end of the laps, then home.
 				"press End/Success/Btn_Home down", "wait 1", "press End/Success/Btn_Home up",
 				"waitscene home", "waitview homeMain",
@@ -324,6 +308,53 @@ namespace Game.Tests
 					ToQuest.SkipWhile(l => l != "click Btn_Start").TakeWhile(l => l != "click AutoBtn").ToArray()), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				Seen(log, "[View] deckSelect (appHomeDeckSelectView) confirmClose", "POST " + server.Url + "/quest/start");
+				Assert.DoesNotContain("[Exception]", log);
+			}
+		}
+
+		// To the quest's mode select as ToQuest goes, then auto-laps: the deck filled, three laps and one orb set
+		// (not waiting for stamina to recover), started; to the first lap's game scene.
+		static System.Collections.Generic.List<string> ToAutoLaps()
+		{
+			System.Collections.Generic.List<string> lines = ToQuest.TakeWhile(l => l != "waitview questMode").ToList();
+			lines.AddRange(new[]
+			{
+				"waitview autoLapTutorial", "click SingleButton/SingleButton",
+				"waitview questMode", "wait 1", "click Btn_AutoLaps",
+				"waitview deckSelect", "wait 1", "click LuckTutorial_Btn", "wait 2",
+			});
+			for( int i = 1; i <= 4; i++ )
+			{
+				lines.AddRange(new[] { "click Team02/Root0" + i + "/btn_deck" + i, "wait 1", "waitview unitList", "click Btn_Chara00" + i, "wait 1", "waitview deckSelect" });
+			}
+			lines.AddRange(new[]
+			{
+				"click Btn_LapSetting", "waitview lapSetting", "wait 1", "click ChallengeCount/Btn_PlaceUp", "wait 0.5",
+				"click ChallengeCount/Btn_PlaceUp", "wait 0.5", "click OrbChargeCount/Btn_PlaceUp", "wait 0.5",
+				"click ButtonConfirm", "wait 1", "click ButtonQuestStart",
+				"waitscene game",
+			});
+			return lines;
+		}
+
+		[Fact]
+		public void J10_RetireConfirmCancelledThenCancelOrRetire()
+		{
+			// The pause window's retire, the confirm's cancel back to the pause window (its buttons bound a second
+			// time), then its cancel: the lap goes on; the same again with a retire: lost, the laps' result, home.
+			string[] backAndForth = { "waitview gameMain", "click Pause", "wait 1", "click Pause/Btn_Retire", "wait 1",
+				"click Retire/Pause/Btn_Cancel", "wait 1" };
+			System.Collections.Generic.List<string> lines = ToAutoLaps();
+			lines.AddRange(backAndForth.Concat(new[] { "click Pause/Btn_Cancel", "wait 2" }).Concat(backAndForth)
+				.Concat(new[] { "click Pause/Btn_Retire", "wait 1", "click Retire/Pause/Btn_Retire",
+				"press End/Success/Btn_Home down", "wait 1", "press End/Success/Btn_Home up", "waitscene home", "waitview homeMain" }));
+			using( ServerProcess server = AutoLapServer() )
+			{
+				string log = server.RunGame(null, lines.ToArray(), "--timeout", "60");
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] gameMain (appGameMainView) gameover", "[View] roundPlayResult (appGameRoundPlayResultView) end");
+				Assert.Equal(1, server.Log.Split("POST /quest/finish {").Length - 1);
+				Seen(server.Log, "\"status\":11");
 				Assert.DoesNotContain("[Exception]", log);
 			}
 		}
