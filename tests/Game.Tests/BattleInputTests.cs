@@ -89,5 +89,32 @@ namespace Game.Tests
 				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"num_energybomb\":1");
 			}
 		}
+
+		[Fact]
+		public void J8_SpecialFiredByHandIsCounted()
+		{
+			// The stock units have no special: the copy gives each one (its "anger" attack, the default's motion).
+			string data = BattleTests.TutorialCleared(ServerProcess.DataWithUnits());
+			string charas = System.IO.Path.Combine(data, "masters", "charas.json");
+			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(charas));
+			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray() )
+			{
+				System.Text.Json.Nodes.JsonNode anger = c["atk"][0].DeepClone();
+				anger["name"] = "anger";
+				c["atk"].AsArray().Add(anger);
+				c["special"] = System.Text.Json.Nodes.JsonNode.Parse("{\"atk\":[{\"name\":\"anger\",\"atk\":\"anger\"}]}");
+			}
+			System.IO.File.WriteAllText(charas, list.ToJsonString());
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				// The leader's button (Button04) tapped at once (its gauge still empty: nothing), then once it is full.
+				List<string> lines = BattleTests.ToBattleTutorialCleared().ToList();
+				lines.AddRange(new[] { "click Button04", "wait 1", "click Button04", "wait 3" });
+				lines.AddRange(ByHand);
+				string log = Play(server, lines);
+				Assert.DoesNotContain("Button04 が見つかりません", log);
+				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"strikeshot_num_list\":[1,0,0,0]");
+			}
+		}
 	}
 }
