@@ -55,6 +55,9 @@ public class sysEventController {
 		public void AddField( sysValue value ) {
 			if ( value != null ) {
 				valueList.AddField( value );
+				if ( value.type == sysValue.Type.Int ) {
+					v_int = value.v_int;
+				}
 			}
 		}
 

@@ -93,27 +93,14 @@ namespace Game.Tests
 		[Fact]
 		public void J8_SpecialFiredByHandIsCounted()
 		{
-			// The stock units have no special: the copy gives each one (its "anger" attack, the default's motion).
-			string data = BattleTests.TutorialCleared(ServerProcess.DataWithUnits());
-			string charas = System.IO.Path.Combine(data, "masters", "charas.json");
-			System.Text.Json.Nodes.JsonNode list = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(charas));
-			foreach( System.Text.Json.Nodes.JsonNode c in list.AsArray() )
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BattleTests.TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
 			{
-				System.Text.Json.Nodes.JsonNode anger = c["atk"][0].DeepClone();
-				anger["name"] = "anger";
-				c["atk"].AsArray().Add(anger);
-				c["special"] = System.Text.Json.Nodes.JsonNode.Parse("{\"atk\":[{\"name\":\"anger\",\"atk\":\"anger\"}]}");
-			}
-			System.IO.File.WriteAllText(charas, list.ToJsonString());
-			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
-			{
-				// The leader's button (Button04) tapped at once (its gauge still empty: nothing), then once it is full.
+				// Button01 is member 3's special (Button04 the leader's): tapped once (its cut-in), then the fight by hand.
 				List<string> lines = BattleTests.ToBattleTutorialCleared().ToList();
-				lines.AddRange(new[] { "click Button04", "wait 1", "click Button04", "wait 3" });
+				lines.AddRange(new[] { "wait 1", "click Button01", "wait 3" });
 				lines.AddRange(ByHand);
-				string log = Play(server, lines);
-				Assert.DoesNotContain("Button04 が見つかりません", log);
-				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"strikeshot_num_list\":[1,0,0,0]");
+				BattleTests.Seen(Play(server, lines), "[View] cutin (appGameCutInView) main");
+				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"strikeshot_num_list\":[0,0,0,1]");
 			}
 		}
 	}
