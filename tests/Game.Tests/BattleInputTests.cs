@@ -89,5 +89,19 @@ namespace Game.Tests
 				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"num_energybomb\":1");
 			}
 		}
+
+		[Fact]
+		public void J8_SpecialFiredByHandIsCounted()
+		{
+			using( ServerProcess server = new ServerProcess("--data", "\"" + BattleTests.TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
+			{
+				// Button01 is member 3's special (Button04 the leader's): tapped once (its cut-in), then the fight by hand.
+				List<string> lines = BattleTests.ToBattleTutorialCleared().ToList();
+				lines.AddRange(new[] { "wait 1", "click Button01", "wait 3" });
+				lines.AddRange(ByHand);
+				BattleTests.Seen(Play(server, lines), "[View] cutin (appGameCutInView) main");
+				BattleTests.Seen(server.Log, "POST /quest/finish {", "\"status\":10", "\"strikeshot_num_list\":[0,0,0,1]");
+			}
+		}
 	}
 }
