@@ -26,9 +26,15 @@ static partial class Api
 
 	static bool RemoveChars(Ctx c, List<long> ids)
 	{
-		if( ids.Contains(c.User.Get("leader_user_char_id")) || ids.Any(id => c.User.Char(id) == null) ) return false;
+		if( !CanRemoveChars(c, ids) ) return false;
 		foreach( long id in ids ) c.User.Chars.Remove(c.User.Char(id));
 		return true;
+	}
+
+	/// <summary>Whether the units can be used up: each the user's, none the leader.</summary>
+	static bool CanRemoveChars(Ctx c, List<long> ids)
+	{
+		return !ids.Contains(c.User.Get("leader_user_char_id")) && ids.All(id => c.User.Char(id) != null);
 	}
 
 	/// <summary>Set a unit's experience and the level that goes with it (capped at the table's top level).</summary>
@@ -51,19 +57,19 @@ static partial class Api
 		JsonObject ch = c.User.Char(c.L("user_char_id"));
 		List<long> mats = c.Longs("material_user_char_ids");
 		JsonArray items = J.A(c.Args, "buildup_items");
-		if( ch == null || mats.Contains(J.L(ch, "id")) ) return c.Fail(Server.INVALID_PARAMETER);
+		if( ch == null || mats.Contains(J.L(ch, "id")) || !CanRemoveChars(c, mats) ) return c.Fail(Server.INVALID_PARAMETER);
 		long charId = J.L(ch, "char_id"), exp = 0, luck = 0;
 		long cost = mats.Count + items.Count > 0 ? (J.L(ch, "level") - 1) * 100 + CompLuck(ch) * 1000 + items.Sum(b => J.L(b, "cnt")) * 100 : 0;
 		foreach( long id in mats )
 		{
 			JsonObject m = c.User.Char(id);
-			if( m == null || id == c.User.Get("leader_user_char_id") ) return c.Fail(Server.INVALID_PARAMETER);
+			if( m == null ) return c.Fail(Server.INVALID_PARAMETER);
 			exp += J.L(c.Data.Chara(J.L(m, "char_id"))?["base"], "comp_exp", 100) * Math.Max(1, J.L(m, "level"));
 			if( J.L(m, "char_id") == charId ) luck++;
 			cost += CompLuck(m) * 1000 + 100;
 		}
 		if( c.User.Get("coin") < cost ) return c.Fail(Server.MONEY_INSUFFICIENT);
-		if( items.GroupBy(b => J.L(b, "item_id")).Any(g => !J.Arr(c.User.Data, "items").OfType<JsonObject>().Any(i => J.L(i, "item_type") == 5 && J.L(i, "item_id") == g.Key && J.L(i, "cnt") >= g.Sum(b => J.L(b, "cnt")))) )
+		if( items.GroupBy(b => J.L(b, "item_id")).Any(g => !(FindItem(c.User, 5, g.Key) is JsonObject i && J.L(i, "cnt") >= g.Sum(b => J.L(b, "cnt")))) )
 			return c.Fail(Server.INVALID_PARAMETER);
 		foreach( JsonNode b in items )
 		{
@@ -96,7 +102,7 @@ static partial class Api
 		if( c.User.Get("coin") < J.L(e, "coin") ) return c.Fail(Server.MONEY_INSUFFICIENT);
 		JsonArray items = J.A(e, list == "evolutions" ? "materials" : "material_items");
 		foreach( JsonNode m in items )
-			if( !J.Arr(c.User.Data, "items").OfType<JsonObject>().Any(i => J.L(i, "item_type") == 6 && J.L(i, "item_id") == J.L(m, "item_id") && J.L(i, "cnt") >= J.L(m, "cnt")) )
+			if( !(FindItem(c.User, 6, J.L(m, "item_id")) is JsonObject i && J.L(i, "cnt") >= J.L(m, "cnt")) )
 				return c.Fail(Server.INVALID_PARAMETER);
 		if( list == "mutations" && !RemoveChars(c, c.Longs("material_user_char_ids")) ) return c.Fail(Server.INVALID_PARAMETER);
 		foreach( JsonNode m in items ) TakeItem(c.User, 6, J.L(m, "item_id"), J.L(m, "cnt"));
@@ -130,7 +136,7 @@ static partial class Api
 		}
 		JsonArray counts = J.Arr(c.User.Data, "char_exchange_counts");
 		JsonObject done = J.Find(counts, "char_exchange_id", exId);
-		if( luckSum < J.L(ex, "need_luck_sum") || (J.L(ex, "exc_limit") > 0 && J.L(done, "count") >= J.L(ex, "exc_limit")) ) return c.Fail(Server.INVALID_PARAMETER);
+		if( luckSum < J.L(ex, "need_luck_sum") || (J.L(ex, "exc_limit") > 0 && J.L(done, "count") >= J.L(ex, "exc_limit")) || !CanRemoveChars(c, mats) ) return c.Fail(Server.INVALID_PARAMETER);
 		foreach( JsonNode i in J.A(ex, "items") )
 			if( !TakeItem(c.User, J.L(i, "item_type"), J.L(i, "item_id"), J.L(i, "cnt")) ) return c.Fail(Server.INVALID_PARAMETER);
 		if( !RemoveChars(c, mats) ) return c.Fail(Server.INVALID_PARAMETER);

@@ -306,12 +306,17 @@ static partial class Api
 		case 4: for( long i = 0; i < cnt; i++ ) AddChar(c, u, id); break;
 		case 10: u.Add("friend_point", cnt); break;
 		default:
-			JsonArray items = J.Arr(u.Data, "items");
-			JsonObject it = items.OfType<JsonObject>().FirstOrDefault(o => J.L(o, "item_type") == type && J.L(o, "item_id") == id);
-			if( it == null ) items.Add(new JsonObject { ["item_id"] = id, ["item_type"] = type, ["cnt"] = cnt });
+			JsonObject it = FindItem(u, type, id);
+			if( it == null ) J.Arr(u.Data, "items").Add(new JsonObject { ["item_id"] = id, ["item_type"] = type, ["cnt"] = cnt });
 			else it["cnt"] = J.L(it, "cnt") + cnt;
 			break;
 		}
+	}
+
+	/// <summary>The user's entry of an item kept in user.items (item_type and item_id), or null.</summary>
+	public static JsonObject FindItem(User u, long type, long id)
+	{
+		return J.Arr(u.Data, "items").OfType<JsonObject>().FirstOrDefault(o => J.L(o, "item_type") == type && J.L(o, "item_id") == id);
 	}
 
 	/// <summary>Take an item; false (nothing taken) when the user has too few. Orbs go free_money first, then charge_money.</summary>
@@ -337,8 +342,7 @@ static partial class Api
 			u.Add("friend_point", -cnt);
 			return true;
 		default:
-			JsonArray items = J.Arr(u.Data, "items");
-			JsonObject it = items.OfType<JsonObject>().FirstOrDefault(o => J.L(o, "item_type") == type && J.L(o, "item_id") == id);
+			JsonObject it = FindItem(u, type, id);
 			if( it == null || J.L(it, "cnt") < cnt ) return false;
 			it["cnt"] = J.L(it, "cnt") - cnt;
 			return true;
