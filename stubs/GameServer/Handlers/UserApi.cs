@@ -125,8 +125,9 @@ static partial class Api
 		string token = c.Str("token");
 		JsonObject account = OldAppAccount(c, token);
 		User u = c.Store.ByUuid(c.Str("uuid"));
-		c.Store.Migrations[token] = account != null && u != null && !Migrated(c, token);
-		if( !J.B(c.Store.Migrations, token) ) return new JsonObject();
+		bool migrates = account != null && u != null && !Migrated(c, token);
+		c.Store.Migrations[token] = migrates;
+		if( !migrates ) return new JsonObject();
 		foreach( KeyValuePair<string, JsonNode> p in J.Obj(account, "user") ) u.Data[p.Key] = J.Copy(p.Value);
 		u.Chars.Clear();
 		u.Collections.Clear();
