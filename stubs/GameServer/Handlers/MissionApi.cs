@@ -8,7 +8,7 @@ static partial class Api
 {
 	static void RegisterMission(Server s)
 	{
-		s.Route("/achievement/list", c => { UpdateAchievements(c); return new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = MissionProgress(c.User) }; });
+		s.Route("/achievement/list", c => { JsonArray progress = UpdateAchievements(c); return new JsonObject { ["user_achievements"] = J.Copy(c.User.Achievements), ["mission_progress"] = progress }; });
 		s.Route("/achievement/achieve", AchievementAchieve);
 		s.Route("/achievement/receive", AchievementReceive);
 		s.Route("/crown/progress", c => { UpdateCrownProgress(c); return new JsonObject { ["user_crown_achievements"] = J.Copy(c.User.CrownAchievements) }; });
@@ -36,8 +36,8 @@ static partial class Api
 	}
 
 	/// <summary>Records as achieved (state 0), once, each mission whose count reaches its condition's: the user's logins (4), a quest's
-	/// clears (1, cond_values quest id and clears) and the collection (7) from the mission_progress rows.</summary>
-	static void UpdateAchievements(Ctx c)
+	/// clears (1, cond_values quest id and clears) and the collection (7) from the mission_progress rows, which it returns.</summary>
+	static JsonArray UpdateAchievements(Ctx c)
 	{
 		JsonArray rows = MissionProgress(c.User);
 		foreach( JsonNode m in c.Data.Table("achievements") )
@@ -50,6 +50,7 @@ static partial class Api
 			if( count >= v.ElementAtOrDefault(type == 1 ? 1 : 0) )
 				c.User.Achievements.Add(new JsonObject { ["id"] = c.Store.NextId("achievement", 1), ["achievement_id"] = id, ["state"] = 0 });
 		}
+		return rows;
 	}
 
 	/// <summary>Records the achievement (state 0 achieved) once.</summary>

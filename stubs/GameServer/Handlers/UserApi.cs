@@ -170,12 +170,12 @@ static partial class Api
 	{
 		User u = c.User;
 		UpdateCrownProgress(c);
-		UpdateAchievements(c);
+		JsonArray progress = UpdateAchievements(c);
 		return new JsonObject
 		{
 			["user_chars"] = J.Copy(u.Chars),
 			["user_achievements"] = J.Copy(u.Achievements),
-			["mission_progress"] = MissionProgress(u),
+			["mission_progress"] = progress,
 			["user_quest_groups"] = J.Copy(u.QuestGroups),
 			["user_mails"] = J.Copy(u.Mails),
 			["user_char_collections"] = J.Copy(u.Collections),
