@@ -44,9 +44,7 @@ namespace Game.Tests
 			{
 				// The tutorial played (not skipped): a slide held to the right brings the party to the tutorial gimmick,
 				// whose pages wait there (flicks never got so far), closed; then the fight by hand to the clear.
-				List<string> lines = BattleTests.ToQuest.Take(BattleTests.ToQuest.Length - 1)
-					.Select(l => l == "click Btn_Yes" ? "click Btn_No" : l == "click Btn_Stage02" ? "click Btn_Stage01" : l)
-					.SelectMany(l => l == "waitscene game" ? new[] { l, "waitview tutorial", "click SingleButton/SingleButton" } : new[] { l }).ToList();
+				List<string> lines = TutorialTests.ToTutorialQuest.Take(TutorialTests.ToTutorialQuest.Length - 1).ToList();
 				lines.AddRange(new[] { "wait 1", "slide 300 320 700 320 6" });
 				lines.AddRange(TutorialTests.ClosePages);
 				lines.AddRange(ByHand);

@@ -10,17 +10,18 @@ namespace Game.Tests
 		// The party passes the tutorial gimmick in auto mode: its two pages, the next page, then close.
 		internal static readonly string[] ClosePages = { "waitview appGameTutorialView", "click ButtonNext", "wait 1", "click ButtonClose" };
 
+		// BattleTests' way to the quest, with the title's tutorial question answered "no" (play it) and the first quest of
+		// the Normal list (the tutorial quest), whose in-game tutorial window is closed.
+		internal static readonly string[] ToTutorialQuest = BattleTests.ToQuest
+			.Select(l => l == "click Btn_Yes" ? "click Btn_No" : l == "click Btn_Stage02" ? "click Btn_Stage01" : l)
+			.SelectMany(l => l == "waitscene game" ? new[] { l, "waitview tutorial", "click SingleButton/SingleButton" } : new[] { l }).ToArray();
+
 		[Fact]
 		public void TutorialQuest_GimmickPagesShownAndClosed()
 		{
 			using( ServerProcess server = BattleTests.Server() )
 			{
-				// BattleTests' way to the quest, with the title's tutorial question answered "no" (play it) and the
-				// first quest of the Normal list (the tutorial quest), whose in-game tutorial window is closed.
-				string[] toTutorialQuest = BattleTests.ToQuest
-					.Select(l => l == "click Btn_Yes" ? "click Btn_No" : l == "click Btn_Stage02" ? "click Btn_Stage01" : l)
-					.SelectMany(l => l == "waitscene game" ? new[] { l, "waitview tutorial", "click SingleButton/SingleButton" } : new[] { l }).ToArray();
-				string log = server.RunGame(null, BattleTests.Script(toTutorialQuest, ClosePages, new[] { "waitview result" }), "--timeout", "60");
+				string log = server.RunGame(null, BattleTests.Script(ToTutorialQuest, ClosePages, new[] { "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
 				BattleTests.Seen(log, "[Script] click appSystemWindow(Clone)/YesNo/Btn_No",
 					"[View] tutorial (appGameTutorialView) main", "[View] tutorial (appGameTutorialView) changeend",
