@@ -70,6 +70,22 @@ namespace Game.Tests
 			"click Panel_QuestMultiLobby(Clone)/Room01",
 		}).Concat(Play).ToArray();
 
+		/// <summary>Runs a test against a game server that points at a loopback Photon server, on data whose new players own
+		/// eight units; both are stopped after it.</summary>
+		static void WithPhoton(System.Action<ServerProcess> test)
+		{
+			LoopbackServer photon = new LoopbackServer();
+			photon.Start(0);
+			try
+			{
+				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") ) test(server);
+			}
+			finally
+			{
+				photon.Stop();
+			}
+		}
+
 		static void Seen(string log, params string[] parts)
 		{
 			foreach( string p in parts ) Assert.True(log.Contains(p), "not seen: " + p + "\n" + log);
@@ -78,27 +94,18 @@ namespace Game.Tests
 		[Fact]
 		public void J11_HostLeavesItsRoomAndClosesTheMatching()
 		{
-			LoopbackServer photon = new LoopbackServer();
-			photon.Start(0);
-			try
+			WithPhoton(server =>
 			{
-				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				// The host's room is listed (/matching/register), then the host leaves it with the room's return button.
+				string[] script = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[]
 				{
-					// The host's room is listed (/matching/register), then the host leaves it with the room's return button.
-					string[] script = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[]
-					{
-						"click Btn_Start", "wait 4", "click Panel_QuestMultiRoom(Clone)/Btn_Return", "wait 3",
-					}).ToArray();
-					string log = server.RunGameAsync(null, new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" }, script, "--timeout", "60").Result;
-					Assert.True(log.Contains("\nexit 0"), log);
-					Seen(log, "[View] multiQuest (appHomeQuestMultiView) mainRoom", "[View] multiQuest (appHomeQuestMultiView) close");
-					Seen(server.Log, "POST /matching/register", "POST /matching/close");
-				}
-			}
-			finally
-			{
-				photon.Stop();
-			}
+					"click Btn_Start", "wait 4", "click Panel_QuestMultiRoom(Clone)/Btn_Return", "wait 3",
+				}).ToArray();
+				string log = server.RunGameAsync(null, new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" }, script, "--timeout", "60").Result;
+				Assert.True(log.Contains("\nexit 0"), log);
+				Seen(log, "[View] multiQuest (appHomeQuestMultiView) mainRoom", "[View] multiQuest (appHomeQuestMultiView) close");
+				Seen(server.Log, "POST /matching/register", "POST /matching/close");
+			});
 		}
 
 		// The Photon server is not running when the host presses START: one error view (the room keeps retrying under
@@ -125,95 +132,77 @@ namespace Game.Tests
 		[Fact]
 		public void J11_GuestTapsARoomWhoseHostHasLeft()
 		{
-			LoopbackServer photon = new LoopbackServer();
-			photon.Start(0);
-			try
+			WithPhoton(server =>
 			{
-				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
+				string[] host = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[] { "click Btn_Start", "wait 6" }).ToArray();
+				Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainRoom", server.RunGameAsync(Path.Combine(server.Folder, "host"), env, host, "--timeout", "60").Result);
+				string[] guest = Guest.TakeWhile(l => !l.EndsWith("/Room01")).Concat(new[]
 				{
-					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
-					string[] host = Host.TakeWhile(l => l != "click Btn_Start").Concat(new[] { "click Btn_Start", "wait 6" }).ToArray();
-					Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainRoom", server.RunGameAsync(Path.Combine(server.Folder, "host"), env, host, "--timeout", "60").Result);
-					string[] guest = Guest.TakeWhile(l => !l.EndsWith("/Room01")).Concat(new[]
-					{
-						"click Panel_QuestMultiLobby(Clone)/Room01", "waitview disconnect", "wait 3", "click Btn_Ok", "wait 3",
-					}).ToArray();
-					string log = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, guest, "--timeout", "60").Result;
-					Assert.True(log.Contains("\nexit 0"), log);
-					Assert.Single(Regex.Matches(log, @"\[View\] disconnect \(appPhotonErrorView\) init"));
-					Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainLobby", log.Substring(log.IndexOf("[Script] click appSystemWindow(Clone)/Ok/Btn_Ok")));
-				}
-			}
-			finally
-			{
-				photon.Stop();
-			}
+					"click Panel_QuestMultiLobby(Clone)/Room01", "waitview disconnect", "wait 3", "click Btn_Ok", "wait 3",
+				}).ToArray();
+				string log = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, guest, "--timeout", "60").Result;
+				Assert.True(log.Contains("\nexit 0"), log);
+				Assert.Single(Regex.Matches(log, @"\[View\] disconnect \(appPhotonErrorView\) init"));
+				Assert.Contains("[View] multiQuest (appHomeQuestMultiView) mainLobby", log.Substring(log.IndexOf("[Script] click appSystemWindow(Clone)/Ok/Btn_Ok")));
+			});
 		}
 
 		[Fact]
 		public void J11_HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
 		{
-			LoopbackServer photon = new LoopbackServer();
-			photon.Start(0);
-			try
+			WithPhoton(server =>
 			{
-				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
-				{
-					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
-					Task<string> host = server.RunGameAsync(Path.Combine(server.Folder, "host"), env, Host, "--realtime", "--timeout", "60");
-					Task.Delay(5000).Wait();
-					Task<string> guest = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, Guest, "--realtime", "--timeout", "60");
-					string hostLog = host.Result, guestLog = guest.Result;
+				Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
+				Task<string> host = server.RunGameAsync(Path.Combine(server.Folder, "host"), env, Host, "--realtime", "--timeout", "60");
+				Task.Delay(5000).Wait();
+				Task<string> guest = server.RunGameAsync(Path.Combine(server.Folder, "guest"), env, Guest, "--realtime", "--timeout", "60");
+				string hostLog = host.Result, guestLog = guest.Result;
 
-					Assert.EndsWith("exit 0", hostLog.TrimEnd());
-					Assert.EndsWith("exit 0", guestLog.TrimEnd());
-					Seen(hostLog, "/matching/hosts", "[View] multiQuest (appHomeQuestMultiView) mainRoom", "/matching/register",
-						"[View] checkStart (appCommonWindowView) main", "[View] gameMain (appGameMultiView) init", "/quest/start");
-					Seen(guestLog, "/matching/list", "[View] multiQuest (appHomeQuestMultiView) joinRoom",
-						"[View] multiQuest (appHomeQuestMultiView) mainRoom", "[View] gameMain (appGameMultiView) init");
-					// Both build the battle's random sequence from the room's seed.
-					string seed = guestLog.Split('\n').Last(l => l.Contains("Random Seed > "));
-					Assert.Contains(seed.Substring(seed.IndexOf("Random Seed > ")).Trim(), hostLog);
-					// Once the host has started, the guest prepares, starts the host's quest (its /quest/start names the host's user_quest_id) and opens the game.
-					Seen(guestLog, "/quest/prepare", "/quest/start", "[View] gameMain (appGameMultiView) open");
-					string[] starts = server.Log.Split('\n').Where(l => l.Contains("POST /quest/start ")).ToArray();
-					string hostStart = starts.Single(l => l.Contains("\"is_host\":true")), guestStart = starts.Single(l => l.Contains("\"is_host\":false"));
-					string hostQuest = Regex.Match(hostStart, "\"user_quest_id\":(\\d+)").Groups[1].Value;
-					Assert.Contains("\"host_user_quest_id\":" + hostQuest + ",", guestStart);
-					// Each builds the other as a team player of its own team (from the room's "team" and the member's "troops"),
-					// and receives the other's battle events (its characters' moves and hits, its enemies' deaths).
-					Seen(hostLog, "team 1 member > 2 Guest", "photon > battle event from 2 > ObjectMove", "photon > battle event from 2 > ObjectDamage", "photon > battle event from 2 > ObjectDead");
-					Seen(guestLog, "team 1 member > 1 Host", "photon > battle event from 1 > ObjectMove", "photon > battle event from 1 > ObjectDamage", "photon > battle event from 1 > ObjectDead");
-					// Both clear and finish: each /quest/finish names both users and carries its contribution.
-					Seen(hostLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
-					Seen(guestLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
-					string[] finishes = server.Log.Split('\n').Where(l => l.Contains("POST /quest/finish ")).ToArray();
-					Assert.Equal(2, finishes.Length);
-					string hostUser = Regex.Match(hostStart, "\\(user (\\d+)\\)").Groups[1].Value, guestUser = Regex.Match(guestStart, "\\(user (\\d+)\\)").Groups[1].Value;
-					foreach( string f in finishes )
-					{
-						Assert.Contains("\"status\":10,", f);
-						Assert.Contains("\"finish_users\":[" + hostUser + "," + guestUser + "]", f);
-						Assert.Matches("\"contribute_rank\":[12],\"contribute_point\":[1-9]", f);
-						// The server gave the contribution bonus of the rank sent (data/server/rules.json: 300 coins for 1, 200 for 2).
-						string play = Regex.Match(f, "\"user_quest_id\":(\\d+)").Groups[1].Value;
-						JsonNode contribute = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value["plays"][play]).Single(p => p != null)["finished"]["got_bonuses"]["contribute"];
-						Assert.Equal(400 - 100 * int.Parse(Regex.Match(f, "\"contribute_rank\":(\\d)").Groups[1].Value), (int)contribute[0]["cnt"]);
-					}
-					// Both go through the result's steps, the multiplayer score first, and back home.
-					foreach( string log in new[] { hostLog, guestLog } )
-					{
-						Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) score",
-							"[View] result (appGameResultWindowView) rewardDetail", "[View] result (appGameResultWindowView) friend");
-						Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
-					}
-					Assert.DoesNotContain("[Exception]", hostLog + guestLog);
+				Assert.EndsWith("exit 0", hostLog.TrimEnd());
+				Assert.EndsWith("exit 0", guestLog.TrimEnd());
+				Seen(hostLog, "/matching/hosts", "[View] multiQuest (appHomeQuestMultiView) mainRoom", "/matching/register",
+					"[View] checkStart (appCommonWindowView) main", "[View] gameMain (appGameMultiView) init", "/quest/start");
+				Seen(guestLog, "/matching/list", "[View] multiQuest (appHomeQuestMultiView) joinRoom",
+					"[View] multiQuest (appHomeQuestMultiView) mainRoom", "[View] gameMain (appGameMultiView) init");
+				// Both build the battle's random sequence from the room's seed.
+				string seed = guestLog.Split('\n').Last(l => l.Contains("Random Seed > "));
+				Assert.Contains(seed.Substring(seed.IndexOf("Random Seed > ")).Trim(), hostLog);
+				// Once the host has started, the guest prepares, starts the host's quest (its /quest/start names the host's user_quest_id) and opens the game.
+				Seen(guestLog, "/quest/prepare", "/quest/start", "[View] gameMain (appGameMultiView) open");
+				string[] starts = server.Log.Split('\n').Where(l => l.Contains("POST /quest/start ")).ToArray();
+				string hostStart = starts.Single(l => l.Contains("\"is_host\":true")), guestStart = starts.Single(l => l.Contains("\"is_host\":false"));
+				string hostQuest = Regex.Match(hostStart, "\"user_quest_id\":(\\d+)").Groups[1].Value;
+				Assert.Contains("\"host_user_quest_id\":" + hostQuest + ",", guestStart);
+				// Each builds the other as a team player of its own team (from the room's "team" and the member's "troops"),
+				// and receives the other's battle events (its characters' moves and hits, its enemies' deaths).
+				Seen(hostLog, "team 1 member > 2 Guest", "photon > battle event from 2 > ObjectMove", "photon > battle event from 2 > ObjectDamage", "photon > battle event from 2 > ObjectDead");
+				Seen(guestLog, "team 1 member > 1 Host", "photon > battle event from 1 > ObjectMove", "photon > battle event from 1 > ObjectDamage", "photon > battle event from 1 > ObjectDead");
+				// Both clear and finish: each /quest/finish names both users and carries its contribution.
+				Seen(hostLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
+				Seen(guestLog, "[View] gameMain (appGameMultiView) gameclear", "/quest/finish", "[View] result (appGameResultWindowView) main");
+				string[] finishes = server.Log.Split('\n').Where(l => l.Contains("POST /quest/finish ")).ToArray();
+				Assert.Equal(2, finishes.Length);
+				string hostUser = Regex.Match(hostStart, "\\(user (\\d+)\\)").Groups[1].Value, guestUser = Regex.Match(guestStart, "\\(user (\\d+)\\)").Groups[1].Value;
+				foreach( string f in finishes )
+				{
+					Assert.Contains("\"status\":10,", f);
+					Assert.Contains("\"finish_users\":[" + hostUser + "," + guestUser + "]", f);
+					Assert.Matches("\"contribute_rank\":[12],\"contribute_point\":[1-9]", f);
+					// The server gave the contribution bonus of the rank sent (data/server/rules.json: 300 coins for 1, 200 for 2).
+					string play = Regex.Match(f, "\"user_quest_id\":(\\d+)").Groups[1].Value;
+					JsonNode contribute = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value["plays"][play]).Single(p => p != null)["finished"]["got_bonuses"]["contribute"];
+					Assert.Equal(400 - 100 * int.Parse(Regex.Match(f, "\"contribute_rank\":(\\d)").Groups[1].Value), (int)contribute[0]["cnt"]);
 				}
-			}
-			finally
-			{
-				photon.Stop();
-			}
+				// Both go through the result's steps, the multiplayer score first, and back home.
+				foreach( string log in new[] { hostLog, guestLog } )
+				{
+					Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) score",
+						"[View] result (appGameResultWindowView) rewardDetail", "[View] result (appGameResultWindowView) friend");
+					Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
+				}
+				Assert.DoesNotContain("[Exception]", hostLog + guestLog);
+			});
 		}
 
 		// Two friends (befriended between their first start and the next) meet in a room: each result's friend window shows
@@ -222,45 +211,36 @@ namespace Game.Tests
 		[Fact]
 		public void J11_FriendsPlayTogetherAndBothResultsGoThroughTheFriendWindow()
 		{
-			LoopbackServer photon = new LoopbackServer();
-			photon.Start(0);
-			try
+			WithPhoton(server =>
 			{
-				using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:" + photon.Port, "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
+				Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
+				string hostDir = Path.Combine(server.Folder, "host"), guestDir = Path.Combine(server.Folder, "guest");
+				Task.WaitAll(server.RunGameAsync(hostDir, env, ToHome("Host"), "--timeout", "60"), server.RunGameAsync(guestDir, env, ToHome("Guest"), "--timeout", "60"));
+				JsonNode[] users = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value).ToArray();
+				JsonNode hostUser = users.Single(u => (string)u["user"]["name"] == "Host"), guestUser = users.Single(u => (string)u["user"]["name"] == "Guest");
+				using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
 				{
-					Dictionary<string, string> env = new Dictionary<string, string> { ["GAME_LOCATION"] = "35.0,139.0" };
-					string hostDir = Path.Combine(server.Folder, "host"), guestDir = Path.Combine(server.Folder, "guest");
-					Task.WaitAll(server.RunGameAsync(hostDir, env, ToHome("Host"), "--timeout", "60"), server.RunGameAsync(guestDir, env, ToHome("Guest"), "--timeout", "60"));
-					JsonNode[] users = JsonNode.Parse(File.ReadAllText(server.StateFile))["users"].AsObject().Select(u => u.Value).ToArray();
-					JsonNode hostUser = users.Single(u => (string)u["user"]["name"] == "Host"), guestUser = users.Single(u => (string)u["user"]["name"] == "Guest");
-					using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
-					{
-						System.Net.Http.HttpRequestMessage req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.Url + "/friend/establish")
-							{ Content = new System.Net.Http.StringContent("{\"friend_id\":" + guestUser["user"]["id"] + "}") };
-						req.Headers.Add("X-Session", (string)hostUser["session_id"]);
-						Assert.Contains("\"next_bonus\":{\"item_type\":5,\"item_id\":50000101,\"cnt\":1}", http.Send(req).Content.ReadAsStringAsync().Result);
-					}
-					// The next start (the title, the news, home), then as the first time.
-					string[] Again(string[] script, string name)
-					{
-						return new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 1" }.Concat(script.Skip(ToHome(name).Length)).ToArray();
-					}
-					Task<string> host = server.RunGameAsync(hostDir, env, Again(Host, "Host"), "--realtime", "--timeout", "60");
-					Task.Delay(5000).Wait();
-					Task<string> guest = server.RunGameAsync(guestDir, env, Again(Guest, "Guest"), "--realtime", "--timeout", "60");
-					foreach( string log in new[] { host.Result, guest.Result } )
-					{
-						Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
-						Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) friend");
-						Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
-						Assert.DoesNotContain("[Exception]", log);
-					}
+					System.Net.Http.HttpRequestMessage req = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.Url + "/friend/establish")
+						{ Content = new System.Net.Http.StringContent("{\"friend_id\":" + guestUser["user"]["id"] + "}") };
+					req.Headers.Add("X-Session", (string)hostUser["session_id"]);
+					Assert.Contains("\"next_bonus\":{\"item_type\":5,\"item_id\":50000101,\"cnt\":1}", http.Send(req).Content.ReadAsStringAsync().Result);
 				}
-			}
-			finally
-			{
-				photon.Stop();
-			}
+				// The next start (the title, the news, home), then as the first time.
+				string[] Again(string[] script, string name)
+				{
+					return new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain", "wait 1" }.Concat(script.Skip(ToHome(name).Length)).ToArray();
+				}
+				Task<string> host = server.RunGameAsync(hostDir, env, Again(Host, "Host"), "--realtime", "--timeout", "60");
+				Task.Delay(5000).Wait();
+				Task<string> guest = server.RunGameAsync(guestDir, env, Again(Guest, "Guest"), "--realtime", "--timeout", "60");
+				foreach( string log in new[] { host.Result, guest.Result } )
+				{
+					Assert.True(log.TrimEnd().EndsWith("exit 0"), log);
+					Seen(log, "[View] result (appGameResultWindowView) multiScore", "[View] result (appGameResultWindowView) friend");
+					Assert.Contains("[Scene] appHomeScene setup", log.Substring(log.IndexOf("[View] result (appGameResultWindowView) end")));
+					Assert.DoesNotContain("[Exception]", log);
+				}
+			});
 		}
 	}
 }
