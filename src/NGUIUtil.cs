@@ -191,11 +191,11 @@ using UnityEngine;
        if (spriteSourceSize != null && originalSize != null)
        {
          // The padding fields are read only for non-empty frames. The right and bottom padding
-         // come from the spriteSourceSize w and h values as they stand.
+         // are the space left in sourceSize after the offset and the frame size.
          if(w > 0)
          {
            int paddingLeft = spriteSourceSize.GetFieldInt("x");
-           int paddingRight = spriteSourceSize.GetFieldInt("w");
+           int paddingRight = originalSize.GetFieldInt("w") - (paddingLeft + w);
            
            sprite.paddingLeft = paddingLeft;
            sprite.paddingRight = paddingRight;
@@ -204,7 +204,7 @@ using UnityEngine;
          if(h > 0)
          {
            int paddingTop = spriteSourceSize.GetFieldInt("y");
-           int paddingBottom = spriteSourceSize.GetFieldInt("h");
+           int paddingBottom = originalSize.GetFieldInt("h") - (paddingTop + h);
 
            sprite.paddingTop = paddingTop;
            sprite.paddingBottom = paddingBottom;
