@@ -50,15 +50,15 @@ public class NGUIWindowSizeAdjust : MonoBehaviour
 		{
 			if (m_AnchorTargetsW != null && m_AnchorTargetsW.Length > 0)
 			{
-				// Starts from the first element; if that element is null and a wider one exists,
-				// reading localSize throws.
+				// Starts from the first element; an empty starting slot is replaced by the first
+				// widget found.
 				UIWidget max = m_AnchorTargetsW[0];
 				for (int i = 0, imax = m_AnchorTargetsW.Length; i < imax; ++i)
 				{
 					UIWidget wd = m_AnchorTargetsW[i];
 					if (wd != null)
 					{
-						if (max.localSize.x < wd.localSize.x)
+						if (max == null || max.localSize.x < wd.localSize.x)
 						{
 							max = wd;
 						}
@@ -83,7 +83,7 @@ public class NGUIWindowSizeAdjust : MonoBehaviour
 					UIWidget wd = m_AnchorTargetsH[i];
 					if (wd != null)
 					{
-						if (max.localSize.y < wd.localSize.y)
+						if (max == null || max.localSize.y < wd.localSize.y)
 						{
 							max = wd;
 						}
