@@ -105,7 +105,7 @@ public partial class appStageSetting {
 
 
         /// <summary>
-        /// BlinkRotate is not written here, so it does not survive a save and load round trip.
+        /// Writes the light parameters, including BlinkRotate.
         /// </summary>
         public override void Save(sysJson json, string prefix) {
             json.AddField(prefix + "Color", this.BaseColor);
@@ -116,6 +116,7 @@ public partial class appStageSetting {
             json.AddField(prefix + "Blink", this.Blink);
             json.AddField(prefix + "BlinkColor", this.BlinkColor);
             json.AddField(prefix + "BlinkIntensity", this.BlinkIntensity);
+            json.AddField(prefix + "BlinkRotate", this.BlinkRotate);
             json.AddField(prefix + "BlinkInterval", this.BlinkInterval);
         }
 
@@ -128,8 +129,7 @@ public partial class appStageSetting {
             this.Blink = MiniJSONUtil.GetSafeBool(json, prefix + "Blink");
             this.BlinkColor = MiniJSONUtil.GetSafeColor(json, prefix + "BlinkColor");
             this.BlinkIntensity = MiniJSONUtil.GetSafeFloat(json, prefix + "BlinkIntensity");
-            // Reads a key Save never writes, so a saved light brings back the GetSafe default for
-            // BlinkRotate.
+            // Reads the BlinkRotate key written by Save; older data brings back the GetSafe default.
             this.BlinkRotate = MiniJSONUtil.GetSafeVector3(json, prefix + "BlinkRotate");
             this.BlinkInterval = MiniJSONUtil.GetSafeFloat(json, prefix + "BlinkInterval");
         }
