@@ -498,6 +498,7 @@ public class appBossAction_Recover : appBossAction
 	{
 		m_Phase = phase;
 		m_PhaseElapse = 0.0f;
+		m_RecoverCount = 0;
 
 		// ループフェイズ判断
 		if (phase.IsLoopPhase())
