@@ -87,7 +87,7 @@ public class UIScreenSizeAdjust : MonoBehaviour
 		{
 			m_SclRatio = len / src;
 
-			m_CutVertical = (float)Screen.height - ((float)Screen.width / len);
+			m_CutVertical = (float)srcHeight - ((float)srcWidth / len);
 		}
 
 		m_IsInitialize = true;
