@@ -16,8 +16,8 @@ public class UIScrollViewExt : UIScrollView
 
 	/// <summary>
 	/// Panel clip region shrunk by pivotOffset (x=left, y=top, z=right, w=bottom padding), with its
-	/// centre moved toward the wider side. Example: x=10, z=30 gives width minus 40 and centre x
-	/// plus 10.
+	/// centre moved away from the wider side. Example: x=10, z=30 gives width minus 40 and centre x
+	/// minus 10.
 	/// </summary>
 	private Vector4 finalClipRegion
 	{
@@ -27,7 +27,7 @@ public class UIScrollViewExt : UIScrollView
 			cr.z	-= (pivotOffset.x + pivotOffset.z);		// width
 			cr.w	-= (pivotOffset.y + pivotOffset.w);		// height
 			
-			float cx = (-pivotOffset.x * 0.5f) + (pivotOffset.z * 0.5f);
+			float cx = (pivotOffset.x * 0.5f) - (pivotOffset.z * 0.5f);
 			float cy = (-pivotOffset.y * 0.5f) + (pivotOffset.w * 0.5f);
 
 			cr.x	+= cx;
@@ -45,7 +45,7 @@ public class UIScrollViewExt : UIScrollView
 			cr.z	-= (pivotOffset.x + pivotOffset.z);		// width
 			cr.w	-= (pivotOffset.y + pivotOffset.w);		// height
 			
-			float cx = (-pivotOffset.x * 0.5f) + (pivotOffset.z * 0.5f);
+			float cx = (pivotOffset.x * 0.5f) - (pivotOffset.z * 0.5f);
 			float cy = (-pivotOffset.y * 0.5f) + (pivotOffset.w * 0.5f);
 
 			cr.x	+= cx;
