@@ -660,7 +660,7 @@ public class appAttackParam
             interval = reader.ReadSingle();
             num = reader.ReadByte();
             hitStop = reader.ReadByte();
-            hitStopEn = reader.ReadByte();
+            hitStopEn = (sbyte)reader.ReadByte();
         }
     }
     /*
