@@ -104,9 +104,9 @@ public class appBannerController
 
 		// ロード要求
 		int loopnum = 0;
-		// Single mode loads only the first entry, even though SetSingleBanner may pick a random
-		// index; a random pick past 0 may then find no loaded atlas and hide the root.
-		if( m_IsSingle == true ){ loopnum = 1; }
+		// Single mode also loads every entry, since SetSingleBanner and RandomUpdate may pick any
+		// index.
+		if( m_IsSingle == true ){ loopnum = m_ParamTbl.Length; }
 		else{ loopnum = m_ParamTbl.Length; }
 		for( int i=0; i<loopnum; i++ )
 		{
@@ -230,10 +230,10 @@ public class appBannerController
 		}
 
 		int num = m_ParamTbl.Length;
-		// Steps forward by 0 to num-2 (Random.Range with int bounds excludes the max), so with num
-		// of 3 the index moves by 0 or 1, never 2; the step can be 0, so the same banner may stay.
-		// With num of 1 the range is (0,0) and the index stays 0.
-		m_Idx = ( m_Idx + UnityEngine.Random.Range(0,num - 1) ) % num;
+		// Steps forward by 1 to num-1 (Random.Range with int bounds excludes the max), so a
+		// different banner is always picked when there is more than one.
+		// With num of 1 the index stays 0.
+		m_Idx = ( m_Idx + UnityEngine.Random.Range(1,num) ) % num;
 		Setup();
 	}
 	
