@@ -93,11 +93,10 @@ public static class appBannerParam
 					// Only the first open entry of each event contributes a banner.
 					appEventParam.Data _data = _openDatas[0];
 					appStageParam.Data _sData = appStageParam.GetData(_data.GetStageId().ToString());
-					// Find returns null when no quest banner has this stage's banner id, and
-					// _sData is dereferenced here before its null check below, so both the stage
-					// and its banner must exist.
-					appNetworkElement.DataBanner _banner = m_QuestDatas.Find(o => o.id == _sData.GetBannerId());
-					if (appNetworkUtil.IsValidServerId(_banner.id))
+					// Find returns an empty banner (id 0) when no quest banner has this stage's
+					// banner id; IsValidServerId then leaves that event out.
+					appNetworkElement.DataBanner _banner = (_sData != null) ? m_QuestDatas.Find(o => o.id == _sData.GetBannerId()) : default(appNetworkElement.DataBanner);
+					if (_sData == null || appNetworkUtil.IsValidServerId(_banner.id))
 					{
 						if (_sData != null)
 						{
