@@ -586,7 +586,7 @@ public class appBossAction : sysActionBase
                 case ConditionType.TIME:
                     {
                         // 一定時間経過
-                        if (ConditionValue > m_PhaseElapse)
+                        if (ConditionValue <= m_PhaseElapse)
                         {
                             DebugLog("目標時間経過した為、行動可能です。");
                             return true;
@@ -959,8 +959,8 @@ public class appBossAction : sysActionBase
             m_PhaseElapse = 0.0f;
 
             // The condition is checked without the time window, with the phase forced to End and
-            // elapsed time set to 0. With Timing End, a TIME condition then fires for any positive
-            // ConditionValue.
+            // elapsed time set to 0. With Timing End, a TIME condition then fires only for a
+            // ConditionValue of 0 or less.
             if ((Timing == appBossAction_Attack.Phase.End)
             && CheckCondition(owner))
             {
