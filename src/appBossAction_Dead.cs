@@ -423,8 +423,10 @@ public class appBossAction_Dead : appBossAction
 		
 		// 基底
 		base.OnBegin();
-		// Reset after base.OnBegin so each new death sequence can drop once.
+		// Reset after base.OnBegin so each new death sequence starts fresh and can drop once.
 		m_IsDropped = false;
+		m_Phase = PROC_ID.START_CAMERA_ACT;
+		m_IsStartEscape = false;
 		if(appTeamManager.localTeam != null)
 		{
 			appTeamManager.localTeam.CallPlayerObject( (obj) =>
