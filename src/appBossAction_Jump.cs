@@ -182,8 +182,7 @@ public class appBossAction_Jump : appBossAction
             }
         }
 
-        // Without the base clip the jump starts at once, so Calc runs a second time and scales
-        // gravity again.
+        // Without the base clip the jump starts at once, so Calc runs a second time.
         if (m_Owner.HasAnim(m_AnmName))
         {
             m_Owner.PlayAnim(m_AnmName);
@@ -211,9 +210,9 @@ public class appBossAction_Jump : appBossAction
             m_SpeedRate *= 0.5f;
         }
 
-        // Gravity is scaled by the rate each time Calc runs, and the changes stack until OnEnd
-        // calls ResetGravity. For example, a rate of 0.5 run twice leaves a quarter of the
-        // gravity.
+        // Gravity is reset and then scaled by the rate each time Calc runs, so repeated calls
+        // do not stack. For example, a rate of 0.5 leaves half of the gravity.
+        m_Owner.ResetGravity();
         m_Owner.SetGravity(m_Owner.GetGravity() * m_SpeedRate);
         // The launch velocity uses the scaled gravity, so a slower rate gives a lower, floatier
         // arc for the same jump data.
