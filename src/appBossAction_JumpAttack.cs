@@ -356,7 +356,7 @@ public class appBossAction_JumpAttack : appBossAction
         }
         else
 		{
-            // Without a start clip the jump begins at once, and Calc scales gravity a second time.
+            // Without a start clip the jump begins at once, and Calc runs a second time.
             StartJump();
 		}
 	}
@@ -373,6 +373,7 @@ public class appBossAction_JumpAttack : appBossAction
             m_SpeedRate *= 0.5f;
         }
 
+        m_Owner.ResetGravity();
         m_Owner.SetGravity(m_Owner.GetGravity() * m_SpeedRate);
         Vector2 initVel = m_JumpParamElement.GetJumpInitVel(Mathf.Abs(m_Owner.GetGravity()), m_Owner);
         m_FowardSpeed = initVel.x;
