@@ -101,12 +101,11 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				// in about ten steps, assuming SetMoveVct moves by this vector each step.
 				Vector3 vector = one * this.m_SpeedRate;
 				Vector3 vector2 = this.m_TargetFinalPos - (pos + vector);
-				// A product stays positive only while the remaining offset after this step has the
-				// same sign as the full path on that axis; a zero component on either axis makes
-				// it zero, so a purely horizontal or vertical path arrives on the first frame.
+				// The summed products stay positive only while the remaining offset after this step
+				// still points along the full path; an axis with no travel adds zero.
 				float num = one.x * vector2.x;
 				float num2 = one.y * vector2.y;
-				if (num > 0f && num2 > 0f)
+				if (num + num2 > 0f)
 				{
 					this.m_Owner.SetMoveVct(vector);
 				}
@@ -155,10 +154,9 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				break;
 			}
 			Vector3 vector3 = this.m_Owner.GetPos() - this.m_StartPos;
-			// Progress is measured on x + y, not on path length, so a path whose x and y offsets
-			// cancel (e.g. +5, -5) divides by zero, and a partly negative path can give fractions
-			// outside 0..1.
-			float num7 = (vector3.x + vector3.y) / (one.x + one.y);
+			// Progress is the current offset projected onto the start-to-target path, as a fraction
+			// of its length; a curved path can give fractions slightly outside 0..1.
+			float num7 = Vector3.Dot(vector3, one) / one.sqrMagnitude;
 			if (num7 >= this.m_RotateStartTiming)
 			{
 				// Remaps progress from RotateStartTiming..1 onto 0..1, e.g. timing 0.5 and
