@@ -251,7 +251,10 @@ public class appBossAction_Run : appBossAction
 		// 移動(左向き)
 		else if (nOpeType == appObject.OperationType.MOVE_LEFT || nOpeType == appObject.OperationType.DASH_LEFT)
 		{
-			m_Owner.SetDispDircLeft();
+			if (!m_IsLockDispDirc)
+			{
+				m_Owner.SetDispDircLeft();
+			}
 		}
 
 		// 移動方向セット
