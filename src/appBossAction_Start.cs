@@ -153,8 +153,8 @@ public class appBossAction_Start : appBossAction
                 this.m_Owner.PlayAnim( startActionAnim );
             }
 			
-			// Pushed here and popped in OnEnd. The pop happens only when the boss is found among
-			// the current area's boss elements.
+			// Pushed here and popped in OnEnd, whether or not the boss is found among the current
+			// area's boss elements.
 			enemy.CameraPushFocus();
 		}
 		else {
@@ -168,6 +168,8 @@ public class appBossAction_Start : appBossAction
 	public override void OnEnd()
 	{
 		base.OnEnd();
+
+		bool isFocusPopped = false;
 
 		// ボス出現フラグをONにする
 		appTeam team = appTeamManager.localTeam;
@@ -203,6 +205,7 @@ public class appBossAction_Start : appBossAction
 
 							// カメラフォーカス終了
                             this.boss.CameraPopFocus();
+							isFocusPopped = true;
 							break;
 						}
 					}
@@ -210,6 +213,11 @@ public class appBossAction_Start : appBossAction
 			}
 		}
         
+        if (!isFocusPopped && this.boss != null)
+        {
+            this.boss.CameraPopFocus();
+        }
+
         if (boss != null && boss.GameMainView != null)
         {
             // Runs even when no matching boss element was found.
