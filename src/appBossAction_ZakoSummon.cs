@@ -228,6 +228,9 @@ public class appBossAction_ZakoSummon : appBossAction_ChargeAttack
 			                }
 			            }
 			        }
+			        if( this.m_RefSummonParamList.Count <= 0 ) {
+			            this.m_ListSummonInfo.Clear();
+			        }
 			    }
 			}
 		}	
