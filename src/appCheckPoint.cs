@@ -747,8 +747,8 @@ public class appCheckPoint
             }
         }
 
-        // If Activate returned null, this line still reads window.gameObject.
-        var layouts = window.gameObject.GetComponentsInChildren<UIGrid>(true);
+        // If Activate returned null, there are no layouts to reposition.
+        var layouts = window != null ? window.gameObject.GetComponentsInChildren<UIGrid>(true) : null;
         for(int i = 0; layouts != null && i < layouts.Length; i++)
         {
             layouts[i].Reposition();
