@@ -150,7 +150,7 @@ static public class appCollectionParam
 
 			// A single entry that fails to decode aborts the whole table.
 			if (wk.Decode(dict) == true) {
-				if (m_Datas.ContainsKey(id) == true) {
+				if (m_Datas.ContainsKey(wk.GetCharaId()) == true) {
 					appDebugMenu.LogWarning("同名のID値を持つ図鑑データが存在します > " + id);
 					continue;
 				}
