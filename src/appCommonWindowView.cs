@@ -792,11 +792,11 @@ public class appCommonWindowView : appUIWindowViewBase
 		}
 		switch (this.m_Type)
 		{
-		// Types that bind SINGLE call m_OnSingle without checking m_EventIndex. RARE_ITEM_GET has
-		// no case here, so none of its actions run on close.
+		// Types that bind SINGLE call m_OnSingle without checking m_EventIndex.
 		case WindowType.SINGLE:
 		case WindowType.BANNER:
 		case WindowType.CAUTION:
+		case WindowType.RARE_ITEM_GET:
 			this.OnCloseInSingle();
 			break;
 		case WindowType.DOUBLE:
