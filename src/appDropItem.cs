@@ -397,7 +397,7 @@ public class appDropItem : sysMonoBehaviour
 			case appDropItemManager.ItemType.MATERIAL:
 				battleInfo.AddMaterialDisp((int)m_Value);
 				// Rarityが5以上で演出追加
-				if ( m_Rarity >= 5 ) {
+				if ( m_Rarity >= 5 && gameView != null ) {
 					// マテリアルの追加演出の設定
 					gameView.AddItemDirection(m_Id,appCommonParam.ItemType.EVOLUTION,(int)m_Value,"sKishingyoku");
 				}
