@@ -472,12 +472,16 @@ public class appEnergyBombController
 			return;
 		}
 
-		// A late repeat request during a multiplayer flight is dropped.
+		// A late repeat request during a multiplayer flight ends the previous shot and fires the next one.
 		if( m_MoveMode == MoveMode.MoveMulti )
 		{
 			// 遅延するケースが存在する為
 			// 前回発射していてもマルチ移動していれば次を放つ為の処理
-			return;
+			if( m_FiredEnergyBomb != null )
+			{
+				m_FiredEnergyBomb.Release();
+				m_FiredEnergyBomb = null;
+			}
 		}
 
 		if( m_FiredEnergyBomb != null )
