@@ -320,10 +320,11 @@ public class appGambitCommand
 				if( cmd != null )
 				{
 					// Initialize runs before Copy so that table-derived fields are set first. Copy
-					// then overwrites them, including the owner, with the source's values, so the
-					// gambit argument is replaced by the source's owner.
+					// then overwrites them with the source's values, and the owner is set back to
+					// the gambit argument afterwards.
 					cmd.Initialize( gambit, srcCmd.GetCommandType(), info );
 					cmd.Copy( srcCmd );
+					cmd.m_Owner	= gambit;
 					return	cmd;
 				}
 			}
