@@ -80,6 +80,7 @@ public class appGambitCondition_TimerBase : appGambitCondition_Float
 		if ( src2 != null )
 		{
 			m_iValue	= src2.m_iValue ;
+			m_originalLimit	= src2.m_randomSet ? src2.m_originalLimit : m_fValue ;
 		}
 	}
 
