@@ -189,6 +189,7 @@ public class appGameCameraActView : sysViewBase {
 
 		// カメラを閉じる
 		appCameraOperator.instance.PopCamera(true);
+		m_IsInited = false;
 	}
 	
 	protected override void StateClose_Main(sysStateMachine state) {
