@@ -156,6 +156,11 @@ public class appGameCutInView : sysViewBase
 			}
 
 			appObjectData.AssetBase asset = m_CharaParamData.GetAsset();
+			if(asset == null)
+			{
+				m_IsLoadedTexture = true;
+				return;
+			}
 			m_AssetName = asset.GetFileName();
 
 			// アセットロード.
