@@ -1391,7 +1391,7 @@ public partial class appGameMainView : sysViewBase
 		{
 			// The other types go to the fastest record only when it has a cleared record;
 			// otherwise they go to S.
-			return appEventParam.ClearInfo.RecordTimes.IsNotClear(m_RecordTime) ? TimeDispType.FASTEST : TimeDispType.SPEED_CLEAR_S;
+			return appEventParam.ClearInfo.RecordTimes.IsNotClear(m_RecordTime) ? TimeDispType.SPEED_CLEAR_S : TimeDispType.FASTEST;
 		}
 	}
 }
