@@ -262,6 +262,7 @@ namespace appGameParam {
                     }
 
                     // 時間経過でアンガーを貯める
+					if (appTeamManager.localPlayer != null)
 					appTeamManager.localPlayer.CallElement(
 						delegate(appCharaElement o){
 							// DeltaTime is in seconds, so anger grows by 1000 per second of battle
