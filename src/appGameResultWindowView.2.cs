@@ -21,11 +21,13 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			long total_wave_score = 0;
 			for(int i=0; i<plys.Count; i++){
 				if(plys[i] == null){
+					scores.Add(CreateUnrankedAreaRanks());
 					continue;
 				}
 
 				appGameParam.BattleInfo.PlayerResult result = battle_info.GetPlayerResult(plys[i].GetId());
 				if(result == null){
+					scores.Add(CreateUnrankedAreaRanks());
 					continue;
 				}
 
@@ -55,8 +57,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						area_ranks[j] = areaResults[j].rank;
 					}
 				}
-				// Players skipped above add no row, so row indexes in scores can drift from
-				// indexes in plys when a player is null or has no result.
+				// Players that are null or have no result add a row of -1 ranks, so row indexes
+				// in scores match indexes in plys.
 				scores.Add(area_ranks);
 			}
 
@@ -109,8 +111,21 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 		// Also runs when battle info is null, since the contribute rank and m_ContributeMax are
 		// always set.
-		appStageParam.QuestData quest_data = appCommon.instance.battleInfo.questData;
+		appStageParam.QuestData quest_data = (battle_info != null) ? battle_info.questData : null;
 		return appTeamManager.localPlayer.GetContributeRank(quest_data, ref m_ContributeMax);
+	}
+
+	/// <summary>
+	/// 結果なしプレイヤー用のエリアランク
+	/// </summary>
+	int[] CreateUnrankedAreaRanks()
+	{
+		appStageSetting.AreaInfo[] areas = appTeamManager.localTeam.GetAreaInfos();
+		int[] area_ranks = new int[(areas != null) ? areas.Length : 0];
+		for(int j=0; j<area_ranks.Length; j++){
+			area_ranks[j] = -1;
+		}
+		return area_ranks;
 	}
 
 	/// <summary>
@@ -489,7 +504,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 							seconds = 0.5f;
 						}
 						if(fTime_ > seconds){
-							contribute.Out();
+							if(contribute != null){ contribute.Out(); }
 							SetPhase(appGameResultWindowView.Phase.MULTI_SCORE_CONTRIBUTE_TEXT_OUT);
 						}
 					}
@@ -570,7 +585,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 							seconds = 0.5f;
 						}
 						if(fTime_ > seconds){
-							noDeath.Out();
+							if(noDeath != null){ noDeath.Out(); }
 							SetPhase(appGameResultWindowView.Phase.MULTI_SCORE_NO_DEATH_TEXT_OUT);
 						}
 					}
@@ -650,7 +665,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 							seconds /= 2.0f;
 						}
 						if(fTime_ > seconds){
-							lastAttack.Out();
+							if(lastAttack != null){ lastAttack.Out(); }
 							SetPhase(appGameResultWindowView.Phase.MULTI_SCORE_LAST_ATTACK_TEXT_OUT);
 						}
 					}
