@@ -278,13 +278,15 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				appNetworkElement.DataItem rareItem = default(appNetworkElement.DataItem);
 				rareItem.item_id = m_DirRareItemId;
 				// The rare pop-up is built from the item id alone, with a fixed item_type. If the
-				// item is not valid, the pop-up is skipped and the phase returns to OPEN without
-				// advancing the index, so that same item is handled again.
+				// item is not valid, the pop-up is skipped and the phase returns to OPEN with the
+				// index advanced, so the next item is handled.
 				rareItem.item_type = 6;
 
 				if (!IsValidItem(rareItem))
 				{
 					SetPhase(appGameResultWindowView.Phase.REWARD_DETAILS_OPEN);
+					m_DirRareItemId = 0;
+					m_CurrentIndex++;
 				}
 				else
 				{
@@ -341,11 +343,14 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 						string stageTitle = appMessageParam.GetString(appMessageParam.Category.UI, "GameResult", "FirstClear", "title");
 
-						// The phase stays at STAGE_COMPLETE_START here, so the next frame pushes
-						// the next entry as well; the entry is removed right after the push so it
+						// The phase moves to STAGE_COMPLETE_WAIT here, so the next entry waits for
+						// this pop-up to close; the entry is removed right after the push so it
 						// is shown only once.
 						viewController.Push("stageComplete", new appCommonGetItemView("stageComplete", stageComplete, stageTitle, isStageRoundPlay, true));
 						m_StageCompletes.RemoveAt(0);
+
+						// 遷移待ち
+						SetPhase(appGameResultWindowView.Phase.REWARD_DETAILS_STAGE_COMPLETE_WAIT);
 					}
 				}
 				break;
