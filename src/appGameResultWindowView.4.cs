@@ -502,6 +502,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	private void OnEstablishErrorEndFirstFriend(appNetworkElement elm)
 	{
 		bool singleWindow = false;		//結果シーンに戻ってしまうので、false自体なんか不自然
+		m_ApplyTargetFriendId = appPlayerPrefs.invitePlayerData.id;
 		
 		if(elm != null)
 		{
@@ -516,8 +517,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					{
 						view.SetTitle(message.GetString("isApplyTitle"));
 						string msg = message.GetString("isApplyMsg");
-						// m_ApplyTargetFriendId is never set in the first-friend flow, so this
-						// lookup uses whatever the last apply request stored.
+						// m_ApplyTargetFriendId holds the inviting player in the first-friend flow,
+						// so this lookup and the accept use that player.
 						FriendData data = m_FriendDatas.Find( o => o.user_id == m_ApplyTargetFriendId );
 						if(data != null)
 						{
