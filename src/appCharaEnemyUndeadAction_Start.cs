@@ -62,6 +62,7 @@ public class appCharaEnemyUndeadAction_Start : appCharaAction
 			// Revival runs once, on the first frame after the request, before the rise animation
 			// is watched.
 			m_Owner.SetRevive();
+			m_Owner.PlayAnim( "roar" );
 			m_Phase = Phase.Animation;
 			break;
 		case Phase.Animation:	// アニメーション中

@@ -38,6 +38,7 @@ public class appGashaBossAction_Start : appBossAction
 			}
 
 			m_Owner.SetRevive();
+			m_Owner.PlayAnim( "roar" );
 			m_Phase = Phase.Animation;
 			m_Owner.SetDamageHitEnable( true );
 			m_Owner.SetAttackHitEnable( true );
