@@ -230,7 +230,7 @@ public static class appGimmickParam
 			{
 				return m_Launchers[0];
 			}
-			else if (m_Launchers[i].GetLv() == lv)
+			else if (m_Launchers[i].GetLv() == lv || i == m_Launchers.Length - 1)
 			{
 				return m_Launchers[i];
 			}
