@@ -24,14 +24,14 @@ public class appHomeCamera : MonoBehaviour
 	private int						m_IdleState		= -1;
 	private int						m_MoveState		= -1;
 
+	private MoveType m_ReqMoveType = MoveType.STREIGHT;
+	private Vector3 m_ReqTagPos = Vector3.zero;
+	private float m_ReqMoveDuration = 0f;
+	private float m_ReqLerpRate = 0f;
+	private float m_ReqEndThreshold = 0f;
+
 	public appHomeCamera()
 	{
-		Camera camera = gameObject.GetComponent<Camera>();
-		if( camera != null ) {
-			m_Camera	= camera;
-			m_InitPos	= camera.transform.position;
-		}
-
 		m_State	= new sysStateMachine();
 		m_State.Initialize();
 			m_InitState	= m_State.AddState( "init", new sysStateMachine.StateMethod( StateInit_Begin ), new sysStateMachine.StateMethod( StateInit_Main ), new sysStateMachine.StateMethod( StateInit_End ) );
@@ -58,6 +58,15 @@ public class appHomeCamera : MonoBehaviour
 	//----------------------------------------------------------------
 	// MonoBehaviour functions
 	//----------------------------------------------------------------
+	void Awake()
+	{
+		Camera camera = gameObject.GetComponent<Camera>();
+		if( camera != null ) {
+			m_Camera	= camera;
+			m_InitPos	= camera.transform.position;
+		}
+	}
+
 	void Update()
 	{
 		if( m_State != null )
@@ -97,6 +106,15 @@ public class appHomeCamera : MonoBehaviour
 		// move finishes.
 		if( !string.IsNullOrEmpty( m_Request ) )
 		{
+			if( m_Request == "move" )
+			{
+				m_MoveType		= m_ReqMoveType;
+				m_BasePos		= Position;
+				m_TagPos		= m_ReqTagPos;
+				m_MoveDuration	= m_ReqMoveDuration;
+				m_LerpRate		= m_ReqLerpRate;
+				m_EndThreshold	= m_ReqEndThreshold;
+			}
 			state.RequestState( m_Request );
 			m_Request = string.Empty;
 		}
@@ -164,23 +182,21 @@ public class appHomeCamera : MonoBehaviour
 	public void RequestMoveStreight( Vector3 tagPos, float duration )
 	{
 		m_Request		= "move";
-		m_MoveType		= MoveType.STREIGHT;
-		m_BasePos		= Position;
-		m_TagPos		= tagPos;
+		m_ReqMoveType	= MoveType.STREIGHT;
+		m_ReqTagPos		= tagPos;
 		// A non-positive duration falls back to 1 s.
-		m_MoveDuration	= duration > 0 ? duration : 1f;
+		m_ReqMoveDuration	= duration > 0 ? duration : 1f;
 	} 
 
 	public void RequestMoveLerp( Vector3 tagPos, float rate, float endThreshold )
 	{
 		m_Request		= "move";
-		m_MoveType		= MoveType.LERP;
-		m_BasePos		= Position;
-		m_TagPos		= tagPos;
+		m_ReqMoveType	= MoveType.LERP;
+		m_ReqTagPos		= tagPos;
 		// A non-positive rate or threshold falls back to 0.1, so the lerp always makes progress
 		// and can end.
-		m_LerpRate		= rate > 0 ? rate : 0.1f;
-		m_EndThreshold	= endThreshold > 0 ? endThreshold : 0.1f;
+		m_ReqLerpRate		= rate > 0 ? rate : 0.1f;
+		m_ReqEndThreshold	= endThreshold > 0 ? endThreshold : 0.1f;
 	}
 
 	public void Reset()
