@@ -270,6 +270,7 @@ public class appHomeClearPassView : sysViewBase
         // through detailClose, the open animation is skipped.
         if( m_MainOpenClose.IsOpened )
         {
+            OnInputEnable();
             state.RequestState( "main" );
         }
         else
@@ -365,15 +366,14 @@ public class appHomeClearPassView : sysViewBase
     
     private void StateDetailOpen_End(sysStateMachine state)
     {
-        // Input is turned back on only once the how-to window is fully open. It was turned off in
-        // StateDetailClose_Begin.
+        // Input is turned on once the how-to window is fully open.
         OnInputEnable();
     }
 
     private void StateDetailClose_Begin(sysStateMachine state)
     {
         // Input stays off while the how-to window closes and the open state runs again. It is
-        // turned back on when detailOpen next finishes.
+        // turned back on when the open state returns to main.
         OnInputDisable();
 
         if( m_DetailOpenClose.IsClosed )
