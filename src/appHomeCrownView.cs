@@ -477,9 +477,8 @@ public class appHomeCrownView : sysViewBase
 		}
 
 		m_OpenClose.Close();
-		// Starts at UI_CLOSE_WAIT, so the ATLAS_LOAD phase is not entered here and the reveal can
-		// begin before the atlas load finishes.
-		state.proc = (int)UnitDirectionPhase.UI_CLOSE_WAIT;
+		// Starts at ATLAS_LOAD, so the reveal waits until the atlas load finishes.
+		state.proc = (int)UnitDirectionPhase.ATLAS_LOAD;
 		OnInputDisable();
 
 		// The suffix is fixed, so only this atlas is loaded here and unloaded in
