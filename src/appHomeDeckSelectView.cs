@@ -1018,6 +1018,9 @@ public class appHomeDeckSelectView : sysViewBase {
     /// so a missing first message moves the condition up to row 0.
     /// </summary>
     private void SetupBraveBall(appCharaParam.Data charaData) {
+      if (charaData == null) {
+        return;
+      }
       appCharaParam.Data.BombParam bombParam = charaData.GetBombParam();
       if (bombParam == null) {
         return;
