@@ -124,7 +124,7 @@ public class appHomeEventQuestDetailsView : sysViewBase
         // ターゲット.
         m_UI.Target.SetParamId( (int)ids[ pos++ ] );
 
-        for( int i = 0;i < Mathf.Min( ids.Length, 8 );++i )
+        for( int i = 0;i < Mathf.Min( ids.Length - 1, 8 );++i )
         {
             m_UI.Taker.SetParamId( i, (int)ids[ pos++ ] );
         }
