@@ -848,13 +848,13 @@ public class appHomeEventScheduleView : sysViewBase
     }
 
     /// <summary>
-    /// Builds the key that rows are sorted and searched by: the stage id plus the row's position in
-    /// the data list. For example, stage 5000 at index 2 gives 5002. A null entry gets
-    /// long.MaxValue, so it sorts after every real row.
+    /// Builds the key that rows are sorted and searched by: the row's position in the data list.
+    /// For example, index 2 gives 2. A null entry gets long.MaxValue, so it sorts after every
+    /// real row.
     /// </summary>
     private static long GetDispId(appEventParam.Data data, int index)
     {
-        return (data != null) ? data.GetStageId() + index : long.MaxValue;
+        return (data != null) ? index : long.MaxValue;
     }
 
 #endregion Quest Data Class.
@@ -1055,6 +1055,12 @@ public class appHomeEventScheduleView : sysViewBase
         {
             m_BtnContainer.Release();
             m_BtnContainer = null;
+        }
+
+        if (m_UI != null)
+        {
+            m_UI.Release();
+            m_UI = null;
         }
 
         base.Release();
