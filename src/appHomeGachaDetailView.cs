@@ -104,6 +104,7 @@ public class appHomeGachaDetailView : sysViewBase
 
 	protected override void StateOpen_Begin(sysStateMachine state)
 	{
+		m_BtnContainer.RootObject.SetActive(true);
 	}
 
 	protected override void StateOpen_Main(sysStateMachine state)
