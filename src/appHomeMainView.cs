@@ -335,6 +335,7 @@ public class appHomeMainView : sysViewBase
 				m_Telop.SetActive(false);
 			} else {
 				m_Telop.SetActive(true);
+				m_TelopCurrentIndex = m_TelopCurrentIndex >= m_TelopDatas.Length ? 0 : m_TelopCurrentIndex;
 				m_Telop.SetText(GetTelopMessage(m_TelopDatas[m_TelopCurrentIndex]));
 				m_Telop.SetOnTimeOver(OnTelopEnd);
 				m_Telop.SetOnScrollEnd(OnTelopEnd);
