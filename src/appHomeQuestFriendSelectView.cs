@@ -814,7 +814,7 @@ public class appHomeQuestFriendSelectView : sysViewBase {
             appNetworkElement.DataFriend friend = info.data;
             appNetworkElement.DataChara dataChara = friend.friend_user.leader_user_char;
             // The ability labels below are filled only when the param root is appCharaParam.Data.
-            appCharaParam.Data charaData = dataChara.param.root as appCharaParam.Data;
+            appCharaParam.Data charaData = GetCharaParamFromBuddy(info);
 
             if (m_DataIcon != null) {
                 m_DataIcon.SetCharaParamId(dataChara.char_id, (int)dataChara.level, true);

@@ -274,7 +274,7 @@ public class appUiHomeCharaInfo
 	{
 		// The ext values must be stored before Setup(Data, ...) runs, because that call compares
 		// them with the caps to choose the max-level badge.
-		appCharaParam.Data data = chara.param.root as appCharaParam.Data;
+		appCharaParam.Data data = (chara.param != null) ? chara.param.root as appCharaParam.Data : null;
 		if(data != null)
 		{
 			m_ExtHp = chara.realExtHp;
