@@ -3158,10 +3158,11 @@ public class appHomeQuestListView : sysViewBase
             if (m_Attrs != null && m_Attrs.Length > 0)
             {
                 this.SetAttribute(m_Attrs[0]);
+                if (m_Attribute != null) m_Attribute.gameObject.SetActive(true);
             }
             else
             {
-                this.m_Attribute.gameObject.SetActive(false);
+                if (m_Attribute != null) this.m_Attribute.gameObject.SetActive(false);
             }
 
             m_AttrIdx = 0;
