@@ -2579,10 +2579,10 @@ public class appHomeQuestMultiView : sysViewBase
 
 		if (appPhotonManager.instance == null || appPhotonManager.IsError())
 		{
-			if (m_Mode == ViewMode.GUEST)
+			if (m_Mode == ViewMode.GUEST && appPhotonManager.instance != null)
 			{
-				// This runs when the instance may be null, in which case the call throws before
-				// the error view is pushed.
+				// The room is checked only when the instance exists; otherwise the error view is
+				// pushed with the default code.
 				appPhotonErrorView.ErrorCode error = IsValidRoom(appPhotonManager.instance.GetRoomInfo(m_RoomName));
 				if (error != appPhotonErrorView.ErrorCode.NONE)
 				{
