@@ -195,6 +195,10 @@ public class appHomeScene : appScene
 			{
 				loaded = false;
 			}
+			if (!appBossParam.isLoaded)
+			{
+				loaded = false;
+			}
 			if (!appGimmickParam.isLoaded)
 			{
 				loaded = false;
