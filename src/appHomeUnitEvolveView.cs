@@ -267,9 +267,9 @@ public class appHomeUnitEvolveView : sysViewBase
 	}
 
 	/// <summary>
-	/// Pressing and holding an icon opens its status view. The base and material icons open it by
-	/// owned data (DATA), and the target form opens it by its parameter id (PARAM). If no flag or
-	/// index matches, id stays 0.
+	/// Pressing and holding an icon opens its status view. The base icon opens it by owned data
+	/// (DATA), and the target form and material icons open it by their parameter id (PARAM). If no
+	/// flag or index matches, id stays 0.
 	/// </summary>
 	private bool OnShowStatus(sysEventController.Message msg)
 	{
@@ -309,6 +309,8 @@ public class appHomeUnitEvolveView : sysViewBase
 				if (flag)
 				{
 					id = this.m_UI.GetCharMaterialId(num, num2);
+					base.viewController.ClosePush("unitStatus", new appHomeUnitStatusView("unitStatus", (int)id, appHomeUnitStatusView.ViewMode.PARAM));
+					return false;
 				}
 			}
 		}
