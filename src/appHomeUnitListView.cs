@@ -1651,6 +1651,7 @@ public class appHomeUnitListView : appUIWindowViewBase {
             if(isLock)
             {
                 long id = m_Selects[i];
+                m_Selects.Remove(id);
                 Icon[] icons = GetIconsInActive(id);
                 for(int j=0 ; icons != null && j<icons.Length ; ++j)
                 {
