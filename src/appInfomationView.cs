@@ -409,8 +409,8 @@ public class appInfomationView : sysViewBase {
                         if( tailFound != -1 ) {
 
                             formCode = processStr.Substring(0,tailFound);
-                            // Skips the end character; when a head has no end, the remainder keeps
-                            // the same head and the loop does not end.
+                            // Skips the end character; when a head has no end, the rest of the text
+                            // is dropped and the loop ends.
                             processStr =  processStr.Substring(tailFound + 1);
 
                             // ParseCode sets getAtlasName as static state, which is read on the
@@ -428,6 +428,7 @@ public class appInfomationView : sysViewBase {
                         }
                         else {
                             appDebugMenu.LogWarning("終端タグがない");
+                            processStr = string.Empty;
                         }
                     }
                     else {
@@ -470,6 +471,7 @@ public class appInfomationView : sysViewBase {
                         }
                         else {
                             appDebugMenu.LogWarning("終端タグがない");
+                            processStr = string.Empty;
                         }
                     }
                     else {
