@@ -114,7 +114,7 @@ public partial class appMAT : MonoBehaviour
 	void OnEnable()
 	{
 		// Same pattern as appGameLight: the newer instance wins and the older one is deactivated.
-		if( m_Instance != null )
+		if( m_Instance != null && m_Instance != this )
 		{
 			// 既存のインスタンスを無効化する
 			m_Instance.gameObject.SetActive( false );
