@@ -892,7 +892,7 @@ public class appNetworkElement : sysNetworkElement {
 				this.boxes = new DataDropBox[boxes.Count];
 				for( int i=0; i<this.boxes.Length; i++ ) {
 					this.boxes[i] = new DataDropBox();
-					this.boxes[i].Parse( MiniJSONUtil.GetSafeDictionary( boxes, i ) );
+					this.boxes[i].Decode( MiniJSONUtil.GetSafeDictionary( boxes, i ) );
 				}
 			}
 		}
@@ -1666,7 +1666,7 @@ public class appNetworkElement : sysNetworkElement {
 			}
 			this.type = (appAchievementParam.Condition)MiniJSONUtil.GetSafeInt( json, "type" );
 			IDictionary progress = MiniJSONUtil.GetSafeDictionary( json, "progress" );
-			if( progress == null && progress.Count == 0 )
+			if( progress == null || progress.Count == 0 )
 			{
 				throw new sysJsonException(this.GetType().ToString() + " progress is none");
 			}
