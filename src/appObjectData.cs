@@ -775,8 +775,8 @@ public class appObjectData : appParamData
 
 	public object GetSettingData(int index)
 	{
-		// m_Settings is indexed without a null check, unlike GetSettingNum.
-		if (index >= 0 && index < m_Settings.Length) {
+		// A missing settings array returns null, as GetSettingNum returns zero.
+		if (m_Settings != null && index >= 0 && index < m_Settings.Length) {
 			return m_Settings[index];
 		}
 		return null;
