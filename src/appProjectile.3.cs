@@ -894,7 +894,7 @@ public partial class appProjectile : sysMonoBehaviour
 		// val01 is the duration that maps action time onto the spline's 0 to 1 range; m_Move keeps
 		// the difference between the old and new samples.
 		m_SplineCulculator.CalcPositionSpline(out posSample, (float)m_ActionTime / (float)action.val01);
-		m_Move = PosOffset - posSample;
+		m_Move = posSample - PosOffset;
 		PosOffset = posSample;
 	}
 
@@ -1022,9 +1022,8 @@ public partial class appProjectile : sysMonoBehaviour
 		{
 			int instanceID = target.GetInstanceID();
 
-			// Linear search by Unity instance ID; a target's first hit only creates its entry with
-			// no count added, so the first hit on each object is not counted against the
-			// per-object limit.
+			// Linear search by Unity instance ID; a target's first hit creates its entry, which
+			// starts at one hit.
 			for (int i = 0; i < m_HitCntTbl.Count; i++)
 			{
 				if (m_HitCntTbl[i].key == instanceID)
@@ -1089,9 +1088,8 @@ public partial class appProjectile : sysMonoBehaviour
 		}
 		float angleCos = Vector3.Dot(ownMove.normalized, destVec.normalized);
 		// Compares the cosine of the angle between current motion and the target offset with the
-		// range converted from degrees to radians; both are unitless here, so the result depends
-		// on how homingViewRange is authored rather than on a true angle test.
-		return angleCos <= angleRange * Mathf.Deg2Rad;
+		// cosine of half the view range, so homingViewRange is the full width of the view cone.
+		return angleCos >= Mathf.Cos(angleRange * 0.5f * Mathf.Deg2Rad);
 	}
 	//---------------------------------------------------------------------
 	// アニメーションの再生
