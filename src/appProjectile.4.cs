@@ -386,7 +386,7 @@ public partial class appProjectile : sysMonoBehaviour
 						if(master == null) continue;
 
 						// 自分以外のオブジェクトから取得する.
-						if(m_OwnerElem != null && appObjectUtil.GetObject( master ) != null && m_OwnerElem.GetOwner() != appObjectUtil.GetObject( master ) ) {
+						if(m_OwnerElem == null || (appObjectUtil.GetObject( master ) != null && m_OwnerElem.GetOwner() != appObjectUtil.GetObject( master )) ) {
 							result = results[i];
 							break;
 						}
