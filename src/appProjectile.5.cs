@@ -760,7 +760,10 @@ public partial class appProjectile : sysMonoBehaviour
 
     protected virtual void EventChara_AttackTarget(appProjectileParam.Data.ActionParamData.EventParam eventParam)
     {
-        // m_OwnerElem is used here without a null check, unlike the other owner handlers.
+        // Nothing runs when the owner element is missing, as in the other owner handlers.
+        if (m_OwnerElem == null) {
+            return;
+        }
         appObject owner = m_OwnerElem.GetOwner();
         if (owner)
         {
