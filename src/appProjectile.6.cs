@@ -409,9 +409,8 @@ public partial class appProjectile : sysMonoBehaviour
 		sysEffect effect = null;
 		if (attachType == appProjectileParam.Data.EffectAttachType.REVERSEDIR) {
 			effect = appEffectFactory.Create(effName, ownTrans, isAttachPos, isAttachRot);
-			// This branch mirrors only when x is below -1.0, while ATTACH_POS_REVERSEDIR below
-			// mirrors for any negative x.
-			if(null != effect && m_Direction.x < -1.0f){
+			// This branch mirrors for any negative x, like ATTACH_POS_REVERSEDIR below.
+			if(null != effect && m_Direction.x < 0.0f){
 				effect.MulSclX(-1.0f);
 				effect.SetShaderScl(true);
 			}
