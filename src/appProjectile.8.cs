@@ -69,6 +69,11 @@ public partial class appProjectile : sysMonoBehaviour
                 m_Scale = Vector3.one;
             }
             m_Transform.localScale = new Vector3(m_Scale.x, m_Scale.y, m_Scale.z);
+            if (m_ScaleTime > 0f && m_RotTarget != null)
+            {
+                m_Transform.localScale = Vector3.one;
+                m_RotTarget.localScale = m_Scale;
+            }
         }
 
         private bool isModelSetInGame
