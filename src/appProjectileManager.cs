@@ -194,7 +194,7 @@ public class appProjectileManager : sysMonoBehaviour
 		{
 			m_CacheCam = Camera.main;
 		}
-		if(m_FollowCam == null)
+		if(m_FollowCam == null && appCameraOperator.instance != null)
 		{
 			m_FollowCam = appCameraOperator.instance.GetCamera() as appGameCameraFollow;
 		}
