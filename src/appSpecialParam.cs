@@ -236,8 +236,8 @@ public class appSpecialParam
         }
         if (m_Attacks != null)
         {
-            m_Attacks.Remove(attack.attackId);
-            m_Attacks.Add(attack.attackId, attack);
+            m_Attacks.Remove(attack.name);
+            m_Attacks.Add(attack.name, attack);
         }
     }
     /*
@@ -250,7 +250,7 @@ public class appSpecialParam
         IList attacks = MiniJSONUtil.CreateList();
         IList buffs = MiniJSONUtil.CreateList();
 
-        var e = (IDictionaryEnumerator)m_Attacks.GetEnumerator();
+        var e = (IDictionaryEnumerator)(m_Attacks ?? new Dictionary<string, Attack>()).GetEnumerator();
         while(e.MoveNext())
         {
             Attack attack = (Attack)e.Value;
@@ -332,7 +332,7 @@ public class appSpecialParam
      */
     public void BinaryEncode(ArrayUtil.Writer writer)
     {
-        Attack[] attacks = m_Attacks.Values.ToArray();
+        Attack[] attacks = m_Attacks != null ? m_Attacks.Values.ToArray() : null;
         if (attacks != null)
         {
             writer.WriteByte(attacks.Length);
