@@ -116,9 +116,9 @@ public class appStageCameraAttention : sysCameraBase
 		Vector3 dif		= m_TagPos - m_Pos;
 		Vector3 nextDir	= dif.normalized;
 		float	x		= Vector3.Dot( m_Dir, nextDir );
-		// Once the remaining direction differs from the start direction, the camera snaps to the
+		// Once the camera reaches or passes the target, the camera snaps to the
 		// target and ends.
-		if( x < 1f )
+		if( x <= 0f )
 		{
 			m_Pos	= m_TagPos;
 			m_State.RequestState( "end" );
