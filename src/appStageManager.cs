@@ -123,12 +123,17 @@ public class appStageManager : sysMonoBehaviour
 		// ステージオブジェクト
 		for (int i = 0; i < m_StageAccessorys.Count; i++)
 		{
-			// The backdrop is not in these lists, so it is not destroyed here.
+			// The backdrop is not in these lists, so it is destroyed separately below.
 			appObjectUtil.DestroyImmediate(m_StageAccessorys[i]);
 		}
 		for (int i = 0; i < m_Stages.Count; i++)
 		{
 			appObjectUtil.DestroyImmediate(m_Stages[i]);
+		}
+		if (m_StageFar != null)
+		{
+			appObjectUtil.DestroyImmediate(m_StageFar);
+			m_StageFar = null;
 		}
 
 		// 配列クリア
