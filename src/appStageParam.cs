@@ -1047,7 +1047,7 @@ public static class appStageParam
 			json.Add("difficult", (int)this.m_Difficult);
 			json.Add("kizuna", this.m_Kizuna);
 			json.Add("exp", (int)this.m_Exp);
-			json.Add("spdbaseA", this.m_SpeedClearTimeA);
+			if (this.m_IsSpeedClear) { json.Add("spdbaseA", this.m_SpeedClearTimeA); }
 			json.Add("spdbaseS", this.m_SpeedClearTimeS);
 			json.Add("nodeath", this.m_NoDeathDiff);
 
