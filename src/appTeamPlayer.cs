@@ -668,11 +668,10 @@ public class appTeamPlayer
                             listData.Add(s_member);
                         }
                     }
-                    // The leader flag is read even from invalid entries, because it sits outside
-                    // the isValid check.
-                    if (param.leader)
+                    // Only a valid leader is taken, at its position in the compacted list.
+                    if (param.isValid && param.leader)
                     {
-                        leaderIndex = i;
+                        leaderIndex = listData.Count - 1;
                     }
                 }
             }
