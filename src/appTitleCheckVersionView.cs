@@ -72,7 +72,6 @@ public class appTitleCheckVersionView : sysViewBase {
             window.SetChildActive( "Close", false );
             window.AddEvent( NGUIWindowBase.EVENT_ENTER, ( NGUIWindowBase.EventDesc desc ) => {
                 appSystemWindow.instance.Disactivate();
-                sysSceneManager.instance.current.PushScene( "title", true );
             });
         }
         return false;
