@@ -192,7 +192,10 @@ public class appTitleHandoffView : sysViewBase {
 		if(!appGooglePlayGamesUtility.Instance.IsBusy)
 		{
 			if(appGooglePlayGamesUtility.Instance.IsError)
+			{
 				OnHandoffError();
+				m_State.RequestState("main");
+			}
 			else
 				m_State.RequestState("applywait");
 		}
@@ -299,6 +302,7 @@ public class appTitleHandoffView : sysViewBase {
 				OnHandoffError();
 			else
 				OnHandoffSuccess();
+			m_State.RequestState("main");
 		}
 	}
 
