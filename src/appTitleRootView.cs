@@ -910,6 +910,7 @@ public class appTitleRootView : sysViewBase
 					m_State.proc = 10;
 					appUIUtil.CloseConnectingIcon();
 				};
+				m_State.proc = 5;
 				appNetwork.instance.RequestAdd(req);
 				appUIUtil.StartConnectingIcon();
 			}else{
