@@ -239,6 +239,10 @@ public class appTitleSetupParamView : sysViewBase
 				loaded = false;
 			}
 
+			if( !appCollectionParam.isLoaded ) {
+				loaded = false;
+			}
+
 			yield return null;
 		} while( loaded == false );
 		
