@@ -37,6 +37,10 @@ public class appToggleGroupController
 
 		// Applies the first start-active toggle found. With none, Switch receives null and does
 		// nothing.
+		if(m_StartActive != null)
+		{
+			m_StartActive.Set(false, true);
+		}
 		Switch(m_StartActive);
 	}
 
@@ -123,7 +127,8 @@ public class appToggleGroupController
 
 	public void Clear()
 	{
-		// m_StartActive is not cleared, so it survives a call to Initialize.
+		// m_StartActive is cleared too, so Initialize picks a new start toggle.
+		m_StartActive = null;
 		m_Toggles.Clear();
 	}
 
