@@ -388,6 +388,7 @@ public class appUICharaDataIcon
         appNetworkElement.DataChara chara;
         // If the unit is not found locally, luck, level and the character id keep their previous
         // values.
+        m_ParamType = ParamType.UNIT;
         if (appPlayerPrefs.TryGetCharaData(m_CharaDataId, out chara))
         {
             SetLuck(chara.luck, chara.bonus_luck, chara.extend_luck);
@@ -403,8 +404,8 @@ public class appUICharaDataIcon
             }
         }
 
-        // The mode must be assigned last. SetCharaParamId above overwrites m_ParamType with PARAM,
-        // so assigning UNIT earlier would be lost.
+        // The mode is assigned again last. SetCharaParamId above overwrites m_ParamType with PARAM,
+        // so the UNIT assigned earlier would be lost.
         m_ParamType = ParamType.UNIT;
     }
 
@@ -482,6 +483,7 @@ public class appUICharaDataIcon
         SetFriendDisp(true);
 
         appNetworkElement.DataFriend friend_data;
+        m_ParamType = ParamType.FRIEND;
         if (appPlayerPrefs.TryGetFriendData(id, out friend_data))
         {
             var charaData = friend_data.friend_user.leader_user_char;
@@ -507,6 +509,7 @@ public class appUICharaDataIcon
 
         var charaData = friend.friend_user.leader_user_char;
         m_FriendCharaDataId = charaData.id;
+        m_ParamType = ParamType.FRIEND;
         SetCharaParamId(charaData.char_id, (int)charaData.level);
 
         // Assigned after SetCharaParamId so FRIEND replaces the PARAM it set.
@@ -526,6 +529,7 @@ public class appUICharaDataIcon
         SetFriendDisp(true);
 
         appNetworkElement.DataFriend friend_data;
+        m_ParamType = ParamType.RECIEVE_FRIEND;
         if (appPlayerPrefs.TryGetReceivedFriendData(id, out friend_data))
         {
             var charaData = friend_data.friend_user.leader_user_char;
@@ -550,6 +554,7 @@ public class appUICharaDataIcon
 
         var charaData = friend.friend_user.leader_user_char;
         m_FriendCharaDataId = charaData.id;
+        m_ParamType = ParamType.RECIEVE_FRIEND;
         SetCharaParamId(charaData.char_id, (int)charaData.level);
 
         // Assigned after SetCharaParamId so RECIEVE_FRIEND replaces the PARAM it set.
@@ -569,6 +574,7 @@ public class appUICharaDataIcon
         SetFriendDisp(true);
 
         appNetworkElement.DataFriend buddy_data;
+        m_ParamType = ParamType.BUDDY;
         if (appPlayerPrefs.TryGetBuddyData(id, out buddy_data))
         {
             var charaData = buddy_data.friend_user.leader_user_char;
@@ -594,6 +600,7 @@ public class appUICharaDataIcon
 
         var charaData = buddy.data.friend_user.leader_user_char;
         m_FriendCharaDataId = charaData.id;
+        m_ParamType = ParamType.BUDDY;
         SetCharaParamId(charaData.char_id, (int)charaData.level);
 
         // Assigned after SetCharaParamId so BUDDY replaces the PARAM it set.
