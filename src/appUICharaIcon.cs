@@ -746,9 +746,10 @@ public abstract class appUICharaIcon
 		if (IsSelected)return false;
 		
 		m_IsSelected = true;
-		// Throws when the root has no "Counter" child, because m_SelectIndex is then null;
-		// Select() checks for this, but this overload does not.
-		m_SelectIndex.SetIndex(index);
+		// Skipped when the root has no "Counter" child, because m_SelectIndex is then null.
+		if(m_SelectIndex != null) {
+			m_SelectIndex.SetIndex(index);
+		}
 		
 		return true;
 	}
