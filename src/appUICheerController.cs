@@ -636,9 +636,9 @@ public class appUICheerController
 				return;
 			}
 
-			// Setting this flag stops Update from advancing the state machine. The explicit Update
-			// below applies the out state's begin step right away, and later Update calls skip it.
-			m_IsActivate	= false;
+			// Setting this flag keeps Update advancing the state machine. The explicit Update
+			// below applies the out state's begin step right away, and later Update calls run its main step.
+			m_IsActivate	= true;
 			m_State.RequestState("out");
 			m_State.Update();
 		}
