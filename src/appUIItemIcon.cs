@@ -173,10 +173,10 @@ public class appUIItemIcon
 		}
 
 		// The card is looked up by m_Id, so SetId must store the id before calling Setup. For
-		// currency icons m_Id keeps its previous value.
+		// currency icons m_Id is reset to 0.
 		if(m_Balloon!=null)
 		{
-			m_Balloon.SetItem((long)m_Id);
+			m_Balloon.SetItem(GetItemParam(m_Id) as appItemParam.BuildupData);
 		}
 
 
@@ -187,20 +187,21 @@ public class appUIItemIcon
 	readonly string	FRIEND_POINT_SPRITE_NAME= "item_friend_point";
 
 	/// <summary>
-	/// GetItemParam returns null for an id that is in none of the three tables, and then GetName
-	/// below dereferences null.
+	/// GetItemParam returns null for an id that is in none of the three tables, and then the name
+	/// label is cleared.
 	/// </summary>
 	public void SetId(int id)
 	{
 		m_Id = id;
 		appParamData paramData = GetItemParam(id);
 		Setup(GetSpriteNameFromParam(paramData));
-		appUIUtil.SetLabelText(m_NameLabel,paramData.GetName());
+		appUIUtil.SetLabelText(m_NameLabel,paramData != null ? paramData.GetName() : string.Empty);
 	}
 	public void SetItemData(appNetworkElement.DataItem item)
 	{
 		// Currency types have fixed sprites and no table entry; every other type is resolved from
 		// its id.
+		m_Id = 0;
 		switch((appCommonParam.ItemType)item.item_type)
 		{
 			case appCommonParam.ItemType.MONEY:
@@ -651,7 +652,7 @@ public class appUIItemIcon
         /// <summary>
         /// Shows only the first positive stat in the order attack, hp, speed, exp. Stats are stored
         /// in thousandths and truncated: a power of 2500 shows "+2", and a power below 1000 falls
-        /// through to the next stat. A null item leaves the previous text as it was.
+        /// through to the next stat. A null item clears the text and stars.
         /// </summary>
         public void SetItem(appItemParam.BuildupData itemData)
         {
@@ -701,6 +702,13 @@ public class appUIItemIcon
 				}
 
                 SetRarity(itemData.GetRarity());
+            }
+            else
+            {
+                SetName(string.Empty);
+                SetDesc(string.Empty);
+                SetStatus(string.Empty);
+                SetRarity(0);
             }
         }
 
