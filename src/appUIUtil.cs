@@ -292,8 +292,8 @@ public static class appUIUtil
 	/// </summary>
 	public static float CalcMainCameraZoomAdjust(float nowZoom)
 	{
-		// Scales zoom so the 720x1280 portrait reference keeps its width. Example: a 1080x2340
-		// screen gives (1280 * 2340) / (720 * 1080) ≈ 3.85, times nowZoom.
+		// Scales zoom so the 1280x720 landscape reference keeps nowZoom. Example: a 2340x1080
+		// screen gives (1280 * 1080) / (720 * 2340) ≈ 0.82, times nowZoom.
 		float newZoom = (1280.0f * Screen.height) / (720.0f * Screen.width);
 		return newZoom * nowZoom;
 	}
@@ -1248,9 +1248,10 @@ public static class appUIUtil
 
 		int maxLuck = 0;
 		float sumSpeed = 0.0f;
-		// memberCount is the valid-slot count, not the number actually summed. Skipped or missing
-		// members still divide the speed, so avgSpeed can be below the true mean.
+		// memberCount is the valid-slot count, not the number actually summed. summedCount counts
+		// the members whose speed is summed and divides the speed.
 		int memberCount = deck.GetValidMemberCount();
+		int summedCount = 0;
 		for (int i = 0; i < memberCount; ++i)
 		{
 			// With a buddy, only the first three deck slots count, and the buddy fills the fourth.
@@ -1287,6 +1288,7 @@ public static class appUIUtil
 			{
 				sumLife += (data.param.GetLife() + data.realExtHp);
 				sumSpeed += (data.param.GetMoveSpeed() + data.realExtSpd);
+				++summedCount;
 			}
 		}
 
@@ -1297,13 +1299,13 @@ public static class appUIUtil
 			{
 				sumLife += (data.param.GetLife() + data.realExtHp);
 				sumSpeed += (data.param.GetMoveSpeed() + data.realExtSpd);
-				++memberCount;
+				++summedCount;
 			}
 		}
 
-		if ((memberCount > 0) && (sumSpeed > 0.0f))
+		if ((summedCount > 0) && (sumSpeed > 0.0f))
 		{
-			avgSpeed = sumSpeed / (float)memberCount;
+			avgSpeed = sumSpeed / (float)summedCount;
 		}
 
 		return true;
@@ -1367,7 +1369,7 @@ public static class appUIUtil
 			++num;
 		}
 
-		// This overload divides by members actually counted, unlike the deck overload.
+		// This overload divides by members actually counted, like the deck overload.
 		if ((num > 0) && (avgSpeed > 0.0f))
 		{
 			avgSpeed /= num;
@@ -1748,10 +1750,10 @@ public static class appUIUtil
 		appCrownParam.RewardData ret = list[0];
 		for (int i = 1; i < list.Count; ++i)
 		{
-			// Uses <= where the ability variant uses <, so a reward is reached only when crownNum
-			// exceeds its requirement. Example: requirements 0 and 100 with crownNum 100 give the
-			// first reward.
-			if (crownNum <= list[i].GetRequireCrownCnt())
+			// Uses < like the ability variant, so a reward is reached once crownNum meets its
+			// requirement. Example: requirements 0 and 100 with crownNum 100 give the
+			// second reward.
+			if (crownNum < list[i].GetRequireCrownCnt())
 			{
 				return ret;
 			}
