@@ -633,7 +633,7 @@ public static class appUiEventMessageParse
     static public string ParseCode(string target, out FORMAT_CODE code)
     {
         code = FORMAT_CODE.NONE;
-        // Codes are matched with IndexOf on the first three characters, in table order. That is
+        // Codes are matched against the start of the first three characters, in table order. That is
         // why the two-letter codes come before the one-letter codes they contain (LC before C,
         // IC/IT before I, ST before S, xb before b, nu before u). Reordering the table changes
         // which code matches.
@@ -642,7 +642,7 @@ public static class appUiEventMessageParse
         // enum.
         for (int i = 0; i < 11; i++)
         {
-            if (checkText.IndexOf(FORMAT_CODES_CHAR[i]) != -1)
+            if (checkText.StartsWith(FORMAT_CODES_CHAR[i], System.StringComparison.Ordinal))
             {
                 code = (FORMAT_CODE)i;
                 // This assumes the code sits at the start of the text; only its length is removed.
