@@ -322,6 +322,8 @@ public class appUiHomeCharaInfo
 
 		m_Data = paramData;
 		m_Luck = luck;
+		m_BonusLuck = bonus;
+		m_ExtLuck = ext;
 
 		if(paramData != null)
 		{
@@ -355,9 +357,9 @@ public class appUiHomeCharaInfo
 			lvmax = paramData.GetLvMax();
 
 			//ExtendValue
-			float extHP   = Mathf.Floor(charaParam.GetExtLifeMax() * 0.001f);
-			float extAtk  = Mathf.Floor(charaParam.GetExtAtkMax() * 0.001f);
-			float extSpd  = Mathf.Floor(charaParam.GetExtSpdMax() * 0.001f);
+			float extHP   = charaParam != null ? Mathf.Floor(charaParam.GetExtLifeMax() * 0.001f) : 0.0f;
+			float extAtk  = charaParam != null ? Mathf.Floor(charaParam.GetExtAtkMax() * 0.001f) : 0.0f;
+			float extSpd  = charaParam != null ? Mathf.Floor(charaParam.GetExtSpdMax() * 0.001f) : 0.0f;
 			
 			// Start true and AND in each stat, so the flag stays true only when HP, attack and
 			// speed have each reached their cap and each cap is at least 1.
@@ -498,9 +500,12 @@ public class appUiHomeCharaInfo
 				m_LoadRequest = null;
 			}
 
-			appObjectData.AssetBase asset = paramData.GetAsset();
-			m_AssetName = asset.GetFileName();
-			m_LoadRequest = appAsset.loader.Load(false, "prefabs/chara/" + m_AssetName);
+			if(paramData != null && paramData.GetAsset() != null)
+			{
+				appObjectData.AssetBase asset = paramData.GetAsset();
+				m_AssetName = asset.GetFileName();
+				m_LoadRequest = appAsset.loader.Load(false, "prefabs/chara/" + m_AssetName);
+			}
 
 			// Start tells UpdateLoad2D() to poll the request. It moves to Loaded after one
 			// attempt, even if the texture was not found.
