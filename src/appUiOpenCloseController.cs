@@ -124,6 +124,22 @@ public class appUiOpenCloseController
 
 	public void Open(int tweenGroupId)
 	{
+		// 閉じている途中なら閉じトゥイーンを止めておく
+		if (m_State == STATE.CLOSING && TweenList != null && m_ClosedGroupId != -1)
+		{
+			NGUITweenList.Group closeGroup = TweenList.GetGroup(m_ClosedGroupId);
+			if (closeGroup != null && closeGroup.tweens != null)
+			{
+				for (int i = 0, max = closeGroup.tweens.Length; i < max; i++)
+				{
+					if (closeGroup.tweens[i] != null)
+					{
+						closeGroup.tweens[i].enabled = false;
+					}
+				}
+			}
+		}
+
 		m_State = STATE.OPENING;
 
 		// トゥイーンを行う開くパラメーターのグループIDを指定する場合
@@ -177,6 +193,7 @@ public class appUiOpenCloseController
 		}
 	}
 	int m_OpenedGroupId = -1;
+	int m_ClosedGroupId = -1;
 
 	protected void OnOpened()
 	{
@@ -263,6 +280,8 @@ public class appUiOpenCloseController
 					});
 				}
 				group.Play(true);
+
+				m_ClosedGroupId = tweenGroupId;
 			}
 			// トリガーテーブルが割り当ててないときは
 			else
