@@ -281,7 +281,7 @@ public class appUiTelop : MonoBehaviour
 		m_State.AddState("close", StateClose_Begin, StateClose_Main, null);
 
 		// 初期ステートの開始.
-		m_State.Reset("openedWait");
+		m_State.Reset("open");
 	}
 
 	/// <summary>
