@@ -774,13 +774,14 @@ public class sysAssetDownloader {
 
 	/// <summary>
 	/// A pending request with the same name that is not cancelled is returned instead of a new one.
-	/// The callback passed in is then never attached.
+	/// The callback passed in is then attached to that pending request.
 	/// </summary>
 	public RequestInfo DownLoad(string name, string ext, int os, long version, string url, long size, bool api, sysAsset.Callback callback) {
 		for (int i = 0 ; i < this.m_DownloadRequests.Count ; ++i) {
 			RequestInfo	dlreq = this.m_DownloadRequests[i];
 			if (dlreq.isCancel) continue;
 			if (dlreq.name != name) continue;
+			dlreq.callback += callback;
 			return dlreq;
 		}
 
@@ -807,6 +808,7 @@ public class sysAssetDownloader {
 			RequestInfo	dlreq = this.m_DownloadRequests[i];
 			if (dlreq.isCancel) continue;
 			if (dlreq.name != dlfile.name) continue;
+			dlreq.callback += callback;
 			return dlreq;
 		}
 
