@@ -1111,6 +1111,7 @@ public class sysAssetLoader
 		if( ext == ".txt" )
 		{ // テキストファイル
 			req.info = AddLoadedInfo(req, path, byteArray);
+			req.phase = sysAsset.Phase.END;
 		}
 		else
 		if( ext == ".png" )
@@ -1119,6 +1120,7 @@ public class sysAssetLoader
 			texture.LoadImage(byteArray);
 
 			req.info = AddLoadedInfo(req, path, texture);
+			req.phase = sysAsset.Phase.END;
 		}
 		else
 		if( string.IsNullOrEmpty(ext) == true )
