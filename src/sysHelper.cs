@@ -598,13 +598,12 @@ public static class sysHelper
     }
 
     /// <summary>
-    /// Subtracts in the order left minus x, so this is not the inverse of GUIScreenToScreen; the
-    /// result has the opposite sign.
+    /// Removes the centring margin, so this is the inverse of GUIScreenToScreen.
     /// </summary>
     public static Vector2 ScreenToGUIScreen(float x, float y) {
         float left	= (m_GUIScreen.x - m_GUIScreenFix.x)*0.5f;
         float top	= (m_GUIScreen.y - m_GUIScreenFix.y)*0.5f;
-        return new Vector2(left - x, top - y);
+        return new Vector2(x - left, y - top);
     }
 
     /// <summary>
