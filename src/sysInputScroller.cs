@@ -142,9 +142,9 @@ public class sysInputScroller
 					{
 						m_PinchZoom = m_PinchStartZoom + ( sl - m_PinchLength ) * m_ZoomRatio * 0.0025f;
 					}
-					// The zoom only follows once the pinch target is more than 5 away, then moves
-					// a tenth of the gap per frame.
-					if( Mathf.Abs( m_PinchZoom - m_Zoom ) > 5.0f )
+					// The zoom follows the pinch target whenever it differs, moving a tenth of
+					// the gap per frame.
+					if( !Mathf.Approximately( m_PinchZoom, m_Zoom ) )
 					{
 						m_Time = 0.0f;
 						
