@@ -77,5 +77,18 @@ namespace Game.Tests
 			Assert.Equal(luckMax, appRarityParam.GetLuckMax(rare));
 			Assert.Equal(totalMax, appRarityParam.GetTotalLuckMax(rare));
 		}
+
+		// the crown popup's unit reward: the reward whose required crown count is met, also when met exactly
+		[Fact]
+		public void CrownRewardOfUnitAtItsRequirement()
+		{
+			const string unit = "{\"item_type\":6,\"item_id\":11102101,\"cnt\":1}";
+			Assert.Null(appCrownParam.Decode(MiniJSONUtil.CreateDictionary("{\"crown_achievements\":[{\"id\":1}],"
+				+ "\"crown_rewards\":[{\"id\":1,\"require_crown_cnt\":0,\"items\":[" + unit + "]},{\"id\":2,\"require_crown_cnt\":100,\"items\":[" + unit + "]}],"
+				+ "\"crown_abilities\":[{\"id\":1,\"ability_type\":1}]}")));
+			var item = new appNetworkElement.DataItem { item_type = 6, item_id = 11102101, cnt = 1 };
+			Assert.Equal(0, appUIUtil.GetCrownRewardFromItem(item, 99).GetRequireCrownCnt());
+			Assert.Equal(100, appUIUtil.GetCrownRewardFromItem(item, 100).GetRequireCrownCnt());
+		}
 	}
 }
