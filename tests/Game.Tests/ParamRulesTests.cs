@@ -66,6 +66,15 @@ namespace Game.Tests
 			Assert.Equal(atk, param.GetAtkGimmick());
 		}
 
+		// a gimmick level above its last launcher's level (within the gimmick's levels) takes that last launcher
+		[Fact]
+		public void GimmickLauncherAboveItsLastLevel()
+		{
+			Assert.Null(appGimmickParam.DecodeParam(MiniJSONUtil.CreateList("[{\"id\":42000102,\"base\":{\"gm_type\":2},"
+				+ "\"levels\":[{\"lv\":1},{\"lv\":10}],\"launch\":{\"1\":{\"atk\":\"a\"},\"5\":{\"atk\":\"b\"}}}]")));
+			Assert.Equal("b", appGimmickParam.GetData(42000102).GetLauncher(7).GetAtkId());
+		}
+
 		// rows are keyed by "rare"; the total luck limit is base + bonus + extension, 0 for an unknown rarity
 		[Theory]
 		[InlineData(3, 30, 45)]
