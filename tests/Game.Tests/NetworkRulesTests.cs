@@ -102,6 +102,18 @@ namespace Game.Tests
 			if( parsed ) Assert.Equal(120, res.experience);
 		}
 
+		// a drop kept for a resume (Encode, then Decode) comes back with its boxes' appeared flags, so no box is given twice
+		[Fact]
+		public void ResumedDropKeepsAppearedBoxes()
+		{
+			var drop = new appNetworkElement.DataDrop();
+			drop.Parse(MiniJSONUtil.CreateDictionary("{\"block_id\":1,\"guid\":\"e1\",\"boxes\":[{\"type\":1,\"item\":{\"item_type\":2,\"cnt\":50}}]}"));
+			drop.boxes[0].appeared = true;
+			var resumed = new appNetworkElement.DataDrop();
+			resumed.Decode(MiniJSONUtil.CreateDictionary(MiniJSONUtil.Encode(drop.Encode())));
+			Assert.True(resumed.boxes[0].appeared);
+		}
+
 		// a body that is not JSON, or lacks a nested object the element parses, is UNKNOWN_RESPONSE
 		[Theory]
 		[InlineData("<html>502</html>")]
