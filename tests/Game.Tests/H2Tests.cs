@@ -444,6 +444,18 @@ namespace Game.Tests
 			}
 		}
 
+		// A notice whose text opens a banner tag and never closes it: the news still opens and leads home.
+		[Fact]
+		public void J18_NewsWithAnUnclosedBannerTag()
+		{
+			string data = DataWith("information.json", info => info["event_messages"][0]["message"] = "See the [xb banner below.");
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				string log = Run(server);
+				Seen(log, "終端タグがない", "homeMain (appHomeMainView) main");
+			}
+		}
+
 		[Fact]
 		public void J19_OtherMenu()
 		{
