@@ -2412,7 +2412,7 @@ public class appGachaTopView : sysViewBase
                 return false;
             }
 
-            if (m_BannerList == null && m_BannerList.Count <= 1)
+            if (m_BannerList == null || m_BannerList.Count <= 1)
             {
                 return false;
             }
