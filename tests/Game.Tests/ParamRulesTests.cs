@@ -48,6 +48,21 @@ namespace Game.Tests
 			Assert.Equal(200, appExpParam.GetExp(1, 3).GetExp());
 		}
 
+		// a damage's binary form keeps the receiver's hit stop at its default -1 (take the attacker's), not 255
+		[Fact]
+		public void DamageBinaryRoundTripKeepsReceiverHitStop()
+		{
+			ArrayUtil.Writer writer = new ArrayUtil.Writer();
+			writer.Begin("damage", 64);
+			new appAttackParam.Damage(null).BinaryEncode(writer);
+			ArrayUtil.Reader reader = new ArrayUtil.Reader();
+			Assert.True(reader.Begin("damage", writer.End()));
+			appAttackParam.Damage damage = new appAttackParam.Damage(null);
+			damage.BinaryDecode(reader);
+			Assert.Equal(-1, damage.hitStopEn);
+			Assert.Equal(4, damage.hitStop);
+		}
+
 		// a unit's stats between two listed levels are interpolated and floored; outside they are clamped
 		[Theory]
 		[InlineData(0, 100, 1000)]
