@@ -247,14 +247,14 @@ public static class appBombEffectParam
 			if (jBuf != null && jBuf.count > 0)
 			{
 				m_Conditions = new List<appConditionProcessor.ParamInfo[]>();
-				foreach (KeyValuePair<string, sysJson> dfdf in jBuf.dict)
+				foreach (KeyValuePair<string, sysJson> pair in jBuf.dict)
 				{
 					appConditionProcessor.ParamInfo[] buf = null;
-					if (dfdf.Value.count > 0)
+					if (pair.Value.count > 0)
 					{
-						buf = new appConditionProcessor.ParamInfo[dfdf.Value.count];
+						buf = new appConditionProcessor.ParamInfo[pair.Value.count];
 						int j = 0;
-						foreach (KeyValuePair<string, sysJson> jBuf2 in dfdf.Value.dict)
+						foreach (KeyValuePair<string, sysJson> jBuf2 in pair.Value.dict)
 						{
 							buf[j] = new appConditionProcessor.ParamInfo(jBuf2.Value);
 							j++;

@@ -359,14 +359,14 @@ public class appGameMultiView : appGameMainView
 				// The master state set by the host takes priority over the local win or lose
 				// decision. Only the master client runs the base check, so guests follow the
 				// host's result.
-				appTeamManager.MasterState btate = appPhotonUtil.GetState( room );
+				appTeamManager.MasterState masterState = appPhotonUtil.GetState( room );
 				/* コンティニュー */
-				if ( btate == appTeamManager.MasterState.CONTINUE ) {
+				if ( masterState == appTeamManager.MasterState.CONTINUE ) {
 					state.RequestState( "continue" );
 					return true;
 				}
 				/* リタイア処理 */
-				if ( btate == appTeamManager.MasterState.RETIRE ) {
+				if ( masterState == appTeamManager.MasterState.RETIRE ) {
 					// A RETIRE from the host ends the session for this client; only non-host
 					// players are sent back home.
 					m_Connected = false;
@@ -388,12 +388,12 @@ public class appGameMultiView : appGameMainView
 					return true;
 				}
 				/* GAME OVER */
-				if ( btate == appTeamManager.MasterState.GAME_OVER ) {
+				if ( masterState == appTeamManager.MasterState.GAME_OVER ) {
 					state.RequestState( "gameover" );
 					return true;
 				}
 				/* GAME CLEAR */
-				if ( btate == appTeamManager.MasterState.GAME_CLEAR ) {
+				if ( masterState == appTeamManager.MasterState.GAME_CLEAR ) {
 					state.RequestState( "gameclear" );
 					return true;
 				}
@@ -642,21 +642,21 @@ public class appGameMultiView : appGameMainView
 					// decision still takes effect even if the local player state has not changed.
 					Room room = appPhotonManager.instance.GetRoom();
 					if ( room != null ) {
-						appTeamManager.MasterState btate = appPhotonUtil.GetState( room );
+						appTeamManager.MasterState masterState = appPhotonUtil.GetState( room );
 						/* コンティニュー */
-						if ( btate == appTeamManager.MasterState.CONTINUE ) {
+						if ( masterState == appTeamManager.MasterState.CONTINUE ) {
 							state.RequestState( "continue" );
 							return;
 						}
 						/* ゲームオーバー */
-						if ( btate == appTeamManager.MasterState.GAME_OVER ||
-							 btate == appTeamManager.MasterState.RETIRE
+						if ( masterState == appTeamManager.MasterState.GAME_OVER ||
+							 masterState == appTeamManager.MasterState.RETIRE
 							) {
 							state.RequestState( "gameover" );
 							return;
 						}
 						/* GAME CLEAR */
-						if ( btate == appTeamManager.MasterState.GAME_CLEAR ) {
+						if ( masterState == appTeamManager.MasterState.GAME_CLEAR ) {
 							state.RequestState( "gameclear" );
 							return;
 						}

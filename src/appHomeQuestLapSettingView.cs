@@ -1322,20 +1322,20 @@ public class appHomeQuestLapSettingView : appUIWindowViewBase
 		appSoundManager.instance.PlaySE( "btnNext" );
 
 		// セットアップ.（クエスト名、マップ名）
+		string stageName = string.Empty;
 		string questName = string.Empty;
-		string mapName = string.Empty;
 
 		appStageParam.Data stageParam = appStageParam.GetDataFromQuestId( appHomeParams.Instance.QuestId );
 		if( stageParam != null )
 		{
-			// Despite the variable names, the stage name goes into questName and the quest name
-			// goes into mapName, which then fill the loading screen's labels of those names.
-			questName = stageParam.GetName();
+			// The stage name fills the loading screen's "questName" label and the quest name its
+			// "mapName" label.
+			stageName = stageParam.GetName();
 		}
 		appStageParam.QuestData questParam = appStageParam.GetQuestData( appHomeParams.Instance.QuestId );
 		if( questParam != null )
 		{
-			mapName = questParam.GetName();
+			questName = questParam.GetName();
 		}
 
 		NGUIWindowBase windowBase = NGUILoading.Create( "quest_start", true );
@@ -1345,12 +1345,12 @@ public class appHomeQuestLapSettingView : appUIWindowViewBase
 			label = windowBase.valueList.GetFieldUILabel( "questName" );
 			if( label != null )
 			{
-				label.text = questName;
+				label.text = stageName;
 			}
 			label = windowBase.valueList.GetFieldUILabel( "mapName" );
 			if( label != null )
 			{
-				label.text = mapName;
+				label.text = questName;
 			}
 		}
 

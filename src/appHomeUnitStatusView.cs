@@ -1084,7 +1084,7 @@ public class appHomeUnitStatusView : sysViewBase
                         m_LeaderAbilities[i].nextSet.root = GameObjectUtil.FindChildAll(lockObj, "LuckAbilityNext", true);
                         m_LeaderAbilities[i].nextSet.desc = GameObjectUtil.FindChildComponentAll<UILabel>(lockObj, "LuckAbilityNextLabel", true);
 
-                        m_LeaderAbilities[i].crover = GameObjectUtil.FindChildComponentAll<UISprite>(lockObj, "LuckSprite", true);
+                        m_LeaderAbilities[i].luckSprite = GameObjectUtil.FindChildComponentAll<UISprite>(lockObj, "LuckSprite", true);
                         m_LeaderAbilities[i].lockIcon = GameObjectUtil.FindChildAll(lockObj, "Btn_LuckAbilityLock" + (i + 1).ToString("00"), true);
                     }
                 }
@@ -1445,8 +1445,8 @@ public class appHomeUnitStatusView : sysViewBase
                         labelSet.nextSet.root.SetActive(string.IsNullOrEmpty(leaderActionSetting[i].nextDesc)==false);
                     if( labelSet.lockIcon != null )
                         labelSet.lockIcon.SetActive(leaderActionSetting[i].isLock);
-                    if( labelSet.crover != null )
-                        labelSet.crover.color = leaderActionSetting[i].isLock ? Color.gray : Color.white;
+                    if( labelSet.luckSprite != null )
+                        labelSet.luckSprite.color = leaderActionSetting[i].isLock ? Color.gray : Color.white;
                     
                 }
                 else if( labelSet.baseSet.root != null )
@@ -1749,7 +1749,7 @@ public class appHomeUnitStatusView : sysViewBase
         {
             public LabelSet baseSet;
             public LabelSet nextSet;
-            public UISprite crover;
+            public UISprite luckSprite;
             public GameObject lockIcon;
             public string descCach;
 

@@ -80,10 +80,10 @@ public class appGambitCondition_Object : appGambitCondition
 			}
 			else
 			{
-				appGimmick giim = target.GetOwner() as appGimmick;
-				if (giim)
+				appGimmick gimmick = target.GetOwner() as appGimmick;
+				if (gimmick)
 				{
-					neutral = (giim.action != null && giim.action.current != null && giim.action.current.type == (int)appChara.Action.Type.NEUTRAL);
+					neutral = (gimmick.action != null && gimmick.action.current != null && gimmick.action.current.type == (int)appChara.Action.Type.NEUTRAL);
 				}
 
 			}

@@ -31,17 +31,17 @@ namespace appUICommonClass
 				
 				if (labelCurrent != null)
 				{
-					UITweener[] Twrens = labelCurrent.GetComponents<UITweener>();
+					UITweener[] tweens = labelCurrent.GetComponents<UITweener>();
 					
-					for (int i = 0; i < Twrens.Length; ++i)
+					for (int i = 0; i < tweens.Length; ++i)
 					{
-						if( Twrens[i].tweenGroup == OVER_TWEEN_START_GROUP )
+						if( tweens[i].tweenGroup == OVER_TWEEN_START_GROUP )
 						{
-							m_OverTweenStart = Twrens[i];
+							m_OverTweenStart = tweens[i];
 						}
-						else if( Twrens[i].tweenGroup == OVER_TWEEN_END_GROUP )
+						else if( tweens[i].tweenGroup == OVER_TWEEN_END_GROUP )
 						{
-							m_OverTweenEnd = Twrens[i];
+							m_OverTweenEnd = tweens[i];
 						}
 					}
 				}
