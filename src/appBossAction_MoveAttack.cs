@@ -362,33 +362,33 @@ public class appBossAction_MoveAttack : appBossAction_Attack
 			{
 				// With two or three teams the cancel threshold is scaled by the matching rate; any
 				// other team count keeps a rate of 1.
-				int num = 1;
+				int teamNum = 1;
 				if (appTeamManager.instance != null && appTeamManager.instance.GetTeamNum() > 1)
 				{
-					num = appTeamManager.instance.GetTeamNum();
+					teamNum = appTeamManager.instance.GetTeamNum();
 				}
 				if (moveAttackParam.loopParam != null)
 				{
 					this.m_StartLoopTime = moveAttackParam.loopParam.startLoopTime;
 					this.m_ReadyLoopTime = moveAttackParam.loopParam.readyLoopTime;
 					this.m_FinishLoopTime = moveAttackParam.loopParam.finishLoopTime;
-					float num2 = 1f;
-					switch (num)
+					float cancelRate = 1f;
+					switch (teamNum)
 					{
 					case 2:
-						num2 = moveAttackParam.cancelDamageRateTwo;
+						cancelRate = moveAttackParam.cancelDamageRateTwo;
 						break;
 					case 3:
-						num2 = moveAttackParam.cancelDamageRateThree;
+						cancelRate = moveAttackParam.cancelDamageRateThree;
 						break;
 					}
-					float num3 = moveAttackParam.cancelDamageAmount;
+					float cancelAmount = moveAttackParam.cancelDamageAmount;
 					if (moveAttackParam.cancelDamageValueIsRate)
 					{
 						float lifeMax = this.boss.elementBase.GetLifeMax();
-						num3 = lifeMax * num3;
+						cancelAmount = lifeMax * cancelAmount;
 					}
-					this.m_CancelDamageAmount = num3 * num2;
+					this.m_CancelDamageAmount = cancelAmount * cancelRate;
 					if (0f < this.m_CancelDamageAmount)
 					{
 						this.m_CancelDamageAnimation = moveAttackParam.cancelDamageAnimation;

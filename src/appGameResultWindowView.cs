@@ -228,49 +228,49 @@ public partial class appGameResultWindowView : appUIWindowViewBase
             initParams.isContinue = (appCommon.instance.battleInfo.continueNum > 0);
         }
         System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.EvolutionItem> list = new System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.EvolutionItem>();
-        System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.Reward> list2 = new System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.Reward>();
+        System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.Reward> rewards = new System.Collections.Generic.List<appGameResultWindowView.UIGameResultWindow.InitParams.Reward>();
         // The normal, no-continue and speed-clear rewards are kept separately because InitParams
         // also exposes each one as its own field besides the combined list.
         appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward = null;
-        appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward2 = null;
-        appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward3 = null;
-        appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward4 = null;
+        appGameResultWindowView.UIGameResultWindow.InitParams.Reward noContinueReward = null;
+        appGameResultWindowView.UIGameResultWindow.InitParams.Reward speedClearReward = null;
+        appGameResultWindowView.UIGameResultWindow.InitParams.Reward hostReward = null;
         if (this.IsValidItem(dataGotBonus.normal))
         {
             reward = this.ConvReward(dataGotBonus.normal);
             if (reward != null)
             {
                 reward.dropType = appGameResultWindowView.DropType.NORMAL_CLEAR;
-                list2.Add(reward);
+                rewards.Add(reward);
             }
         }
         // Bonuses are added in this order: normal, speed clear, no continue, host. The rewards
         // array keeps that order, and the screen lists them the same way.
         if (this.IsValidItem(dataGotBonus.speed_clear))
         {
-            reward3 = this.ConvReward(dataGotBonus.speed_clear);
-            if (reward3 != null)
+            speedClearReward = this.ConvReward(dataGotBonus.speed_clear);
+            if (speedClearReward != null)
             {
-                reward3.dropType = appGameResultWindowView.DropType.SPEED_CLEAR;
-                list2.Add(reward3);
+                speedClearReward.dropType = appGameResultWindowView.DropType.SPEED_CLEAR;
+                rewards.Add(speedClearReward);
             }
         }
         if (this.IsValidItem(dataGotBonus.no_continue))
         {
-            reward2 = this.ConvReward(dataGotBonus.no_continue);
-            if (reward2 != null)
+            noContinueReward = this.ConvReward(dataGotBonus.no_continue);
+            if (noContinueReward != null)
             {
-                reward2.dropType = appGameResultWindowView.DropType.NO_CONTINUE;
-                list2.Add(reward2);
+                noContinueReward.dropType = appGameResultWindowView.DropType.NO_CONTINUE;
+                rewards.Add(noContinueReward);
             }
         }
         if (this.IsValidItem(dataGotBonus.host))
         {
-            reward4 = this.ConvReward(dataGotBonus.host);
-            if (reward4 != null)
+            hostReward = this.ConvReward(dataGotBonus.host);
+            if (hostReward != null)
             {
-                reward4.dropType = appGameResultWindowView.DropType.HOST;
-                list2.Add(reward4);
+                hostReward.dropType = appGameResultWindowView.DropType.HOST;
+                rewards.Add(hostReward);
             }
         }
         if (dataGotBonus.luck_crystal != null)
@@ -283,40 +283,40 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                 array = dataLuckBonus.items;
                 for (int j = 0; array != null && j < array.Length; j++)
                 {
-                    appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward5 = this.ConvReward(array[j]);
-                    if (reward5 != null)
+                    appGameResultWindowView.UIGameResultWindow.InitParams.Reward luckReward = this.ConvReward(array[j]);
+                    if (luckReward != null)
                     {
-                        reward5.dropType = appGameResultWindowView.DropType.LUCK_BONUS;
+                        luckReward.dropType = appGameResultWindowView.DropType.LUCK_BONUS;
                         // For a luck bonus, value is the 1-based position of the receiving player
                         // in the starting list. For example, the third player gives 3. A user not
                         // in the list gives -1 + 1 = 0.
-                        reward5.value = this.m_StaringPlayers.FindIndex((appTeamPlayer o) => o.GetUserId() == dataLuckBonus.user_id) + 1;
-                        list2.Add(reward5);
+                        luckReward.value = this.m_StaringPlayers.FindIndex((appTeamPlayer o) => o.GetUserId() == dataLuckBonus.user_id) + 1;
+                        rewards.Add(luckReward);
                     }
                 }
             }
         }
-        appNetworkElement.DataItem[] array2 = dataGotBonus.contribute;
-        for (int k = 0; array2 != null && k < array2.Length; k++)
+        appNetworkElement.DataItem[] bonusItems = dataGotBonus.contribute;
+        for (int k = 0; bonusItems != null && k < bonusItems.Length; k++)
         {
-            appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward6 = this.ConvReward(array2[k]);
-            if (reward6 != null)
+            appGameResultWindowView.UIGameResultWindow.InitParams.Reward contributeReward = this.ConvReward(bonusItems[k]);
+            if (contributeReward != null)
             {
-                reward6.dropType = appGameResultWindowView.DropType.CONTRIBUTE;
+                contributeReward.dropType = appGameResultWindowView.DropType.CONTRIBUTE;
                 // Every contribute reward carries the local player's contribution rank, which is 1
                 // when SetupContribute was not run.
-                reward6.value = this.m_OwnRank;
-                list2.Add(reward6);
+                contributeReward.value = this.m_OwnRank;
+                rewards.Add(contributeReward);
             }
         }
-        array2 = dataGotBonus.crystal;
-        for (int l = 0; array2 != null && l < array2.Length; l++)
+        bonusItems = dataGotBonus.crystal;
+        for (int l = 0; bonusItems != null && l < bonusItems.Length; l++)
         {
-            appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward7 = this.ConvReward(array2[l]);
-            if (reward7 != null)
+            appGameResultWindowView.UIGameResultWindow.InitParams.Reward crystalReward = this.ConvReward(bonusItems[l]);
+            if (crystalReward != null)
             {
-                reward7.dropType = appGameResultWindowView.DropType.OTHER;
-                list2.Add(reward7);
+                crystalReward.dropType = appGameResultWindowView.DropType.OTHER;
+                rewards.Add(crystalReward);
             }
         }
 
@@ -332,10 +332,10 @@ public partial class appGameResultWindowView : appUIWindowViewBase
             m_StageCompletes.AddRange(dataGotBonus.stage_complete);
         }
 
-        array2 = dataGotBonus.drop;
-        for (int m = 0; array2 != null && m < array2.Length; m++)
+        bonusItems = dataGotBonus.drop;
+        for (int m = 0; bonusItems != null && m < bonusItems.Length; m++)
         {
-            appNetworkElement.DataItem dataItem = array2[m];
+            appNetworkElement.DataItem dataItem = bonusItems[m];
             if (!this.IsValidItem(dataItem))
             {
                 continue;
@@ -347,7 +347,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
             }
             // The conversion runs before the switch, but only the default branch uses its result.
             // Evolution items go into their own list instead.
-            appGameResultWindowView.UIGameResultWindow.InitParams.Reward reward8 = this.ConvReward(dataItem);
+            appGameResultWindowView.UIGameResultWindow.InitParams.Reward dropReward = this.ConvReward(dataItem);
             switch (dataItem.item_type)
             {
                 case 6:
@@ -372,15 +372,15 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                 {
                     // An item type the conversion does not handle still yields a Reward, with
                     // rarity and reward type left at their defaults.
-                    list2.Add(reward8);
+                    rewards.Add(dropReward);
                     break;
                 }
             }
         }
         initParams.normal = reward;
-        initParams.noContinue = reward2;
-        initParams.speedClear = reward3;
-        initParams.rewards = list2.ToArray();
+        initParams.noContinue = noContinueReward;
+        initParams.speedClear = speedClearReward;
+        initParams.rewards = rewards.ToArray();
         initParams.evolutions = list.ToArray();
         initParams.clearTime = appPlayerPrefs.clearTime;
         initParams.shineResult = appPlayerPrefs.shineResult;
@@ -402,7 +402,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
         }
 		// A character obtained for the first time switches to the home-style background. A single
 		// match is enough, so the loop stops there.
-		foreach (appGameResultWindowView.UIGameResultWindow.InitParams.Reward current in list2)
+		foreach (appGameResultWindowView.UIGameResultWindow.InitParams.Reward current in rewards)
 		{
 			if (current.rewardType == appGameResultWindowView.UIGameResultWindow.RewardType.CHARA && appPlayerPrefs.IsFirstGet(current.id))
 			{
@@ -462,26 +462,26 @@ public partial class appGameResultWindowView : appUIWindowViewBase
         this.m_UI.RankupWindow.SetRankValue(appPlayerPrefs.prePlayerRank, appPlayerPrefs.playerData.rank);
         // With no recorded previous rank, the current rank is used, so the before and after values
         // match and no change is shown. Ranks of zero or below are clamped to 1 before the lookup.
-        int num2 = (appPlayerPrefs.prePlayerRank > 0) ? appPlayerPrefs.prePlayerRank : appPlayerPrefs.playerData.rank;
-        int num3 = appPlayerPrefs.playerData.rank;
-        if (num2 <= 0)
+        int preRank = (appPlayerPrefs.prePlayerRank > 0) ? appPlayerPrefs.prePlayerRank : appPlayerPrefs.playerData.rank;
+        int rank = appPlayerPrefs.playerData.rank;
+        if (preRank <= 0)
         {
-            num2 = 1;
+            preRank = 1;
         }
-        if (num3 <= 0)
+        if (rank <= 0)
         {
-            num3 = 1;
+            rank = 1;
         }
-        appPlayerParam.Rank rank = appPlayerParam.GetRank(num2);
-        appPlayerParam.Rank rank2 = appPlayerParam.GetRank(num3);
+        appPlayerParam.Rank preRankData = appPlayerParam.GetRank(preRank);
+        appPlayerParam.Rank rankData = appPlayerParam.GetRank(rank);
         // If rank data is missing, stamina falls back to the current maximum and the friend limit
         // falls back to 0.
-        int num4 = (rank != null) ? rank.GetStmn() : appPlayerPrefs.GetStaminaMax();
-        int num5 = (rank2 != null) ? rank2.GetStmn() : appPlayerPrefs.GetStaminaMax();
-        int num6 = (rank != null) ? rank.GetFriend() : 0;
-        int num7 = (rank2 != null) ? rank2.GetFriend() : 0;
-        this.m_UI.RankupWindow.SetStaminaValue(num4, num5);
-        this.m_UI.RankupWindow.SetFriendValue(num6, num7);
+        int preStamina = (preRankData != null) ? preRankData.GetStmn() : appPlayerPrefs.GetStaminaMax();
+        int stamina = (rankData != null) ? rankData.GetStmn() : appPlayerPrefs.GetStaminaMax();
+        int preFriendMax = (preRankData != null) ? preRankData.GetFriend() : 0;
+        int friendMax = (rankData != null) ? rankData.GetFriend() : 0;
+        this.m_UI.RankupWindow.SetStaminaValue(preStamina, stamina);
+        this.m_UI.RankupWindow.SetFriendValue(preFriendMax, friendMax);
         this.SetupFriendWindow(playerList);
         this.m_LastAttacker = appCommon.instance.battleInfo.GetLastAttacker();
         if (questData != null)
@@ -520,9 +520,9 @@ public partial class appGameResultWindowView : appUIWindowViewBase
             return;
         }
         System.Collections.Generic.List<appTeamPlayer> list = new System.Collections.Generic.List<appTeamPlayer>();
-        bool flag2 = appCommon.instance.valueList.GetFieldBool("multi");
+        bool isMulti = appCommon.instance.valueList.GetFieldBool("multi");
         appGameParam.BattleInfo battleInfo = appCommon.instance.battleInfo;
-        if (flag2)
+        if (isMulti)
         {
             list.AddRange(plys);
             // The local user is removed from the list, so slot i maps to the i-th teammate in
@@ -583,38 +583,38 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                                 charaIcon.charaIcon.SetName(list[i].GetName());
                             }
                             appNetworkElement.DataFriend dataFriend;
-                            bool flag3 = appPlayerPrefs.TryGetFriendData(list[i].GetUserId(), out dataFriend);
+                            bool isFriend = appPlayerPrefs.TryGetFriendData(list[i].GetUserId(), out dataFriend);
                             appUIDoubleGauge gauge = player.Gauge;
                             if (player.BtnFriendRequet != null)
                             {
-                                player.BtnFriendRequet.SetActive(!flag3);
+                                player.BtnFriendRequet.SetActive(!isFriend);
                             }
                             if (gauge != null)
                             {
-                                gauge.gameObject.SetActive(flag3 == flag);
-                                bool flag4 = true;
-                                flag4 &= (flag3 == flag);
+                                gauge.gameObject.SetActive(isFriend == flag);
+                                bool showFullGauge = true;
+                                showFullGauge &= (isFriend == flag);
                                 // If the player is not a friend, dataFriend is the default value,
                                 // and this comparison reads its default fields.
-                                flag4 &= dataFriend.buddy_point_locked == flag;
+                                showFullGauge &= dataFriend.buddy_point_locked == flag;
                                 if (this.m_KizunaRewards != null)
                                 {
                                     // The full-gauge display is used only for a friend whose
                                     // points are locked and who earned no friendship reward in
                                     // this result.
-                                    flag4 &= (this.m_KizunaRewards.FindIndex((appNetworkElement.DataGotBonusKizuna o) => o.friend_user_id == dataFriend.friend_user.id) < 0);
+                                    showFullGauge &= (this.m_KizunaRewards.FindIndex((appNetworkElement.DataGotBonusKizuna o) => o.friend_user_id == dataFriend.friend_user.id) < 0);
                                 }
-                                if (flag4)
+                                if (showFullGauge)
                                 {
-                                    int num2 = appCommonParam.GetConstInt(appCommonParam.Category.SYSTEM, "kizuna_max");
-                                    gauge.InitValue(num2, 0f, num2);
+                                    int kizunaMax = appCommonParam.GetConstInt(appCommonParam.Category.SYSTEM, "kizuna_max");
+                                    gauge.InitValue(kizunaMax, 0f, kizunaMax);
                                     player.ActivateAchievment(false);
                                 }
                             }
                             appUIItemIcon nextKizunaBonus = player.NextKizunaBonus;
                             if (nextKizunaBonus != null)
                             {
-                                if (flag3)
+                                if (isFriend)
                                 {
                                     nextKizunaBonus.Activate();
                                     appNetworkElement.DataGotBonusKizuna dataGotBonusKizuna = this.m_KizunaRewards.Find((appNetworkElement.DataGotBonusKizuna o) => o.friend_user_id == dataFriend.friend_user.id);
@@ -630,7 +630,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                                     nextKizunaBonus.Deactivate();
                                 }
                             }
-                            player.SetFriendType(flag3);
+                            player.SetFriendType(isFriend);
                             // Every teammate shown is recorded, friend or not, in the order of
                             // their UI slots.
                             appGameResultWindowView.FriendData friendData = new appGameResultWindowView.FriendData();
@@ -705,11 +705,11 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                     }
                 }
                 appNetworkElement.DataFriend data2;
-                bool flag5 = appPlayerPrefs.TryGetFriendData(data.friend_user.id, out data2);
+                bool isHelperFriend = appPlayerPrefs.TryGetFriendData(data.friend_user.id, out data2);
                 appUIDoubleGauge gauge2 = helper.Gauge;
                 if (helper.BtnFriendRequet != null)
                 {
-                    helper.BtnFriendRequet.SetActive(!flag5);
+                    helper.BtnFriendRequet.SetActive(!isHelperFriend);
                 }
                 if (gauge2 != null)
                 {

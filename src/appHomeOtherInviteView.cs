@@ -371,44 +371,44 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 					}
 				}
 			}
-			UILabel uILabel2 = GameObjectUtil.FindChildComponentAll<UILabel>(m_BtnContainer.RootObject, "Message");
-			if (uILabel2 != null)
+			UILabel messageLabel = GameObjectUtil.FindChildComponentAll<UILabel>(m_BtnContainer.RootObject, "Message");
+			if (messageLabel != null)
 			{
 				string id2 = "desc_android";
-				string string2 = appMessageParam.GetString(appMessageParam.Category.UI, "Invite", "MakeFriend", id2);
-				if (!string.IsNullOrEmpty(string2))
+				string message = appMessageParam.GetString(appMessageParam.Category.UI, "Invite", "MakeFriend", id2);
+				if (!string.IsNullOrEmpty(message))
 				{
-					uILabel2.text = string2;
+					messageLabel.text = message;
 				}
 			}
 			// Both platform variants are looked up in the active window, and only the android
 			// middle section is left visible.
-			GameObject gameObject2 = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_ios");
-			GameObject gameObject3 = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_android");
-			if (gameObject2 != null)
+			GameObject middleIos = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_ios");
+			GameObject middleAndroid = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_android");
+			if (middleIos != null)
 			{
-				gameObject2.SetActive(value: false);
+				middleIos.SetActive(value: false);
 			}
-			if (gameObject3 != null)
+			if (middleAndroid != null)
 			{
-				gameObject3.SetActive(value: true);
+				middleAndroid.SetActive(value: true);
 			}
-			if (gameObject2 != null)
+			if (middleIos != null)
 			{
-				gameObject2.SetActive(value: false);
+				middleIos.SetActive(value: false);
 			}
-			if (gameObject3 != null)
+			if (middleAndroid != null)
 			{
-				gameObject3.SetActive(value: true);
+				middleAndroid.SetActive(value: true);
 			}
 			return;
 		}
 		if (m_WindowType == WINDOW_TYPE.BE_FRIEND)
 		{
-			GameObject gameObject4 = GameObjectUtil.FindChildAll(m_BtnContainer.RootObject, "Player");
-			if (m_InviterIcon == null && gameObject4 != null)
+			GameObject player = GameObjectUtil.FindChildAll(m_BtnContainer.RootObject, "Player");
+			if (m_InviterIcon == null && player != null)
 			{
-				m_InviterIcon = new InviterIcon(gameObject4);
+				m_InviterIcon = new InviterIcon(player);
 			}
 			// The Player panel is hidden when no valid inviter is stored. If the Player object
 			// itself is missing while the id is valid, m_InviterIcon stays null here.
@@ -416,31 +416,31 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 			{
 				m_InviterIcon.SetPlayerData(appPlayerPrefs.invitePlayerData);
 			}
-			else if (gameObject4 != null)
+			else if (player != null)
 			{
-				gameObject4.SetActive(value: false);
+				player.SetActive(value: false);
 			}
 			return;
 		}
 		if (m_WindowType == WINDOW_TYPE.ENABLE_LATER)
 		{
-			GameObject gameObject5 = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_ios");
-			GameObject gameObject6 = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_android");
-			if (gameObject5 != null)
+			GameObject middleIos = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_ios");
+			GameObject middleAndroid = GameObjectUtil.FindChildAll(Window.current.gameObject, "middle_android");
+			if (middleIos != null)
 			{
-				gameObject5.SetActive(value: false);
+				middleIos.SetActive(value: false);
 			}
-			if (gameObject6 != null)
+			if (middleAndroid != null)
 			{
-				gameObject6.SetActive(value: true);
+				middleAndroid.SetActive(value: true);
 			}
-			if (gameObject5 != null)
+			if (middleIos != null)
 			{
-				gameObject5.SetActive(value: false);
+				middleIos.SetActive(value: false);
 			}
-			if (gameObject6 != null)
+			if (middleAndroid != null)
 			{
-				gameObject6.SetActive(value: true);
+				middleAndroid.SetActive(value: true);
 			}
 		}
 	}
@@ -481,22 +481,22 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 		// Input is disabled only when the window exists and is turned back on when it closes;
 		// pressing OK moves to EnableLater, which becomes End when opened from the menu.
 		OnInputDisable();
-		string text = "OK";
+		string okText = "OK";
 		if (appLocalMessageParam.isValid)
 		{
-			text = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
+			okText = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
 		}
-		string text2 = string.Empty;
-		string text3 = "招待者が見つかりません";
+		string title = string.Empty;
+		string message = "招待者が見つかりません";
 		appMessageParam.MessageSet messageSet = appMessageParam.GetMessageSet(appMessageParam.Category.UI, "Invite", "NotFound");
 		if (messageSet != null)
 		{
-			text2 = messageSet.GetString("title");
-			text3 = messageSet.GetString("desc");
+			title = messageSet.GetString("title");
+			message = messageSet.GetString("desc");
 		}
-		appSystemWindow.SetTitleText(text2);
-		appSystemWindow.SetMessageText(text3);
-		nGUIWindowBase.valueList.SetField("ok", text);
+		appSystemWindow.SetTitleText(title);
+		appSystemWindow.SetMessageText(message);
+		nGUIWindowBase.valueList.SetField("ok", okText);
 		nGUIWindowBase.AddEvent(NGUIWindowBase.EVENT_CLOSED, delegate
 		{
 			appSystemWindow.Destroy();
@@ -515,22 +515,22 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 		NGUIWindowBase nGUIWindowBase = appSystemWindow.Create(appSystemWindow.TYPE.HAVE_OK);
 		if (nGUIWindowBase != null)
 		{
-			string text = "OK";
+			string okText = "OK";
 			if (appLocalMessageParam.isValid)
 			{
-				text = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
+				okText = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
 			}
-			string text2 = string.Empty;
-			string text3 = "フレンド成立";
+			string title = string.Empty;
+			string message = "フレンド成立";
 			appMessageParam.MessageSet messageSet = appMessageParam.GetMessageSet(appMessageParam.Category.UI, "Invite", "Success");
 			if (messageSet != null)
 			{
-				text2 = messageSet.GetString("title");
-				text3 = messageSet.GetString("desc");
+				title = messageSet.GetString("title");
+				message = messageSet.GetString("desc");
 			}
-			appSystemWindow.SetTitleText(text2);
-			appSystemWindow.SetMessageText(text3);
-			nGUIWindowBase.valueList.SetField("ok", text);
+			appSystemWindow.SetTitleText(title);
+			appSystemWindow.SetMessageText(message);
+			nGUIWindowBase.valueList.SetField("ok", okText);
 			nGUIWindowBase.AddEvent(NGUIWindowBase.EVENT_CLOSED, delegate
 			{
 				appSystemWindow.Destroy();
@@ -552,22 +552,22 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 		NGUIWindowBase nGUIWindowBase = appSystemWindow.Create(appSystemWindow.TYPE.HAVE_OK);
 		if (nGUIWindowBase != null)
 		{
-			string text = "OK";
+			string okText = "OK";
 			if (appLocalMessageParam.isValid)
 			{
-				text = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
+				okText = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
 			}
-			string text2 = string.Empty;
-			string text3 = "初フレンドに鳴れませんでした";
+			string title = string.Empty;
+			string message = "初フレンドに鳴れませんでした";
 			appMessageParam.MessageSet messageSet = appMessageParam.GetMessageSet(appMessageParam.Category.UI, "Invite", "Failure");
 			if (messageSet != null)
 			{
-				text2 = messageSet.GetString("title");
-				text3 = messageSet.GetString("desc");
+				title = messageSet.GetString("title");
+				message = messageSet.GetString("desc");
 			}
-			appSystemWindow.SetTitleText(text2);
-			appSystemWindow.SetMessageText(text3);
-			nGUIWindowBase.valueList.SetField("ok", text);
+			appSystemWindow.SetTitleText(title);
+			appSystemWindow.SetMessageText(message);
+			nGUIWindowBase.valueList.SetField("ok", okText);
 			nGUIWindowBase.AddEvent(NGUIWindowBase.EVENT_CLOSED, delegate
 			{
 				appSystemWindow.Destroy();
