@@ -266,7 +266,7 @@ public partial class appGameMainView : sysViewBase
 
 			// ボタンを任意のイベントに紐付ける
 			// NOTE:1つのコライダーに紐づけられるボタンは1つのみ
-			m_BtnContainer.BindCollider2DToEvent(gauge.GetComponent<BoxCollider2D>(), (object)TouchEvent.DISP_TAP_ICON, null, 1.0f);
+			m_BtnContainer.BindCollider2DToEvent(gauge.GetComponent<BoxCollider2D>(), TouchEvent.DISP_TAP_ICON, null, 1.0f);
 		}
 
 
@@ -854,7 +854,7 @@ public partial class appGameMainView : sysViewBase
 		//----------------------------------------------
 		// ボタン入力チェック
 		m_BtnContainer.RootObject.SetActive(true);
-		m_BtnContainer.BindButtonToEvent("Pause", (object)TouchEvent.PAUSE);
+		m_BtnContainer.BindButtonToEvent("Pause", TouchEvent.PAUSE);
 
 		int num = 4;
 		UIButtonViewMessage setbutton = null;
@@ -867,7 +867,7 @@ public partial class appGameMainView : sysViewBase
 			appTeamPlayer.Member mem = appTeamManager.localPlayer.GetMember(num - cnt - 1);
 			if(mem != null && mem.IsCreate())
 			{
-				setbutton = m_BtnContainer.BindButtonToEvent(buttonName, (object)TouchEvent.ANGER_ATTACK);
+				setbutton = m_BtnContainer.BindButtonToEvent(buttonName, TouchEvent.ANGER_ATTACK);
 
 				if (setbutton != null) 
 				{
@@ -899,7 +899,7 @@ public partial class appGameMainView : sysViewBase
 
 		//----------------------------------------------
 		// Auto Mode
-		m_BtnContainer.BindButtonToEvent("AutoBtn", (object)TouchEvent.AUTO_MODE);
+		m_BtnContainer.BindButtonToEvent("AutoBtn", TouchEvent.AUTO_MODE);
 	}
 
 	/// <summary>
@@ -907,13 +907,13 @@ public partial class appGameMainView : sysViewBase
 	/// </summary>
 	private void SetupUITouchEvent()
 	{
-		touchEvent.SetProcess(0, (object)TouchEvent.PAUSE, OnTouchPause);
-		touchEvent.SetProcess(0, (object)TouchEvent.ANGER_ATTACK, OnTouchAngerAttack);
-		touchEvent.SetProcess(0, (object)TouchEvent.BOSS_APPEAR, OnBossAppear);
-		touchEvent.SetProcess(0, (object)TouchEvent.DISP_TAP_ICON, OnDispTapIcon);
-		touchEvent.SetProcess(0, (object)TouchEvent.AUTO_MODE, OnTouchAutoMode);
-		touchEvent.SetProcess(0, (object)TouchEvent.ENERGY_BOMB, OnEnergyBomb);
-		touchEvent.SetProcess(0, (object)TouchEvent.ENERGY_BOMB_TOUCH, OnEnergyBombTouch);
+		touchEvent.SetProcess(0, TouchEvent.PAUSE, OnTouchPause);
+		touchEvent.SetProcess(0, TouchEvent.ANGER_ATTACK, OnTouchAngerAttack);
+		touchEvent.SetProcess(0, TouchEvent.BOSS_APPEAR, OnBossAppear);
+		touchEvent.SetProcess(0, TouchEvent.DISP_TAP_ICON, OnDispTapIcon);
+		touchEvent.SetProcess(0, TouchEvent.AUTO_MODE, OnTouchAutoMode);
+		touchEvent.SetProcess(0, TouchEvent.ENERGY_BOMB, OnEnergyBomb);
+		touchEvent.SetProcess(0, TouchEvent.ENERGY_BOMB_TOUCH, OnEnergyBombTouch);
 	}
 
 	/// <summary>

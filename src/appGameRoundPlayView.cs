@@ -129,10 +129,10 @@ public class appGameRoundPlayView : appUIWindowViewBase
 		// タッチイベント
 		touchEvent.Initialize( (int)TouchEvent.MAX );
 		
-		touchEvent.SetProcess( 0, (object)TouchEvent.CLOSE, OnTouchClose );
-		touchEvent.SetProcess( 0, (object)TouchEvent.PAUSE, OnTouchPause );
-		touchEvent.SetProcess( 0, (object)TouchEvent.CONTINUE, OnTouchContinue );
-		touchEvent.SetProcess( 0, (object)TouchEvent.RETIRE, OnTouchRetire );
+		touchEvent.SetProcess( 0, TouchEvent.CLOSE, OnTouchClose );
+		touchEvent.SetProcess( 0, TouchEvent.PAUSE, OnTouchPause );
+		touchEvent.SetProcess( 0, TouchEvent.CONTINUE, OnTouchContinue );
+		touchEvent.SetProcess( 0, TouchEvent.RETIRE, OnTouchRetire );
 		
 		// Game-wide pause is pushed only for the pause window. The continue and retire windows
 		// leave the game running.
@@ -414,8 +414,8 @@ public class appGameRoundPlayView : appUIWindowViewBase
 		SetupCommonLabel( m_ValueList );
 		
 		// タッチイベントのバインディング
-		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("cancel"), (object)TouchEvent.CLOSE );
-		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), (object)TouchEvent.PAUSE, (int)EventProc.PAUSE_RETIRE );
+		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("cancel"), TouchEvent.CLOSE );
+		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), TouchEvent.PAUSE, (int)EventProc.PAUSE_RETIRE );
 		
 		// オープン直後に状態遷移
 		window.AddEvent( NGUIWindowBase.EVENT_OPENED, delegate( NGUIWindowBase.EventDesc desc ){
@@ -448,13 +448,13 @@ public class appGameRoundPlayView : appUIWindowViewBase
 		if( group == GROUP_CONTINUE_USEORB ){
 			// Only the USEORB and NOORB_BONUS groups have a retire button. The other groups only
 			// bind "ok", and it ends the run.
-			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     (object)TouchEvent.CONTINUE, (int)EventProc.CONTINUE_USEORB );
-			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), (object)TouchEvent.CONTINUE, (int)EventProc.CONTINUE_RETIRE );
+			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     TouchEvent.CONTINUE, (int)EventProc.CONTINUE_USEORB );
+			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), TouchEvent.CONTINUE, (int)EventProc.CONTINUE_RETIRE );
 		} else if( group == GROUP_CONTINUE_NOORB_BONUS ){
-			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     (object)TouchEvent.CONTINUE, (int)EventProc.CONTINUE_BONUS );
-			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), (object)TouchEvent.CONTINUE, (int)EventProc.CONTINUE_RETIRE_BONUS );
+			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     TouchEvent.CONTINUE, (int)EventProc.CONTINUE_BONUS );
+			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), TouchEvent.CONTINUE, (int)EventProc.CONTINUE_RETIRE_BONUS );
 		} else {
-			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     (object)TouchEvent.CONTINUE, (int)EventProc.CONTINUE_END );
+			m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("ok"),     TouchEvent.CONTINUE, (int)EventProc.CONTINUE_END );
 		}
 		
 		// オープン直後に状態遷移
@@ -479,8 +479,8 @@ public class appGameRoundPlayView : appUIWindowViewBase
 		m_ValueList.EnableGroupObjectAll();
 
 		// タッチイベントのバインディング
-		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("cancel"), (object)TouchEvent.RETIRE, (int)EventProc.RETIRE_CANCEL );
-		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), (object)TouchEvent.RETIRE, (int)EventProc.RETIRE_OK );
+		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("cancel"), TouchEvent.RETIRE, (int)EventProc.RETIRE_CANCEL );
+		m_BtnContainer.BindButtonToEventEx( m_ValueList.GetFieldUIButton("retire"), TouchEvent.RETIRE, (int)EventProc.RETIRE_OK );
 
 		// オープン直後に状態遷移
 		window.AddEvent( NGUIWindowBase.EVENT_OPENED, delegate( NGUIWindowBase.EventDesc desc ){
@@ -553,7 +553,7 @@ public class appGameRoundPlayView : appUIWindowViewBase
 		}
 	
 		// Close buttons across the loaded windows all map to the CLOSE event.
-		m_BtnContainer.BindButtonToEventArray( "Close", (object)TouchEvent.CLOSE );
+		m_BtnContainer.BindButtonToEventArray( "Close", TouchEvent.CLOSE );
 	}
 
 	// 状態処理:オープン中
@@ -645,7 +645,7 @@ public class appGameRoundPlayView : appUIWindowViewBase
 			if( m_WindowType == WindowType.CONTINUE_USEORB ){
 				
 				// ストーン消費で上位を選択
-				touchEvent.Send( (object)TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
+				touchEvent.Send( TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
 					msg.valueList.AddField( "proc", (int)EventProc.CONTINUE_USEORB );
 					msg.valueList.AddField( "auto", true );
 				} );
@@ -653,21 +653,21 @@ public class appGameRoundPlayView : appUIWindowViewBase
 			} else if( m_WindowType == WindowType.CONTINUE_END ){
 				
 				// 終了する
-				touchEvent.Send( (object)TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
+				touchEvent.Send( TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
 					msg.valueList.AddField( "proc", (int)EventProc.CONTINUE_END );
 				} );
 
 			} else if( m_WindowType == WindowType.CONTINUE_ORB_EMPTY ){
 				
 				// 終了する
-				touchEvent.Send( (object)TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
+				touchEvent.Send( TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
 					msg.valueList.AddField( "proc", (int)EventProc.CONTINUE_END );
 				} );
 
 			} else if( m_WindowType == WindowType.CONTINUE_NOORB_BONUS ){
 				
 				// 報酬ありで上位を選択
-				touchEvent.Send( (object)TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
+				touchEvent.Send( TouchEvent.CONTINUE, delegate( sysEventController.Message msg ){
 					msg.valueList.AddField( "proc", (int)EventProc.CONTINUE_BONUS );
 					msg.valueList.AddField( "auto", true );
 				} );

@@ -28,8 +28,8 @@ public class appHomeFriendSearchResultView : sysViewBase
 		// The touch table is sized by TouchEvent.MAX, so new events must be added before MAX in
 		// the enum.
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess((int)State.MAIN, (object)TouchEvent.RETURN, OnTouchReturn);
-		touchEvent.SetProcess((int)State.MAIN, (object)TouchEvent.PREFER, OnPrefer);
+		touchEvent.SetProcess((int)State.MAIN, TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess((int)State.MAIN, TouchEvent.PREFER, OnPrefer);
 	}
 
 	public override void Update()
@@ -91,11 +91,11 @@ public class appHomeFriendSearchResultView : sysViewBase
 
 	private void BindEvent()
 	{
-		m_BtnContainer.BindButtonToEvent("Btn_Return", (object)TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_Return", TouchEvent.RETURN, "btnBack");
 		// Cancel shares the RETURN event with the return button, so both leave the screen the same
 		// way and play the back sound.
-		m_BtnContainer.BindButtonToEvent("Btn_Cancel", (object)TouchEvent.RETURN, "btnBack");
-		m_BtnContainer.BindButtonToEvent("Btn_Prefer", (object)TouchEvent.PREFER);
+		m_BtnContainer.BindButtonToEvent("Btn_Cancel", TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_Prefer", TouchEvent.PREFER);
 	}
 
 	public override void Release()

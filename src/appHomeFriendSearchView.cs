@@ -21,8 +21,8 @@ public class appHomeFriendSearchView : sysViewBase
 	{
 		base.Initialize(controller);
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess((int)State.MAIN, (object)TouchEvent.RETURN, OnTouchReturn);
-		touchEvent.SetProcess((int)State.MAIN, (object)TouchEvent.SEARCH, OnSearch);
+		touchEvent.SetProcess((int)State.MAIN, TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess((int)State.MAIN, TouchEvent.SEARCH, OnSearch);
 	}
 
 	private void Setup()
@@ -61,8 +61,8 @@ public class appHomeFriendSearchView : sysViewBase
 
 	private void BindEvent()
 	{
-		m_BtnContainer.BindButtonToEvent("Btn_Return", (object)TouchEvent.RETURN, "btnBack");
-		m_BtnContainer.BindButtonToEvent("Btn_Search", (object)TouchEvent.SEARCH);
+		m_BtnContainer.BindButtonToEvent("Btn_Return", TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_Search", TouchEvent.SEARCH);
 	}
 
 	public override void Release()

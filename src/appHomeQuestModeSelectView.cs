@@ -93,14 +93,14 @@ public class appHomeQuestModeSelectView : appUIWindowViewBase
 		base.Initialize( controller );
 
 		touchEvent.Initialize( (int)TouchEvent.MAX );
-		touchEvent.SetProcess( 0,		(object)TouchEvent.RETURN,		OnTouchClose);
-		touchEvent.SetProcess( 0,		(object)TouchEvent.SOLO,		OnSolo);
-		touchEvent.SetProcess( 0,		(object)TouchEvent.MULTI,		OnMulti);
-		touchEvent.SetProcess( 0,		(object)TouchEvent.CLEAR_PASS,	OnClearPass);
-		touchEvent.SetProcess( 0,		(object)TouchEvent.AUTO_LAPS,	OnAutoLaps);
+		touchEvent.SetProcess( 0,		TouchEvent.RETURN,		OnTouchClose);
+		touchEvent.SetProcess( 0,		TouchEvent.SOLO,		OnSolo);
+		touchEvent.SetProcess( 0,		TouchEvent.MULTI,		OnMulti);
+		touchEvent.SetProcess( 0,		TouchEvent.CLEAR_PASS,	OnClearPass);
+		touchEvent.SetProcess( 0,		TouchEvent.AUTO_LAPS,	OnAutoLaps);
 
-		touchEvent.SetProcess( 0,		(object)TouchEvent.AROUND,		OnMulti_Around);
-		touchEvent.SetProcess( 0,		(object)TouchEvent.LINE,		OnMulti_Line);
+		touchEvent.SetProcess( 0,		TouchEvent.AROUND,		OnMulti_Around);
+		touchEvent.SetProcess( 0,		TouchEvent.LINE,		OnMulti_Line);
 
 		m_State.AddState( "tutorial",	new sysStateMachine.StateMethod( StateTutorial_Begin ),	new sysStateMachine.StateMethod( StateTutorial_Main ),	new sysStateMachine.StateMethod( StateTutorial_End ) );
 	}
@@ -166,16 +166,16 @@ public class appHomeQuestModeSelectView : appUIWindowViewBase
 	 */
 	private void BindEvent()
 	{
-		m_BtnContainer.BindButtonToEvent("Btn_Return",		(object)TouchEvent.RETURN,		true);
-		m_BtnContainer.BindButtonToEvent("Btn_Solo",		(object)TouchEvent.SOLO,		true);
-		m_BtnContainer.BindButtonToEvent("Btn_Multi",		(object)TouchEvent.MULTI,		true);
-		m_BtnContainer.BindButtonToEvent("Btn_Clearpass",	(object)TouchEvent.CLEAR_PASS,	true);
-		m_BtnContainer.BindButtonToEvent("Btn_AutoLaps",	(object)TouchEvent.AUTO_LAPS,	true);
+		m_BtnContainer.BindButtonToEvent("Btn_Return",		TouchEvent.RETURN,		true);
+		m_BtnContainer.BindButtonToEvent("Btn_Solo",		TouchEvent.SOLO,		true);
+		m_BtnContainer.BindButtonToEvent("Btn_Multi",		TouchEvent.MULTI,		true);
+		m_BtnContainer.BindButtonToEvent("Btn_Clearpass",	TouchEvent.CLEAR_PASS,	true);
+		m_BtnContainer.BindButtonToEvent("Btn_AutoLaps",	TouchEvent.AUTO_LAPS,	true);
 
 		// マルチ募集の優先タイプ
-		m_BtnContainer.BindButtonToEvent("Btn_Around",		(object)TouchEvent.AROUND,		true);
+		m_BtnContainer.BindButtonToEvent("Btn_Around",		TouchEvent.AROUND,		true);
 		// Only button bound with false, unlike every other binding here.
-		m_BtnContainer.BindButtonToEvent("Btn_Line",		(object)TouchEvent.LINE,		false);
+		m_BtnContainer.BindButtonToEvent("Btn_Line",		TouchEvent.LINE,		false);
 	}
 
 	/**

@@ -73,8 +73,8 @@ public class appTitleMainView : sysViewBase
 
 		// @UITouch.
 		this.touchEvent.Initialize((int)TouchEvent.MAX);
-		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, (object)TouchEvent.TOCHECK, this.OnTouchToCheckVersion);
-		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, (object)TouchEvent.CACH_CLEAR, this.OnCachClear);
+		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, TouchEvent.TOCHECK, this.OnTouchToCheckVersion);
+		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, TouchEvent.CACH_CLEAR, this.OnCachClear);
 
 		// キャッシュクリアー確認.
 		this.m_State.AddState((int)State.MAIN, "cachClearConfirm", this.StateCachClearConfirm_Begin, this.StateCachClearConfirm_Main, null);
@@ -324,8 +324,8 @@ public class appTitleMainView : sysViewBase
 		}
 
 		// 新しいボタンの登録方法.
-		this.m_BtnContainer.BindButtonToEvent("TapLabel", (object)TouchEvent.TOCHECK);
-		this.m_BtnContainer.BindButtonToEvent("Btn_cacheClear", (object)TouchEvent.CACH_CLEAR);
+		this.m_BtnContainer.BindButtonToEvent("TapLabel", TouchEvent.TOCHECK);
+		this.m_BtnContainer.BindButtonToEvent("Btn_cacheClear", TouchEvent.CACH_CLEAR);
 
 		// SE.
 		this.SetupSEEvent(this.m_BtnContainer.RootObject);

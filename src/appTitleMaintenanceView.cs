@@ -65,7 +65,7 @@ public class appTitleMaintenanceView : sysViewBase
 	{
 		this.touchEvent.Initialize((int)TouchEvent.MAX);
 
-		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, (object)TouchEvent.MAINTENANCE_END, this.OnTouchMaintenanceEnd);
+		this.touchEvent.SetProcess((int)ExternalEvent.TYPE.UI, TouchEvent.MAINTENANCE_END, this.OnTouchMaintenanceEnd);
 	}
 
 	private bool OnTouchMaintenanceEnd(sysEventController.Message msg)
@@ -344,7 +344,7 @@ public class appTitleMaintenanceView : sysViewBase
 			// TitleRootへ.
 			case 40:
 				// Proc stays 40, so this message is sent on every tick until the view is popped.
-				this.touchEvent.Send((object)TouchEvent.MAINTENANCE_END);
+				this.touchEvent.Send(TouchEvent.MAINTENANCE_END);
 				break;
 		}
 	}
