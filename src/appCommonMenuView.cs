@@ -162,14 +162,14 @@ public class appCommonMenuView : sysViewBase
         // The capacity is MAX, so every TouchEvent value must come before MAX.
         touchEvent.Initialize((int)TouchEvent.MAX);
 
-        touchEvent.SetProcess((int)0, TouchEvent.HOME, OnTouchHome);
-        touchEvent.SetProcess((int)0, TouchEvent.UNIT, OnTouchUnit);
-        touchEvent.SetProcess((int)0, TouchEvent.GACHA, OnTouchGacha);
-        touchEvent.SetProcess((int)0, TouchEvent.SHOP, OnTouchShop);
-        touchEvent.SetProcess((int)0, TouchEvent.FRIEND, OnTouchFriend);
-        touchEvent.SetProcess((int)0, TouchEvent.OTHER, OnTouchOther);
-        touchEvent.SetProcess((int)0, TouchEvent.BUY_ORB, OnTouchBuyOrb);
-        touchEvent.SetProcess((int)0, TouchEvent.CHANGE_STAMINA, OnTouchChangeStamina);
+        touchEvent.SetProcess(0, TouchEvent.HOME, OnTouchHome);
+        touchEvent.SetProcess(0, TouchEvent.UNIT, OnTouchUnit);
+        touchEvent.SetProcess(0, TouchEvent.GACHA, OnTouchGacha);
+        touchEvent.SetProcess(0, TouchEvent.SHOP, OnTouchShop);
+        touchEvent.SetProcess(0, TouchEvent.FRIEND, OnTouchFriend);
+        touchEvent.SetProcess(0, TouchEvent.OTHER, OnTouchOther);
+        touchEvent.SetProcess(0, TouchEvent.BUY_ORB, OnTouchBuyOrb);
+        touchEvent.SetProcess(0, TouchEvent.CHANGE_STAMINA, OnTouchChangeStamina);
     }
 
     // ホームボタンタッチ.

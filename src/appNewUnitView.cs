@@ -62,7 +62,7 @@ public class appNewUnitView : sysViewBase
 
 		appNetworkElement.DataChara charData = new appNetworkElement.DataChara();
 		charData.char_id = charaParamId;
-		charData.level = (int)1;
+		charData.level = 1;
 		charData.luck = 1;
 
 		// When no param entry exists, param stays unset and m_ParamData stays null, which later

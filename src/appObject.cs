@@ -3770,7 +3770,7 @@ public class appObject : sysMonoBehaviour
 
         if( param.HasField( "attach" ) )
         {
-            string attachName = param.GetFieldString( "attach", (string)null );
+            string attachName = param.GetFieldString( "attach", null );
             GameObject obj = GameObjectUtil.FindChildAll( gameObject, attachName );
             if( obj != null )
             {
