@@ -324,11 +324,7 @@ public class appGameScene : appScene
 	/// <param name="state">ステート</param>
 	protected override void StateLoadPost(sysStateMachine state)
 	{
-		bool flag = true;
-		if (flag)
-		{
-			RequestState("setup");
-		}
+		RequestState("setup");
 	}
 
 	/// <summary>
