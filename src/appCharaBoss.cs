@@ -2239,7 +2239,7 @@ public class appCharaBoss : appCharaEnemy
 				// 0.5) / 0.5 = 0.5, and per 1.0 gives 1.0.
 				float addingProcessPercentage = (per - ANGER_GAUGE_EFFECT_START_PERCENTAGE) / ANGER_GAUGE_EFFECT_START_PERCENTAGE;
 
-				float effectTimeMax = 1.0f;
+				float effectTimeMax = ANGER_GAUGE_EFFECT_TIME_MAX;
 				float effectTimeMin = ANGER_GAUGE_EFFECT_TIME_MIN;
 
 				if(per >= 1.0f)

@@ -69,8 +69,7 @@ public class appFriendTopView : sysViewBase
 
 	private void SetupTouchEventFriend()
 	{
-		// Room for the seven handlers below, one per TouchEvent before MAX.
-		this.touchEvent.Initialize(7);
+		this.touchEvent.Initialize((int)TouchEvent.MAX);
 		this.touchEvent.SetProcess(0U, TouchEvent.INVITE, new sysEventController.EventProcess(this.OnInvite));
 		this.touchEvent.SetProcess(0U, TouchEvent.SEARCH, new sysEventController.EventProcess(this.OnSearch));
 		this.touchEvent.SetProcess(0U, TouchEvent.FRIEND_LIST, new sysEventController.EventProcess(this.OnFriendList));

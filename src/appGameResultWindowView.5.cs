@@ -912,8 +912,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                 m_MsgLabel.text = msg;
             }
             
-            // Group 13 plays even when the message label is missing.
-            NGUITweenList.Group group = m_Tweens.GetGroup( 13 );
+            // The score text group plays even when the message label is missing.
+            NGUITweenList.Group group = m_Tweens.GetGroup( TWEEN_SCORE_TEXT_OPEN );
             if(group != null)
             {
                 group.Play( true, true );

@@ -126,8 +126,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 		NGUIWindowBase nGUIWindowBase = Window.Activate(appGameResultWindowView.WINDOW_KEYS[(int)this.m_Type]);
 		if (nGUIWindowBase != null)
 		{
-			// Group 11 is the background open group, the same value as BACKGROUND_OPEN.
-			NGUITweenList.Group group = Window.background.tweenList.GetGroup(11);
+			NGUITweenList.Group group = Window.background.tweenList.GetGroup(BACKGROUND_OPEN);
 			if (group != null)
 			{
 				group.Play(true, true);
@@ -147,9 +146,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);
-        // The handler table is sized for nine touch events, one per SetProcess call below; adding
-        // an event means raising this count.
-        this.touchEvent.Initialize(9);
+        this.touchEvent.Initialize((int)TouchEvent.MAX);
         this.touchEvent.SetProcess(0, appGameResultWindowView.TouchEvent.MULTI_SCORE_NEXT, new sysEventController.EventProcess(this.OnMultiScoreNext));
         this.touchEvent.SetProcess(0, appGameResultWindowView.TouchEvent.SHOW_SOCRE_DETAILS, new sysEventController.EventProcess(this.OnScoreDetails));
         this.touchEvent.SetProcess(0, appGameResultWindowView.TouchEvent.SCORE_NEXT, new sysEventController.EventProcess(this.OnScoreNext));

@@ -718,8 +718,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase
 
 	private void SetupTouchEvent()
 	{
-		// The capacity is 8, matching TouchEvent.MAX, the number of handled events.
-		touchEvent.Initialize(8);
+		touchEvent.Initialize((int)TouchEvent.MAX);
 		touchEvent.SetProcess(0, TouchEvent.CLOSE, OnTouchClose);
 		touchEvent.SetProcess(0, TouchEvent.MAKE_YES, OnTouchMakeYes);
 		touchEvent.SetProcess(0, TouchEvent.MAKE_NO, OnTouchMakeNo);

@@ -307,8 +307,7 @@ public class appHomePlayerTitleView : sysViewBase
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);
-		// Size 4 equals TouchEvent.MAX, so every bound event has a slot.
-		base.touchEvent.Initialize(4);
+		base.touchEvent.Initialize((int)TouchEvent.MAX);
 		base.touchEvent.SetProcess(0, appHomePlayerTitleView.TouchEvent.RETURN, new sysEventController.EventProcess(this.OnTouchReturn));
 		base.touchEvent.SetProcess(0, appHomePlayerTitleView.TouchEvent.FRONT, new sysEventController.EventProcess(this.OnFront));
 		base.touchEvent.SetProcess(0, appHomePlayerTitleView.TouchEvent.REAR, new sysEventController.EventProcess(this.OnRear));

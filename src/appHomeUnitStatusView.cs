@@ -272,7 +272,7 @@ public class appHomeUnitStatusView : sysViewBase
 
         // This covers four lock buttons, named Btn_LuckAbilityLock01 to 04, which must match
         // LEADER_ABILITY_MAX and the four tween ids.
-        for(int i = 0; i < 4; ++i)
+        for(int i = 0; i < UIParamater.LEADER_ABILITY_MAX; ++i)
         {
             NGUIButtonHoldExtention btn = m_BtnContainer.BindHoldButtonToEvent("Btn_LuckAbilityLock" + (i+1).ToString("00"), TouchEvent.LOCKED_LUCK_ABILITY_PRESS);
             if( btn != null )

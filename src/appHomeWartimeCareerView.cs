@@ -7,9 +7,6 @@ public class appHomeWartimeCareerView : sysViewBase
 {
 	private enum TouchEvent
 	{
-		/// <summary>
-		/// Order must match Initialize, which sizes the table to MAX (2).
-		/// </summary>
 		RETURN,
 		TITLE,
 		MAX
@@ -28,7 +25,7 @@ public class appHomeWartimeCareerView : sysViewBase
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);
-		base.touchEvent.Initialize(2);
+		base.touchEvent.Initialize((int)TouchEvent.MAX);
 		base.touchEvent.SetProcess(0, appHomeWartimeCareerView.TouchEvent.RETURN, new sysEventController.EventProcess(this.OnTouchReturn));
 		base.touchEvent.SetProcess(0, appHomeWartimeCareerView.TouchEvent.TITLE, new sysEventController.EventProcess(this.OnChange));
 	}

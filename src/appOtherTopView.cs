@@ -68,7 +68,7 @@ public class appOtherTopView : sysViewBase
 	{
 		// INVITE gets a handler here, but its button is bound only in StateOpen_Begin, and only
 		// for qualifying players.
-		base.touchEvent.Initialize(10);
+		base.touchEvent.Initialize((int)TouchEvent.MAX);
 		base.touchEvent.SetProcess(0, appOtherTopView.TouchEvent.INFORMATION, new sysEventController.EventProcess(this.OnInformation));
 		base.touchEvent.SetProcess(0, appOtherTopView.TouchEvent.GAME_INFO, new sysEventController.EventProcess(this.OnGameInfo));
 		base.touchEvent.SetProcess(0, appOtherTopView.TouchEvent.OFFICIAL, new sysEventController.EventProcess(this.OnOfficial));

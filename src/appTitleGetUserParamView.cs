@@ -68,9 +68,7 @@ public class appTitleGetUserParamView : sysViewBase
 
 	private void SetupUITouchEvent()
 	{
-		// The count 9 matches TouchEvent.MAX, one slot for each request kind; adding an event
-		// means raising this number too.
-		this.touchEvent.Initialize(9);
+		this.touchEvent.Initialize((int)TouchEvent.MAX);
 		this.touchEvent.SetProcess(0, appTitleGetUserParamView.TouchEvent.GET_CHARA_PARAM, new sysEventController.EventProcess(this.OnTouchGetCharaParam));
 		this.touchEvent.SetProcess(0, appTitleGetUserParamView.TouchEvent.GET_FRIEND_PARAM, new sysEventController.EventProcess(this.OnTouchGetFriendParam));
 		this.touchEvent.SetProcess(0, appTitleGetUserParamView.TouchEvent.GET_MISSION_PARAM, new sysEventController.EventProcess(this.OnTouchGetMissionParam));

@@ -24,9 +24,6 @@ public static class appUIPowerUpFlashController
 	/// </summary>
 	private class UIFlash
 	{
-		/// <summary>
-		/// Not read anywhere; SetPause compares against the literal 0.3f instead.
-		/// </summary>
 		private const float ACTUATED_THRESHIOLD = 0.3f;
 
 		private GameObject m_Root;
@@ -208,7 +205,7 @@ public static class appUIPowerUpFlashController
 			{
 				if (!isPause)
 				{
-					if (this.m_ActuateElapsed >= 0.3f)
+					if (this.m_ActuateElapsed >= ACTUATED_THRESHIOLD)
 					{
 						this.m_ActuateEffect.Stop();
 						this.m_ActuateEffect = null;
