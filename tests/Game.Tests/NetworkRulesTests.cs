@@ -1,4 +1,4 @@
-// Rules of the network layer's request building and reply handling (appNetworkElement.2.cs and the
+// Rules of the network layer's request building and reply handling (appNetworkElement.cs and the
 // appNetElm_* that rest on it), driven in process: a reply body is handed to the element as appNetwork
 // would, then OnParseResponse runs.
 using System;
