@@ -1,4 +1,4 @@
-// J20 and J21 from the start: migration from the old app, handoff by numeric id, backup from the Other menu,
+// Account jobs from the start: migration from the old app, handoff by numeric id, backup from the Other menu,
 // and the partner-app session, each on the plain stand-in of its service.
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Part "drops" (issues 14, 21): an enemy's and the boss's drops in battle, drawn by the server at /quest/start, let out of their
+// Drops: an enemy's and the boss's drops in battle, drawn by the server at /quest/start, let out of their
 // treasure boxes, counted in the finish, given by the server and opened on the result screen, from the program's start with the
 // runner; checks what the game logged and what the server received and kept.
 using System.IO;
@@ -11,7 +11,7 @@ namespace Game.Tests
 	public class BattleDropTests
 	{
 		[Fact]
-		public void J8_DropsCountedInFinishAndOpenedInResult()
+		public void DropsCountedInFinishAndOpenedInResult()
 		{
 			// A data copy where the normal quest's enemy always drops four treasure boxes: one evolution item of two (drawn by weight),
 			// 50 coins, a unit the player never had and a buildup item; its boss drops 150 coins.
@@ -56,7 +56,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_GimmickBrokenForItsDropAndLauncherShootsParty()
+		public void GimmickBrokenForItsDropAndLauncherShootsParty()
 		{
 			// A player who cleared 10000101 plays 10000102 (now the list's first) on the stock map 1000010201: its gimmick 41000101
 			// carries a power-up item, the launcher 42000101 shoots at the party. In the data copy the map's enemy is taken out and

@@ -1,4 +1,4 @@
-// Part "input" (issues 14, 20): the battle played by the player's own hand (no auto mode: held touches, taps, flicks),
+// Input: the battle played by the player's own hand (no auto mode: held touches, taps, flicks),
 // the energy bomb and the home's long press, from the program's start with the runner; checks what the game logged
 // and what the server received.
 using System.Collections.Generic;
@@ -38,7 +38,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_TutorialPagesReachedByHand()
+		public void TutorialPagesReachedByHand()
 		{
 			using( ServerProcess server = BattleTests.Server() )
 			{
@@ -55,7 +55,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_NormalQuestClearedByHand_HomeLongPress()
+		public void NormalQuestClearedByHand_HomeLongPress()
 		{
 			using( ServerProcess server = new ServerProcess("--data", "\"" + BattleTests.TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
 			{
@@ -75,7 +75,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_EnergyBombFiredByFlick()
+		public void EnergyBombFiredByFlick()
 		{
 			using( ServerProcess server = BattleTests.Server() )
 			{
@@ -89,7 +89,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_SpecialFiredByHandIsCounted()
+		public void SpecialFiredByHandIsCounted()
 		{
 			using( ServerProcess server = new ServerProcess("--data", "\"" + BattleTests.TutorialCleared(ServerProcess.DataWithUnits()) + "\"") )
 			{

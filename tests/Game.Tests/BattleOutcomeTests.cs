@@ -1,4 +1,4 @@
-// Part "outcome" (issue 14): how a quest ends after the party is beaten — lost without a continue, cleared after one —
+// Outcome: how a quest ends after the party is beaten — lost without a continue, cleared after one —
 // run from the program's start with the runner and a script against the server stand-in.
 using Xunit;
 using static Game.Tests.BattleTests;
@@ -8,7 +8,7 @@ namespace Game.Tests
 	public class BattleOutcomeTests
 	{
 		[Fact]
-		public void J8_GameOverWithoutContinue()
+		public void GameOverWithoutContinue()
 		{
 			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(10000000, 10000000, null) + "\"") )
 			{
@@ -31,7 +31,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_ClearAfterContinue()
+		public void ClearAfterContinue()
 		{
 			// A boss that beats the party once but not twice: the party fights on after the continue and clears.
 			using( ServerProcess server = new ServerProcess("--data", "\"" + BossData(6000, 5000, 0) + "\"") )

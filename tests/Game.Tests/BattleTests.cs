@@ -1,4 +1,4 @@
-// Part "battle" (issue 14): a quest played from the program's start with the runner and a script against the
+// Battle: a quest played from the program's start with the runner and a script against the
 // server stand-in; checks what the game logged and what the server received.
 using System.IO;
 using System.Linq;
@@ -68,7 +68,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_BattleInAutoMode()
+		public void BattleInAutoMode()
 		{
 			using( ServerProcess server = Server() )
 			{
@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_RetireFromPause()
+		public void RetireFromPause()
 		{
 			using( ServerProcess server = Server() )
 			{
@@ -152,7 +152,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J9_ResultBackHome()
+		public void ResultBackHome()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -195,7 +195,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J10_AutoLaps()
+		public void AutoLaps()
 		{
 			// Each lap plays in auto mode (the three take about 130 s of game time).
 			System.Collections.Generic.List<string> lines = ToAutoLaps();
@@ -223,7 +223,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J5_ResumeSuspendedQuest()
+		public void ResumeSuspendedQuest()
 		{
 			using( ServerProcess server = Server() )
 			{
@@ -254,11 +254,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J5_DeclinedResumeNotOfferedAgain()
+		public void DeclinedResumeNotOfferedAgain()
 		{
 			using( ServerProcess server = Server() )
 			{
-				// A quest suspended as in J5_ResumeSuspendedQuest; the next start declines the resume offer and is ended before home.
+				// A quest suspended as in ResumeSuspendedQuest; the next start declines the resume offer and is ended before home.
 				string persist = Path.Combine(server.Folder, "persist");
 				string first = server.RunGame(persist, Script(ToQuest, new[] { "wait 6", "pause", "wait 1" }), "--timeout", "60");
 				Assert.True(first.Contains("\nexit 0"), first);
@@ -298,7 +298,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J7_CancelAtTheConfirmThenStart()
+		public void CancelAtTheConfirmThenStart()
 		{
 			using( ServerProcess server = Server() )
 			{
@@ -338,7 +338,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J10_RetireConfirmCancelledThenCancelOrRetire()
+		public void RetireConfirmCancelledThenCancelOrRetire()
 		{
 			// The pause window's retire, the confirm's cancel back to the pause window (its buttons bound a second
 			// time), then its cancel: the lap goes on; the same again with a retire: lost, the laps' result, home.

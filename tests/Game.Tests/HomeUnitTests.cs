@@ -1,4 +1,4 @@
-// Home jobs J6 (home hub), J7 (quest selection up to the game scene) and J12 (units), each from the start:
+// Home jobs (home hub, quest selection up to the game scene, units), each from the start:
 // a new player signs up, skips the tutorial and reaches the home scene, then works the menus by clicks.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Part "multi" (issue 15): two runners, host and guest, from the program's start against one game server
+// Multiplayer: two runners, host and guest, from the program's start against one game server
 // stand-in and the Photon stand-in (its loopback server in this process); checks both logs and the server.
 using System.Collections.Generic;
 using System.IO;
@@ -92,7 +92,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J11_HostLeavesItsRoomAndClosesTheMatching()
+		public void HostLeavesItsRoomAndClosesTheMatching()
 		{
 			WithPhoton(server =>
 			{
@@ -111,7 +111,7 @@ namespace Game.Tests
 		// The Photon server is not running when the host presses START: one error view (the room keeps retrying under
 		// it), whose OK leaves Photon and goes back to the deck select.
 		[Fact]
-		public void J11_NoPhotonServerShowsOneErrorWhoseOkGoesBack()
+		public void NoPhotonServerShowsOneErrorWhoseOkGoesBack()
 		{
 			using( ServerProcess server = new ServerProcess("--photon", "127.0.0.1:1", "--data", "\"" + ServerProcess.DataWithUnits() + "\"") )
 			{
@@ -130,7 +130,7 @@ namespace Game.Tests
 		// The host's room is listed, then the host is gone (its run ends without leaving the matching): the guest who taps
 		// the room sees one error view, whose OK takes it back to the lobby.
 		[Fact]
-		public void J11_GuestTapsARoomWhoseHostHasLeft()
+		public void GuestTapsARoomWhoseHostHasLeft()
 		{
 			WithPhoton(server =>
 			{
@@ -149,7 +149,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J11_HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
+		public void HostAndGuestMeetInARoomAndPlayTheQuestToItsFinish()
 		{
 			WithPhoton(server =>
 			{
@@ -209,7 +209,7 @@ namespace Game.Tests
 		// the other as a friend with the next bond bonus the server gives (data/server/rules.json friend_bonus), and both
 		// go through it home.
 		[Fact]
-		public void J11_FriendsPlayTogetherAndBothResultsGoThroughTheFriendWindow()
+		public void FriendsPlayTogetherAndBothResultsGoThroughTheFriendWindow()
 		{
 			WithPhoton(server =>
 			{

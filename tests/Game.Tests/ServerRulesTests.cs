@@ -1,4 +1,4 @@
-// Rules of the game server stand-in's answers that the jobs rest on (issue 23): sessions, quest start, continue and finish,
+// Rules of the game server stand-in's answers that the jobs rest on: sessions, quest start, continue and finish,
 // a guest's start, unit combine and the matching list; each posted to the server as the game posts it, as two players at once
 // where it matters.
 using System;

@@ -1,6 +1,6 @@
-// The boot (issue 11), the title jobs J1-J4 and J22 (issue 12) and the viewer scene (J24): each runs from the program's start with the
+// The boot, the title jobs and the viewer scene: each runs from the program's start with the
 // runner and a script against the server stand-in, and checks what the game logged, what the server received and
-// what both saved. The first start (J1) makes the user the later jobs log in with (same server and data folder).
+// what both saved. The first start makes the user the later jobs log in with (same server and data folder).
 using System;
 using System.IO;
 using System.Linq;
@@ -41,7 +41,7 @@ namespace Game.Tests
 			}, "--timeout", "60"));
 		}
 
-		/// <summary>J1's run (once): the user the other jobs log in with.</summary>
+		/// <summary>The first start's run (once): the user the other jobs log in with.</summary>
 		public string FirstStart { get { return m_FirstStart.Value; } }
 
 		public void Dispose() { Server.Dispose(); }
@@ -108,7 +108,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J1_FirstStart()
+		public void FirstStart()
 		{
 			string log = m_F.FirstStart;
 			Ended(log);
@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J2_ReturningLogin()
+		public void ReturningLogin()
 		{
 			Ended(m_F.FirstStart);
 			int from = Server.Log.Length;
@@ -146,7 +146,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J3_CacheClear()
+		public void CacheClear()
 		{
 			Ended(m_F.FirstStart);
 			string cache = Path.Combine(m_F.Persist, "TemporaryCache", "WWWCache");
@@ -173,7 +173,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J3_BrokenStoredFileIsLoadedAgainFromTheNextTitle()
+		public void BrokenStoredFileIsLoadedAgainFromTheNextTitle()
 		{
 			Ended(m_F.FirstStart);
 			// The stored charas table overwritten with other bytes of the same size, its time kept: the cache still takes it.
@@ -195,7 +195,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J24_ViewerWithNothingDownloadedGoesToTheTitle()
+		public void ViewerWithNothingDownloadedGoesToTheTitle()
 		{
 			string log = Server.RunGame(Path.Combine(Server.Folder, "viewer"), new[] { "wait 1", "click Btn_Ok", "waitscene title", "waitview constract" },
 				"--scene", "viewer");
@@ -205,7 +205,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J4_UpdateAndMaintenance()
+		public void UpdateAndMaintenance()
 		{
 			Ended(m_F.FirstStart);
 			// A newer app: the update dialog, the store, the title again.
@@ -243,7 +243,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J22_DayChange()
+		public void DayChange()
 		{
 			Ended(m_F.FirstStart);
 			// The first login's day ends 3 s later; later logins get the next midnight.
@@ -276,7 +276,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J3_FailedDownloadIsFetchedAgainFromTheNextTitle()
+		public void FailedDownloadIsFetchedAgainFromTheNextTitle()
 		{
 			// A master the server lists but cannot serve: '#' ends the download's path, which answers 404.
 			string data = ServerProcess.DataWithUnits();

@@ -1,4 +1,4 @@
-// Part "tutorial" (issue 14): the tutorial quest 61000101 from the first start with the tutorial played (not
+// Tutorial: the tutorial quest 61000101 from the first start with the tutorial played (not
 // skipped), its tutorial gimmick's pages in battle, closed, and the quest to its finish and result.
 using System.Linq;
 using Xunit;

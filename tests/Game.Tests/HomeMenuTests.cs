@@ -1,4 +1,4 @@
-// Home jobs J13-J19 (issue 13): each runs from the program's start through the title to home, then
+// Home menu jobs: each runs from the program's start through the title to home, then
 // through its screens with the runner's script against the server stand-in, and checks what the game
 // logged and what the server received.
 using System;
@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class H2Tests
+	public class HomeMenuTests
 	{
 		// From the first start to the home screen: terms, title, name entry, tutorial skipped, news,
 		// the invitation prompt declined, the start present.
@@ -99,7 +99,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J13_Gacha()
+		public void Gacha()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J14_Shop()
+		public void Shop()
 		{
 			// Under 16 may spend 100 a month here: the 120 product is refused; over 20 is not limited.
 			string data = DataWith("rules.json", r => r["money_limits"] = JsonNode.Parse("{\"1\":100}"));
@@ -197,7 +197,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public async Task J15_Friends()
+		public async Task Friends()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -205,13 +205,13 @@ namespace Game.Tests
 				// who applies to the game's player (100004) once it has logged in; Third (300100003) to find and apply to.
 				Directory.CreateDirectory(Path.Combine(server.Folder, "persist"));
 				File.WriteAllText(Path.Combine(server.Folder, "persist", "invitation.txt"), "300100001");
-				Post(server, "/user/signup?uuid=h2-other-player&name=Other");
-				Post(server, "/user/signup?uuid=h2-fan&name=Fan");
-				Post(server, "/user/signup?uuid=h2-third&name=Third");
+				Post(server, "/user/signup?uuid=other-player&name=Other");
+				Post(server, "/user/signup?uuid=fan&name=Fan");
+				Post(server, "/user/signup?uuid=third&name=Third");
 				Task apply = Task.Run(() =>
 				{
 					for( int i = 0; i < 1200 && !server.Log.Contains("(user 100004)"); i++ ) Thread.Sleep(50);
-					Post(server, "/friend/apply?target_user_id=100004", JsonNode.Parse(Post(server, "/user/login?uuid=h2-fan"))["session_id"].ToString());
+					Post(server, "/friend/apply?target_user_id=100004", JsonNode.Parse(Post(server, "/user/login?uuid=fan"))["session_id"].ToString());
 				});
 				string log = Run(server,
 					// The invite link: away to the redirect and back, the inviter joined and befriended (the first friend:
@@ -288,7 +288,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J16_Mail()
+		public void Mail()
 		{
 			// Two start mails (5 orbs, 100 coins), one a page.
 			string data = DataWith("rules.json", r => r["mail_page_size"] = 1);
@@ -326,7 +326,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J17_MissionsAndCrowns()
+		public void MissionsAndCrowns()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -390,7 +390,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J18_News()
+		public void News()
 		{
 			// A home telop that leads to the quests, and a quest banner.
 			string data = ServerProcess.DataWithUnits();
@@ -446,7 +446,7 @@ namespace Game.Tests
 
 		// A notice whose text opens a banner tag and never closes it: the news still opens and leads home.
 		[Fact]
-		public void J18_NewsWithAnUnclosedBannerTag()
+		public void NewsWithAnUnclosedBannerTag()
 		{
 			string data = DataWith("information.json", info => info["event_messages"][0]["message"] = "See the [xb banner below.");
 			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
@@ -457,7 +457,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J19_OtherMenu()
+		public void OtherMenu()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
@@ -537,7 +537,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J19_OptionDownload()
+		public void OptionDownload()
 		{
 			// A new player downloads in parts: the stages left out at the title are fetched from the options.
 			using( ServerProcess server = new ServerProcess() )
@@ -562,7 +562,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J19_SoundSliders()
+		public void SoundSliders()
 		{
 			// A drag on the BGM slider sets the volume; the decision saves it, and after a restart the slider goes on from it.
 			using( ServerProcess server = new ServerProcess() )
@@ -583,14 +583,14 @@ namespace Game.Tests
 	
 
 		[Fact]
-		public void J15_InviteAcceptedAtTheFirstStartLeavesTheMenuWorking()
+		public void InviteAcceptedAtTheFirstStartLeavesTheMenuWorking()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
 				// The first start came by the invite link of Other (300100001); its prompt accepted, then the top menu's friend tab.
 				Directory.CreateDirectory(Path.Combine(server.Folder, "persist"));
 				File.WriteAllText(Path.Combine(server.Folder, "persist", "invitation.txt"), "300100001");
-				Post(server, "/user/signup?uuid=h2-other-player&name=Other");
+				Post(server, "/user/signup?uuid=other-player&name=Other");
 				string log = server.RunGame(null, ToHome.TakeWhile(l => l != "click MakeFriend/btn_MakeNo")
 					.Concat(new[] { "click MakeFriend/btn_MakeYes", "wait 1", "pause", "resume", "wait 2", "click BeFriend/btn_BeYes", "wait 2", "click Btn_Ok" })
 					.Concat(ToHome.SkipWhile(l => l != "waitview startPresent")).Concat(new[] { "click Toggles/btn_friend", "waitview friendTop" }).ToArray(), "--timeout", "30");
@@ -600,13 +600,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_RequestAcceptedFromTheListLetsTheBeginnerSearch()
+		public void RequestAcceptedFromTheListLetsTheBeginnerSearch()
 		{
 			using( ServerProcess server = new ServerProcess() )
 			{
 				// The first start (user 100001, a beginner); then Pal applies to it; the second start accepts from the request list.
 				Run(server);
-				Post(server, "/friend/apply?target_user_id=100001", Login(server, "h2-pal"));
+				Post(server, "/friend/apply?target_user_id=100001", Login(server, "pal"));
 				string log = server.RunGame(null, new[] { "waitview titleMain", "click TapLabel", "waitview info", "click btn_ok1", "waitview homeMain",
 					"click Toggles/btn_friend", "waitview friendTop", "click btn_request", "waitview friendRequest", "wait 1", "click Btn_Accept", "wait 1",
 					"click Panel_FriendList(Clone)/Close", "waitview friendTop", "click btn_search", "waitview friendSearch", "wait 1" }, "--timeout", "30");
