@@ -25,7 +25,7 @@ public class appHomeGachaDetailView : sysViewBase
 	{
 		base.Initialize(controller);
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess((int)State.MAIN, (object)TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess((int)State.MAIN, TouchEvent.RETURN, OnTouchReturn);
 	}
 
 	private void Setup()
@@ -36,7 +36,7 @@ public class appHomeGachaDetailView : sysViewBase
 			m_Title = GameObjectUtil.FindChildComponentAll<UILabel>(titleObj, "Label", true);
 		}
 
-		m_BtnContainer.BindButtonToEvent("Btn_OK", (object)TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_OK", TouchEvent.RETURN, "btnBack");
 
 		if (m_Title != null)
 		{

@@ -1641,10 +1641,10 @@ public class appHomeMissionView : sysViewBase
         touchEvent.Initialize((int)appHomeMissionView.TouchEvent.MAX);
 
         // タッチ関係初期化
-        touchEvent.SetProcess(0, (object)appHomeMissionView.TouchEvent.RETURN, new sysEventController.EventProcess(OnTouchReturn));
-        touchEvent.SetProcess(0, (object)appHomeMissionView.TouchEvent.SELECT, new sysEventController.EventProcess(OnSelect));
-        touchEvent.SetProcess(0, (object)appHomeMissionView.TouchEvent.RECEIVE, new sysEventController.EventProcess(OnReceive));
-        touchEvent.SetProcess(0, (object)appHomeMissionView.TouchEvent.MODE_CHANGE, new sysEventController.EventProcess(OnModeChange));
+        touchEvent.SetProcess(0, appHomeMissionView.TouchEvent.RETURN, new sysEventController.EventProcess(OnTouchReturn));
+        touchEvent.SetProcess(0, appHomeMissionView.TouchEvent.SELECT, new sysEventController.EventProcess(OnSelect));
+        touchEvent.SetProcess(0, appHomeMissionView.TouchEvent.RECEIVE, new sysEventController.EventProcess(OnReceive));
+        touchEvent.SetProcess(0, appHomeMissionView.TouchEvent.MODE_CHANGE, new sysEventController.EventProcess(OnModeChange));
 
         m_State.AddState("bodyOpen", new sysStateMachine.StateMethod(this.StateBodyOpen_Begin), new sysStateMachine.StateMethod(this.StateBodyOpen_Main), null);
         m_State.AddState("bodyClose", new sysStateMachine.StateMethod(this.StateBodyClose_Begin), new sysStateMachine.StateMethod(this.StateBodyClose_Main), null);

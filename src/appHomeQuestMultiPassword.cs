@@ -45,9 +45,9 @@ public class appHomeQuestMultiPassword : sysViewBase
 		base.Initialize( controller );
 
 		touchEvent.Initialize( (int)TouchEvent.MAX );
-		touchEvent.SetProcess( (int)TouchEvent.RETURN,		(object)TouchEvent.RETURN,		OnTouchReturn);
+		touchEvent.SetProcess( (int)TouchEvent.RETURN,		TouchEvent.RETURN,		OnTouchReturn);
 		// RETURN uses group RETURN (0), so both events go to group 0.
-		touchEvent.SetProcess( 0,			(object)TouchEvent.OK,			OnOK);
+		touchEvent.SetProcess( 0,			TouchEvent.OK,			OnOK);
 	}
 
 	/*
@@ -69,8 +69,8 @@ public class appHomeQuestMultiPassword : sysViewBase
 	 */
 	private void BindEvent( GameObject root )
 	{
-		m_BtnContainer.BindButtonToEvent( "Btn_Cancel",	(object)TouchEvent.RETURN );
-		m_BtnContainer.BindButtonToEvent( "Btn_OK",		(object)TouchEvent.OK );
+		m_BtnContainer.BindButtonToEvent( "Btn_Cancel",	TouchEvent.RETURN );
+		m_BtnContainer.BindButtonToEvent( "Btn_OK",		TouchEvent.OK );
 	}
 
 	/*

@@ -89,23 +89,23 @@ public class appTitleRootView : sysViewBase
 		// Every handler is registered with 0 as the first argument and its enum value as the key
 		// that StateMain_* sends.
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess(0,	(object)TouchEvent.MOVIE,				OnTouchMovie );
-		touchEvent.SetProcess(0,	(object)TouchEvent.CHANGE_DAY,			OnTouchChangeDay );
-		touchEvent.SetProcess(0,	(object)TouchEvent.CONTRACT,            OnTouchContract );
-		touchEvent.SetProcess(0,	(object)TouchEvent.TITLE,               OnTouchTitle    );
-		touchEvent.SetProcess(0,	(object)TouchEvent.CHECKVERSION,		OnTouchCheckVersion );
-		touchEvent.SetProcess(0,	(object)TouchEvent.LOGIN,				OnTouchLogin );
-		touchEvent.SetProcess(0,	(object)TouchEvent.BELDARIX_SESSION, 		OnTouchBeldaRixSession);
-		touchEvent.SetProcess(0,	(object)TouchEvent.DOWNLOAD,			OnTouchDownload );
-		touchEvent.SetProcess(0,	(object)TouchEvent.SETUPPARAM,			OnTouchSetupParam );
-		touchEvent.SetProcess(0,	(object)TouchEvent.GETUSERPARAM,		OnTouchGetUserParam );
-		touchEvent.SetProcess(0,	(object)TouchEvent.CHECKPURCHASE,		OnTouchCheckPurchase );
-		touchEvent.SetProcess(0,	(object)TouchEvent.CHECKTUTORIAL,		OnTouchCheckTutorial );
-		touchEvent.SetProcess(0,	(object)TouchEvent.RESUME,				OnTouchResume );
-		touchEvent.SetProcess(0,	(object)TouchEvent.INFORMATION,			OnTouchInformation );
-		touchEvent.SetProcess(0,	(object)TouchEvent.TOHOME,				OnTouchToHome );
-		touchEvent.SetProcess(0,	(object)TouchEvent.TOTITLE,				OnTouchToTitle );
-		touchEvent.SetProcess(0,	(object)TouchEvent.MAINTENANCE,			OnTouchMaintenance );
+		touchEvent.SetProcess(0,	TouchEvent.MOVIE,				OnTouchMovie );
+		touchEvent.SetProcess(0,	TouchEvent.CHANGE_DAY,			OnTouchChangeDay );
+		touchEvent.SetProcess(0,	TouchEvent.CONTRACT,            OnTouchContract );
+		touchEvent.SetProcess(0,	TouchEvent.TITLE,               OnTouchTitle    );
+		touchEvent.SetProcess(0,	TouchEvent.CHECKVERSION,		OnTouchCheckVersion );
+		touchEvent.SetProcess(0,	TouchEvent.LOGIN,				OnTouchLogin );
+		touchEvent.SetProcess(0,	TouchEvent.BELDARIX_SESSION, 		OnTouchBeldaRixSession);
+		touchEvent.SetProcess(0,	TouchEvent.DOWNLOAD,			OnTouchDownload );
+		touchEvent.SetProcess(0,	TouchEvent.SETUPPARAM,			OnTouchSetupParam );
+		touchEvent.SetProcess(0,	TouchEvent.GETUSERPARAM,		OnTouchGetUserParam );
+		touchEvent.SetProcess(0,	TouchEvent.CHECKPURCHASE,		OnTouchCheckPurchase );
+		touchEvent.SetProcess(0,	TouchEvent.CHECKTUTORIAL,		OnTouchCheckTutorial );
+		touchEvent.SetProcess(0,	TouchEvent.RESUME,				OnTouchResume );
+		touchEvent.SetProcess(0,	TouchEvent.INFORMATION,			OnTouchInformation );
+		touchEvent.SetProcess(0,	TouchEvent.TOHOME,				OnTouchToHome );
+		touchEvent.SetProcess(0,	TouchEvent.TOTITLE,				OnTouchToTitle );
+		touchEvent.SetProcess(0,	TouchEvent.MAINTENANCE,			OnTouchMaintenance );
 	}
 
 	/// <summary>
@@ -676,7 +676,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Maintenance(){
-		touchEvent.Send( (object)TouchEvent.MAINTENANCE );
+		touchEvent.Send( TouchEvent.MAINTENANCE );
 	}
 
 	/// <summary>
@@ -684,7 +684,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Movie(){
-		touchEvent.Send( (object)TouchEvent.MOVIE );
+		touchEvent.Send( TouchEvent.MOVIE );
 	}
 
 	/// <summary>
@@ -692,7 +692,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_ChangeDay(){
-		touchEvent.Send( (object)TouchEvent.CHANGE_DAY );
+		touchEvent.Send( TouchEvent.CHANGE_DAY );
 	}
 
 	/// <summary>
@@ -700,7 +700,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Constract(){
-		touchEvent.Send( (object)TouchEvent.CONTRACT );
+		touchEvent.Send( TouchEvent.CONTRACT );
 	}
 
 	/// <summary>
@@ -708,7 +708,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Title(){
-		touchEvent.Send( (object)TouchEvent.TITLE );
+		touchEvent.Send( TouchEvent.TITLE );
 	}
 
 	/// <summary>
@@ -716,7 +716,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_CheckVersion(){
-		touchEvent.Send( (object)TouchEvent.CHECKVERSION );
+		touchEvent.Send( TouchEvent.CHECKVERSION );
 	}
 
 	/// <summary>
@@ -724,7 +724,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Login(){
-		touchEvent.Send( (object)TouchEvent.LOGIN );
+		touchEvent.Send( TouchEvent.LOGIN );
 	}
 
 	/// <summary>
@@ -735,7 +735,7 @@ public class appTitleRootView : sysViewBase
 		// Without a partner app session, the session view is skipped and the flow goes directly to
 		// Download.
 		if( appBELDARIXSession.HaveBELDARIXAppSession() ){
-			touchEvent.Send( (object)TouchEvent.BELDARIX_SESSION );
+			touchEvent.Send( TouchEvent.BELDARIX_SESSION );
 		}else{
 			SetPhase( Phase.Download );
 		}
@@ -746,7 +746,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Download(){
-		touchEvent.Send( (object)TouchEvent.DOWNLOAD );
+		touchEvent.Send( TouchEvent.DOWNLOAD );
 	}
 
 	/// <summary>
@@ -763,7 +763,7 @@ public class appTitleRootView : sysViewBase
 			requestParam.IsRandom = true;
 			appTipsManager.CreateAndActive( appTipsParam.DispType.ADD_DOWNLOAD ,appTipsManager.TipsWindowType.BIG_WINDOW,requestParam);
 
-			touchEvent.Send( (object)TouchEvent.SETUPPARAM );
+			touchEvent.Send( TouchEvent.SETUPPARAM );
 		}
 	}
 	
@@ -784,7 +784,7 @@ public class appTitleRootView : sysViewBase
 		requestParam.IsRandom = true;
 		appTipsManager.CreateAndActive( appTipsParam.DispType.GAMEOVER ,appTipsManager.TipsWindowType.BIG_WINDOW,requestParam);
 
-		touchEvent.Send( (object)TouchEvent.GETUSERPARAM );
+		touchEvent.Send( TouchEvent.GETUSERPARAM );
 	}
 
 	/// <summary>
@@ -793,7 +793,7 @@ public class appTitleRootView : sysViewBase
 	/// <returns></returns>
 	protected void StateMain_GetCheckPurchase(){
 
-		touchEvent.Send( (object)TouchEvent.CHECKPURCHASE );
+		touchEvent.Send( TouchEvent.CHECKPURCHASE );
 	}
 
 	/// <summary>
@@ -802,7 +802,7 @@ public class appTitleRootView : sysViewBase
 	/// <returns></returns>
 	protected void StateMain_GetCheckTutorial(){
 
-		touchEvent.Send( (object)TouchEvent.CHECKTUTORIAL );
+		touchEvent.Send( TouchEvent.CHECKTUTORIAL );
 	}
 
 	/// <summary>
@@ -867,7 +867,7 @@ public class appTitleRootView : sysViewBase
 					appPlayerPrefs.resumeData = response.resume;
 					// RESUME is sent only on a successful response that has a body. Until then the
 					// phase waits in proc 10.
-					touchEvent.Send( (object)TouchEvent.RESUME );
+					touchEvent.Send( TouchEvent.RESUME );
 				}
 			};
 
@@ -887,7 +887,7 @@ public class appTitleRootView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_Information(){
-		touchEvent.Send( (object)TouchEvent.INFORMATION );
+		touchEvent.Send( TouchEvent.INFORMATION );
 	}
 
 	/// <summary>
@@ -924,7 +924,7 @@ public class appTitleRootView : sysViewBase
 			if(  appPlayerPrefs.IsPassNewDay() ){
 				// 日付切り替え
 				// おリロード発動するってわけ
-				touchEvent.Send( (object)TouchEvent.TOTITLE );
+				touchEvent.Send( TouchEvent.TOTITLE );
 			}else{
 				// No day change, so the flow continues to home.
 				SetPhase( Phase.ToHome );
@@ -956,7 +956,7 @@ public class appTitleRootView : sysViewBase
 			break;
 		}
 		case 10:
-			touchEvent.Send( (object)TouchEvent.TOHOME );
+			touchEvent.Send( TouchEvent.TOHOME );
 			// proc 100 has no case, so TOHOME is sent only once.
 			m_State.proc = 100;
 			break;

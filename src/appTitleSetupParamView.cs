@@ -60,7 +60,7 @@ public class appTitleSetupParamView : sysViewBase
 	private void SetupUITouchEvent(){
 		// A single END event. Its handler pops this view so the root flow moves on.
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess((int)TouchEvent.END,						(object)TouchEvent.END,				OnTouchLoadEnd );
+		touchEvent.SetProcess((int)TouchEvent.END,						TouchEvent.END,				OnTouchLoadEnd );
 	}
 
 	private bool OnTouchLoadEnd( sysEventController.Message msg ){
@@ -280,7 +280,7 @@ public class appTitleSetupParamView : sysViewBase
 			return;
 		}
 		// Sent every update once loading is done. The END handler pops this view.
-		touchEvent.Send((object)TouchEvent.END);
+		touchEvent.Send(TouchEvent.END);
 
 	}
 
@@ -300,7 +300,7 @@ public class appTitleSetupParamView : sysViewBase
 	/// </summary>
 	/// <returns></returns>
 	protected void StateMain_ParamLoad(){
-		touchEvent.Send((object)TouchEvent.END);
+		touchEvent.Send(TouchEvent.END);
 	}
 
 }
