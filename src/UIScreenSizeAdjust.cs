@@ -12,8 +12,8 @@ public class UIScreenSizeAdjust : MonoBehaviour
 	/// Only set by Initialize, which runs once per process, so later instances keep the first
 	/// instance's base size in these fields.
 	/// </summary>
-	private float m_ImplWidth	= (float)960;
-	private float m_ImplHeight	= (float)640;
+	private float m_ImplWidth	= 960.0f;
+	private float m_ImplHeight	= 640.0f;
 
 	private static float m_SclRatio			= 1.0f;
 	private static Vector2 m_BaseScrSize	= Vector2.zero;

@@ -76,8 +76,8 @@ public class appBossAction_Run : appBossAction
 			}
 
 			// フラグ郡
-			CheckType = (ExCheckMoveEnd)json.GetFieldInt("CheckType", (int)-1);
-			CheckValue = json.GetFieldFloat("CheckValue", (float)0);
+			CheckType = (ExCheckMoveEnd)json.GetFieldInt("CheckType", -1);
+			CheckValue = json.GetFieldFloat("CheckValue", 0.0f);
 
 			return true;
 		}

@@ -353,7 +353,7 @@ public static class appStageParam
 					weather.Add("type", (int)this.m_Weathers[i].typeId);
 					weather.Add("report", (int)this.m_Weathers[i].reportId);
 					
-					list.Add((object)weather);
+					list.Add(weather);
 				}
 
 				tmp.Add("weathers", list);

@@ -1076,7 +1076,7 @@ public class sysAssetDownloader {
 				jsonArray.Add(element);
 			}
 
-			jsonDic.Add("ver", (object)sysAsset._DOWNLOAD_VER);
+			jsonDic.Add("ver", sysAsset._DOWNLOAD_VER);
 			jsonDic.Add("host", this.GetDownloadCacheVersion());
 			jsonDic.Add("array", jsonArray);
 

@@ -308,7 +308,7 @@ namespace appGameParam {
 		
 		// データ
 		private System.Collections.Generic.List<PlayerResult> m_PlayerResult = new System.Collections.Generic.List<PlayerResult>();	///< リザルトしかもらえなかったプレイヤーの結果情報
-		private int m_LastAttacker = (int)-1;		///< 最後に攻撃していたプレイヤー
+		private int m_LastAttacker = -1;		///< 最後に攻撃していたプレイヤー
 
 		public class PlayerResult {
 			public int id;
