@@ -300,7 +300,7 @@ public class appBossAction_MoveAirToTarget : appBossAction
 								int count = list.Count;
 								if (this.m_SpecialTarget == appBossAction_MoveAirToTarget.SpecialTargetType.PLAYER)
 								{
-									float num = 3.40282347E+38f;
+									float num = float.MaxValue;
 									for (int i = 0; i < count; i++)
 									{
 										appObjectElement appObjectElement = list[i];

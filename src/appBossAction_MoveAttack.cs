@@ -395,8 +395,8 @@ public class appBossAction_MoveAttack : appBossAction_Attack
 					}
 					// FireLoop is given no time limit, so only the stop checks or a damage cancel
 					// end the charge.
-					this.boss.OverwriteCountdown(this.m_Owner.animation.GetState().length + this.m_StartLoopTime + this.m_ReadyLoopTime, 3.40282347E+38f, new Color(1f, 0f, 0f));
-					this.m_FireLoopTime = 3.40282347E+38f;
+					this.boss.OverwriteCountdown(this.m_Owner.animation.GetState().length + this.m_StartLoopTime + this.m_ReadyLoopTime, float.MaxValue, new Color(1f, 0f, 0f));
+					this.m_FireLoopTime = float.MaxValue;
 				}
 				if (moveAttackParam.moveParam != null)
 				{
@@ -509,7 +509,7 @@ public class appBossAction_MoveAttack : appBossAction_Attack
 	{
 		if (this.m_IsTargetPlayer)
 		{
-			float num = 3.40282347E+38f;
+			float num = float.MaxValue;
 			int memberCount = appTeamManager.localPlayer.GetMemberCount();
 			for (int i = 0; i < memberCount; i++)
 			{
