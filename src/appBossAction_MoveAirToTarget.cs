@@ -90,8 +90,8 @@ public class appBossAction_MoveAirToTarget : appBossAction
 		if (this.m_Step == appBossAction_MoveAirToTarget.STEP.LOOP)
 		{
 			this.m_MoveTimer += this.boss.GetExperienceDeltaTime();
-			bool flag = false;
-			Vector3 one = this.m_TargetFinalPos - this.m_StartPos;
+			bool isEnd = false;
+			Vector3 path = this.m_TargetFinalPos - this.m_StartPos;
 			switch (this.m_MoveType)
 			{
 			case appBossAction_MoveAirToTarget.MoveType.CONSTANT_VELOCITY_STRAIGHT:
@@ -99,12 +99,12 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				Vector3 pos = this.boss.GetPos();
 				// m_SpeedRate scales the full start-to-target vector, so 0.1 covers the whole path
 				// in about ten steps, assuming SetMoveVct moves by this vector each step.
-				Vector3 vector = one * this.m_SpeedRate;
-				Vector3 vector2 = this.m_TargetFinalPos - (pos + vector);
+				Vector3 vector = path * this.m_SpeedRate;
+				Vector3 remaining = this.m_TargetFinalPos - (pos + vector);
 				// The summed products stay positive only while the remaining offset after this step
 				// still points along the full path; an axis with no travel adds zero.
-				float num = one.x * vector2.x;
-				float num2 = one.y * vector2.y;
+				float num = path.x * remaining.x;
+				float num2 = path.y * remaining.y;
 				if (num + num2 > 0f)
 				{
 					this.m_Owner.SetMoveVct(vector);
@@ -112,7 +112,7 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				else
 				{
 					this.m_Owner.ResetMoveVct();
-					flag = true;
+					isEnd = true;
 				}
 				break;
 			}
@@ -126,7 +126,7 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				float num3 = Vector3.Distance(this.m_TargetFinalPos, pos3);
 				if (num3 <= 0.5f)
 				{
-					flag = true;
+					isEnd = true;
 				}
 				break;
 			}
@@ -135,41 +135,41 @@ public class appBossAction_MoveAirToTarget : appBossAction
 				{
 					// Normalised time; with MoveTimeMax of zero this divides by zero and the clamp
 					// below does not catch NaN, so a spline move needs a positive MoveTimeMax.
-					float num4 = this.m_MoveTimer / this.m_MoveTimeMax;
-					if (1f < num4)
+					float t = this.m_MoveTimer / this.m_MoveTimeMax;
+					if (1f < t)
 					{
-						num4 = 1f;
+						t = 1f;
 					}
-					float num5 = this.m_TargetFinalPos.x - this.m_StartPos.x;
-					float num6 = this.m_TargetFinalPos.y - this.m_StartPos.y;
+					float dx = this.m_TargetFinalPos.x - this.m_StartPos.x;
+					float dy = this.m_TargetFinalPos.y - this.m_StartPos.y;
 					// X follows the ease-in/out cubic alone, while Y also bends by the start and
 					// end slopes; both reach the full offset at t = 1, e.g. at t = 0.5 the X term
 					// gives half the distance.
-					this.m_Owner.SetPos(this.m_StartPos + new Vector3(this.CalculateFunctionCurve0_1(num4, num5), this.CalculateFunctionCurve0_1(num4, this.m_MoveStartSlope, this.m_MoveEndSlope, num6), 0f));
+					this.m_Owner.SetPos(this.m_StartPos + new Vector3(this.CalculateFunctionCurve0_1(t, dx), this.CalculateFunctionCurve0_1(t, this.m_MoveStartSlope, this.m_MoveEndSlope, dy), 0f));
 				}
 				else
 				{
-					flag = true;
+					isEnd = true;
 				}
 				break;
 			}
-			Vector3 vector3 = this.m_Owner.GetPos() - this.m_StartPos;
+			Vector3 offset = this.m_Owner.GetPos() - this.m_StartPos;
 			// Progress is the current offset projected onto the start-to-target path, as a fraction
 			// of its length; a curved path can give fractions slightly outside 0..1.
-			float num7 = Vector3.Dot(vector3, one) / one.sqrMagnitude;
-			if (num7 >= this.m_RotateStartTiming)
+			float progress = Vector3.Dot(offset, path) / path.sqrMagnitude;
+			if (progress >= this.m_RotateStartTiming)
 			{
 				// Remaps progress from RotateStartTiming..1 onto 0..1, e.g. timing 0.5 and
 				// progress 0.75 gives 0.5, half of the needed rotation.
-				float num8 = (num7 - this.m_RotateStartTiming) / (1f - this.m_RotateStartTiming);
-				float batchangle = this.m_StartRotateZ + this.m_NeedRotateZ * num8;
+				float rotateRate = (progress - this.m_RotateStartTiming) / (1f - this.m_RotateStartTiming);
+				float batchangle = this.m_StartRotateZ + this.m_NeedRotateZ * rotateRate;
 				this.boss.SetBattleModeParam(batchangle);
 			}
-			if (num7 >= this.m_FlipStartTiming && this.boss.BattleModeDispFlipHH != this.m_IsFlip)
+			if (progress >= this.m_FlipStartTiming && this.boss.BattleModeDispFlipHH != this.m_IsFlip)
 			{
 				this.boss.SetBattleModeParam(this.m_IsFlip);
 			}
-			if (flag)
+			if (isEnd)
 			{
 				// Arrival snaps angle, flip and position exactly to the target, so any easing
 				// shortfall or overshoot is removed before the _end step.

@@ -155,14 +155,14 @@ public class appBossAction_Run : appBossAction
 		}
 
 		// プレイヤー検知
-		appCharaElement   nord = m_Owner.element;
+		appCharaElement   ownerElement = m_Owner.element;
 		float dist = float.MaxValue;
-		appObject   near = appObjectUtil.GetObjectNear( nord.GetObjectLayer().GetCharaList( nord.GetReverseSide() ), nord.GetPos(), p=>( p.IsAlive() && p.IsDamageHitEnable() ) );
+		appObject   near = appObjectUtil.GetObjectNear( ownerElement.GetObjectLayer().GetCharaList( ownerElement.GetReverseSide() ), ownerElement.GetPos(), p=>( p.IsAlive() && p.IsDamageHitEnable() ) );
 		if ( near != null )
 		{
 			// A positive value means the boss is to the right of the player. The run stops only
 			// while the player is within view and lies ahead in the direction of travel.
-			dist = nord.GetPos().x - near.GetPos().x;
+			dist = ownerElement.GetPos().x - near.GetPos().x;
 
 			// 追跡中、も追加
 			if (Mathf.Abs(dist) <= m_Owner.GetView())	// ビュー内か

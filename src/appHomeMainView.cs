@@ -1853,15 +1853,15 @@ public class appHomeMainView : sysViewBase
 	}
 	private string GetNearMaintenanceString()
 	{
-		string kukkuString = appMessageParam.GetString(
+		string telopString = appMessageParam.GetString(
 			appMessageParam.Category.UI,
 			"HomeTop",
 			"Telop", "maintenance"
 		);
 		string timeString = appUIUtil.ConvDateStringYearMonthTime(appPlayerPrefs.nextMaintenanceTime);
-		kukkuString = kukkuString.Replace("<time>", timeString);
+		telopString = telopString.Replace("<time>", timeString);
 
-		return kukkuString;
+		return telopString;
 	}
 	/// <summary>
 	/// テロップ用に一番開始が近いカメプレのデータを取得する.

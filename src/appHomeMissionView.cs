@@ -130,20 +130,20 @@ public class appHomeMissionView : sysViewBase
                         // Every reward line is built from the shared static template. That
                         // template is only filled in Initialize, so data built before Initialize
                         // runs would use an empty template.
-                        string emagiTmp = m_RewardMsgTmp;
+                        string rewardStr = m_RewardMsgTmp;
                         string itemName = appHomeMissionView.GetItemName(rewards[i], true);
                         string suffix = appMessageParam.GetString(appMessageParam.Category.UI,
                                                                   "Common",
                                                                   "Suffix",
                                                                   ((appCommonParam.ItemType)rewards[i].item_type).ToString());
 
-                        emagiTmp = emagiTmp.Replace("<item>", itemName);
-                        emagiTmp = emagiTmp.Replace("<item_n>", appHomeMissionView.GetItemCountString(rewards[i]));
-                        emagiTmp = emagiTmp.Replace("<suffix>", suffix);
+                        rewardStr = rewardStr.Replace("<item>", itemName);
+                        rewardStr = rewardStr.Replace("<item_n>", appHomeMissionView.GetItemCountString(rewards[i]));
+                        rewardStr = rewardStr.Replace("<suffix>", suffix);
 
                         // Every line, the last one included, ends in a newline. With two rewards
                         // the block is "A\nB\n", so the text carries a trailing line break.
-                        tmp += (emagiTmp + "\n");
+                        tmp += (rewardStr + "\n");
                     }
                     m_Desc = m_Desc.Replace("<rewards>", tmp);
                 }

@@ -86,22 +86,22 @@ public static class appProjectileParam {
 
       // BinaryDecode runs as the decode callback, so it fills m_Datas off the main thread when a
       // thread job is made.
-      sysThreadManager.Job tdcd;
+      sysThreadManager.Job decodeJob;
 
       // バイナリデコード.
-      tdcd
+      decodeJob
       = ArrayUtil.DecodeThread(
           "projectiles",
           req.byteArray,
           BinaryDecode
         );
-      if ( tdcd != null) {
-        while ( !tdcd.isEnd ) {
+      if ( decodeJob != null) {
+        while ( !decodeJob.isEnd ) {
           yield return null;
         }
       }
-      if (!string.IsNullOrEmpty(tdcd.error)) {
-        string error_text = "projectile param error > " + tdcd.error;
+      if (!string.IsNullOrEmpty(decodeJob.error)) {
+        string error_text = "projectile param error > " + decodeJob.error;
         // Only one error window is opened. If some window already exists, none is added and only
         // the log line and cache removal happen.
         if (!appSystemWindow.HasInstance()) {
@@ -128,10 +128,10 @@ public static class appProjectileParam {
       // error.
       if (!string.IsNullOrEmpty( text )) {
         decode.json_param = new sysJson();
-        sysThreadManager.Job tdcd;
-        tdcd = sysJsonUtil.DecodeThread( "projectiles", decode.json_param, text );
-        if ( tdcd != null ) {
-          while ( !tdcd.isEnd ) {
+        sysThreadManager.Job decodeJob;
+        decodeJob = sysJsonUtil.DecodeThread( "projectiles", decode.json_param, text );
+        if ( decodeJob != null ) {
+          while ( !decodeJob.isEnd ) {
             yield return null;
           }
         }
@@ -145,13 +145,13 @@ public static class appProjectileParam {
       
       // 解析スレッドを作成.
       {
-        sysThreadManager.Job tdcd;
+        sysThreadManager.Job decodeJob;
         // A null job means the decode already ran synchronously, or could not be queued. Either
         // way decode.error is only checked when a job was returned.
-        tdcd = DecodeThread(decode);
-        if ( tdcd != null ) {
+        decodeJob = DecodeThread(decode);
+        if ( decodeJob != null ) {
           // スレッド完了待ち.
-          while ( !tdcd.isEnd ) {
+          while ( !decodeJob.isEnd ) {
             yield return null;
           }
           
