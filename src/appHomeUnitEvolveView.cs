@@ -37,30 +37,30 @@ public class appHomeUnitEvolveView : sysViewBase
 		UIButton searchButton = this.m_BtnContainer.GetSearchButton("BaseCharaButton");
 		if (searchButton != null)
 		{
-			NGUIButtonHoldExtention nGUIButtonHoldExtention = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
-			if (nGUIButtonHoldExtention != null)
+			NGUIButtonHoldExtention baseHold = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
+			if (baseHold != null)
 			{
-				nGUIButtonHoldExtention.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
-				nGUIButtonHoldExtention.values.SetField("isBase", true);
+				baseHold.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
+				baseHold.values.SetField("isBase", true);
 			}
 		}
 		// Pages are found by name in numbering order, and the search stops at the first number
 		// missing from the sequence.
-		int num = 1;
-		GameObject gameObject = GameObjectUtil.FindChildAll(root, "Page_" + num.ToString("00"), true);
+		int page = 1;
+		GameObject gameObject = GameObjectUtil.FindChildAll(root, "Page_" + page.ToString("00"), true);
 		while (gameObject != null)
 		{
 			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, "EvolvedCharaButton", true);
 			if (searchButton != null)
 			{
-				NGUIButtonHoldExtention nGUIButtonHoldExtention2 = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
-				if (nGUIButtonHoldExtention2 != null)
+				NGUIButtonHoldExtention evolvedHold = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
+				if (evolvedHold != null)
 				{
-					nGUIButtonHoldExtention2.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
-					nGUIButtonHoldExtention2.values.SetField("isEvolved", true);
+					evolvedHold.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
+					evolvedHold.values.SetField("isEvolved", true);
 					// Page numbers in names start at 1, but the stored index starts at 0, which is
 					// the same index PageChange and the GetXxx(index) methods use.
-					nGUIButtonHoldExtention2.values.SetField("index", num - 1);
+					evolvedHold.values.SetField("index", page - 1);
 				}
 			}
 			int index = 1;
@@ -69,35 +69,35 @@ public class appHomeUnitEvolveView : sysViewBase
 			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, text + num2.ToString("00"), true);
 			while (searchButton != null)
 			{
-				NGUIButtonHoldExtention nGUIButtonHoldExtention3 = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
-				if (nGUIButtonHoldExtention3 != null)
+				NGUIButtonHoldExtention materialHold = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
+				if (materialHold != null)
 				{
-					nGUIButtonHoldExtention3.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
-					nGUIButtonHoldExtention3.values.SetField("isMaterial", true);
+					materialHold.SetHoldEvent(GetId(), TouchEvent.SHOW_STATUS);
+					materialHold.values.SetField("isMaterial", true);
 					// Page and material index are packed as one string "page,material", both
 					// counted from 0. For example, the third material on the second page is stored
 					// as "1,2", and OnShowStatus splits this string again.
-					nGUIButtonHoldExtention3.values.SetField("index", (num - 1) + "," + (index - 1));
+					materialHold.values.SetField("index", (page - 1) + "," + (index - 1));
 				}
 				string text2 = "MaterialCharaButton_";
 				int num3 = index = index + 1;
 				searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, text2 + num3.ToString("00"), true);
 			}
 			string text3 = "Page_";
-			int num4 = num = num + 1;
+			int num4 = page = page + 1;
 			gameObject = GameObjectUtil.FindChildAll(root, text3 + num4.ToString("00"), true);
 		}
-		num = 1;
-		searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, "Btn_Tab_" + num.ToString("00"));
+		page = 1;
+		searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, "Btn_Tab_" + page.ToString("00"));
 		while (searchButton != null)
 		{
 			UIButtonViewMessage uIButtonViewMessage = this.m_BtnContainer.BindButtonToEvent(searchButton, TouchEvent.CHANGE_TAB, "btnNext", 1f);
 			if (uIButtonViewMessage != null)
 			{
-				uIButtonViewMessage.values.SetField("index", num - 1);
+				uIButtonViewMessage.values.SetField("index", page - 1);
 			}
 			string text4 = "Btn_Tab_";
-			int num5 = num = num + 1;
+			int num5 = page = page + 1;
 			// Unlike the page search, this tab search does not pass the recursive flag.
 			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, text4 + num5.ToString("00"));
 		}
@@ -225,12 +225,12 @@ public class appHomeUnitEvolveView : sysViewBase
 		if (appCommonWindowView != null)
 		{
 			appMessageParam.MessageSet messageSet = appMessageParam.GetMessageSet(appMessageParam.Category.UI, "SupportWindow", "Evolve");
-			string stringValue = (messageSet == null) ? string.Empty : messageSet.GetString("title");
-			string stringValue2 = (messageSet == null) ? string.Empty : messageSet.GetString("message");
-			string stringValue3 = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
-			appCommonWindowView.SetTitle(stringValue);
-			appCommonWindowView.SetMessage(stringValue2);
-			appCommonWindowView.SetButtonLabel(stringValue3, 0);
+			string title = (messageSet == null) ? string.Empty : messageSet.GetString("title");
+			string message = (messageSet == null) ? string.Empty : messageSet.GetString("message");
+			string okText = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "System", "base", "ok");
+			appCommonWindowView.SetTitle(title);
+			appCommonWindowView.SetMessage(message);
+			appCommonWindowView.SetButtonLabel(okText, 0);
 			base.viewController.Push(appCommonWindowView.GetId(), appCommonWindowView);
 		}
 	}
@@ -274,24 +274,24 @@ public class appHomeUnitEvolveView : sysViewBase
 	private bool OnShowStatus(sysEventController.Message msg)
 	{
 		long id = 0L;
-		bool fieldBool = msg.valueList.GetFieldBool("isBase");
-		if (fieldBool)
+		bool isBase = msg.valueList.GetFieldBool("isBase");
+		if (isBase)
 		{
 			id = this.m_UI.GetBaseId();
 		}
-		bool fieldBool2 = msg.valueList.GetFieldBool("isEvolved");
+		bool isEvolved = msg.valueList.GetFieldBool("isEvolved");
 		sysValue sysValue;
 		// The target form is not owned yet, so it is shown by its parameter id and the method
 		// returns early.
-		if (fieldBool2 && msg.valueList.TryGetField("index", out sysValue))
+		if (isEvolved && msg.valueList.TryGetField("index", out sysValue))
 		{
 			int evolvedId = this.m_UI.GetEvolvedId(sysValue.v_int);
 			base.viewController.ClosePush("unitStatus", new appHomeUnitStatusView("unitStatus", evolvedId, appHomeUnitStatusView.ViewMode.PARAM));
 			return false;
 		}
-		bool fieldBool3 = msg.valueList.GetFieldBool("isMaterial");
+		bool isMaterial = msg.valueList.GetFieldBool("isMaterial");
 		sysValue sysValue2;
-		if (fieldBool3 && msg.valueList.TryGetField("index", out sysValue2))
+		if (isMaterial && msg.valueList.TryGetField("index", out sysValue2))
 		{
 			// The index string is in the "page,material" form written in BindEvent. A string that
 			// does not split into two integers leaves id at 0.
@@ -503,8 +503,8 @@ public class appHomeUnitEvolveView : sysViewBase
 			{
 				rarity = dataChara.totalLuck;
 			}
-			appHomeEvolveDirectionView appHomeEvolveDirectionView = new appHomeEvolveDirectionView("evolveDir", baseParamId, evolvedId, rarity, appHomeEvolveDirectionView.Type.EVOLUTION);
-			if (appHomeEvolveDirectionView != null)
+			appHomeEvolveDirectionView evolveDirView = new appHomeEvolveDirectionView("evolveDir", baseParamId, evolvedId, rarity, appHomeEvolveDirectionView.Type.EVOLUTION);
+			if (evolveDirView != null)
 			{
 				int currentIndex2 = this.m_UI.GetCurrentIndex();
 				long[] charMaterialsId = this.m_UI.GetCharMaterialsId(currentIndex2);
@@ -527,9 +527,9 @@ public class appHomeUnitEvolveView : sysViewBase
 					}
 					array[i] = materialParam;
 				}
-				appHomeEvolveDirectionView.SetMaterials(array);
-				appHomeEvolveDirectionView.SetOnEnd(new System.Action(this.OnCloseDirection));
-				base.viewController.ClosePush(appHomeEvolveDirectionView.GetId(), appHomeEvolveDirectionView);
+				evolveDirView.SetMaterials(array);
+				evolveDirView.SetOnEnd(new System.Action(this.OnCloseDirection));
+				base.viewController.ClosePush(evolveDirView.GetId(), evolveDirView);
 			}
 		}
 		// Runs whichever branch was taken, so the loading overlay is removed and input comes back
@@ -568,8 +568,8 @@ public class appHomeUnitEvolveView : sysViewBase
 				{
 					rarity = dataChara.totalLuck;
 				}
-				appHomeEvolveDirectionView appHomeEvolveDirectionView = new appHomeEvolveDirectionView("evolveDir", baseParamId, evolvedId, rarity, appHomeEvolveDirectionView.Type.MUTATE);
-				if (appHomeEvolveDirectionView != null)
+				appHomeEvolveDirectionView evolveDirView = new appHomeEvolveDirectionView("evolveDir", baseParamId, evolvedId, rarity, appHomeEvolveDirectionView.Type.MUTATE);
+				if (evolveDirView != null)
 				{
 					int currentIndex2 = this.m_UI.GetCurrentIndex();
 					long[] charMaterialsId = this.m_UI.GetCharMaterialsId(currentIndex2);
@@ -590,9 +590,9 @@ public class appHomeUnitEvolveView : sysViewBase
 						}
 						array[i] = materialParam;
 					}
-					appHomeEvolveDirectionView.SetMaterials(array);
-					appHomeEvolveDirectionView.SetOnEnd(new System.Action(this.OnCloseDirection));
-					base.viewController.ClosePush(appHomeEvolveDirectionView.GetId(), appHomeEvolveDirectionView);
+					evolveDirView.SetMaterials(array);
+					evolveDirView.SetOnEnd(new System.Action(this.OnCloseDirection));
+					base.viewController.ClosePush(evolveDirView.GetId(), evolveDirView);
 				}
 			}
 		}
@@ -836,19 +836,19 @@ public class appHomeUnitEvolveView : sysViewBase
 			}
 			for (int k = 0; k < ((array2 == null) ? 0 : array2.Length); k++)
 			{
-				int charaId2 = array2[k].GetCharaId();
-				int coin2 = array2[k].GetCoin();
-				int patternId2 = array2[k].GetPatternId();
+				int mutateCharaId = array2[k].GetCharaId();
+				int mutateCoin = array2[k].GetCoin();
+				int mutatePatternId = array2[k].GetPatternId();
 				appCharaParam.Data.MutateParam.CharMaterial[] charMaterials = array2[k].GetCharMaterials();
 				appCharaParam.Data.MutateParam.ItemMaterial[] itemMaterials = array2[k].GetItemMaterials();
-				appHomeUnitEvolveView.UIMaterial.MaterialParam[] array4 = new appHomeUnitEvolveView.UIMaterial.MaterialParam[charMaterials.Length];
-				appHomeUnitEvolveView.UIMaterial.MaterialParam[] array5 = new appHomeUnitEvolveView.UIMaterial.MaterialParam[itemMaterials.Length];
+				appHomeUnitEvolveView.UIMaterial.MaterialParam[] charMaterialParams = new appHomeUnitEvolveView.UIMaterial.MaterialParam[charMaterials.Length];
+				appHomeUnitEvolveView.UIMaterial.MaterialParam[] itemMaterialParams = new appHomeUnitEvolveView.UIMaterial.MaterialParam[itemMaterials.Length];
 				for (int l = 0; l < charMaterials.Length; l++)
 				{
 					appCharaParam.Data.MutateParam.CharMaterial charMaterial = charMaterials[l];
 					if (charMaterial != null)
 					{
-						array4[l] = new appHomeUnitEvolveView.UIMaterial.MaterialParam(appHomeUnitEvolveView.MaterialType.CHAR, (long)charMaterial.CharaId, charMaterial.Luck);
+						charMaterialParams[l] = new appHomeUnitEvolveView.UIMaterial.MaterialParam(appHomeUnitEvolveView.MaterialType.CHAR, (long)charMaterial.CharaId, charMaterial.Luck);
 					}
 				}
 				for (int m = 0; m < itemMaterials.Length; m++)
@@ -856,46 +856,46 @@ public class appHomeUnitEvolveView : sysViewBase
 					appCharaParam.Data.MutateParam.ItemMaterial itemMaterial = itemMaterials[m];
 					if (itemMaterial != null)
 					{
-						array5[m] = new appHomeUnitEvolveView.UIMaterial.MaterialParam(appHomeUnitEvolveView.MaterialType.ITEM, (long)itemMaterial.ItemId, itemMaterial.Count);
+						itemMaterialParams[m] = new appHomeUnitEvolveView.UIMaterial.MaterialParam(appHomeUnitEvolveView.MaterialType.ITEM, (long)itemMaterial.ItemId, itemMaterial.Count);
 					}
 				}
-				var item2 = new appHomeUnitEvolveView.UIMaterial.EvolveMaterials(appHomeUnitEvolveView.EvolveType.MUTATE, array4, array5, coin2, charaId2, patternId2);
+				var item2 = new appHomeUnitEvolveView.UIMaterial.EvolveMaterials(appHomeUnitEvolveView.EvolveType.MUTATE, charMaterialParams, itemMaterialParams, mutateCoin, mutateCharaId, mutatePatternId);
 				list.Add(item2);
 			}
 			if (list.Count > 0)
 			{
-				GameObject gameObject2 = GameObjectUtil.FindChildAll(root, "Page", true);
-				if (gameObject2 != null)
+				GameObject template = GameObjectUtil.FindChildAll(root, "Page", true);
+				if (template != null)
 				{
 					// Copies the Page template once for each path. The names Page_01, Page_02 and
 					// so on are what BindEvent looks for.
-					GameObject[] array6 = appUIUtil.DuplicateObject(gameObject2, list.Count);
-					this.m_Pages = new appHomeUnitEvolveView.UIPage[array6.Length];
-					for (int n = 0; n < array6.Length; n++)
+					GameObject[] pages = appUIUtil.DuplicateObject(template, list.Count);
+					this.m_Pages = new appHomeUnitEvolveView.UIPage[pages.Length];
+					for (int n = 0; n < pages.Length; n++)
 					{
-						array6[n].name = "Page_" + (n + 1).ToString("00");
-						this.m_Pages[n] = new appHomeUnitEvolveView.UIPage(array6[n], dataChara, list[n]);
+						pages[n].name = "Page_" + (n + 1).ToString("00");
+						this.m_Pages[n] = new appHomeUnitEvolveView.UIPage(pages[n], dataChara, list[n]);
 					}
 				}
-				gameObject2 = GameObjectUtil.FindChildAll(root, "Btn_Tab", true);
-				if (gameObject2 != null)
+				template = GameObjectUtil.FindChildAll(root, "Btn_Tab", true);
+				if (template != null)
 				{
 					// With only one path, no tabs are shown at all.
 					if (list.Count <= 1)
 					{
-						gameObject2.SetActive(false);
+						template.SetActive(false);
 					}
 					else
 					{
-						GameObject[] array6 = appUIUtil.DuplicateObject(gameObject2, list.Count);
-						this.m_Tabs = new appHomeUnitEvolveView.UITab[array6.Length];
-						for (int num = 0; num < array6.Length; num++)
+						GameObject[] tabs = appUIUtil.DuplicateObject(template, list.Count);
+						this.m_Tabs = new appHomeUnitEvolveView.UITab[tabs.Length];
+						for (int num = 0; num < tabs.Length; num++)
 						{
-							array6[num].name = "Btn_Tab_" + (num + 1).ToString("00");
+							tabs[num].name = "Btn_Tab_" + (num + 1).ToString("00");
 							// A rough layout position only; the UIGrid.Reposition calls below set
 							// the final one.
-							array6[num].transform.localPosition = Vector3.right * (float)num;
-							this.m_Tabs[num] = new appHomeUnitEvolveView.UITab(array6[num], num == 0, list[num].Type);
+							tabs[num].transform.localPosition = Vector3.right * (float)num;
+							this.m_Tabs[num] = new appHomeUnitEvolveView.UITab(tabs[num], num == 0, list[num].Type);
 						}
 					}
 				}
@@ -1696,8 +1696,8 @@ public class appHomeUnitEvolveView : sysViewBase
 			{
 				uitweener2.PlayForward();
 			}
-			UILabel uilabel = GameObjectUtil.FindChildComponentAll<UILabel>(root, "NeedLabel", true);
-			if (uilabel != null)
+			UILabel needLabel = GameObjectUtil.FindChildComponentAll<UILabel>(root, "NeedLabel", true);
+			if (needLabel != null)
 			{
 				string text = string.Empty;
 				int num2 = material.num;
@@ -1710,15 +1710,15 @@ public class appHomeUnitEvolveView : sysViewBase
 				{
 					text = text.Replace("<n>", num2.ToString());
 				}
-				uilabel.text = text;
+				needLabel.text = text;
 			}
-			UILabel uilabel2 = GameObjectUtil.FindChildComponentAll<UILabel>(root, "BeforeLabel", true);
-			if (uilabel2 != null)
+			UILabel beforeLabel = GameObjectUtil.FindChildComponentAll<UILabel>(root, "BeforeLabel", true);
+			if (beforeLabel != null)
 			{
-				uilabel2.text = num.ToString();
+				beforeLabel.text = num.ToString();
 			}
-			UILabel uilabel3 = GameObjectUtil.FindChildComponentAll<UILabel>(root, "AfterLabel", true);
-			if (uilabel3 != null)
+			UILabel afterLabel = GameObjectUtil.FindChildComponentAll<UILabel>(root, "AfterLabel", true);
+			if (afterLabel != null)
 			{
 				string text2 = string.Empty;
 				// When enough items are owned, this shows the count left afterwards; when items
@@ -1742,9 +1742,9 @@ public class appHomeUnitEvolveView : sysViewBase
 				{
 					text2 = text2.Replace("<n>", num3.ToString());
 				}
-				uilabel3.text = text2;
+				afterLabel.text = text2;
 			}
-			appHomeUnitEvolveView.UIItemMaterial.ItemMaterial itemMaterial = new appHomeUnitEvolveView.UIItemMaterial.ItemMaterial(root, uilabel2, uilabel3);
+			appHomeUnitEvolveView.UIItemMaterial.ItemMaterial itemMaterial = new appHomeUnitEvolveView.UIItemMaterial.ItemMaterial(root, beforeLabel, afterLabel);
 			if (itemMaterial != null)
 			{
 				itemMaterial.SetId((int)material.id);
