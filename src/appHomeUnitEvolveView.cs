@@ -64,9 +64,7 @@ public class appHomeUnitEvolveView : sysViewBase
 				}
 			}
 			int index = 1;
-			string text = "MaterialCharaButton_";
-			int num2 = index;
-			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, text + num2.ToString("00"), true);
+			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, "MaterialCharaButton_" + index.ToString("00"), true);
 			while (searchButton != null)
 			{
 				NGUIButtonHoldExtention materialHold = this.m_BtnContainer.BindHoldButtonToEvent(searchButton, TouchEvent.SHOW_STATUS);
@@ -79,13 +77,9 @@ public class appHomeUnitEvolveView : sysViewBase
 					// as "1,2", and OnShowStatus splits this string again.
 					materialHold.values.SetField("index", (page - 1) + "," + (index - 1));
 				}
-				string text2 = "MaterialCharaButton_";
-				int num3 = index = index + 1;
-				searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, text2 + num3.ToString("00"), true);
+				searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(gameObject, "MaterialCharaButton_" + (++index).ToString("00"), true);
 			}
-			string text3 = "Page_";
-			int num4 = page = page + 1;
-			gameObject = GameObjectUtil.FindChildAll(root, text3 + num4.ToString("00"), true);
+			gameObject = GameObjectUtil.FindChildAll(root, "Page_" + (++page).ToString("00"), true);
 		}
 		page = 1;
 		searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, "Btn_Tab_" + page.ToString("00"));
@@ -96,10 +90,8 @@ public class appHomeUnitEvolveView : sysViewBase
 			{
 				uIButtonViewMessage.values.SetField("index", page - 1);
 			}
-			string text4 = "Btn_Tab_";
-			int num5 = page = page + 1;
 			// Unlike the page search, this tab search does not pass the recursive flag.
-			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, text4 + num5.ToString("00"));
+			searchButton = GameObjectUtil.FindChildComponentAll<UIButton>(root, "Btn_Tab_" + (++page).ToString("00"));
 		}
 		this.m_BtnContainer.BindButtonToEvent("Btn_Evolve", TouchEvent.EVOLVE);
 	}
