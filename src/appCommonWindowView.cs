@@ -208,9 +208,7 @@ public class appCommonWindowView : appUIWindowViewBase
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);
-		// Seven handlers are registered: RETURN through TRIPLE_RIGHT, which is every TouchEvent
-		// value below MAX.
-		this.touchEvent.Initialize(7);
+		this.touchEvent.Initialize((int)TouchEvent.MAX);
 		this.touchEvent.SetProcess(0, TouchEvent.RETURN, new sysEventController.EventProcess(this.OnTouchClose));
 		this.touchEvent.SetProcess(0, TouchEvent.SINGLE, new sysEventController.EventProcess(this.OnSingle));
 		this.touchEvent.SetProcess(0, TouchEvent.DOUBLE_LEFT, new sysEventController.EventProcess(this.OnDoubleLeft));

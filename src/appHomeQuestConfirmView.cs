@@ -37,7 +37,7 @@ public class appHomeQuestConfirmView : sysViewBase
         base.Initialize(controller);
         // Both handlers are registered in group 0, and the same TouchEvent values are bound to the
         // buttons in BindEvent.
-        touchEvent.Initialize(2);
+        touchEvent.Initialize((int)TouchEvent.MAX);
         touchEvent.SetProcess(0, TouchEvent.OK, OnOK);
         touchEvent.SetProcess(0, TouchEvent.CANCEL, OnTouchReturn);
     }

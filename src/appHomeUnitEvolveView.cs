@@ -17,8 +17,7 @@ public class appHomeUnitEvolveView : sysViewBase
 	public override void Initialize(sysViewController controller)
 	{
 		base.Initialize(controller);
-		// Four processes, one for each TouchEvent value before MAX.
-		base.touchEvent.Initialize(0x4);
+		base.touchEvent.Initialize((int)TouchEvent.MAX);
 		base.touchEvent.SetProcess(0, TouchEvent.RETURN, new sysEventController.EventProcess(this.OnTouchReturn));
 		base.touchEvent.SetProcess(0, TouchEvent.CHANGE_TAB, new sysEventController.EventProcess(this.OnChangeTab));
 		base.touchEvent.SetProcess(0, TouchEvent.SHOW_STATUS, new sysEventController.EventProcess(this.OnShowStatus));
@@ -1679,7 +1678,7 @@ public class appHomeUnitEvolveView : sysViewBase
 				// Every tween is reset first, so an animation that played before does not stay in
 				// its end state.
 				uitweener.ResetToBeginning();
-				if ((!flag && uitweener.tweenGroup == 20) || (flag && uitweener.tweenGroup == 21))
+				if ((!flag && uitweener.tweenGroup == ANIMATION_GROUP_STANDBY) || (flag && uitweener.tweenGroup == ANIMATION_GROUP_MISSING))
 				{
 					list.Add(uitweener);
 				}
@@ -1904,7 +1903,7 @@ public class appHomeUnitEvolveView : sysViewBase
 			{
 				string[] abilityNames = appUIUtil.GetAbilityNames(data);
 				// Up to ABILITY_MAX (2) ability labels are filled; the rest are hidden.
-				for (int i = 0; i < 2; i++)
+				for (int i = 0; i < ABILITY_MAX; i++)
 				{
 					uilabel = GameObjectUtil.FindChildComponentAll<UILabel>(gameObject, "Ability" + (i + 1).ToString("00"), true);
 					if (i < abilityNames.Length)
@@ -1923,7 +1922,7 @@ public class appHomeUnitEvolveView : sysViewBase
 				appHomeUnitEvolveView.TextColor[] leaderAbilityTextColors = appHomeUnitEvolveView.GetLeaderAbilityTextColors(data, luck);
 				// Up to LEADER_ABILITY_MAX (4) leader lines are shown; any further lines are
 				// dropped, and unused labels are hidden.
-				for (int j = 0; j < 4; j++)
+				for (int j = 0; j < LEADER_ABILITY_MAX; j++)
 				{
 					uilabel = GameObjectUtil.FindChildComponentAll<UILabel>(gameObject2, "ActionDescLabel" + (j + 1).ToString("00"), true);
 					if (j < leaderAbilityTextColors.Length)
