@@ -730,7 +730,7 @@ public partial class appGameMainView : sysViewBase
 
 				if(m_Alert.IsActive)
 				{
-					if(lifeRate > 0.3f)
+					if(lifeRate > UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD)
 					{
 						m_Alert.widget.alpha = 0.0f;
 					}
@@ -739,7 +739,7 @@ public partial class appGameMainView : sysViewBase
 						// The rate runs from 0 at 30% life to 1 at 0% life, so the pulse gets
 						// faster as life drops. For example, at 15% life the rate is 0.5, which
 						// advances sinCount by 2.5 per second.
-						float rate = 1.0f - (lifeRate / 0.3f);
+						float rate = 1.0f - (lifeRate / UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD);
 						m_Alert.sinCount += (rate * sysTimerManager.DeltaTime * 5.0f);
 						// The absolute sine keeps alpha between 0.1 and 1.0, so the red overlay
 						// never fully vanishes while life is low.

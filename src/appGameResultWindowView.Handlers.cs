@@ -712,7 +712,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 	private void ResetButtonSE()
 	{
-		m_ButtonSEWaitTime = 0.5f;
+		m_ButtonSEWaitTime = BUTTON_SE_INTERVAL;
 	}
 
 	//ホームへ

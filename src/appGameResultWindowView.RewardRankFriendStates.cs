@@ -425,14 +425,14 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				});
 			}
 
-			NGUITweenList.Group group = window.tweenList.GetGroup(3);
+			NGUITweenList.Group group = window.tweenList.GetGroup(RANKUP_RANK);
 
 			if (group != null)
 			{
 				group.Play(true, true);
 			}
 
-			group = window.tweenList.GetGroup(10);
+			group = window.tweenList.GetGroup(RANKUP_LOOP);
 			
 			if (group != null)
 			{
@@ -485,7 +485,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			{
 			case appGameResultWindowView.Phase.RANK_UP_START:
 				// ランクの表示
-				group = tweenList.GetGroup(3);
+				group = tweenList.GetGroup(RANKUP_RANK);
 
 				if (group != null)
 				{
@@ -498,12 +498,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				
 			case appGameResultWindowView.Phase.RANK_UP_RANK_WAIT:
 				// ランク演出終了待ち
-				group = tweenList.GetGroup(3);
+				group = tweenList.GetGroup(RANKUP_RANK);
 
 				if (isTouchUp || (group != null && !group.IsEnable()))
 				{
 					// ゲージの表示
-					group = tweenList.GetGroup(4);
+					group = tweenList.GetGroup(RANKUP_STAMINA);
 
 					if (group != null)
 					{
@@ -517,12 +517,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				
 			case appGameResultWindowView.Phase.RANK_UP_STAMINA_WAIT:
 				// スタミナ演出終了待ち
-				group = tweenList.GetGroup(4);
+				group = tweenList.GetGroup(RANKUP_STAMINA);
 
 				if (isTouchUp || (group != null && !group.IsEnable()))
 				{
 					// フレンド数の表示
-					group = tweenList.GetGroup(5);
+					group = tweenList.GetGroup(RANKUP_FRIEND);
 
 					if (group != null)
 					{
@@ -536,7 +536,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 			case appGameResultWindowView.Phase.RANK_UP_FRIEND_WAIT:
 				// フレンド数演出終了待ち
-				group = tweenList.GetGroup(5);
+				group = tweenList.GetGroup(RANKUP_FRIEND);
 
 				if (isTouchUp || (group != null && !group.IsEnable()))
 				{

@@ -329,7 +329,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			// further toggles.
 			if(sysInputManager.IsTouchDown() && !m_IsAnimHighSpeed){
 				bool high_speed = ChangeAnimationHighSpeed(ui_multi_score.TweenList);
-				float speed_rate = high_speed ? 2.0f : 1.0f;
+				float speed_rate = high_speed ? ANIM_HIGH_SPEED_RATE : 1.0f;
 				ui_multi_score.SetSpeedRate(speed_rate);
 			}
 
@@ -381,7 +381,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						if(waveRanking.IsInEnd()){
 							float seconds = 1.0f;
 							if(m_IsAnimHighSpeed){
-								seconds /= 2.0f;
+								seconds /= ANIM_HIGH_SPEED_RATE;
 							}
 							if(fTime_ > seconds){
 								waveRanking.Out();
@@ -536,7 +536,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				{
 					float seconds = 1.5f;
 					if(m_IsAnimHighSpeed){
-						seconds /= 2.0f;
+						seconds /= ANIM_HIGH_SPEED_RATE;
 					}
 					if(fTime_ > seconds){
 						//誰かが生存しているか
@@ -627,7 +627,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				{
 					float seconds = 1.5f;
 					if(m_IsAnimHighSpeed){
-						seconds /= 2.0f;
+						seconds /= ANIM_HIGH_SPEED_RATE;
 					}
 					if(fTime_ > seconds){
 						SetPhase(appGameResultWindowView.Phase.MULTI_SCORE_LAST_ATTACK_TEXT_IN);
@@ -662,7 +662,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					if((lastAttack == null) || lastAttack.IsInEnd()){
 						float seconds = 1.0f;
 						if(m_IsAnimHighSpeed){
-							seconds /= 2.0f;
+							seconds /= ANIM_HIGH_SPEED_RATE;
 						}
 						if(fTime_ > seconds){
 							if(lastAttack != null){ lastAttack.Out(); }
@@ -696,7 +696,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				{
 					float seconds_ = 1.5f;
 					if(m_IsAnimHighSpeed){
-						seconds_ /= 2.0f;
+						seconds_ /= ANIM_HIGH_SPEED_RATE;
 					}
 					if(fTime_ > seconds_){
 						int contribute_rank;
