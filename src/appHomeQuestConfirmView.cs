@@ -196,17 +196,17 @@ public class appHomeQuestConfirmView : sysViewBase
 
         // Both names stay empty when no stage or quest data matches the id, and the loading labels
         // then show blank text.
+        string stageName = string.Empty;
         string questName = string.Empty;
-        string mapName = string.Empty;
 
         appStageParam.Data stageData = appStageParam.GetDataFromQuestId(appHomeParams.Instance.QuestId);
         if(stageData != null) {
-            questName = stageData.GetName();
+            stageName = stageData.GetName();
         }
 
         appStageParam.QuestData questData = appStageParam.GetQuestData(appHomeParams.Instance.QuestId);
         if(questData != null) {
-            mapName = questData.GetName();
+            questName = questData.GetName();
         }
 
         NGUIWindowBase loading = NGUILoading.Create("quest_start", true);
@@ -215,12 +215,12 @@ public class appHomeQuestConfirmView : sysViewBase
             // is skipped.
             UILabel label = loading.valueList.GetFieldUILabel("questName");
             if(label != null) {
-                label.text = questName;
+                label.text = stageName;
             }
 
             label = loading.valueList.GetFieldUILabel("mapName");
             if (label != null) {
-                label.text = mapName;
+                label.text = questName;
             }
         }
         // This must run before the scene push. It counts the buddies shown on the select screen

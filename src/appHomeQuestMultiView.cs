@@ -3634,27 +3634,27 @@ public class appHomeQuestMultiView : sysViewBase
 		appHomeQuestFriendSelectView.UpdateBuddyDispCount();
 		sysSceneManager.instance.current.PushScene("game");
 
+		string stageName = string.Empty;
 		string questName = string.Empty;
-		string mapName = string.Empty;
 		appStageParam.Data data = appStageParam.GetDataFromQuestId(appPhotonUtil.GetQuestName(room));
 		if (data != null)
 		{
-			questName = data.GetName();
+			stageName = data.GetName();
 		}
 
 		appStageParam.QuestData qdata = appStageParam.GetQuestData(appPhotonUtil.GetQuestName(room));
 		if (qdata != null)
 		{
-			mapName = qdata.GetName();
+			questName = qdata.GetName();
 		}
 
 		NGUIWindowBase windowBase = NGUILoading.Create("multi_start", true);
 		if (windowBase != null)
 		{
 			UILabel label = windowBase.valueList.GetFieldUILabel("questName");
-			if (label != null) { label.text = questName; }
+			if (label != null) { label.text = stageName; }
 			label = windowBase.valueList.GetFieldUILabel("mapName");
-			if (label != null) { label.text = mapName; }
+			if (label != null) { label.text = questName; }
 		}
 
 		SetPhase(Phase.GAME_START_WAIT);
