@@ -100,8 +100,8 @@ public static class appBannerParam
 					{
 						if (_sData != null)
 						{
-							// This writes into the stored banner object itself, so the event's
-							// start and end times persist in m_QuestDatas after this call.
+							// DataBanner is a struct: the event's start and end times go into this
+							// copy, the one added to the list, and m_QuestDatas keeps its own.
 							_banner.start_at = _data.GetStartAt();
 							_banner.end_at   = _data.GetEndAt();
 							_outList.Add(_banner);
