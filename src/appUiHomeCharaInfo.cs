@@ -500,9 +500,9 @@ public class appUiHomeCharaInfo
 				m_LoadRequest = null;
 			}
 
-			if(paramData != null && paramData.GetAsset() != null)
+			appObjectData.AssetBase asset = (paramData != null) ? paramData.GetAsset() : null;
+			if(asset != null)
 			{
-				appObjectData.AssetBase asset = paramData.GetAsset();
 				m_AssetName = asset.GetFileName();
 				m_LoadRequest = appAsset.loader.Load(false, "prefabs/chara/" + m_AssetName);
 			}
