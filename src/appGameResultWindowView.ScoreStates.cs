@@ -20,6 +20,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			long[] wave_scores = new long[plys.Count];
 			long total_wave_score = 0;
 			for(int i=0; i<plys.Count; i++){
+				// Players that are null or have no result add a row of -1 ranks, so row indexes
+				// in scores match indexes in plys.
 				if(plys[i] == null){
 					scores.Add(CreateUnrankedAreaRanks());
 					continue;
@@ -57,8 +59,6 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						area_ranks[j] = areaResults[j].rank;
 					}
 				}
-				// Players that are null or have no result add a row of -1 ranks, so row indexes
-				// in scores match indexes in plys.
 				scores.Add(area_ranks);
 			}
 
