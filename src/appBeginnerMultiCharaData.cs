@@ -50,10 +50,10 @@ static public class appBeginnerMultiCharaData
 			CharaData = appCharaParam.GetData(c0.char_id);
 			if (CharaData != null)
 			{
-				c0.param = CharaData.GetParam((int)c0.level);
-				// Every member is set to its character's max level, and experience is read for
-				// that level.
+				// Every member is set to its character's max level, and its param and experience
+				// are read for that level.
 				c0.level = CharaData.GetLvMax();
+				c0.param = CharaData.GetParam((int)c0.level);
 				appRarityParam.Rarity rarity = appRarityParam.GetRarityParam(CharaData.GetRarity());
 				if (rarity != null) 
 				{
@@ -71,8 +71,8 @@ static public class appBeginnerMultiCharaData
 			CharaData = appCharaParam.GetData(c1.char_id);
 			if (CharaData != null) 
 			{
-				c1.param = CharaData.GetParam((int)c1.level);
 				c1.level = CharaData.GetLvMax();
+				c1.param = CharaData.GetParam((int)c1.level);
 				exp = appExpParam.GetExp(CharaData.GetRarity(), (int)c1.level);
 				c1.experience = exp.GetExp();
 			}
@@ -85,8 +85,8 @@ static public class appBeginnerMultiCharaData
 			CharaData = appCharaParam.GetData(c2.char_id);
 			if (CharaData != null)
 			{
-				c2.param = CharaData.GetParam((int)c2.level);
 				c2.level = CharaData.GetLvMax();
+				c2.param = CharaData.GetParam((int)c2.level);
 				exp = appExpParam.GetExp(CharaData.GetRarity(), (int)c2.level);
 				c2.experience = exp.GetExp();
 			}
@@ -97,8 +97,8 @@ static public class appBeginnerMultiCharaData
 			CharaData = appCharaParam.GetData(c3.char_id);
 			if (CharaData != null)
 			{
-				c3.param = CharaData.GetParam((int)c3.level);
 				c3.level = CharaData.GetLvMax();
+				c3.param = CharaData.GetParam((int)c3.level);
 				exp = appExpParam.GetExp(CharaData.GetRarity(), (int)c3.level);
 				c3.experience = exp.GetExp();
 			}

@@ -81,6 +81,22 @@ namespace Game.Tests
 			Assert.Equal(atk, param.GetAtkGimmick());
 		}
 
+		// the beginner multi party: each member at its max level, with that level's stats
+		[Fact]
+		public void BeginnerMultiPartyStatsAtMaxLevel()
+		{
+			string charas = "[";
+			foreach( int id in new[] { 11100101, 11100102, 11100103, 11111803 } )
+				charas += "{\"id\":" + id + ",\"category\":1,\"base\":{\"rare\":1,\"attr\":1},\"levels\":[{\"lv\":1,\"life\":1000,\"atk\":100},{\"lv\":3,\"life\":1500,\"atk\":150}]},";
+			Assert.Null(appCharaParam.DecodeParam(MiniJSONUtil.CreateList(charas.TrimEnd(',') + "]")));
+			Assert.Null(appRarityParam.Decode(MiniJSONUtil.CreateList("[{\"id\":1,\"rare\":1,\"luck_max\":10}]")));
+			foreach( var chara in appBeginnerMultiCharaData.GetCharas() )
+			{
+				Assert.Equal(3, (int)chara.level);
+				Assert.Equal(150f, chara.param.GetAtk());
+			}
+		}
+
 		// a gimmick level above its last launcher's level (within the gimmick's levels) takes that last launcher
 		[Fact]
 		public void GimmickLauncherAboveItsLastLevel()
