@@ -1223,10 +1223,9 @@ public class appBossAction : sysActionBase
         {
             AdditionalProcess.ProcessType type = m_ListAdditionalProcess[i].Process;
             // Completion is tracked per ProcessType, not per entry, so once one entry of a type
-            // fires, every later entry of the same type is skipped for the rest of the action. A
-            // Process of NONE (-1) would index this array out of range, so every configured entry
-            // needs a real type.
-            if (m_DoneAddProcessTypes[(int)type])
+            // fires, every later entry of the same type is skipped for the rest of the action. An
+            // entry left at NONE (-1), the default of an unset one, does nothing and is skipped.
+            if (type == AdditionalProcess.ProcessType.NONE || m_DoneAddProcessTypes[(int)type])
             {
                 continue;
             }
@@ -1400,6 +1399,11 @@ public class appBossAction : sysActionBase
         for (int i = 0, num = m_ListAdditionalProcess.Count; i < num; i++)
         {
             AdditionalProcess.ProcessType type = m_ListAdditionalProcess[i].Process;
+            // An entry left at NONE does nothing.
+            if (type == AdditionalProcess.ProcessType.NONE)
+            {
+                continue;
+            }
             // An entry whose type already fired gets its cleanup (restore hits, weak points, stop
             // looping effect). Any other entry gets one last chance to fire with Timing End. An
             // entry that fires here does not get OnActionEnd in the same pass.

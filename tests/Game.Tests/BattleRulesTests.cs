@@ -147,5 +147,29 @@ namespace Game.Tests
 				Object.DestroyImmediate(go);
 			}
 		}
+
+		// a boss action's additional process left at its default type (none) does nothing, in the update and at the end
+		[Fact]
+		public void BossActionSkipsUnsetAdditionalProcess()
+		{
+			Assert.Null(appCharaParam.DecodeParam(MiniJSONUtil.CreateList("[{\"id\":31102101,\"category\":3,\"base\":{},\"levels\":[{\"lv\":1}]}]")));
+			var go = new GameObject("chara");
+			try
+			{
+				var chara = go.AddComponent<appChara>();
+				chara.Initialize(new appCharaElement(appCharaParam.GetData(31102101)));
+				var param = appBossActionWorkInfoParam.CreateBossActionWorkParam(appBossAction.Type.ATTACK01);
+				param.Import(MiniJSONUtil.CreateDictionary("{\"additionalProcessParam\":{\"list\":[{\"Condition\":-1}]}}"));
+				var action = new appBossAction("attack", appBossAction.Type.ATTACK01, chara);
+				action.SetWork(new appBossActionWorkInfo { actParam = param });
+				action.OnBegin();
+				action.Update();
+				action.OnEnd();
+			}
+			finally
+			{
+				Object.DestroyImmediate(go);
+			}
+		}
 	}
 }
