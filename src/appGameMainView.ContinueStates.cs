@@ -581,8 +581,9 @@ public partial class appGameMainView : sysViewBase
                 break;
             // ショップ帰りを待つ.
             case Phase.END_CONTINUE_SHOP_WAIT:
-                // This phase runs on the first frame after the shop view is pushed and returns to
-                // END_RESULT, which shows the continue window again with the updated balance.
+                // This view's states run only while its layer is on top, so this phase runs once the
+                // shop's layer is closed and returns to END_RESULT, which shows the continue window
+                // again with the updated balance.
                 this.SetPhase(Phase.END_RESULT);
                 break;
         }
