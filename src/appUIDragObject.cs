@@ -219,7 +219,7 @@ public class appUIDragObject : MonoBehaviour
 				return pos;
 
 			// Up keeps y at or below the base. This matches GetDragRate, which measures Up as
-			// negative y, while SetDragRate moves Up toward positive y.
+			// negative y, and SetDragRate, which moves Up toward negative y.
 			case DraggableDirection.Up:
 				pos.y = Mathf.Min(pos.y, m_BasePos.y);
 				pos.x = m_BasePos.x;
@@ -289,11 +289,11 @@ public class appUIDragObject : MonoBehaviour
 				break;
 
 			case DraggableDirection.Up:
-				pos.y += m_DragEnd.value * rate;
+				pos.y -= m_DragEnd.value * rate;
 				break;
 
 			case DraggableDirection.Down:
-				pos.y -= m_DragEnd.value * rate;
+				pos.y += m_DragEnd.value * rate;
 				break;
 		}
 		

@@ -1,6 +1,7 @@
 // Rules of battle and quest results: attribute and guard rates of the damage calculation, the auto-lap
 // (RoundPlay) tallies, the security log sent with /quest/finish, and the stage-clear event of appMAT.
 using System.Collections;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -170,6 +171,28 @@ namespace Game.Tests
 			{
 				Object.DestroyImmediate(go);
 			}
+		}
+
+		// a one-way drag object set to a drag rate reads that rate back (Up goes toward -y, as its drag clamp)
+		[Fact]
+		public void DragRateSetIsReadBack()
+		{
+			var go = new GameObject("Curtain");
+			go.SetActive(false);
+			try
+			{
+				go.AddComponent<UIDragObjectExt>();
+				var drag = go.AddComponent<appUIDragObject>();
+				var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+				typeof(appUIDragObject).GetField("m_Direction", flags).SetValue(drag, appUIDragObject.DraggableDirection.Up);
+				object end = typeof(appUIDragObject).GetField("m_DragEnd", flags).GetValue(drag);
+				end.GetType().GetField("isEnable").SetValue(end, true);
+				end.GetType().GetField("value").SetValue(end, 200f);
+				go.SetActive(true);
+				drag.SetDragRate(0.5f);
+				Assert.Equal(0.5f, drag.GetDragRate());
+			}
+			finally { Object.DestroyImmediate(go); }
 		}
 	}
 }
