@@ -93,8 +93,9 @@ public class appUILabelAutoPivot : MonoBehaviour
 }
 
 /// <summary>
-/// Stores the scroll panel's clip centre, view size and start position once, then keeps the visible
-/// rectangle in this object's local space so IsVisible can test boxes without asking the panel.
+/// Stores the scroll panel's clip centre, view size and start position when the scroll view is set,
+/// then keeps the visible rectangle in this object's local space so IsVisible can test boxes without
+/// asking the panel.
 /// </summary>
 public class appUIScrollLoopView : MonoBehaviour
 {
@@ -164,7 +165,7 @@ public class appUIScrollLoopView : MonoBehaviour
     {
         m_ScrollView = view;
 
-        if (!m_IsInitialize)
+        if (!m_IsInitialize || m_ScrollView != null)
         {
             Initialize();
         }

@@ -194,5 +194,23 @@ namespace Game.Tests
 			}
 			finally { Object.DestroyImmediate(go); }
 		}
+
+		// a scroll loop view given its scroll view after Awake sees what lies in the view
+		[Fact]
+		public void ScrollLoopSetAfterAwakeSeesItsView()
+		{
+			var go = new GameObject("ScrollView");
+			try
+			{
+				var panel = go.AddComponent<UIPanel>();
+				panel.clipping = UIDrawCall.Clipping.SoftClip;
+				panel.baseClipRegion = new Vector4(0, 0, 400, 300);
+				var view = go.AddComponent<UIScrollView>();
+				var loop = go.AddComponent<appUIScrollLoopView>();
+				Assert.True(loop.SetScrollView(view));
+				Assert.True(loop.IsVisible(Vector3.zero, new Vector3(10, 10, 0)));
+			}
+			finally { Object.DestroyImmediate(go); }
+		}
 	}
 }
