@@ -257,6 +257,9 @@ public class appUIIngameCharaIcon : sysMonoBehaviour
     {
         Transform self = gameObject.transform;
 
+        m_OpenCloseCtrl = new appUiOpenCloseController();
+        m_OpenCloseCtrl.Initialize(this.gameObject);
+
         // マーカーを制御するクラスのセットアップ
         m_CharaIcon = new appUICharaBattleIcon(this.gameObject);
         if (m_CharaIcon != null)

@@ -173,6 +173,21 @@ namespace Game.Tests
 			}
 		}
 
+		// a battle chara icon opens and closes after its setup
+		[Fact]
+		public void CharaIconOpensAndClosesAfterSetup()
+		{
+			var go = new GameObject("CharaButton01");
+			try
+			{
+				var icon = go.AddComponent<appUIIngameCharaIcon>();
+				icon.Setup();
+				icon.Open();
+				icon.Close();
+			}
+			finally { Object.DestroyImmediate(go); }
+		}
+
 		// a one-way drag object set to a drag rate reads that rate back (Up goes toward -y, as its drag clamp)
 		[Fact]
 		public void DragRateSetIsReadBack()
