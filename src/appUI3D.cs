@@ -79,10 +79,10 @@ public class appUI3D : sysMonoBehaviour
 
 	public virtual void Close()
 	{
-		m_OpenCloseCtrl.Close();
-		// The callback is set after Close starts; if there is no close tween, Close finishes at
-		// once and OnClosed is not called from this path.
+		// The callback is set before Close starts, as Close finishes at once when there is no close
+		// tween.
 		m_OpenCloseCtrl.ClosedEvent = OnClosed;
+		m_OpenCloseCtrl.Close();
 	}
 
 	protected virtual void OnClosed()

@@ -123,6 +123,31 @@ namespace Game.Tests
 			log.SetKarma(sysSecurityLog.KARMA_LEVEL.NORMAL);
 		}
 
+		// a tap's marker closes itself after 0.5 s and goes back to the battle's UI pool, so the next tap takes it again
+		[Fact]
+		public void TapMarkerBackToPool()
+		{
+			var root = new GameObject("UI Root");
+			appUITouchPos first = null, second = null;
+			try
+			{
+				root.AddComponent<UIRoot>();
+				var container = root.AddComponent<appUIRootContainer>();
+				IEnumerator load = container.CacheLoad();
+				while( load.MoveNext() ) { }
+				first = appUITouchPos.Create(Vector2.zero);
+				for( int i = 0; i < 30; i++ ) EngineHost.Step(1f / 30f);
+				second = appUITouchPos.Create(Vector2.zero);
+				Assert.Same(first, second);
+			}
+			finally
+			{
+				if( first != null ) Object.DestroyImmediate(first.gameObject);
+				if( second != null && second != first ) Object.DestroyImmediate(second.gameObject);
+				Object.DestroyImmediate(root);
+			}
+		}
+
 		// the MAT stage-clear event: only the listed chapter-stage (5-1) read from the quest comment, only in the standalone app
 		[Theory]
 		[InlineData("com.beldarix.bksdash", "5-1-2 toll gate", true)]
