@@ -720,26 +720,18 @@ public partial class appProjectile : sysMonoBehaviour
 	/// </summary>
 	protected virtual void OnPauseStart()
 	{
-		// If the channel is already paused here, it is dropped as invalid rather than paused
-		// twice, so resume will not touch it.
+		// A channel that is already paused here is not paused twice, but its handle is kept, so it
+		// is still resumed at pause end and stopped at death or release.
 		if( m_OnStartSEChannel != sysSoundManager.INVALID_CHANNEL ){
 			if(!appSoundManager.instance.IsPauseSE( m_OnStartSEChannel, m_OnStartSESoundId ))
 			{
 				appSoundManager.instance.PauseSE( m_OnStartSEChannel, m_OnStartSESoundId );
-			}
-			else
-			{
-				m_OnStartSEChannel = sysSoundManager.INVALID_CHANNEL;
 			}
 		}
 		if( m_seChannel != sysSoundManager.INVALID_CHANNEL ){
 			if(!appSoundManager.instance.IsPauseSE( m_seChannel, m_seSoundId ))
 			{
 				appSoundManager.instance.PauseSE( m_seChannel, m_seSoundId );
-			}
-			else
-			{
-				m_seChannel = sysSoundManager.INVALID_CHANNEL;
 			}
 		}
 	}
@@ -751,8 +743,7 @@ public partial class appProjectile : sysMonoBehaviour
 	{
 		if( m_OnStartSEChannel != sysSoundManager.INVALID_CHANNEL )
 		{
-			// Only channels that are still paused are resumed; channels dropped at pause start are
-			// left alone.
+			// Only channels that are still paused are resumed.
 			if(appSoundManager.instance.IsPauseSE( m_OnStartSEChannel, m_OnStartSESoundId ))
 			{
 				appSoundManager.instance.ResumeSE( m_OnStartSEChannel, m_OnStartSESoundId );
