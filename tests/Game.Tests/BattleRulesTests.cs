@@ -1,5 +1,7 @@
 // Rules of battle and quest results: attribute and guard rates of the damage calculation, the auto-lap
-// (RoundPlay) tallies, the security log sent with /quest/finish, and the stage-clear event of appMAT.
+// (RoundPlay) tallies, the security log sent with /quest/finish, the stage-clear event of appMAT, a boss
+// action's additional processes; and UI parts the screens rest on (the tap marker's pool, the battle chara
+// icon, the one-way drag object, the scroll loop view), run on engine objects made here.
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
