@@ -89,7 +89,8 @@ namespace Game.Tests
 		[Fact]
 		public void QuestSelection_DeckAndConfirmLoadTheGameScene()
 		{
-			using ServerProcess server = new ServerProcess();
+			// the event stage is an advent (type 31), which the event schedule lists
+			using ServerProcess server = new ServerProcess("--data", "\"" + ServerRulesTests.Data("masters/stages.json", s => System.Linq.Enumerable.Single(s.AsArray(), t => (long)t["id"] == 20000100L)["base"]["type"] = 31) + "\"");
 			// another player, who is offered as a helper
 			using( System.Net.Http.HttpClient http = new System.Net.Http.HttpClient() )
 				http.PostAsync(server.Url + "/user/signup?uuid=helper-player&name=Helper", new System.Net.Http.StringContent("")).Result.EnsureSuccessStatusCode();
@@ -97,10 +98,11 @@ namespace Game.Tests
 			{
 				"click btn_quest", "waitview questTutorial", "click SingleButton/SingleButton",
 				"waitview questTop",
-				// the event list's stage opens, back (the first press closes the stage); the event schedule
+				// the event list's stage opens, back (the first press closes the stage); the event schedule, its row of that stage
 				"click Btn_Event", "waitview questList", "wait 2", "click Btn_Stage01", "wait 2",
 				"click Panel_QuestList(Clone)/Btn_Return", "wait 1", "click Panel_QuestList(Clone)/Btn_Return", "wait 1", "waitview questTop",
-				"click btn_schadule", "waitview eventSchedule", "wait 2", "click Panel_EventSchedule(Clone)/Btn_Return", "wait 1", "waitview questTop",
+				"click btn_schadule", "waitview eventSchedule", "wait 2", "click ScrollView/Grid/Event01/AnimRoot/CharaButton",
+				"click Panel_EventSchedule(Clone)/Btn_Return", "wait 1", "waitview questTop",
 				// the ticket quest (a new player holds its ticket) asks to use a ticket
 				"click Btn_Ticket",
 				"waitview questList", "wait 2", "click Btn_Stage01", "wait 2", "click Btn_Quest01",
