@@ -17,8 +17,8 @@ public class sysMonoBehaviour : MonoBehaviour {
 	// 初期化済みか
 	protected bool m_Initialize = false;
 
-	// ポーズ単位
-	protected sysPauseProc m_PauseProc = null;
+	// ポーズ単位(生成時に一番上の単位を持つ。sysPauseProc)
+	protected sysPauseProc m_PauseProc = sysPauseProc.Peek();
 
 	//============================================================================================================
 	/// <summary>
@@ -56,7 +56,7 @@ public class sysMonoBehaviour : MonoBehaviour {
 	/// </summary>
 	public virtual void Initialize() {
 		m_Initialize = true;
-		// 生成時に一番上のポーズ単位を持つ(sysPauseProc)
+		// 初期化時の一番上のポーズ単位を持ち直す(プールから再利用される物など)
 		m_PauseProc = sysPauseProc.Peek();
 	}
 

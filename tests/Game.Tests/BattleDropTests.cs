@@ -61,10 +61,7 @@ namespace Game.Tests
 			// A player who cleared 10000101 plays 10000102 (now the list's first) on the stock map 1000010201: its gimmick 41000101
 			// carries a power-up item, the launcher 42000101 shoots at the party. In the data copy the map's enemy is taken out and
 			// the boss hits for at most a point or two (atk 0), so the party's lost life is the launcher's shots (about 100 each).
-			string data = ServerRulesTests.Data("server/new_user.json", u => u["quest_groups"] = JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":1,\"best_clear_times\":[]}]"));
-			ServerRulesTests.Data("stages/10000100.json", st => st["stage_blocks"].AsArray().Single(b => (string)b["id"] == "1000010201_1")["enemy"] = new JsonArray(), data);
-			ServerRulesTests.Data("masters/bosses.json", b => { foreach( JsonNode lv in b.AsArray().SelectMany(c => c["levels"].AsArray()) ) lv["atk"] = 0; }, data);
-			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			using( ServerProcess server = new ServerProcess("--data", "\"" + LauncherData() + "\"") )
 			{
 				string log = server.RunGame(null, BattleTests.Script(BattleTests.ToQuest, new[] { "waitview result" }), "--timeout", "60");
 				Assert.True(log.Contains("\nexit 0"), log);
@@ -80,6 +77,40 @@ namespace Game.Tests
 				Assert.True(wave.Success && double.Parse(wave.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)
 					- double.Parse(wave.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture) > 50, wave.Value);
 			}
+		}
+
+		[Fact]
+		public void PauseWindowHoldsLauncherShot()
+		{
+			// The launcher's quest above played at once on two servers: straight through, and with the pause window opened 3.3 s
+			// after the auto button, while the launcher's first shot flies (it leaves at about 3.1 s and lands at about 3.6 s),
+			// for 3 s. The shot waits under the pause with the party, so it lands as it would have: the wave's life and damage
+			// in both finishes are the same.
+			string data = LauncherData();
+			using( ServerProcess server = new ServerProcess("--data", "\"" + data + "\"") )
+			using( ServerProcess pausing = new ServerProcess("--data", "\"" + data + "\"") )
+			{
+				var straight = server.RunGameAsync(null, null, BattleTests.Script(BattleTests.ToQuest, new[] { "waitview result" }), "--timeout", "60");
+				var paused = pausing.RunGameAsync(null, null, BattleTests.Script(BattleTests.ToQuest, new[]
+				{
+					"wait 3.3", "click Pause", "waitview pause", "wait 3", "click PResume", "waitview result",
+				}), "--timeout", "60");
+				Assert.True(straight.Result.Contains("\nexit 0"), straight.Result);
+				Assert.True(paused.Result.Contains("\nexit 0"), paused.Result);
+				BattleTests.Seen(paused.Result, "[View] pause (appGameWindowView) main");
+				System.Text.RegularExpressions.Regex wave = new System.Text.RegularExpressions.Regex("\"start_hp\".*?\"cheat_cnt\":\\d+");
+				Assert.True(wave.IsMatch(server.Log), server.Log);
+				Assert.Equal(wave.Match(server.Log).Value, wave.Match(pausing.Log).Value);
+			}
+		}
+
+		// A player who cleared 10000101, so 10000102 is the list's first; its map's enemy taken out and the boss's atk 0.
+		static string LauncherData()
+		{
+			string data = ServerRulesTests.Data("server/new_user.json", u => u["quest_groups"] = JsonNode.Parse("[{\"stage_id\":10000100,\"clear_flags\":1,\"best_clear_times\":[]}]"));
+			ServerRulesTests.Data("stages/10000100.json", st => st["stage_blocks"].AsArray().Single(b => (string)b["id"] == "1000010201_1")["enemy"] = new JsonArray(), data);
+			ServerRulesTests.Data("masters/bosses.json", b => { foreach( JsonNode lv in b.AsArray().SelectMany(c => c["levels"].AsArray()) ) lv["atk"] = 0; }, data);
+			return data;
 		}
 	}
 }
